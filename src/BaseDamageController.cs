@@ -1,0 +1,321 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Tracks raid damage (0..100) and stars (0..3) for an attack or its replay, and when the security
+/// room falls runs a camera sweep over a few remaining defences before ending the level.
+/// </summary>
+public class BaseDamageController
+{
+	public BaseDamageController()
+	{
+	}
+
+	public void InitializeBaseValues()
+	{
+		this.currentDamage = 0;
+		this.damageStarAwarded = false;
+		this.starsCount = 0;
+		this.curResDamageCount = 0;
+		List<GridItemModel> list = GameManager.Instance.gameSessionHandler.ObjectOccurence("o13", "oc6", true);
+		this.computersCount = (float)list.Count;
+		Debug.Log("computeritems: " + list.Count);
+		List<GridItemModel> list2 = GameManager.Instance.gameSessionHandler.ObjectOccurence("o14", "oc6", true);
+		this.serversCount = (float)list2.Count;
+		Debug.Log("serveritems: " + list2.Count);
+		List<GridItemModel> list3 = GameManager.Instance.gameSessionHandler.ObjectOccurence("o9", "oc5", true);
+		this.camerasCount = (float)list3.Count;
+		List<GridItemModel> list4 = GameManager.Instance.gameSessionHandler.ObjectOccurence("o10", "oc5", true);
+		this.sentryGunsCount = (float)list4.Count;
+		List<EnemyPatrol> list5 = LevelManager.Instance.enemyController.enemiesList;
+		this.enemiesCount = (float)list5.Count;
+		this.resourceDamageCount = this.computersCount + this.serversCount;
+		this.defenceDamageCount = this.camerasCount + this.sentryGunsCount + this.enemiesCount;
+		// Each damageable item is worth an equal share of 100, rounded up. Example: 4 resource
+		// items, 5 defences and 1 security room give ceil(100/10) = 10 per item. With many items
+		// the rounding up means the total can reach 100 before every item is destroyed.
+		this.damageValue = (float)Mathf.CeilToInt(100f / (this.resourceDamageCount + this.defenceDamageCount + (float)this.securityRoomsCount));
+		Debug.Log(string.Concat(new object[]
+		{
+			"DamagableItems: ",
+			this.resourceDamageCount,
+			"-",
+			this.defenceDamageCount,
+			" - ",
+			this.securityRoomsCount
+		}));
+		Debug.Log("Damage per item :" + this.damageValue);
+	}
+
+	public void performDamage(string objCode, string catCode)
+	{
+		// Damage only counts in attack and replay levels; any other level type leaves the score
+		// and stars untouched.
+		if (GameManager.Instance.levelStates.LevelType != LOADED_LEVEL_TYPE.PVP && GameManager.Instance.levelStates.LevelType != LOADED_LEVEL_TYPE.LEVEL_REPLAY)
+		{
+			return;
+		}
+		// Enemies can die during the raid, so the per-item value is recomputed from the live enemy
+		// list on every hit.
+		List<EnemyPatrol> list = LevelManager.Instance.enemyController.enemiesList;
+		this.enemiesCount = (float)list.Count;
+		this.defenceDamageCount = this.camerasCount + this.sentryGunsCount + this.enemiesCount;
+		this.damageValue = (float)Mathf.CeilToInt(100f / (this.resourceDamageCount + this.defenceDamageCount + (float)this.securityRoomsCount));
+		Debug.Log(string.Concat(new object[]
+		{
+			"DamagableItems: ",
+			this.resourceDamageCount,
+			"-",
+			this.defenceDamageCount,
+			" - ",
+			this.securityRoomsCount
+		}));
+		Debug.Log("performDamage - objCode: " + this.damageValue);
+		// Only resource-category hits move the star percentage; defences add damage but never
+		// stars.
+		if (catCode == "oc6")
+		{
+			this.curResDamageCount++;
+		}
+		int num = 0;
+		num = (int)this.damageValue;
+		// Clamp so the running total cannot pass 100. Example: at 95 with a 10-point hit, only 5
+		// is added.
+		if (this.currentDamage + num > 100)
+		{
+			num = 100 - this.currentDamage;
+		}
+		float num2 = 0.4f;
+		float num3 = 0.7f;
+		// If the base has no computers or servers this divides by zero, and the float result is
+		// infinity or NaN.
+		float num4 = (float)this.curResDamageCount / this.resourceDamageCount;
+		// The first star needs 40% to under 70% of resource buildings hit, and is only given while
+		// no star is held yet.
+		if (num4 >= num2 && num4 < num3 && this.starsCount == 0)
+		{
+			this.starsCount = 1;
+			LevelManager.Instance.mainDriver.ShowPvpPopUp(LocalizationManager.Instance.GetText("40baseDestroyed").ToUpper());
+		}
+		// The second star needs the first already held, so jumping straight past 70% in one hit
+		// gives only one star on that call and the second on a later hit.
+		if (num4 >= num3 && !this.damageStarAwarded && this.starsCount == 1)
+		{
+			this.damageStarAwarded = true;
+			LevelManager.Instance.mainDriver.ShowPvpPopUp(LocalizationManager.Instance.GetText("70baseDestroyed").ToUpper());
+			this.starsCount = 2;
+		}
+		// Breaching the security room always sets three stars and starts the end sequence,
+		// whatever the damage reached.
+		if (objCode == "o1")
+		{
+			this.starsCount = 3;
+			LevelManager.Instance.mainDriver.ShowPvpPopUp(LocalizationManager.Instance.GetText("securityRoomBreached").ToUpper());
+			this.PerformLevelCompletionAnimations();
+		}
+		this.currentDamage += num;
+		// Reaching 100 damage also forces three stars, but unlike the security room it does not
+		// start the end sequence.
+		if (this.currentDamage >= 100)
+		{
+			this.currentDamage = 100;
+			this.starsCount = 3;
+		}
+		Debug.Log("***********DAMAGE************");
+		Debug.Log(string.Concat(new object[]
+		{
+			"currentDamage:",
+			this.currentDamage,
+			":: Stars:",
+			this.starsCount
+		}));
+		Debug.Log("***********DAMAGE************");
+		LevelManager.Instance.mainDriver.SetDamage(this.currentDamage);
+		LevelManager.Instance.mainDriver.updateStars(this.starsCount);
+	}
+
+	/// <summary>
+	/// Picks at most 2 enemies, 2 side security rooms, 1 camera and 1 sentry gun to show in the
+	/// camera sweep. Every other still-active item of those kinds is disabled at once without a
+	/// camera stop.
+	/// </summary>
+	private void PerformLevelCompletionAnimations()
+	{
+		List<GameObject> list = new List<GameObject>();
+		SecurityRoom[] rooms = LevelManager.Instance.rooms;
+		CCCameraController[] cameras = LevelManager.Instance.cameras;
+		SentryGun[] sentryGuns = LevelManager.Instance.sentryGuns;
+		List<EnemyPatrol> list2 = LevelManager.Instance.enemyController.enemiesList;
+		int num = 2;
+		int num2 = 3;
+		int num3 = 1;
+		int num4 = 1;
+		int num5 = 0;
+		int num6 = 0;
+		int num7 = 0;
+		int num8 = 0;
+		foreach (SecurityRoom securityRoom in rooms)
+		{
+			if (!securityRoom.isMainSystem && !securityRoom.isHacked)
+			{
+				if (num6 < num2)
+				{
+					list.Add(securityRoom.gameObject);
+					num6++;
+				}
+				else
+				{
+					securityRoom.hackComputerOnSecurityRoomHacked(LevelManager.Instance.playerController.gameObject);
+				}
+			}
+		}
+		foreach (EnemyPatrol enemyPatrol in list2)
+		{
+			if (!enemyPatrol.isEnemyDied)
+			{
+				if (num5 < num)
+				{
+					list.Add(enemyPatrol.gameObject);
+					num5++;
+				}
+				else
+				{
+					enemyPatrol.gameObject.GetComponent<EnemyAttackBehaviour>().playerKill = false;
+					enemyPatrol.Die("HeadBlownDeath", false, 0f);
+				}
+			}
+		}
+		foreach (CCCameraController cccameraController in cameras)
+		{
+			if (!cccameraController.arHacked)
+			{
+				if (num7 < num3)
+				{
+					list.Add(cccameraController.gameObject);
+					num7++;
+				}
+				else
+				{
+					cccameraController.hackCompleted(null);
+				}
+			}
+		}
+		foreach (SentryGun sentryGun in sentryGuns)
+		{
+			if (!sentryGun.isSentryGunDied && !sentryGun.isSentryGunHacked)
+			{
+				if (num8 < num4)
+				{
+					list.Add(sentryGun.gameObject);
+					num8++;
+				}
+				else
+				{
+					sentryGun.ReduceHealth(5);
+					sentryGun.CheckAndDie();
+				}
+			}
+		}
+		this.PerformCameraMovementAndUnlockObjects(list);
+	}
+
+	/// <summary>
+	/// Remembers the current camera position so the sweep can return there once the list is used
+	/// up.
+	/// </summary>
+	private void PerformCameraMovementAndUnlockObjects(List<GameObject> objects)
+	{
+		CameraController cameraController = LevelManager.Instance.cameraController;
+		this.camDefaultPos = cameraController.transform.position;
+		this.camToMoveIndex = 0;
+		this.currentUnlockedObjects = null;
+		this.currentUnlockedObjects = objects;
+		this.MoveCamToUnlockedObjPosition();
+	}
+
+	/// <summary>
+	/// This runs as the start callback after camToMoveIndex has been incremented, so index - 1 is
+	/// the object the camera is travelling to.
+	/// </summary>
+	private void OnCameMoveAnimStart()
+	{
+		if (this.currentUnlockedObjects[this.camToMoveIndex - 1].GetComponent<CCCameraController>())
+		{
+			this.currentUnlockedObjects[this.camToMoveIndex - 1].GetComponent<CCCameraController>().canUpdateQuest = false;
+			SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[1], "sfx_tap_computer", false, false, 1f);
+			this.currentUnlockedObjects[this.camToMoveIndex - 1].GetComponent<CCCameraController>().hackCompleted(null);
+		}
+		if (this.currentUnlockedObjects[this.camToMoveIndex - 1].GetComponent<SecurityRoom>())
+		{
+			SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[1], "sfx_tap_computer", false, false, 1f);
+			this.currentUnlockedObjects[this.camToMoveIndex - 1].GetComponent<SecurityRoom>().canUpdateQuest = false;
+			this.currentUnlockedObjects[this.camToMoveIndex - 1].GetComponent<SecurityRoom>().hackComputerOnSecurityRoomHacked(LevelManager.Instance.playerController.gameObject);
+		}
+		if (this.currentUnlockedObjects[this.camToMoveIndex - 1].GetComponent<EnemyPatrol>())
+		{
+			this.currentUnlockedObjects[this.camToMoveIndex - 1].GetComponent<EnemyPatrol>().gameObject.GetComponent<EnemyAttackBehaviour>().playerKill = false;
+			this.currentUnlockedObjects[this.camToMoveIndex - 1].GetComponent<EnemyPatrol>().Die("HeadBlownDeath", false, 0f);
+		}
+		if (this.currentUnlockedObjects[this.camToMoveIndex - 1].GetComponent<SentryGun>())
+		{
+			this.currentUnlockedObjects[this.camToMoveIndex - 1].GetComponent<SentryGun>().canUpdateQuest = false;
+			this.currentUnlockedObjects[this.camToMoveIndex - 1].GetComponent<SentryGun>().ReduceHealth(5);
+			this.currentUnlockedObjects[this.camToMoveIndex - 1].GetComponent<SentryGun>().CheckAndDie();
+		}
+	}
+
+	private void MoveCamToUnlockedObjPosition()
+	{
+		// Each finished move calls back into this method, so the sweep walks the list one object
+		// at a time. An empty list skips straight to the reset and the end of the level.
+		if (this.currentUnlockedObjects != null && this.currentUnlockedObjects.Count > 0 && this.camToMoveIndex < this.currentUnlockedObjects.Count)
+		{
+			CameraController cameraController = LevelManager.Instance.cameraController;
+			cameraController.GoToPosition(this.currentUnlockedObjects[this.camToMoveIndex].transform.position, new CameraController.Callback(this.OnCameMoveAnimStart), new CameraController.Callback(this.MoveCamToUnlockedObjPosition), true, false);
+			// Advanced after GoToPosition is queued; OnCameMoveAnimStart depends on this offset.
+			this.camToMoveIndex++;
+			return;
+		}
+		CameraController cameraController2 = LevelManager.Instance.cameraController;
+		cameraController2.resetCameraToDefaultPosition(this.camDefaultPos, null, true);
+		this.EndLevel();
+	}
+
+	private void EndLevel()
+	{
+		LevelManager.Instance.mainDriver.showMissionFinishedAlertOnDelay();
+	}
+
+	public int currentDamage;
+
+	private float computersCount;
+
+	private float serversCount;
+
+	private float camerasCount;
+
+	private float sentryGunsCount;
+
+	private float enemiesCount;
+
+	private int securityRoomsCount = 1;
+
+	private float resourceDamageCount;
+
+	private float defenceDamageCount;
+
+	private float damageValue;
+
+	private int starsCount;
+
+	private Vector3 camDefaultPos = new Vector3(0f, 0f, 0f);
+
+	private bool damageStarAwarded;
+
+	private int curResDamageCount;
+
+	private int camToMoveIndex;
+
+	private List<GameObject> currentUnlockedObjects;
+}

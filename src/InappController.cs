@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Inapp controller.
+/// </summary>
+public class InappController : MonoBehaviour
+{
+
+}

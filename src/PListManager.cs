@@ -1,0 +1,9 @@
+/// <summary>
+/// Has only an empty constructor.
+/// </summary>
+public class PListManager
+{
+    public PListManager()
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using System;
+/// <summary>
+/// Serializable list of PvP reward tiers.
+/// </summary>
+[System.Serializable]
+public class PVPRewardModal
+{
+    public CampaignLevelReward[] rewards;
+}
