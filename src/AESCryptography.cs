@@ -25,6 +25,7 @@ public class AESCryptography
                 AES.KeySize = 256;
                 AES.BlockSize = 128;
 				AES.Key = System.Text.Encoding.UTF8.GetBytes(AdManager.Instance.TEST_TEST);
+				AES.IV = new byte[16];
                 AES.Mode = CipherMode.CBC;
                 AES.Padding = PaddingMode.PKCS7;
 
@@ -54,6 +55,7 @@ public class AESCryptography
                 AES.BlockSize = 128;
 
 				AES.Key = System.Text.Encoding.UTF8.GetBytes(AdManager.Instance.TEST_TEST);
+				AES.IV = new byte[16];
 				AES.Mode = CipherMode.CBC;
 				AES.Padding = PaddingMode.PKCS7;
 

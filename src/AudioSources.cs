@@ -8,6 +8,14 @@ using UnityEngine;
 public class AudioSources : MonoBehaviour
 {
     /// <summary>
+    /// Index into audioSources of the player for sound effects and UI sounds.
+    /// </summary>
+    public enum AudioType
+    {
+        UiEffectsSource = 1
+    }
+
+    /// <summary>
     /// Nine players created by AddDefaultAudioSources, only when the singleton builds its own
     /// GameObject; an instance found in the scene keeps whatever array it already holds.
     /// </summary>

@@ -124,7 +124,7 @@ public class BackButtonController: MonoBehaviour
                 {
                     // With the pause screen open during the tutorial, back resumes before any base
                     // builder stage is complete and restarts the mission afterwards.
-                    if (GameManager.Instance.gameSessionHandler.gameSession.BBCompletedStage == GameSession.BaseBuilderStages.NotComplete)
+                    if (GameManager.Instance.gameSessionHandler.gameSession.BBCompletedStage == GameSession.BaseBuilderStages.None)
                     {
                         LevelManager.Instance.mainDriver.pauseScreen.OnClickedResumeButton();
                     }

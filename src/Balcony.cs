@@ -295,7 +295,7 @@ public class Balcony : MonoBehaviour
 
 
     //called when setting in its position after dragging
-    public void SnapBalcony(bool addDoorForBalcony)
+    public void SnapBalcony(bool addDoorForBalcony = true)
     {
 
         // Free-flow balconies have no chamber slots and are never snapped.

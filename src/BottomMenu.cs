@@ -48,7 +48,7 @@ public class BottomMenu : MonoBehaviour
             case 4: GameManager.Instance.uiManager.AlertControllerInstance.ShowCommonAlert("Invalid Position", "The Door is in an invalid position",
                 null, "Adjust", AlertType.NormalOkAlert); break;
             default:
-                SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSourceIndex.UISound], "sfx_button_tap", false);
+                SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource], "sfx_button_tap", false);
                 baseBuilderOptionsScript.CancleOptionsClick(); break;
         }      
     }

@@ -122,7 +122,7 @@ public class BriefCaseRewardAlert : MonoBehaviour
 				// Every other key must be a BluePrintType name with exact case. Enum.Parse throws
 				// otherwise, and the remaining rows stay hidden.
 				BluePrintModel.BluePrintType bluePrintType = (BluePrintModel.BluePrintType)System.Enum.Parse(typeof(BluePrintModel.BluePrintType), key);
-				if (bluePrintType != BluePrintModel.BluePrintType.NONE)
+				if (bluePrintType != BluePrintModel.BluePrintType.None)
 				{
 					Sprite blueprintImage = GetImageForBlueprintType(bluePrintType);
 

@@ -944,7 +944,7 @@ public class CCCameraController : MonoBehaviour
 	/// Runs once: the guard on canTrackPlayer stops repeat calls from hack sources, triggers and
 	/// shots, because disableAlarmTriggers at the end clears it.
 	/// </summary>
-	public void hackCompleted(GameObject sender)
+	public void hackCompleted(GameObject sender = null)
 	{
         if (!canTrackPlayer)
         {

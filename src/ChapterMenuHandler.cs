@@ -146,7 +146,7 @@ public class ChapterMenuHandler : MonoBehaviour, IBeginDragHandler, IDragHandler
         // still work.
         if (GameManager.Instance.isPvpTutorialShowing && InternetValidator.Instance.IsInternetAvailable)
             return;
-        SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSourceIndex.UISound], "sfx_button_tap", false);
+        SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource], "sfx_button_tap", false);
         if (currentIndex == item.index)
         {
             return;
@@ -239,7 +239,7 @@ public class ChapterMenuHandler : MonoBehaviour, IBeginDragHandler, IDragHandler
             }
             return;
         }
-        SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSourceIndex.UISound], "sfx_button_tap", false);
+        SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource], "sfx_button_tap", false);
         long endTime = GameManager.Instance.gameSessionHandler.shieldEndTime;
         long currentTime = ServerTimer.Instance.ServerTimeStamp;
         long diff = endTime - currentTime;

@@ -3,12 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
-public enum ClickableType
-{
-    None,
-    ResourceSprite,
-    RoomSprite
-};
 /// <summary>
 /// Sprite-based button that reports taps through OnClick, using raycasts instead of UI events.
 /// </summary>

@@ -19,7 +19,7 @@ public class CollectionAnimations : MonoBehaviour
 	/// rewards pairs by index with rewardNames. Neither may outnumber slots, images or
 	/// textComponents. startPosition is used as a normalized anchor.
 	/// </summary>
-	public void UpdateAnimationObjects(List<string> rewardNames, List<long> rewards, Vector3 startPosition,  bool lockable)
+	public void UpdateAnimationObjects(List<string> rewardNames, List<long> rewards, Vector3 startPosition,  bool lockable = false)
 	{
 		lockbaleObject = lockable;
 		gameObject.GetComponent<RectTransform>().anchoredPosition = Vector3.zero;

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using SpecialPacks;
 using System.Collections.Generic;
 using UnityEngine.Events;
-using RequestDataModals;
 
 public class CurrencyStoreItem : MonoBehaviour 
 {
@@ -200,7 +198,7 @@ public class CurrencyStoreItem : MonoBehaviour
 	public void BuyButtonClick()
 	{
 
-        SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)ChanelType.INTERFACE], "sfx_button_tap", false, false, 1f);
+        SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource], "sfx_button_tap", false, false, 1f);
 		bool isFree = false;
 
 		if(storeData != null && storeData.premiumCurrency > 0)
@@ -780,7 +778,7 @@ public class CurrencyStoreItem : MonoBehaviour
 			pos = MainCanvas.MainCanvasInstance.hudView.GetComponent<HudView>().energyIcon.transform.position;
 		}
 
-		SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)ChanelType.INTERFACE], "sfx_collect_intel", false, false, 1f);
+		SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource], "sfx_collect_intel", false, false, 1f);
 		bool collectionStarted = false;
 		// The loop spawns 4 x 2 = 8 icons, 0.2 s apart. Each one tweens for 0.4 s to a point
 		// slightly jittered around the HUD icon.

@@ -163,7 +163,7 @@ public class CurrencyStoreScreen : MonoBehaviour
             int specialPackCount = GameManager.Instance.skDataHolder.specialPacks.Count;
             if (specialPackCount > 0) {
                 for (int i = 0; i < specialPackCount; i++) {
-                    if (GameManager.Instance.skDataHolder.specialPacks[i].specialPack.packType == StoreModel.SpecialPackType.SpecialPack) {
+                    if (GameManager.Instance.skDataHolder.specialPacks[i].specialPack.packType == PackType.SpecialPack) {
                         GameObject offerGO = Instantiate(offerItem, offerItem.transform.parent, false);
                         CurrencyStoreItem offerCurrencyStoreItem = offerGO.GetComponent<CurrencyStoreItem>();
                         offerCurrencyStoreItem.InitSpecialPack(GameManager.Instance.skDataHolder.specialPacks[i], iapController);
@@ -199,7 +199,7 @@ public class CurrencyStoreScreen : MonoBehaviour
             List<StoreModel> storeOfferList = new List<StoreModel>();
             if (specialPackCount > 0) {
                 for (int l = 0; l < specialPackCount; l++) {
-                    if (GameManager.Instance.skDataHolder.specialPacks[l].specialPack.packType == StoreModel.SpecialPackType.SpecialPack) {
+                    if (GameManager.Instance.skDataHolder.specialPacks[l].specialPack.packType == PackType.SpecialPack) {
                         storeOfferList.Add(GameManager.Instance.skDataHolder.specialPacks[l]);
                     }
                 }
@@ -342,7 +342,7 @@ public class CurrencyStoreScreen : MonoBehaviour
             List<StoreModel> storeOfferList = new List<StoreModel>();
             if (specialPackCount > 0) {
                 for (int j = 0; j < specialPackCount; j++) {
-                    if (GameManager.Instance.skDataHolder.specialPacks[j].specialPack.packType == StoreModel.SpecialPackType.SpecialPack) {
+                    if (GameManager.Instance.skDataHolder.specialPacks[j].specialPack.packType == PackType.SpecialPack) {
                         storeOfferList.Add(GameManager.Instance.skDataHolder.specialPacks[j]);
                     }
                 }

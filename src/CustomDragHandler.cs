@@ -892,7 +892,7 @@ public class CustomDragHandler : MonoBehaviour
     /// Spectate mode fits the zoom to the room's full size, which is twice each center offset. When
     /// panning, the current zoom depth is kept. Otherwise the camera goes to maxZoomDistance.
     /// </summary>
-    public void SendCameraToThisPos(bool panning)
+    public void SendCameraToThisPos(bool panning = false)
     {
         if (this.roomLayoutHandler.gestureRecogniser.spectate)
         {

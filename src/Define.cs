@@ -310,6 +310,7 @@ public enum TypeOfClamp
 
 public enum BalconyType
 {
+		None,
 		Small,
 		Big,
 }
@@ -449,14 +450,6 @@ public enum Direction
 		Right
 }
 
-public enum JoyStickDirection
-{
-		None,
-		Left,
-		Right,
-		Down,
-		Up
-}
 #endregion
 
 #region Player

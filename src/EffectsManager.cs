@@ -39,7 +39,7 @@ public class EffectsManager : MonoBehaviour {
 	/*
 	 * Show effect
 	 */ 
-	public void ShowEffect(EffectType type, bool status) {
+	public void ShowEffect(EffectType type, bool status = true) {
 		// Each case activates or deactivates its object, then refreshes the particle shaders.
 		// Effect types not listed here do nothing.
 		switch (type) {

@@ -428,7 +428,7 @@ public partial class EnemyPatrol : MonoBehaviour {
     /// The animator is re-enabled before the death animation, since pausing may have switched it
     /// off.
     /// </summary>
-    public void Die(string triggerName,bool stealthKill,float direction) {
+    public void Die(string triggerName = null,bool stealthKill = false,float direction = 0) {
 		stabIndex = 0;
 		RemoveAllTimers ();
         RemoveProgressBar ();

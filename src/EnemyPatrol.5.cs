@@ -2,9 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using com.ootii.Messages;
 using System.Linq;
-using Stage;
 using Firebase.Messaging;
 
 public partial class EnemyPatrol : MonoBehaviour

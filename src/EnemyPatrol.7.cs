@@ -120,7 +120,7 @@ public partial class EnemyPatrol : MonoBehaviour {
             CheckAndSetButtonStatus(shoeKnifeButton, status);
     }
 
-    public void DisableStatusForButtons(Clickable button) {
+    public void DisableStatusForButtons(Clickable button = null) {
         if (GameManager.Instance.replayManager.playReplay) {
             return;
         }
@@ -676,7 +676,7 @@ public partial class EnemyPatrol : MonoBehaviour {
         // The player is only knocked down while grounded and able to move by joystick. A jumping
         // or otherwise locked player is passed by the arm.
         if (player.CanPlayerMoveUsingJoystick() && player.IsGrounded) {
-            player.FallDown(this, player.transform.position,AttackType.JumpAttack);
+            player.FallDown(this, player.transform.position);
         }
         for (float i = scaleVal / 8f; i >= 1f; i -= 0.1f) {
             Wrist.transform.GetComponent<SpriteRenderer>().size = new Vector2(i * 8f, Wrist.transform.GetComponent<SpriteRenderer>().size.y);

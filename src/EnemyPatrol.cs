@@ -22,7 +22,6 @@ public partial class EnemyPatrol : MonoBehaviour
 	private Vector3 patrolLeftEndPosition;
 	private int randNumber;
 	private float roomWidth;
-	public bool IsFacingRight { get; set; }
 	private float randTimer;
 	private float speed;
 	private float startCameraMaxZoomDistance;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using SKEvents;
 
 /// <summary>
 /// Out-of-energy screen with three refills: full energy for badges, an unlimited-time purchase, or

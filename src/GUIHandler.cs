@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using UnityEngine.UI;
-using RoboRyanTron.Unite2017.Variables;
 
 public class GUIHandler : MonoBehaviour
 {

@@ -213,7 +213,7 @@ public class GameSessionHandler : MonoBehaviour
 	/// Applies deltas, not absolute values: xp, level and badges are added to the current totals.
 	/// In base-builder play test nothing is recorded, so test runs never change the real score.
 	/// </summary>
-	public void UpdateScore(int _xp, long _intel, int _badges, int _level, bool forceAdd = false)
+	public void UpdateScore(int _xp = 0, long _intel = 0, int _badges = 0, int _level = 0, bool forceAdd = false)
 	{
 		if (GameManager.Instance.levelStates != null && GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.BASE_BUILDER_PLAY_TEST)
 		{

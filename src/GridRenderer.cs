@@ -1,4 +1,3 @@
-using RoboRyanTron.Unite2017.Variables;
 using UnityEngine;
 
 public class GridRenderer : MonoBehaviour

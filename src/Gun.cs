@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using R;
 
 public class Gun : MonoBehaviour
 {
@@ -43,14 +42,14 @@ public class Gun : MonoBehaviour
 			if (weaponType == WeaponType.Gun) 
 			{
 				gunPosition = player.gunPosition;
-				SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioIndex.kSfx], "sfx_handgun", false, false);
+				SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource], "sfx_handgun", false, false);
 			} 
 			else if (weaponType == WeaponType.UmbrellaGun)
 			{
 				// The umbrella fires from 1 unit ahead in the facing direction (the sign of the x
 				// scale), at the height of the player collider's center.
 				gunPosition = new Vector3 (gunPosition.x + 1f * Mathf.Sign(transform.localScale.x), player.PlayerBoxCollider.bounds.center.y, gunPosition.z);
-				SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioIndex.kSfx], "sfx_umbrella_shoot", false, false);
+				SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource], "sfx_umbrella_shoot", false, false);
 			}
 			else if (weaponType == WeaponType.AutomaticRiffle) 
 			{
@@ -58,7 +57,7 @@ public class Gun : MonoBehaviour
 				// use the direct spawn paths.
 				bulletCount = 3;
 				gunPosition = player.gunPosition;
-				SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioIndex.kSfx], "sfx_handgun", false, false);
+				SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource], "sfx_handgun", false, false);
 			}
 
 			isFacingRight = playerControl.IsFacingRight;
@@ -100,7 +99,7 @@ public class Gun : MonoBehaviour
 		} 
 		else if (gameObject.layer == LayerMask.NameToLayer("Enemy"))
 		{
-			SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioIndex.kSfx], "sfx_handgun", false, false);
+			SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource], "sfx_handgun", false, false);
 
 			EnemyPatrol enemy = GetComponent<EnemyPatrol> ();
 
@@ -132,7 +131,7 @@ public class Gun : MonoBehaviour
 		}
 		else if (gameObject.tag == "SentryGun") 
 		{
-			SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioIndex.kSfx], "sfx_handgun", false, false);
+			SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource], "sfx_handgun", false, false);
 
 			SentryGun sentryGun = GetComponent<SentryGun> ();
 			// Sentry guns and wall turrets fire 4-bullet bursts.
@@ -157,7 +156,7 @@ public class Gun : MonoBehaviour
 		} 
 		else if (gameObject.tag == "WallTurret") 
 		{
-			SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioIndex.kSfx], "sfx_handgun", false, false);
+			SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource], "sfx_handgun", false, false);
 
 			WallTurret wallTurret = GetComponent<WallTurret> ();
 			bulletCount = 4;
@@ -320,7 +319,7 @@ public class Gun : MonoBehaviour
 
 			/*Set Shoot position for player*/
 			gunPosition = player.gunPosition;
-			SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioIndex.kSfx], "sfx_handgun", false, false);
+			SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource], "sfx_handgun", false, false);
 
 			isFacingRight = player.IsFacingRight;
 			collisionLayer = "HeroBullet";

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 public class HudView : MonoBehaviour
 {
@@ -123,7 +122,7 @@ public class HudView : MonoBehaviour
         float xpProgress = (float)value / levelUp;
         requiredXpText.text = value + "/" + levelUp;
         levelProgressBar.fillAmount = xpProgress;
-        LeagueInfo league1 = GameManager.Instance.skDataHolder.GetHonorLeagueForPoints(GameManager.Instance.gameSessionHandler.honorPoints);
+        HonoryLeaguesModal league1 = GameManager.Instance.skDataHolder.GetHonorLeagueForPoints(GameManager.Instance.gameSessionHandler.honorPoints);
 		string honorLeagueLabel = league1.LeagueName;
         honorText.text = GameManager.Instance.gameSessionHandler.honorPoints.ToString();
         string honorLeague = GameManager.Instance.skDataHolder.GetHonorLeagueForPoints(GameManager.Instance.gameSessionHandler.honorPoints).objectCode;

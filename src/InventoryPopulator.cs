@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Assets.Scripts.Game.Helpers;
 
 /// <summary>
 /// Builds the inventory list under this transform and, when tab buttons are assigned, rebuilds the

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.Networking;
 using Debug = UnityEngine.Debug;

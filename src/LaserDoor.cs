@@ -7,7 +7,7 @@ using UnityEngine;
 /// OnDoorOpenComplete when a move ends.
 /// </summary>
 public class LaserDoor : MonoBehaviour {
-    public ComputerHack[] hackTriggers;
+    public SecurityRoom[] hackTriggers;
     public Vector3[] openState, closedState;
     public GameObject[] doorPanels;
     public BoxCollider2D doorCollider;
@@ -21,7 +21,7 @@ public class LaserDoor : MonoBehaviour {
 	/// again.
 	/// </summary>
 	void Start () {
-        Array.ForEach(hackTriggers, delegate (ComputerHack trigger) {
+        Array.ForEach(hackTriggers, delegate (SecurityRoom trigger) {
             trigger.OnHackCompleted += TriggerDoor;
         });
 	}

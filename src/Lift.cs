@@ -732,11 +732,11 @@ public class Lift : MonoBehaviour
         List<Lift> _tempLiftList;
         if (elevator_ID == -1)
         {
-            _tempLiftList = elevatorStaircaseControllerRef.underConstruction_Lift.all_Lifts_Ref;
+            _tempLiftList = elevatorStaircaseControllerRef.underConstruction_Lift.stopsList_Lift;
         }
         else
         {
-            _tempLiftList = editable_Elevator.all_Lifts_Ref;
+            _tempLiftList = editable_Elevator.stopsList_Lift;
         }
 
         // One overlapping stop of the same system, other than this one, snaps this stop back once.

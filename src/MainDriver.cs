@@ -1260,7 +1260,7 @@ public class MainDriver : MonoBehaviour
 		if (GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.PVP || GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.LEVEL_REPLAY) {
 			
 				
-			LootController lootCotroller = LevelManager.Instance.lootController;
+			BaseLootController lootCotroller = LevelManager.Instance.lootController;
 			long intelAvialable = lootCotroller.totalIntel;
 
 			pvpIntelAvailableText.text = collectedIntel.ToString () + "/" + intelAvialable;

@@ -46,6 +46,8 @@ public class MapArmoryUpgradeCell : MonoBehaviour
     public int lastAmmoCost;
     public int ammoPackCost;
     public int ammoPackCount;
+    [HideInInspector]
+    public ArmoryModel armorySessionData;
 
 
     LevelScreen.OnAmmoButtonClick onAmmoClick;
@@ -63,7 +65,18 @@ public class MapArmoryUpgradeCell : MonoBehaviour
          GameManager.Instance.gameSessionHandler.OnUpdateBluePrint += OnBluePrintUpdate;
         onAmmoClick = callBack;
 		setData ();
+        armorySessionData = GameManager.Instance.gameSessionHandler.gameSession.armoryData.GetArmory(data.objectCode);
 		setUI ();
+	}
+
+	public void resetUIOnOtherArmorySelection()
+	{
+		setUI ();
+	}
+
+	public string GetWeaponName()
+	{
+		return armoryData.objectName;
 	}
 
 	private void setData()

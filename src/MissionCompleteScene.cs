@@ -139,7 +139,7 @@ public class MissionCompleteScene : UIBase
 					int totalCnt = obj.totalCount;
 
 					//Killallenemies Fix
-					if ((int)obj.objectiveType == (int)ObjectiveType.KillEnemies && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
+					if ((int)obj.objectiveType == (int)ObjectiveType.KillEnemy && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
 					{
 						// When a kill objective is not yet complete, the target becomes the live
 						// enemy list count instead of the objective's own total. Example:
@@ -170,7 +170,7 @@ public class MissionCompleteScene : UIBase
 					int totalCnt = obj2.totalCount;
 
 					//Killallenemies Fix
-					if ((int)obj2.objectiveType == (int)ObjectiveType.KillEnemies && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
+					if ((int)obj2.objectiveType == (int)ObjectiveType.KillEnemy && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
 					{
 						totalCnt = LevelManager.Instance.enemyController.enemiesList.Count;
 					}
@@ -198,7 +198,7 @@ public class MissionCompleteScene : UIBase
 					int totalCnt = obj3.totalCount;
 
 					//Killallenemies Fix
-					if ((int)obj3.objectiveType == (int)ObjectiveType.KillEnemies && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
+					if ((int)obj3.objectiveType == (int)ObjectiveType.KillEnemy && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
 					{
 						totalCnt = LevelManager.Instance.enemyController.enemiesList.Count;
 					}
@@ -227,7 +227,7 @@ public class MissionCompleteScene : UIBase
 						int totalCnt = obj.totalCount;
 
 						//Killallenemies Fix
-						if ((int)obj.objectiveType == (int)ObjectiveType.KillEnemies && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
+						if ((int)obj.objectiveType == (int)ObjectiveType.KillEnemy && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
 						{
 							totalCnt = LevelManager.Instance.enemyController.enemiesList.Count;
 						}
@@ -831,7 +831,7 @@ public class MissionCompleteScene : UIBase
 		public void OnClickedMapButton()
 		{
 
-			SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSourceTypes.SE],"sfx_button_tap", false, false, 1.0f);
+			SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource],"sfx_button_tap", false, false, 1.0f);
 		// Clearing the flag lets BackButtonPress load the level map.
 		tappedOnRestartButton = false;
         if (GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL)
@@ -849,7 +849,7 @@ public class MissionCompleteScene : UIBase
 		/// </summary>
 		public void OnClickMainMenuButton()
 		{
-		SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSourceTypes.SE],"sfx_button_tap", false, false, 1.0f);
+		SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource],"sfx_button_tap", false, false, 1.0f);
 		LevelManager.Instance.missionCompleted = false;
 		GameManager.Instance.uiManager.BackClick();
 
@@ -878,7 +878,7 @@ public class MissionCompleteScene : UIBase
 		// below cannot override the restart scene.
 		tappedOnRestartButton = true;
 
-		SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSourceTypes.SE],"sfx_button_tap", false, false, 1.0f);
+		SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[(int)AudioSources.AudioType.UiEffectsSource],"sfx_button_tap", false, false, 1.0f);
 		//Stop music
 		SoundManager.Instance.Stop("sfx_music_combat");
 	

@@ -28,7 +28,7 @@ public class MoveObjectController : MonoBehaviour
     /// Called instead of Init to start the animation; canMove must be set here because Update reads
     /// destObject only while it is true.
     /// </summary>
-    public void AnimateInit(GameObject obj, ObjectAnimType type, bool isBase)
+    public void AnimateInit(GameObject obj, ObjectAnimType type, bool isBase = true)
     {   
         
         destObject = obj;

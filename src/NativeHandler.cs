@@ -38,17 +38,14 @@ public class NativeHandler
     public void Init()
     {
         _NativeObject = GameObject.Find("Native");
-        // Handlers are subscribed only when the object is created here. If a "Native" object
-        // already exists, this instance adds no subscriptions. The static event still forwards
-        // calls from whichever instance subscribed.
         if (_NativeObject == null)
         {
             _NativeObject = Resources.Load("Prefabs/Ingame_Prefabs/Native") as GameObject;
             _NativeObject = UnityEngine.Object.Instantiate(_NativeObject) as GameObject;
             _NativeObject.name = "Native";
-            _NativeObject.GetComponent<NativeCallbackListener>().OnVideoFinished += new NativeCallbackListener.OnVideoWatchFinished(HandleOnVideoFinished);
-            _NativeObject.GetComponent<NativeCallbackListener>().OnVideoClose += new NativeCallbackListener.OnVideoWatchSkip(HandleOnVideoSkip);
         }
+        _NativeObject.GetComponent<NativeCallbackListener>().OnVideoFinished += new NativeCallbackListener.OnVideoWatchFinished(HandleOnVideoFinished);
+        _NativeObject.GetComponent<NativeCallbackListener>().OnVideoClose += new NativeCallbackListener.OnVideoWatchSkip(HandleOnVideoSkip);
     }
     #endregion Init
 

@@ -102,7 +102,7 @@ public class ObjectiveController {
 
             // Until the kill objective is complete, its target is the current enemy count instead
             // of totalCount.
-            if (type == ObjectiveType.kill)
+            if (type == ObjectiveType.KillEnemy)
             {
                 if(!IsKillEnemyObjectiveCompleted())
                 {
@@ -235,7 +235,7 @@ public class ObjectiveController {
         {
             int completedCount = obj.totalCount;
 
-            if (obj.objectiveType == ObjectiveType.kill)
+            if (obj.objectiveType == ObjectiveType.KillEnemy)
             {
                 completedCount = LevelManager.Instance.enemyController.enemiesList.Count;
             }
@@ -271,7 +271,7 @@ public class ObjectiveController {
         ObjectiveType type = ob.objectiveType;
 
 
-        if(type == ObjectiveType.kill)
+        if(type == ObjectiveType.KillEnemy)
         {
 
             int deadCount = 0;
@@ -377,7 +377,7 @@ public class ObjectiveController {
 
         foreach (Objective obj in objArray)
         {
-            if(obj.objectiveType == ObjectiveType.kill)
+            if(obj.objectiveType == ObjectiveType.KillEnemy)
             {
                 if(obj.completedCount == obj.totalCount)
                 {

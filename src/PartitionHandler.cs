@@ -379,7 +379,7 @@ public class PartitionHandler : MonoBehaviour
         }
     }
 
-    public void WallDestroyer(bool _destroyLeftWall, bool _destroyRightWall)
+    public void WallDestroyer(bool _destroyLeftWall = true, bool _destroyRightWall = true)
     {
         for (int i = 0; i < numberOfYCells; i++)
         {
@@ -889,7 +889,7 @@ public class PartitionHandler : MonoBehaviour
 			if (_trans == left_wall_Transform [i]) {
 				WallDestroyer (true, false, i);
 				leftWallPosition = new Vector3 (0, (customDragScriptRef.CELL_SIZE_Y * i), 0);
-				if (wall_type == WallType.SolidWall)
+				if (wall_type == WallType.Wall)
                 {
 					WallAdder (true, false, i);
 				} else if (wall_type == WallType.WallwithDoor)
@@ -908,7 +908,7 @@ public class PartitionHandler : MonoBehaviour
 			if (_trans == right_wall_Transform [i]) {
 				WallDestroyer (false, true, i);
 				rightWallPosition = new Vector3 ((customDragScriptRef.CELL_SIZE_X * numberOfXCells), (customDragScriptRef.CELL_SIZE_Y * i), 0);
-                if (wall_type == WallType.SolidWall)
+                if (wall_type == WallType.Wall)
                 {
 					WallAdder (false, true, i);
 				} else if (wall_type == WallType.WallwithDoor)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Solralio;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -40,7 +39,7 @@ public class PathValidatorAI : MonoBehaviour
 
     private void CheckForDoorsInAllChambers()
     {
-        for (int i = 0; i < this.missionBaseGridSystem.Items.Length; i++)
+        for (int i = 0; i < this.missionBaseGridSystem.Items.Count; i++)
         {
             PartitionHandler component = this.missionBaseGridSystem.Items[i].GetComponent<PartitionHandler>();
             component.DoorChecker();
@@ -500,12 +499,12 @@ public class PathValidatorAI : MonoBehaviour
     }
 
     /// <summary>
-    /// Fails for Big over Big, for Big over Normal, and for Normal over Normal when the upper
+    /// Fails for Big over Big, for Big over Small, and for Small over Small when the upper
     /// balcony has no ladder. Every other pairing passes.
     /// </summary>
     private bool CheckBalconyPairIn3X3(Balcony secondFloorBalcony, Balcony firstFloorbalcony)
     {
-        return (secondFloorBalcony.balconyType != BalconyType.Big || firstFloorbalcony.balconyType != BalconyType.Big) && ((secondFloorBalcony.balconyType != BalconyType.Normal || secondFloorBalcony.isHavingLadder || firstFloorbalcony.balconyType != BalconyType.Normal) && ((secondFloorBalcony.balconyType != BalconyType.Big || firstFloorbalcony.balconyType != BalconyType.Normal)));
+        return (secondFloorBalcony.balconyType != BalconyType.Big || firstFloorbalcony.balconyType != BalconyType.Big) && ((secondFloorBalcony.balconyType != BalconyType.Small || secondFloorBalcony.isHavingLadder || firstFloorbalcony.balconyType != BalconyType.Small) && ((secondFloorBalcony.balconyType != BalconyType.Big || firstFloorbalcony.balconyType != BalconyType.Small)));
     }
 
     private bool BalconyWithLadderOnSecondFloor(PartitionHandler chamber)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using R;
 
 /// <summary>
 /// Animation clips call these public methods by name through animation events, so renaming or

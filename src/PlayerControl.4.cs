@@ -6,7 +6,6 @@ using Firebase;
 using UnityEngine.EventSystems;
 using FyberPlugin;
 using UnityEngine.Purchasing;
-using GameData;
 
 public partial class PlayerControl : MonoBehaviour {
 
@@ -19,7 +18,7 @@ public partial class PlayerControl : MonoBehaviour {
 	/// </summary>
 	public void MovePlayerOnReplay(PlayerData data){
 		if(data.touchState == TouchState.Began || data.touchState == TouchState.Touching){
-			if(data.movementType == PlayerData.MovementType.WalkorRun && !IsJumping && !isDashing){
+			if(data.movementType == PlayerData.MovementType.None && !IsJumping && !isDashing){
 				// The next slot's first entry is the target. If that entry is null, the method
 				// still returns without moving, so a walk slot with no successor leaves the hero
 				// where he is.
@@ -58,7 +57,7 @@ public partial class PlayerControl : MonoBehaviour {
 		}
 		else if(data.touchState == TouchState.Ended){
 			animator.SetFloat("Speed",0f);
-			if(data.movementType == PlayerData.MovementType.WalkorRun){
+			if(data.movementType == PlayerData.MovementType.None){
 				// Clearing both slot positions at touch end marks that no walk tween target is
 				// pending.
 				this.nextSlotPosition = null;
@@ -538,8 +537,8 @@ public partial class PlayerControl : MonoBehaviour {
 		// The pause only happens within 4 units of the pause point. The current velocity is stored
 		// in jumpVector so that EndPauseState can resume the same arc.
 		if(Vector2.Distance(this.transform.position,pausedPosition.Value) < 4){
-			if(ajs != null){
-				ajs();
+			if(OnJumpEnd != null){
+				OnJumpEnd();
 			}
 
 			isPaused = true;
@@ -669,8 +668,8 @@ public partial class PlayerControl : MonoBehaviour {
 		}
 		animator.ResetTrigger("JumpAnticipation");
 		animator.ResetTrigger("JumpStart");
-		if(ajs != null){
-			ajs();
+		if(OnJumpEnd != null){
+			OnJumpEnd();
 		}
 	}
 

@@ -739,7 +739,7 @@ public partial class PlayerControl : MonoBehaviour
             if (isJumping)
             {
                 LevelManager.Instance.enemyController.DisableStealthKillStabButton();
-                ajr?.Invoke();
+                OnJumpStart?.Invoke();
             }
             else
             {

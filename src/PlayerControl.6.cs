@@ -96,8 +96,8 @@ public partial class PlayerControl : MonoBehaviour {
                         
                     }
                     HandlePlayersTurnCompletion();
-                    if (progressCallback != null) {
-                        progressCallback();
+                    if (OnDied != null) {
+                        OnDied();
                     }
                     SoundManager.Instance.Stop(AudioSources.Instance.audioSources[4]);
                     SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[1], "music_lose");

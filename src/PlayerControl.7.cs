@@ -51,7 +51,7 @@ public partial class PlayerControl : MonoBehaviour
 
             if (inCombatMode)
             {
-                disableGameIcons?.Invoke();
+                OnEnterCombatMode?.Invoke();
                 ExitCufflinkMineMode();
             }
             else
@@ -61,7 +61,7 @@ public partial class PlayerControl : MonoBehaviour
                 if (!isInMeleeAttack)
                 {
                     DisablePlayerTurnIndicator();
-                    enableGameIcons?.Invoke();
+                    OnExitCombatMode?.Invoke();
                 }
                 // Clearing the stored pause camera position means the next pause starts fresh
                 // instead of returning to a position from the previous combat.
@@ -75,7 +75,7 @@ public partial class PlayerControl : MonoBehaviour
     //This function is used when enemies shots player in an midair animation while player is performing  melee attack
     public void DisbaleGameIconsInMeleeAttack()
     {
-        disableGameIcons?.Invoke();
+        OnEnterCombatMode?.Invoke();
     }
 
     private void ShowTutorial(string location)
@@ -283,7 +283,7 @@ public partial class PlayerControl : MonoBehaviour
         if (IsJumping)
         {
             IsJumping = false;
-            onJumpEnd?.Invoke();
+            OnJumpEnd?.Invoke();
             // The jump-end trigger reset runs once per jump so queued jump triggers do not replay
             // after the hang transition.
             if (jumpEndAnimationOnlyOnce)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SgLib;
 using UnityEngine;
 using UnityEngine.UI;
 using MiniJSON;

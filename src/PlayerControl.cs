@@ -9,6 +9,7 @@ public partial class PlayerControl : MonoBehaviour
     public static event Action OnDied;
     public event Action OnEnterCombatMode;
     public event Action OnExitCombatMode;
+    public Callback callToSetJumpStateCompletion, placeMinePopup;
     #endregion
 
     #region HIDDEN_FIELDS
@@ -49,6 +50,7 @@ public partial class PlayerControl : MonoBehaviour
     public int cinematicEffectIndex, weaponDamageCount, ammoLimit, availableAmmoCount, usedAmmoCount, armorPoints;
     [HideInInspector]
     public float playerZvalue, ladderZvalue, MeleeAttackRange = 30f, maxSpeed = 16f;
+    public float characterWidth, characterHeight;
     [HideInInspector]
     public string shootObject;
     [HideInInspector]

@@ -330,7 +330,7 @@ public class PropMobility : MonoBehaviour
         }
     }
 
-    public void UpdatePropData(bool status)
+    public void UpdatePropData(bool status = true)
     {
         if (status)
         {

@@ -350,7 +350,7 @@ public class QuestManager : MonoBehaviour {
 		questPopUpObj.GetComponent<QuestPopUp>().ShowQuestPopUp(description, intelText, questName);
 	}
 
-	public void UpdateInGameQuest(GenericQuestType questType, int count, WeaponType reqdWeaponType = WeaponType.None, BluePrintModel.BluePrintType bluePrintType = BluePrintModel.BluePrintType.None, string objectCode = null)
+	public void UpdateInGameQuest(GenericQuestType questType, int count = 1, WeaponType reqdWeaponType = WeaponType.None, BluePrintModel.BluePrintType bluePrintType = BluePrintModel.BluePrintType.None, string objectCode = null)
 	{
 		if (activeQuests == null || activeQuests.Count == 0)
 		{

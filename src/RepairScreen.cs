@@ -38,11 +38,11 @@ public class RepairScreen : MonoBehaviour
     BaseBuilderOptionsController baseBuilderOptionsController;
 
     // Use this for initialization
-    public void Init(GridItemModel model, GameObject selectedObject, UpgradeInfoModal upgradeModal,BaseBuilderOptionsController controller)
+    public void Init(GridItemModel model, GameObject selectedObject, UpgradeInfoModal objectUpgradeModal,BaseBuilderOptionsController controller = null)
     {
         currentGridItemModel = model;
         currentSelectedObject = selectedObject;
-        currentObjectUpgradeModal = upgradeModal;
+        currentObjectUpgradeModal = objectUpgradeModal;
         baseBuilderOptionsController = controller;
 
         itemNameText.text = model.assetName.ToUpper();

@@ -28,8 +28,8 @@ public class SelectedArmoryCell: MonoBehaviour {
 
     ArmoryModel armoryData;
 
-    ArmoryCellV2 currentArmoryCell;
-    ArmoryCellV2 previousArmoryCell;
+    MapArmoryUpgradeCell currentArmoryCell;
+    MapArmoryUpgradeCell previousArmoryCell;
     bool isLock;
 
     public LevelScreen levelScreen;
@@ -83,7 +83,7 @@ public class SelectedArmoryCell: MonoBehaviour {
         return true;
     }
 
-	public void Init(ArmoryModel data , ArmoryCellV2 newCell)
+	public void Init(ArmoryModel data , MapArmoryUpgradeCell newCell)
 	{
 		armoryData = data;
         

@@ -1,11 +1,8 @@
-using BaseBuilder;
-using Fendelin.util;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using static CameraController;
-using static GameStats;
 using static Gun;
 
 /// <summary>
@@ -591,7 +588,7 @@ public class SentryGun : MonoBehaviour {
         // hide only after destroyed graphic is created. otherwise camera doesnt show it on army mode despite it is available there.
         gameObject.SetActive(false);
         if (canUpdateQuest) {
-            GameManager.Instance.questManager.UpdateInGameQuest(GenericQuestType.DestroySentryGun, value: 1);
+            GameManager.Instance.questManager.UpdateInGameQuest(GenericQuestType.DestroySentryGun, count: 1);
         }
     }
 
@@ -949,7 +946,7 @@ public class SentryGun : MonoBehaviour {
             GameManager.Instance.questManager.UpdateQuest(QuesTypes.UseARToHack, 1, WeaponType.None, BluePrintModel.BluePrintType.None);
             LevelManager.Instance.objectiveController.UpdateObjective(ObjectiveType.HackSentryGun, 1);
             if (canUpdateQuest) {
-                GameManager.Instance.questManager.UpdateInGameQuest(GenericQuestType.HackSentryGun, value: 1);
+                GameManager.Instance.questManager.UpdateInGameQuest(GenericQuestType.HackSentryGun, count: 1);
             }
             CheckIfObjectivesCompleted();
             GameManager gameManager = GameManager.Instance;

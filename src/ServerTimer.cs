@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Extensions;
 
 /// <summary>
 /// Clock that counts seconds from a server-supplied start time, falling back to local epoch time

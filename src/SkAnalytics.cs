@@ -1,13 +1,10 @@
 using UnityEngine;
-using Stores;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 
 using System;
 using System.IO;
-using Network;
-using Payment;
 
 /// <summary>
 /// saves analytics data to xml file and sends to server in frequent intervals.

@@ -151,7 +151,7 @@ public class SoundManager
         }
     }
 
-    public void PlaySound(AudioSource audioSource, string key, bool cacheClip = false, float delay = 0f, bool isLoop = false, float volume = 1f)
+    public void PlaySound(AudioSource audioSource, string key, bool cacheClip, float delay, bool isLoop = false, float volume = 1f)
     {
         KeyValuePair<string, AudioClip> Data = SoundList.Find(pData => pData.Key == key);
 

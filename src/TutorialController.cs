@@ -238,7 +238,7 @@ public class TutorialController : MonoBehaviour
     /// <summary>
     /// Shows one hint at a time. A call made while another hint is up is dropped, not queued.
     /// </summary>
-    public void ShowTutorialStep(string location, ViewType type)
+    public void ShowTutorialStep(string location, ViewType type = ViewType.Dailouge)
     {
         // The flag is cleared in DismissView and DismissTouchInfoControlScreen. If neither runs,
         // every later hint is dropped.
@@ -359,7 +359,7 @@ public class TutorialController : MonoBehaviour
     /// Short delay so a follow-up hint opens after the previous one has closed and its flag has
     /// been cleared.
     /// </summary>
-    public IEnumerator ShowTutorialWithDelay(string location, ViewType type)
+    public IEnumerator ShowTutorialWithDelay(string location, ViewType type = ViewType.Dailouge)
     {
         yield return new WaitForSeconds(0.5f);
         ShowTutorialStep(location,type);

@@ -29,7 +29,7 @@ public class UIManager
         panelSwitcher.GoToHomeScreen();
     }
 
-	public GameObject CreateScreen(string path,bool isFirst, string identifier = "",bool IsLoadFromResources = true)
+	public GameObject CreateScreen(string path,bool isFirst = true, string identifier = "",bool IsLoadFromResources = true)
 	{
 		ScreenTraceClass screenTrace = new ScreenTraceClass ();
 		screenTrace.Path = path;

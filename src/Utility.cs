@@ -168,7 +168,7 @@ public class Utility
     {
         string baseUrl = string.Empty;
 
-        baseUrl = "http://game.example/ping.json";
+        baseUrl = GameConstants.URL_PREFIX + "/ping.json";
         return baseUrl;
     }
 

@@ -2,7 +2,6 @@ namespace GooglePlayGames
 {
     using System;
     using GooglePlayGames.BasicApi;
-    using GooglePlayGames.Native.PInvoke;
 
 #if UNITY_ANDROID
     using GooglePlayGames.Android;

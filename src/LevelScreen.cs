@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Loadout screen opened before a campaign mission, a PvP raid or a base play test (prefab
+/// Map/LevelSelectionScreenV2). The weapons taken along are GameSessionHandler.selectedArmories,
+/// which the opener fills with the default loadout first.
+/// </summary>
+public class LevelScreen : MonoBehaviour
+{
+    public delegate void OnAmmoButtonClick(MapArmoryUpgradeCell cell);
+
+    /// <summary>
+    /// Raised when the screen closes, so the campaign map zooms back out from the level node.
+    /// </summary>
+    public static event System.Action OnCameraZoomOut;
+
+    [HideInInspector]
+    public LevelModel levelModel;
+
+    /// <summary>
+    /// PvP and base play test pass no level.
+    /// </summary>
+    public void Init(LevelModel level = null)
+    {
+        levelModel = level;
+    }
+
+    /// <summary>
+    /// A weapon taken out of its loadout slot leaves the selected list.
+    /// </summary>
+    public void OnObjectUnDetected(ArmoryModel armory)
+    {
+        GameManager.Instance.gameSessionHandler.selectedArmories.Remove(armory);
+    }
+
+    public void UpdateAnalytics(string action, string weaponName)
+    {
+        Dictionary<string, object> dict = new Dictionary<string, object>();
+        dict.Add("action", action);
+        dict.Add("weaponName", weaponName);
+        dict.Add("campaignLevel", string.Empty + GameManager.Instance.gameSessionHandler.CurrentCampaignLevel);
+        dict.Add("playerLevel", string.Empty + GameManager.Instance.gameSessionHandler.level);
+        AnalyticsManager.FireAnalyticsEvent("weapon_loadout", dict);
+    }
+
+    void OnDestroy()
+    {
+        if (OnCameraZoomOut != null)
+        {
+            OnCameraZoomOut();
+        }
+    }
+}

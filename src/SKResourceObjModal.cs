@@ -1,0 +1,6 @@
+[System.Serializable]
+public class SKResourceObjModal : SKBaseModal
+{
+    public UpgradeInfoModal[] upgradeCost;
+    public UnlockInfoModal[] unlockInfo;
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class SKRoomModal : SKBaseModal
+{
+    public UpgradeInfoModal[] upgradeCost;
+    public UnlockInfoModal[] unlockInfo;
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class SKSecurityRoomModal : SKBaseModal
+{
+    public UpgradeInfoModal[] upgradeCost;
+    public UnlockInfoModal[] unlockInfo;
+}

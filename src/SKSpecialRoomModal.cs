@@ -1,0 +1,6 @@
+[System.Serializable]
+public class SKSpecialRoomModal : SKBaseModal
+{
+    public UpgradeInfoModal[] upgradeCost;
+    public UnlockInfoModal[] unlockInfo;
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// One upgrade row of a base object; level is the 1-based row position.
+/// </summary>
+[System.Serializable]
+public class UpgradeInfoModal
+{
+    public int level;
+    public Vector2 gridSize;
+    public int upgradeTime;
+    public float hackTime;
+    public int damage;
+    public int health;
+    public string behaviour;
+    public Cost upgradeCost;
+    public Cost repairCost;
+    public Cost resaleCost;
+    public Cost income;
+    public Cost maxStorage;
+    public Cost recurringIncom;
+}
