@@ -47,6 +47,8 @@ public static class Program
         if (scene != "Launch" && GameManager.Instance != null && GameManager.Instance.sceneSwitcher != null)
             scene += " (loading " + GameManager.Instance.sceneSwitcher.CurrentLoadedLevel() + ")";
         Console.WriteLine("Scene reached: " + scene);
+        // The player ends with the game's own threads, as on a device.
+        Environment.Exit(0);
         return 0;
     }
 }

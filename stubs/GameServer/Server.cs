@@ -140,6 +140,7 @@ public sealed class Server : IDisposable
 	{
 		Rec user = FindUser(p["username"]);
 		switch (path) {
+		case "/ping.json": return Ok(new Obj { ["online"] = 1 }, "pong");
 		case "/game-info/latest-version.json": return LatestVersion(user, p);
 		case "/users/login.json": return Login(user, p);
 		case "/game-info/download.json": return GameInfoZip();

@@ -247,13 +247,27 @@ namespace UnityEngine
         public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
 
+    // A Java class or plugin that a stand-in provides is the loaded type of the same full name (e.g. com.tsw.zipper); any other answers nothing.
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return default(T); }
-        public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
+        readonly Type type;
+        readonly object instance;
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className)).FirstOrDefault(t => t != null);
+            if (type != null && !(this is AndroidJavaClass)) instance = Activator.CreateInstance(type, args);
+        }
+        AndroidJavaObject(object instance) { this.instance = instance; type = instance.GetType(); }
+        static T As<T>(object r) { return r != null && typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(r) : r is T ? (T)r : default(T); }
+        object Run(object target, string methodName, object[] args)
+        {
+            var method = type == null ? null : type.GetMethods().FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length && m.IsStatic == (target == null));
+            return method == null ? null : method.Invoke(target, args);
+        }
+        public void Call(string methodName, params object[] args) { Run(instance, methodName, args); }
+        public T Call<T>(string methodName, params object[] args) { return As<T>(Run(instance, methodName, args)); }
+        public void CallStatic(string methodName, params object[] args) { Run(null, methodName, args); }
+        public T CallStatic<T>(string methodName, params object[] args) { return As<T>(Run(null, methodName, args)); }
         public T Get<T>(string fieldName) { return default(T); }
         public T GetStatic<T>(string fieldName) { return default(T); }
         public void Dispose() { }

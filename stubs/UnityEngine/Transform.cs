@@ -69,7 +69,7 @@ namespace UnityEngine
             Transform t = this;
             foreach (string part in n.Split('/'))
             {
-                t = part == ".." ? t.parentT : t.children.Find(c => c.name == part);
+                t = t.children.Find(c => c.name == part);
                 if (t == null) return null;
             }
             return t;
@@ -107,10 +107,8 @@ namespace UnityEngine
         }
     }
 
-
     public sealed class RectTransform : Transform
     {
-
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
