@@ -119,16 +119,19 @@ public class GameManager : MonoBehaviour
 
 	void OnBootStrapCompleted()
 	{
+		Debug.Log("Launch: local files ready in " + Utility.DataPathWithDirectory());
 		splashContainer.GetComponent<SplashLoader>().InitProcess(OnSplashCompleted);
 	}
 
 	void OnSplashCompleted()
 	{
+		Debug.Log("Launch: splash done, syncing with " + GameConstants.URL_PREFIX);
 		skApiHandler.ProcessSkOperations(OnSkOperationsCompleted);
 	}
 
 	void OnSkOperationsCompleted()
 	{
+		Debug.Log("Launch: user " + skApiHandler.Username + " synced, game info refined, session ready");
 		StartCoroutine(LaunchGame());
 	}
 
