@@ -12,7 +12,7 @@ public static class Program
     const float FrameTime = 1f / 60f;
 
     // Usage: Host [--data DIR] [--seconds N]
-    public static int Main(string[] args)
+    public static void Main(string[] args)
     {
         double seconds = 0;
         for (int i = 0; i + 1 < args.Length; i++)
@@ -24,12 +24,8 @@ public static class Program
         }
         Console.WriteLine("Data folder: " + Application.persistentDataPath);
 
-        if (SceneManager.GetActiveScene().name != "Launch")
-        {
-            SceneManager.LoadScene("Launch");
-            PlayerLoopHost.Frame(FrameTime);
-        }
-        // The one object the Launch scene holds.
+        // The first scene and the one object it holds.
+        SceneManager.LoadScene("Launch");
         new GameObject("GameManager").AddComponent<GameManager>();
 
         // Frames at 60 per second of real time, until the game leaves the scene or the time limit ends.
@@ -49,6 +45,5 @@ public static class Program
         Console.WriteLine("Scene reached: " + scene);
         // The player ends with the game's own threads, as on a device.
         Environment.Exit(0);
-        return 0;
     }
 }

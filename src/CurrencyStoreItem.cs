@@ -257,9 +257,7 @@ public class CurrencyStoreItem : MonoBehaviour
                 analyticsparameters.Add("securityRoomLevel", GameManager.Instance.gameSessionHandler.FetchLevel());
                 analyticsparameters.Add("honorPoints", string.Concat(string.Empty, GameManager.Instance.gameSessionHandler.honorPoints));
                 analyticsparameters.Add("assetType", storeData.storeType);
-                // This reads storeData.specialPack even for regular items, so it assumes
-                // specialPack is set on every cost-priced model.
-                analyticsparameters.Add("assetPackName", storeData.specialPack.objectCode);
+                analyticsparameters.Add("assetPackName", storeData.objectCode);
                 analyticsparameters.Add("assetCount", string.Concat(string.Empty, storeData.count));
                 analyticsparameters.Add("currencySpent", string.Concat(string.Empty, storeData.cost));
                 AnalyticsManager.FireAnalyticsEvent("store_purchase", analyticsparameters);

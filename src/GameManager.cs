@@ -150,6 +150,7 @@ public class GameManager : MonoBehaviour
 	{
 		IsTrajectoryControlReversed = gameSessionHandler.userInfo.trajectroyReversed;
 		briefCaseController.SetUpBriefCaseList();
+		questManager.SyncAllQuests();
 		offersController.ReadAllOffers();
 		List<StoreModel> products = skDataHolder.storeInfo.FindAll(store => !string.IsNullOrEmpty(store.productIdentifier));
 		products.AddRange(skDataHolder.specialPacks);

@@ -16,15 +16,15 @@ public class LevelUpValidator {
     }
 
     /// <summary>
-    /// Marks a level-up when currentXp reaches the points of levelsInfo[currentLevel]; currentLevel
-    /// must be a valid index.
+    /// Marks a level-up when currentXp reaches the points of levelsInfo[currentLevel], the next
+    /// level's entry; the last level has none.
     /// </summary>
     public void CheckForLevelUp(int currentXp,int currentLevel)
     {
         bool isLevelUp = false;
         canShowLevelUp = false;
         List<SKLevelsInfo> levelInfo = GameManager.Instance.skDataHolder.levelsInfo;
-        if (levelInfo != null && levelInfo.Count > 0)
+        if (levelInfo != null && levelInfo.Count > currentLevel)
         {
             SKLevelsInfo lvlInfo = levelInfo[currentLevel];
             int maxScore = lvlInfo.points;

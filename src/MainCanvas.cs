@@ -25,10 +25,12 @@ public class MainCanvas : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Flies intel or badge icons from worldPos to the matching HUD icon.
+	/// Credits the collected intel and badges, then flies intel or badge icons from worldPos to the
+	/// matching HUD icon.
 	/// </summary>
 	public void ShowIntelAnimationOnMainCanvas(string type, long intel, long badges, Vector3 worldPos)
 	{
+		GameManager.Instance.gameSessionHandler.UpdateScore(0, intel, (int)badges, 0);
 		StartCoroutine(StartIntelAnimation(type, worldPos));
 	}
 

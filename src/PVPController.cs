@@ -583,6 +583,7 @@ public class PVPController : MonoBehaviour
             // The ids are kept in fields because the download callback takes no arguments.
             oppId = opponentId;
             batId = battleId;
+            currentOpponentId = opponentId;
             if(guestname != null)
             {
                 currentGuestName = guestname;

@@ -1342,7 +1342,7 @@ public class SKApiHandler : MonoBehaviour {
                     {
                         fetchFromServer = true;
                     }
-                    else if (!File.Exists(Utility.DataPathWithDirectory("ServerDB") + "/SessionDb.json"))
+                    else if (!File.Exists(Utility.DataPathWithDirectory("ServerDB") + "/GameSession.json"))
                     {
                         fetchFromServer = true;
                     }

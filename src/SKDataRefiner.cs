@@ -2272,7 +2272,7 @@ public class SKDataRefiner : MonoBehaviour
 		Dictionary<string, object> firstElement = questsData[0] as Dictionary<string, object>;
 		List<object> questListData = firstElement["gamequestlist"] as List<object>;
 
-		int orderValue = 0;
+		int orderValue = 1;
 		
 		questListData.ForEach (delegate (object info) {
 			Dictionary<string, object> entity = info as Dictionary<string, object>;
@@ -2281,7 +2281,7 @@ public class SKDataRefiner : MonoBehaviour
 			// The qCode must match a generic quest's code.
 			QuestModal quest = GetQuestModalForObjectCode(questType, localData);
 
-			// Order starts at 0, unlike the level-up quests, which start at 1.
+			// Order starts at 1, like the level-up quests, as QuestManager offers orderKey 1 first.
 			quest.orderKey = orderValue;
 			quest.currentCount = 0;
 			quest.totalCount = int.Parse (entity ["qCount"].ToString ());

@@ -222,7 +222,10 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+        // Test hook (not a Unity name): the key counts as pressed during the next frame.
+        public static void PressKey(KeyCode key) { keysDown.Add(key); }
+        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
     }
 
     public struct LayerMask

@@ -207,9 +207,25 @@ namespace UnityEngine
                 return fresh;
             }
             var c = (Component)Activator.CreateInstance(componentType, true);
+            if (c is MonoBehaviour) SerializedDefaults(c, 7);
             Attach(c);
             if (activeInHierarchy) c.Wake();
             return c;
+        }
+
+        // Unity's serializer gives a new script's serialized strings, arrays, lists and plain serializable classes empty values, never null.
+        static void SerializedDefaults(object target, int depth)
+        {
+            for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type t = f.FieldType;
+                    if (depth <= 0 || t.IsValueType || typeof(Object).IsAssignableFrom(t) || !Serialized(f) || !SerializableType(t, true) || f.GetValue(target) != null) continue;
+                    object value = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0)
+                        : t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                    if (!t.IsArray && !t.IsGenericType && t != typeof(string)) SerializedDefaults(value, depth - 1);
+                    f.SetValue(target, value);
+                }
         }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }

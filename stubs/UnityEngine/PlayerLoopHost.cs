@@ -25,6 +25,7 @@ namespace UnityEngine
             Time.Advance(deltaTime);
             SceneManager.inFrame = true;
             try { Tick(); } finally { SceneManager.inFrame = false; }
+            Input.keysDown.Clear();
             SceneManager.LoadPending();
         }
 
@@ -79,6 +80,7 @@ namespace UnityEngine
             Time.Reset();
             SceneManager.Reset();
             PlayerPrefs.prefs = null;
+            Input.keysDown.Clear();
             EventSystems.EventSystem.current = null;
         }
 

@@ -1,0 +1,557 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Net.Http;
+using System.Text.Json;
+using GameServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class BootTests
+{
+	static Server server = TestGame.Server;
+	static bool down;
+	static readonly HttpClient http = new HttpClient();
+
+	// The device loses the server: it stops until the test brings it back on the same address and data.
+	static void ServerDown()
+	{
+		server.Stop();
+		down = true;
+	}
+
+	static void ServerUp()
+	{
+		if (down)
+			server = Server.Start(new Uri(server.Url).Port, server.DataDir);
+		down = false;
+	}
+
+	// Another player's request to the server.
+	static Dictionary<string, JsonElement> Ask(string pathAndQuery)
+	{
+		return JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(http.GetStringAsync(server.Url + pathAndQuery).Result);
+	}
+
+	// The server's record of a player, as another device's saves leave it.
+	static Dictionary<string, string> Record(string user, string key = null, string value = null)
+	{
+		string path = Path.Combine(server.DataDir, "users", user + ".json");
+		var record = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path));
+		if (key != null)
+		{
+			record[key] = value;
+			File.WriteAllText(path, JsonSerializer.Serialize(record));
+		}
+		return record;
+	}
+
+	// The Launch scene's GameManager on this device, without waiting for the first scene.
+	static GameManager StartGame(bool newDevice)
+	{
+		TestGame.Restart(newDevice);
+		new GameObject("GameManager").AddComponent<GameManager>();
+		return GameManager.Instance;
+	}
+
+	static bool FirstScene()
+	{
+		return TestGame.Until(() => SceneManager.GetActiveScene().name != "Launch", 4000);
+	}
+
+	static GameObject Alert(GameManager game)
+	{
+		Assert.True(TestGame.Until(() => game.uiManager.AlertControllerInstance.CurrentAlert != null, 600), "no alert");
+		return game.uiManager.AlertControllerInstance.CurrentAlert;
+	}
+
+	static string Label(GameObject alert, string path)
+	{
+		Transform t = alert.transform.Find(path);
+		return t == null ? null : t.GetComponent<Text>().text;
+	}
+
+	static void Press(GameObject alert, string button)
+	{
+		alert.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+	}
+
+	// A device that played online before now starts without the server and takes the offline offer.
+	static GameManager OfflineLaunch()
+	{
+		ServerDown();
+		GameManager game = StartGame(false);
+		GameObject alert = Alert(game);
+		Assert.Equal(LocalizationManager.Instance.GetText("launchInOffline"), Label(alert, "Message"));
+		Press(alert, "RightButton");
+		Assert.True(FirstScene());
+		return game;
+	}
+
+	// The settings panel as its prefab holds it.
+	static SettingsHandler SettingsPanel()
+	{
+		GameObject panel = new GameObject("SettingsPanel");
+		panel.SetActive(false);
+		SettingsHandler settings = panel.AddComponent<SettingsHandler>();
+		settings.languageButton = new GameObject("Language");
+		settings.currentLanguage = new GameObject("Current").AddComponent<Text>();
+		settings.musicIcon = new GameObject("MusicIcon").AddComponent<Image>();
+		settings.musicText = new GameObject("MusicText").AddComponent<Image>();
+		settings.soundIcon = new GameObject("SoundIcon").AddComponent<Image>();
+		settings.soundText = new GameObject("SoundText").AddComponent<Image>();
+		settings.trajectroyIcon = new GameObject("TrajectoryIcon").AddComponent<Image>();
+		panel.SetActive(true);
+		return settings;
+	}
+
+	// The scene's main canvas with screens that live in the scene.
+	static MainCanvas Canvas(params string[] screens)
+	{
+		MainCanvas canvas = new GameObject("MainCanvas").AddComponent<MainCanvas>();
+		canvas.gameObject.AddComponent<Canvas>();
+		foreach (string name in screens)
+			new GameObject(name).transform.SetParent(canvas.transform, false);
+		return canvas;
+	}
+
+	// Jobs 4, 15: without the server a known device may start offline on its saved game info; the internet check calls back once the server returns.
+	[Fact]
+	public void OfflineLaunchRunsOnSavedGameInfoAndInternetCheckCallsBackWhenServerReturns()
+	{
+		TestGame.Launch();
+		try
+		{
+			GameManager game = OfflineLaunch();
+			Assert.False(InternetValidator.Instance.IsInternetAvailable);
+			Assert.True(game.isOfflineMode);
+			Assert.Equal("LevelMapScene", game.sceneSwitcher.CurrentLoadedLevel());
+			Assert.NotNull(game.skDataHolder.GetArmory("o59"));
+
+			bool back = false;
+			InternetValidator.Instance.CheckForInternet(0.5f, () => back = true);
+			TestGame.Frames(30);
+			Assert.False(back);
+			ServerUp();
+			Assert.True(TestGame.Until(() => back, 100));
+			Assert.True(InternetValidator.Instance.IsInternetAvailable);
+		}
+		finally
+		{
+			ServerUp();
+		}
+	}
+
+	// Jobs 4, 7: what was saved while offline is laid over the server's save at the next online launch.
+	[Fact]
+	public void OfflineProgressIsKeptByTheNextOnlineLaunch()
+	{
+		int badges = TestGame.Launch().gameSessionHandler.badges;
+		try
+		{
+			GameManager game = OfflineLaunch();
+			game.gameSessionHandler.UpdateScore(0, 0, 5, 0);
+			game.gameSessionHandler.SaveAndUploadSession();
+			Assert.True(File.Exists(Path.Combine(Utility.DataPathWithDirectory("Offline"), "GameSession.json")));
+		}
+		finally
+		{
+			ServerUp();
+		}
+		GameManager online = TestGame.Launch(newDevice: false);
+		Assert.False(online.isOfflineMode);
+		Assert.True(online.isOfflineSessionSync);
+		Assert.Equal(badges + 5, online.gameSessionHandler.badges);
+		Assert.False(online.gameSessionHandler.userInfo.isOfflineModeInPreviousLaunch);
+	}
+
+	// Job 4: a first launch cannot go offline; it asks to retry and completes once the server is back.
+	[Fact]
+	public void FirstLaunchWithoutServerAsksToRetryAndCompletesWhenItReturns()
+	{
+		GameManager game;
+		GameObject alert;
+		try
+		{
+			ServerDown();
+			game = StartGame(true);
+			alert = Alert(game);
+		}
+		finally
+		{
+			ServerUp();
+		}
+		Assert.Equal(LocalizationManager.Instance.GetText("networkFirstLaunch"), Label(alert, "Message"));
+		Assert.Null(alert.transform.Find("LeftButton"));
+		Press(alert, "RightButton");
+		Assert.True(FirstScene());
+		Assert.False(game.isOfflineMode);
+		Assert.True(File.Exists(Path.Combine(server.DataDir, "users", game.skApiHandler.Username + ".json")));
+	}
+
+	// Job 5: a version that game info does not list stops the launch at the update alert.
+	[Fact]
+	public void UnsupportedVersionStopsTheLaunchAtTheUpdateAlert()
+	{
+		Environment.SetEnvironmentVariable("GAME_VERSION", "0.9");
+		try
+		{
+			GameManager game = StartGame(true);
+			GameObject alert = Alert(game);
+			Assert.Equal(LocalizationManager.Instance.GetText("updateRequired").ToUpper(), Label(alert, "Title"));
+			Press(alert, "RightButton");
+			TestGame.Frames(100);
+			Assert.Equal("Launch", SceneManager.GetActiveScene().name);
+			Assert.Equal(string.Empty, game.sceneSwitcher.CurrentLoadedLevel());
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_VERSION", null);
+		}
+	}
+
+	// Jobs 3, 6: a new player starts with the first level's income, the default honour and the level-1 storage from game info, kept encrypted for the next start.
+	[Fact]
+	public void NewPlayerStartsWithGameInfoValuesAndTheRefinedInfoIsKeptEncrypted()
+	{
+		GameSessionHandler player = TestGame.Launch().gameSessionHandler;
+		Assert.Equal(1, player.level);
+		Assert.Equal(1000, player.intel);
+		Assert.Equal(10, player.badges);
+		Assert.Equal(100, player.honorPoints);
+		Assert.Equal(5000 + 5000, player.totalIntelStorage);
+
+		Assert.DoesNotContain("masterValues", File.ReadAllText(Path.Combine(Utility.DataPathWithDirectory("LocalDB"), "RefinedGameInfo.json")));
+		SKDataHolder saved = TestGame.Launch(newDevice: false).skDataHolder;
+		Assert.Equal("1.0", saved.masterValues.supportedAppVersions);
+		Assert.Equal(10000, saved.GetMaxStorageForEntity("oc3", "o1", 2).intel);
+		Assert.Equal(15000, saved.GetMaxStorageForEntity("oc6", "o14", 9).intel);
+	}
+
+	// Job 3: a player whose base is being raided waits at the launch until the raid is over.
+	[Fact]
+	public void LaunchWaitsWhileTheBaseIsUnderAttack()
+	{
+		string me = TestGame.Launch().skApiHandler.Username;
+		string attacker = Ask("/users/login.json?username=")["userDet"].GetProperty("username").GetString();
+		string battle = Ask("/battle/startPvPBattle.json?username=" + attacker + "&neighbour=" + me)["battleId"].GetString();
+
+		GameManager game = StartGame(false);
+		GameObject alert = Alert(game);
+		string wait = LocalizationManager.Instance.GetText("youAreUnderAttack");
+		Assert.StartsWith(wait.Substring(0, wait.IndexOf('#')), Label(alert, "Message"));
+		Assert.DoesNotContain("#", Label(alert, "Message"));
+		TestGame.Frames(60);
+		Assert.Equal("Launch", SceneManager.GetActiveScene().name);
+
+		Ask("/battle/endPvPBattle.json?username=" + attacker + "&battleId=" + battle + "&status=1&honorPoints=10");
+		Press(alert, "RightButton");
+		Assert.True(FirstScene());
+		Assert.Equal(me, game.skApiHandler.Username);
+	}
+
+	// Job 7: the save is encrypted on the device, sent plain in the zip, and read back after a download.
+	[Fact]
+	public void SessionIsEncryptedOnDeviceSentPlainAndRestoredFromTheServer()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler player = game.gameSessionHandler;
+		string user = game.skApiHandler.Username;
+		int badges = player.badges + 7;
+		player.UpdateScore(0, 0, 7, 0);
+		player.SaveAndUploadSession(true, true);
+		Assert.True(TestGame.Until(() => Record(user)["badges"] == badges.ToString()));
+
+		string local = Path.Combine(Utility.DataPathWithDirectory("ServerDB"), "GameSession.json");
+		Assert.DoesNotContain("badges", File.ReadAllText(local));
+		Assert.Contains("\"badges\":" + badges, AESCryptography.Decrypt(File.ReadAllText(local)).Replace(" ", ""));
+		using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(server.DataDir, "sessions", user + ".zip")))
+		using (StreamReader entry = new StreamReader(zip.GetEntry("GameSession.json").Open()))
+			Assert.Contains("\"badges\":" + badges, entry.ReadToEnd().Replace(" ", ""));
+
+		player.badges = 0;
+		player.SaveAndUploadSession();
+		bool? downloaded = null;
+		game.StartCoroutine(game.skApiHandler.DownloadingSession(ok => downloaded = ok));
+		Assert.True(TestGame.Until(() => downloaded != null));
+		Assert.DoesNotContain("badges", File.ReadAllText(local));
+		player.ResumeUserSession();
+		Assert.Equal(badges, player.badges);
+	}
+
+	// Job 9: on resume the game reloads only when the server holds newer game info or a newer save.
+	[Fact]
+	public void ResumeCheckAsksForReloadOnlyWhenTheServerIsAhead()
+	{
+		GameManager game = TestGame.Launch();
+		UserInfo info = game.gameSessionHandler.userInfo;
+		string user = game.skApiHandler.Username;
+		game.gameSessionHandler.SaveAndUploadSession(true, true);
+		Assert.True(TestGame.Until(() => Record(user)["sessionSaveCount"] == info.sessionSaveNumber.ToString()));
+		Func<bool?> check = () =>
+		{
+			bool? reload = null;
+			game.StartCoroutine(game.skApiHandler.CheckForUpdatesFromSkOnGameActive(r => reload = r));
+			Assert.True(TestGame.Until(() => reload != null));
+			return reload;
+		};
+		Assert.False(check());
+
+		string count = Record(user)["sessionCount"];
+		Record(user, "sessionCount", (info.sessionNumber + 1).ToString());
+		Assert.True(check());
+		Record(user, "sessionCount", count);
+		Assert.False(check());
+
+		info.gameInfoVersion = "0";
+		Assert.True(check());
+	}
+
+	// Job 10: the league refresh writes the server's league into the session and reloads both boards.
+	[Fact]
+	public void LeagueRefreshWritesTheLeagueIntoTheSessionAndReloadsTheBoards()
+	{
+		GameManager game = TestGame.Launch();
+		GameSession session = game.gameSessionHandler.gameSession;
+		session.currentLeagueid = string.Empty;
+		session.currentLeagueEndTimeStamp = 0;
+		game.gameSessionHandler.weeklyHonorPoints = 5;
+		game.skApiHandler.leagueLeaderBoardInfo = game.skApiHandler.globalLeaderBoardInfo = null;
+
+		game.skApiHandler.RefreshLeaderBoardStatusFromServer();
+		Assert.True(TestGame.Until(() => game.skApiHandler.leagueLeaderBoardInfo != null && game.skApiHandler.globalLeaderBoardInfo != null));
+		DateTime now = DateTime.UtcNow;
+		Assert.Equal(ISOWeek.GetYear(now) + "W" + ISOWeek.GetWeekOfYear(now).ToString("00"), session.currentLeagueid);
+		long end = session.currentLeagueEndTimeStamp - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		Assert.InRange(end, 1, 7 * 86400);
+		Assert.True(session.currentLeagueRank >= 1);
+		Assert.Equal(session.currentLeagueRank.ToString(), game.skApiHandler.leagueLeaderBoardInfo["usersRank"]);
+		Assert.Equal(0, game.gameSessionHandler.weeklyHonorPoints);
+	}
+
+	// Job 11: a scene load goes through the loading scene to the scene asked for, and back to the previous one.
+	[Fact]
+	public void SceneLoadGoesThroughTheLoadingSceneAndBackToThePreviousOne()
+	{
+		GameManager game = TestGame.Launch();
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		List<string> loaded = new List<string>();
+		game.sceneSwitcher.OnLevelLoaded += loaded.Add;
+
+		game.LoadScene("BaseBuilder", string.Empty, LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR);
+		Assert.True(game.sceneLoadingPanel.GetComponent<SceneLoadingAnim>().animContainer.activeSelf);
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "SceneSwitcher"));
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "BaseBuilder"));
+		// The base builder scene holds the main canvas, which the loading screen turns to on leaving it.
+		Canvas();
+		Assert.Equal(new[] { "BaseBuilder" }, loaded);
+		Assert.Equal(LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR, game.levelStates.LevelType);
+		Assert.Equal("LevelMapScene", game.sceneSwitcher.PreviousLoadedLevel());
+
+		game.sceneSwitcher.LoadPreviousLevel();
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		Assert.Equal(new[] { "BaseBuilder", "LevelMapScene" }, loaded);
+	}
+
+	// Job 12: the back key does nothing during the tutorial, then closes the alert, then the screen, then leaves the map for the base.
+	[Fact]
+	public void BackKeyClosesAlertThenScreenThenLeavesTheMap()
+	{
+		GameManager game = TestGame.Launch();
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		new GameObject("BackButton").AddComponent<BackButtonController>();
+		GameObject panel = Canvas("SettingsPanel").transform.Find("SettingsPanel").gameObject;
+		game.uiManager.CreateScreen("SettingsPanel", true, string.Empty, false);
+		Action back = () =>
+		{
+			Input.PressKey(KeyCode.Escape);
+			TestGame.Frames(1);
+		};
+
+		back();
+		Assert.Single(game.uiManager.panelSwitcher.ScreenTraceStack);
+
+		game.gameSessionHandler.gameSession.BBCompletedStage = GameSession.BaseBuilderStages.StageII;
+		game.gameSessionHandler.CampaignTutorialLevel = GameConstants.CT_COMPLETED_STAGEIV;
+		bool? right = null, byBack = null;
+		game.uiManager.AlertControllerInstance.ShowCommonAlert("title", "message", "no", "yes", AlertType.NormalOkCancelAlert);
+		game.uiManager.AlertControllerInstance.AlertDismissAction += (r, b) => { right = r; byBack = b; };
+		back();
+		Assert.Null(game.uiManager.AlertControllerInstance.CurrentAlert);
+		Assert.False(right);
+		Assert.True(byBack);
+		Assert.Single(game.uiManager.panelSwitcher.ScreenTraceStack);
+
+		back();
+		Assert.Empty(game.uiManager.panelSwitcher.ScreenTraceStack);
+		Assert.False(panel.activeSelf);
+		Assert.Equal("LevelMapScene", game.sceneSwitcher.CurrentLoadedLevel());
+
+		back();
+		Assert.Equal("BaseBuilder", game.sceneSwitcher.CurrentLoadedLevel());
+		Assert.Equal(LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR, game.levelStates.LevelType);
+	}
+
+	// Job 13: screens stack up and come back in order, the same screen is not stacked twice, and an alert tells which button closed it.
+	[Fact]
+	public void ScreensStackAndComeBackAndAlertsReportTheirButton()
+	{
+		UIManager ui = TestGame.Launch().uiManager;
+		MainCanvas canvas = Canvas("Settings", "Credits");
+		GameObject settings = ui.CreateScreen("Settings", true, string.Empty, false);
+		Assert.Same(canvas.transform.Find("Settings").gameObject, settings);
+		GameObject credits = ui.CreateScreen("Credits", true, string.Empty, false);
+		ui.CreateScreen("Credits", true, string.Empty, false);
+		Assert.Equal(2, ui.panelSwitcher.ScreenTraceStack.Count);
+		Assert.False(settings.activeSelf);
+		Assert.True(credits.activeSelf);
+
+		ui.BackClick();
+		Assert.True(settings.activeSelf);
+		Assert.False(credits.activeSelf);
+		ui.HomeClick();
+		Assert.Empty(ui.panelSwitcher.ScreenTraceStack);
+
+		bool? right = null;
+		ui.AlertControllerInstance.ShowCommonAlert("RESET GAME", "SURE?", "CANCEL", "RESET", AlertType.NormalOkCancelAlert);
+		ui.AlertControllerInstance.AlertDismissAction += (r, b) => right = r;
+		GameObject alert = ui.AlertControllerInstance.CurrentAlert;
+		Assert.Equal("CANCEL", Label(alert, "LeftButton/Text"));
+		Press(alert, "RightButton");
+		Assert.True(right);
+		Assert.False(ui.AlertControllerInstance.AlertActiveInHierarchy());
+	}
+
+	// Job 14: linking a Google Play Games id ties this save to it, and another device signing in with the id gets that save.
+	[Fact]
+	public void PlayGamesIdLinksTheSaveAndBringsItToAnotherDevice()
+	{
+		string playId = "g" + Guid.NewGuid().ToString("N");
+		GameManager first = TestGame.Launch();
+		string user = first.skApiHandler.Username;
+		bool? loaded = null;
+		first.gameObject.AddComponent<SessionSyncHandler>().CheckForSessionSyncOptions(playId, ok => loaded = ok);
+		Assert.True(TestGame.Until(() => loaded != null));
+		Assert.False(loaded);
+		Assert.Equal(playId, first.skApiHandler.Username);
+		Assert.Equal(playId, Record(user)["facebookId"]);
+		first.gameSessionHandler.UpdateScore(0, 0, 11, 0);
+		int badges = first.gameSessionHandler.badges;
+		first.gameSessionHandler.SaveAndUploadSession(true, true);
+		Assert.True(TestGame.Until(() => Record(user)["badges"] == badges.ToString()));
+
+		GameManager second = TestGame.Launch();
+		Assert.NotEqual(user, second.skApiHandler.GetSKUDID());
+		loaded = null;
+		second.gameObject.AddComponent<SessionSyncHandler>().CheckForSessionSyncOptions(playId, ok => loaded = ok);
+		Assert.True(TestGame.Until(() => loaded != null));
+		Assert.True(loaded);
+		Assert.Equal(user, second.skApiHandler.GetSKUDID());
+		Assert.Equal(badges, second.gameSessionHandler.badges);
+	}
+
+	// Job 16: the clock starts at the server's time and counts on with the frames, a tick each whole second.
+	[Fact]
+	public void ServerClockStartsAtServerTimeAndCountsWithFrames()
+	{
+		TestGame.Launch();
+		ServerTimer clock = ServerTimer.Instance;
+		Assert.InRange(clock.ServerStartupTime, DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 30, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+		long start = clock.ServerTimeStamp;
+		List<long> ticks = new List<long>();
+		clock.OnCurrentTime += ticks.Add;
+		TestGame.Frames(61);
+		Assert.InRange(clock.ServerTimeStamp - start, 3, 4);
+		Assert.Equal(clock.ServerTimeStamp - start, ticks.Count);
+		Assert.Equal(clock.ServerTimeStamp, ticks[ticks.Count - 1]);
+	}
+
+	// Job 17: a timer fires once after its time, waits while paused, and is dropped when removed or when a scene load starts.
+	[Fact]
+	public void TimersFireOnceAndStopWhilePausedRemovedOrOnSceneLoad()
+	{
+		GameManager game = TestGame.Launch();
+		TimeManager timers = game.timeManager;
+		int fired = 0, removed = 0, ofEnemy = 0, pauses = 0;
+		GameObject enemy = new GameObject("Enemy");
+		OnCompletion remove = () => removed++;
+		timers.OnPause += () => pauses++;
+		timers.AddTimer(1f, () => fired++);
+		timers.AddTimer(0.5f, remove);
+		timers.AddTimer(0.5f, () => ofEnemy++, enemy);
+		timers.RemoveTimer(remove);
+		timers.RemoveAllTimers(enemy);
+
+		timers.Pause();
+		timers.Pause();
+		TestGame.Frames(40);
+		Assert.Equal(0, fired);
+		Assert.Equal(1, pauses);
+		timers.Resume();
+		TestGame.Frames(30);
+		Assert.Equal(1, fired);
+		TestGame.Frames(30);
+		Assert.Equal(1, fired);
+		Assert.Equal(0, removed + ofEnemy);
+
+		timers.AddTimer(1f, () => fired++);
+		game.LoadScene("LevelMapScene");
+		TestGame.Frames(40);
+		Assert.Equal(1, fired);
+	}
+
+	// Job 18: the music and sound buttons mute what is playing and what plays next, and are saved with the user.
+	[Fact]
+	public void MusicAndSoundButtonsMuteThePlayersAndAreSaved()
+	{
+		GameManager game = TestGame.Launch();
+		SettingsHandler settings = SettingsPanel();
+		AudioSource music = AudioSources.Instance.audioSources[0];
+		AudioSource alarm = AudioSources.Instance.audioSources[2];
+		SoundManager.Instance.PlayMusic(music, "music_levelmap");
+		SoundManager.Instance.PlaySound(alarm, "sfx_alarm", false, true);
+		Assert.True(music.isPlaying && alarm.isPlaying);
+		Assert.False(music.mute || alarm.mute);
+
+		settings.MusicBtnCkick();
+		Assert.True(music.mute);
+		Assert.False(alarm.mute);
+		settings.SoundButtonClick();
+		Assert.True(alarm.mute);
+		AudioSource tap = AudioSources.Instance.audioSources[1];
+		Assert.True(tap.mute);
+		Assert.Equal(0f, tap.volume);
+		game.gameSessionHandler.SaveAndUploadSession();
+		UserInfo saved = UserInfo.LoadFromFile();
+		Assert.False(saved.musicOn || saved.soundOn);
+
+		settings.MusicBtnCkick();
+		settings.SoundButtonClick();
+		Assert.False(music.mute || alarm.mute);
+		Assert.True(game.gameSessionHandler.userInfo.musicOn && game.gameSessionHandler.userInfo.soundOn);
+	}
+
+	// Job 19: choosing a language reloads the game, which downloads game info again and reopens the first scene.
+	[Fact]
+	public void LanguageChoiceReloadsTheGameWithFreshGameInfo()
+	{
+		GameManager game = TestGame.Launch();
+		string gameInfo = Path.Combine(Utility.DataPathWithDirectory("GameInfo"), "GameInfo.json");
+		File.SetLastWriteTimeUtc(gameInfo, new DateTime(2000, 1, 1));
+		List<string> loads = new List<string>();
+		game.sceneSwitcher.OnLoadStarted += loads.Add;
+
+		SettingsHandler settings = SettingsPanel();
+		settings.LanguageButtonClick(2);
+		Press(game.uiManager.AlertControllerInstance.CurrentAlert, "RightButton");
+		Assert.Equal(1, PlayerPrefs.GetInt("LanguageSwitched"));
+		Assert.True(TestGame.Until(() => loads.Count > 0));
+		Assert.Equal("LevelMapScene", loads[0]);
+		Assert.True(File.GetLastWriteTimeUtc(gameInfo).Year > 2000);
+		Assert.Equal(0, PlayerPrefs.GetInt("LanguageSwitched"));
+	}
+}

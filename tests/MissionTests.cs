@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class MissionTests
+{
+	static void Scene(string name)
+	{
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == name), "scene " + name + " was not loaded");
+	}
+
+	// Job 41: the map shows the campaign progress: the finished level plays its stars and unlocks the next one, later levels stay
+	// locked, and the episode buttons switch maps.
+	[Fact]
+	public void MapUnlocksTheNextLevelAndSwitchesEpisodes()
+	{
+		GameManager game = TestGame.Launch();
+		Scene("LevelMapScene");
+		EpisodeModel episode = game.gameSessionHandler.gameSession.episodeData[0];
+		episode.AllLevels[0].stars = 3;
+		episode.AllLevels.Add(new LevelModel { objectCode = "L2", levelUnlocked = true });
+		game.recentCompletedLevel = 1;
+
+		GameObject canvas = new GameObject("MapCanvas", typeof(Canvas));
+		new GameObject("Camera", typeof(Camera));
+		GameObject map = new GameObject("Map");
+		map.SetActive(false);
+		CampaignLevelsManager manager = Part<CampaignLevelsManager>(map, "LevelsManager");
+		manager.pvpArrow.SetActive(false);
+		manager.episodeMaps.AddRange(new[] { new GameObject("Episode1"), new GameObject("Episode2") });
+		manager.episodeButtons.AddRange(new[] { new GameObject("Button1", typeof(Image)), new GameObject("Button2", typeof(Image)) });
+		Level[] nodes = new[] { "L1", "L2", "L3" }.Select(code => Node(canvas, code)).ToArray();
+		map.SetActive(true);
+		TestGame.Frames(100);
+
+		Assert.Equal("1/34", manager.campaignPregress.text);
+		Assert.True(nodes[0].starPanel.activeSelf);
+		Assert.True(nodes[0].GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("3Star_anim"));
+		Assert.True(nodes[1].lockedLevel.activeSelf);
+		Assert.True(nodes[1].GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("UnlockLevel"));
+		nodes[1].EnableCurrentLevel(); // the unlock animation's end event
+		Assert.True(nodes[1].button.interactable);
+		Assert.True(episode.AllLevels[1].isRecentlyunlocked);
+		Assert.True(nodes[2].lockedLevel.activeSelf);
+		Assert.False(nodes[2].button.interactable);
+
+		manager.OnEpisodeButtonClick(2);
+		Assert.False(manager.episodeMaps[0].activeSelf);
+		Assert.True(manager.episodeMaps[1].activeSelf);
+	}
+
+	static Level Node(GameObject canvas, string code)
+	{
+		Level node = Part<Level>(canvas, code, typeof(Animator));
+		node.levelCode = code;
+		node.stars = Enumerable.Range(0, 3).Select(i => new GameObject("Star", typeof(Image)).GetComponent<Image>()).ToArray();
+		node.lineGlow.AddComponent<Image>();
+		return node;
+	}
+
+	// Job 42: the loadout unlocks the weapons the player's level reaches and fills as many slots with them as the security-room level
+	// opens (two, then one more at 3), shows the locked slots with the level they need, and a tapped slot gives its weapon back.
+	[Theory]
+	[InlineData(1, new[] { "o59", "o60" })]
+	[InlineData(3, new[] { "o59", "o60", "o61" })]
+	public void LoadoutFillsTheOpenSlotsAndATappedSlotGivesItsWeaponBack(int securityRoomLevel, string[] loadout)
+	{
+		GameManager game = TestGame.Launch();
+		Scene("LevelMapScene");
+		game.gameSessionHandler.gameSession.missionbase.roomsList.RemoveAll(room => room.objectCode == "o1");
+		game.gameSessionHandler.gameSession.missionbase.roomsList.Add(new RoomModel { objectCode = "o1", objectLevel = securityRoomLevel });
+		GameObject screen = new GameObject("LevelSelectionScreenV2");
+		LevelScreen levelScreen = screen.AddComponent<LevelScreen>();
+		levelScreen.Init(game.skDataHolder.GetLevel("L1"));
+		Dictionary<string, MapArmoryUpgradeCell> cells = new Dictionary<string, MapArmoryUpgradeCell>();
+		foreach (ArmoryModel armory in game.skDataHolder.GetAllVisibleArmory())
+		{
+			cells[armory.objectCode] = Part<MapArmoryUpgradeCell>(screen, armory.objectCode);
+			cells[armory.objectCode].Init(armory, null);
+		}
+		Assert.Equal(game.skDataHolder.GetAllVisibleArmory().Where(a => a.unlockLevel <= securityRoomLevel).Select(a => a.objectCode),
+			game.gameSessionHandler.gameSession.armoryData.allArmories.Select(a => a.objectCode));
+
+		game.gameSessionHandler.FillDefaultSelectedWeaponList();
+		Assert.Equal(loadout, game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
+		Assert.Equal(loadout.Length, game.gameSessionHandler.totalEqipedEnergy());
+
+		SelectedArmoryCell first = Slot(screen, levelScreen, 1), third = Slot(screen, levelScreen, 3);
+		Assert.False(Field<GameObject>(first, "lockPanel").activeSelf);
+		Assert.Equal(securityRoomLevel < 3, Field<GameObject>(third, "lockPanel").activeSelf);
+		if (securityRoomLevel < 3)
+			Assert.Equal("3", Field<Text>(third, "secRoomLevelNo").text);
+
+		first.Init(game.gameSessionHandler.selectedArmories[0], cells["o59"]);
+		first.OnArmoryClick();
+		Assert.Equal(loadout.Skip(1), game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
+		Assert.Equal(loadout.Length - 1, game.gameSessionHandler.totalEqipedEnergy());
+	}
+
+	static SelectedArmoryCell Slot(GameObject screen, LevelScreen levelScreen, int number)
+	{
+		GameObject go = new GameObject("Slot" + number);
+		go.SetActive(false);
+		go.transform.SetParent(screen.transform, false);
+		SelectedArmoryCell cell = Part<SelectedArmoryCell>(go, "Cell");
+		cell.gameObject.SetActive(false);
+		Field<Image>(cell, "icon").transform.SetParent(new GameObject("IconHolder").transform, false);
+		Field<Image>(cell, "icon").transform.parent.SetParent(cell.transform, false);
+		typeof(SelectedArmoryCell).GetField("slotNo", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(cell, number);
+		cell.levelScreen = levelScreen;
+		cell.gameObject.SetActive(true);
+		go.SetActive(true);
+		return cell;
+	}
+
+	static T Field<T>(object target, string name)
+	{
+		return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	// Job 43: a campaign mission loads the hero and level bundles, and the Mission scene's level manager starts its drivers, resumes the
+	// clock the menus paused and keeps the player's loadout.
+	[Fact]
+	public void MissionLoadsItsBundlesAndStartsTheLevelDrivers()
+	{
+		GameManager game = TestGame.Launch();
+		Scene("LevelMapScene");
+		game.gameSessionHandler.currentLevel = "L1";
+		game.gameSessionHandler.selectedArmories = new List<ArmoryModel> { game.skDataHolder.GetArmory("o88") };
+		game.timeManager.Pause();
+		game.LoadScene("Mission", "KM_Level1", LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, 2.5f);
+		Scene("Mission");
+		Assert.True(game.assetBundleManager.IsBundleLoaded("Hero"));
+		Assert.True(game.assetBundleManager.IsBundleLoaded("KM_Level1"));
+
+		LevelManager manager = new GameObject("LevelManager").AddComponent<LevelManager>();
+		TestGame.Frames(1);
+		Assert.Same(manager, LevelManager.Instance);
+		Assert.NotNull(manager.inputController);
+		Assert.NotNull(manager.enemyController.enemiesList);
+		Assert.NotNull(manager.sentryGunObjectsController.sentryGunsList);
+		Assert.NotNull(manager.objectiveController);
+		Assert.False(game.timeManager.IsPaused);
+		Assert.Equal(new[] { "o88" }, game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
+	}
+
+	// The Mission scene as its level prefab holds it, for a player past the tutorials: LevelManager with the camera, tutorial and HUD
+	// drivers, and the hero carrying the given weapons.
+	static PlayerControl Mission(params string[] weapons)
+	{
+		GameManager game = TestGame.Launch();
+		Scene("LevelMapScene");
+		game.gameSessionHandler.currentLevel = "L3";
+		game.gameSessionHandler.CampaignTutorialLevel = GameConstants.CT_COMPLETED_STAGEIV;
+		TutorialData.MoveDataToDocumentsPath("Steps");
+		TutorialData steps = TutorialData.LoadData("Steps");
+		foreach (TutorialStep step in steps.tutorialSteps)
+			step.completed = true;
+		TutorialData.SaveData(steps, "Steps");
+		game.gameSessionHandler.selectedArmories = weapons.Select(code => game.gameSessionHandler.gameSession.armoryData.UnlockArmory(code)).ToList();
+		game.LoadScene("Mission", "KM_Level3", LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, 2.5f);
+		Scene("Mission");
+
+		GameObject root = new GameObject("LevelManager");
+		root.SetActive(false);
+		LevelManager manager = root.AddComponent<LevelManager>();
+		manager.cameraController = Part<CameraController>(root, "Camera", typeof(Camera));
+		manager.cameraController.tag = "MainCamera";
+		manager.tutorialController = Part<TutorialController>(root, "Tutorial");
+		manager.singleActionController = Part<SingleActionController>(root, "SingleAction");
+		MainDriver hud = manager.mainDriver = Part<MainDriver>(root, "HUD");
+		hud.arButton.AddComponent<Button>();
+		hud.countDownTimerText.SetActive(false);
+		hud.lives = Part<Lives>(hud.gameObject, "Lives");
+		WeaponScroll wheel = hud.weaponSelectionScript = Part<WeaponScroll>(hud.gameObject, "WeaponScroll");
+		wheel.wheel.AddComponent<Animator>();
+		for (int i = 0; i < 5; i++)
+		{
+			GameObject slot = new GameObject("Slot" + i, typeof(RectTransform), typeof(Image));
+			new GameObject("Weapon", typeof(RectTransform), typeof(Image)).transform.SetParent(slot.transform, false);
+			slot.transform.SetParent(wheel.transform, false);
+			wheel.weaponsList.Add(slot);
+		}
+		manager.playerController = Part<PlayerControl>(root, "Hero", typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(Trajectory));
+		root.SetActive(true);
+		TestGame.Frames(2);
+		return manager.playerController;
+	}
+
+	// A part of a prefab: the component with its engine-typed fields (objects, UI and sprite parts) filled with plain children.
+	static T Part<T>(GameObject parent, string name, params Type[] with) where T : Component
+	{
+		GameObject go = new GameObject(name, typeof(RectTransform));
+		go.SetActive(false);
+		go.transform.SetParent(parent.transform, false);
+		foreach (Type type in with)
+			go.AddComponent(type);
+		T component = go.AddComponent<T>();
+		for (Type t = typeof(T); t != typeof(MonoBehaviour); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				Type type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.GetValue(component) as UnityEngine.Object || f.FieldType.IsArray && f.GetValue(component) != null
+					|| type.Assembly != typeof(GameObject).Assembly || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) || type.IsAbstract)
+					continue;
+				if (f.FieldType.IsArray)
+				{
+					f.SetValue(component, Array.CreateInstance(type, 0));
+					continue;
+				}
+				GameObject child = new GameObject(f.Name, typeof(RectTransform));
+				child.transform.SetParent(go.transform, false);
+				f.SetValue(component, type == typeof(GameObject) ? child : type == typeof(Transform) || type == typeof(RectTransform) ? child.transform : (object)child.AddComponent(type));
+			}
+		go.SetActive(true);
+		return component;
+	}
+
+	// Raises the joystick's input event as InputController does for a touch on the left half of the screen.
+	static void Joystick(Vector2 direction, TouchState state, JoyStickDirection towards)
+	{
+		var moving = (Action<Vector2, TouchState, Vector2, JoyStickDirection>)typeof(InputController).GetField("OnMoving", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		moving(direction, state, Vector2.zero, towards);
+	}
+
+	// Job 44: the joystick walks the hero at run speed in its direction and turns him to face it; letting go stops him.
+	[Fact]
+	public void JoystickWalksAndTurnsTheHero()
+	{
+		PlayerControl hero = Mission("o59", "o88");
+		Rigidbody2D body = hero.GetComponent<Rigidbody2D>();
+		Joystick(Vector2.right, TouchState.Began, JoyStickDirection.Right);
+		Joystick(Vector2.right, TouchState.Touching, JoyStickDirection.Right);
+		TestGame.Frames(2);
+		Assert.Equal(hero.maxSpeed * 1.5f, body.velocity.x);
+		Assert.True(hero.IsFacingRight);
+
+		Joystick(Vector2.left, TouchState.Touching, JoyStickDirection.Left);
+		TestGame.Frames(2);
+		Assert.Equal(-hero.maxSpeed * 1.5f, body.velocity.x);
+		Assert.False(hero.IsFacingRight);
+
+		Joystick(Vector2.zero, TouchState.Ended, JoyStickDirection.None);
+		TestGame.Frames(2);
+		Assert.Equal(0f, body.velocity.x);
+	}
+
+	// Job 47: the weapon wheel arms the hero with the centre weapon, and tapping the next slot turns the wheel and arms him with that one.
+	[Fact]
+	public void WeaponWheelSwitchesTheHerosWeapon()
+	{
+		PlayerControl hero = Mission("o59", "o88");
+		WeaponScroll wheel = LevelManager.Instance.mainDriver.weaponSelectionScript;
+		Assert.Equal("o59", hero.selectedWeapon);
+		Assert.Equal("o88", wheel.weaponsList[3].name);
+
+		wheel.weaponsList[3].GetComponent<Button>().onClick.Invoke();
+		TestGame.Frames(15);
+		Assert.Equal("o88", hero.selectedWeapon);
+		Assert.Equal(WeaponType.Gun, hero.weaponType);
+		Assert.Equal(GameManager.Instance.skDataHolder.GetArmoryLevelData("o88").ammoUseLimit, hero.availableAmmoCount);
+		Assert.Equal("o88", wheel.weaponsList[2].name);
+	}
+}
