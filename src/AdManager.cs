@@ -380,6 +380,7 @@ public class AdManager : MonoBehaviour {
             long diff = currentTime - preVideoWatchTime;
             if (diff > 86400)
             {
+                videoWatchedCount = 0;
                 GameManager.Instance.gameSessionHandler.userInfo.videoWatchedCount = 0;
                 GameManager.Instance.gameSessionHandler.userInfo.videoWatchedtime = currentTime;
             }

@@ -131,8 +131,7 @@ public class CampaignLevelsManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// This only picks text for the current level. It never passes it to ShowNarrativeView, so
-    /// nothing is displayed.
+    /// Shows the story text of the current level; levels without one show nothing.
     /// </summary>
     private void ShowNarrative()
     {
@@ -156,6 +155,8 @@ public class CampaignLevelsManager : MonoBehaviour {
             narrative = "Though we succeeded in cutting off the supply chain, we have new developments regarding the attack on Kingsman base. Intel retreived from Greystone indicate that a mysterious, new enemy orchestrated the attack. We must follow this lead and gather more information.";
         else if (level == 8)
             narrative = "As it turns out, it was never just one enemy who planned the attack. It was a conspiracy by all of them.";
+        if (narrative != null)
+            ShowNarrativeView(narrative);
     }
 
     public void OnTutorialResetClick()

@@ -110,6 +110,14 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Analytics events not uploaded yet are kept in a file for the next start.
+	/// </summary>
+	void OnApplicationQuit()
+	{
+		SKAnalytics.Instance.movePendingDataToMainFile();
+	}
+
+	/// <summary>
 	/// The bootstrap comes first because it copies the intro video that the splash plays.
 	/// </summary>
 	void Start()
@@ -149,14 +157,21 @@ public class GameManager : MonoBehaviour
 	void StartUserSession()
 	{
 		IsTrajectoryControlReversed = gameSessionHandler.userInfo.trajectroyReversed;
+		SoundManager.Instance.UpdateAudioSettings();
 		briefCaseController.SetUpBriefCaseList();
 		questManager.SyncAllQuests();
 		offersController.ReadAllOffers();
 		List<StoreModel> products = skDataHolder.storeInfo.FindAll(store => !string.IsNullOrEmpty(store.productIdentifier));
 		products.AddRange(skDataHolder.specialPacks);
-		GetComponent<IAPController>().InitializePurchasing(products.ConvertAll(store => store.productIdentifier).ToArray());
+		List<string> productIds = products.ConvertAll(store => store.productIdentifier);
+		productIds.AddRange(skDataHolder.purchasePacks.ConvertAll(pack => pack.productIdentifier));
+		GetComponent<IAPController>().InitializePurchasing(productIds.ToArray());
 		AdManager.Instance.Initialize();
+		SKAnalytics.Instance.GetPendingEventDataFromFile();
 		SKAnalytics.Instance.onSessionStart(gameSessionHandler.level);
+		pvpController.GetBattleLogsForPlayer();
+		CancelInvoke("CountActiveTime");
+		InvokeRepeating("CountActiveTime", 1f, 1f);
 
 		if (gameSessionHandler.CurrentCampaignLevel <= GameConstants.CT_COMPLETED_STAGEIII && gameSessionHandler.gameSession.BBCompletedStage != GameSession.BaseBuilderStages.StageII)
 		{
@@ -166,6 +181,14 @@ public class GameManager : MonoBehaviour
 		{
 			LoadScene("BaseBuilder", string.Empty, LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR);
 		}
+	}
+
+	/// <summary>
+	/// Seconds played today, which the play-time rewards are measured against.
+	/// </summary>
+	void CountActiveTime()
+	{
+		gameSessionHandler.gameSession.currentDayActiveTime++;
 	}
 
 	/// <summary>
@@ -262,14 +285,15 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Grants the reward for the rank reached in the league that has ended, once.
+	/// Grants the reward for the rank reached in the league that has ended, once: the rewards of the
+	/// player's honour league, as the leaderboard shows them.
 	/// </summary>
 	public void ProcessLeagueRewards()
 	{
 		GameSession gameSession = gameSessionHandler.gameSession;
 		int rank = gameSession.currentLeagueRank;
 		gameSession.currentLeagueRank = 0;
-		HonoryLeaguesModal league = skDataHolder.leaguesInfo.Find(item => item.objectCode == gameSession.currentLeagueid);
+		HonoryLeaguesModal league = skDataHolder.GetHonorLeagueForPoints(gameSessionHandler.honorPoints);
 		if (league != null && rank <= league.leagueRewards.Length)
 		{
 			Cost reward = league.leagueRewards[rank - 1].reward;

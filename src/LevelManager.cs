@@ -833,7 +833,7 @@ public class LevelManager : MonoBehaviour
 			Instance.objectiveController.UpdateObjective(ObjectiveType.ExitBaseWithoutdamage, 1);
 		}
 
-		if(Instance.playerController.isPlayerDetectedAtleaseOnce)
+		if(!Instance.playerController.isPlayerDetectedAtleaseOnce)
 		{
             Instance.objectiveController.UpdateObjective(ObjectiveType.ExitUndetected, 1);
 		}

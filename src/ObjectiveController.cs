@@ -65,6 +65,16 @@ public class ObjectiveController {
             levelObjectives = GameManager.Instance.skDataHolder.GetLevel("BaseBuilder").AllObjectives;
         }
 
+        // The objectives belong to the level data, which outlives the mission, so each play
+        // starts them unmet.
+        if (levelObjectives != null)
+        {
+            foreach (Objective objective in levelObjectives)
+            {
+                objective.completedCount = 0;
+            }
+        }
+
         LevelManager.Instance.StartCoroutine(showRandomObjective());
     }
 

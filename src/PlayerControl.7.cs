@@ -25,9 +25,9 @@ public partial class PlayerControl : MonoBehaviour
                 }
             }
             inCombatMode = value;
-            // This is set on every assignment, including false, so any write to this property
-            // marks the player as detected for the rest of the level.
-            isPlayerDetectedAtleaseOnce = true;
+            // Entering combat marks the player as detected for the rest of the level.
+            if (value)
+                isPlayerDetectedAtleaseOnce = true;
 
             if (!inCombatMode)
             {

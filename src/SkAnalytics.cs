@@ -37,7 +37,7 @@ public class SKAnalytics
     //constructor.
     public SKAnalytics()
     {
-        analyticsDataPath = Utility.DataPathWithDirectory(null) + "/AnalyticsData";
+        analyticsDataPath = Utility.DataPathWithDirectory("AnalyticsData");
         xmlDataPath = analyticsDataPath+"/data.xml";
         xmlDataPathTemp = analyticsDataPath+"/dataTemp.xml";
         sessionDetailsPath = analyticsDataPath+"/sessionDetails.plist";

@@ -35,6 +35,10 @@ public class MenuTests
 		Assert.Equal(!aim, game.IsTrajectoryControlReversed);
 		Assert.Equal(!aim, user.trajectroyReversed);
 		Assert.Equal(aim ? 1f : -1f, settings.trajectroyIcon.transform.localScale.x);
+		settings.MusicBtnCkick();
+		settings.SoundButtonClick();
+		Assert.Equal(!music, SoundManager.Instance.MusicMute);
+		Assert.Equal(!sound, SoundManager.Instance.SoundMute);
 
 		GameObject support = new GameObject("SupportPanel");
 		support.transform.SetParent(MainCanvas.MainCanvasInstance.transform, false);

@@ -68,6 +68,8 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in GameObject.all.ToArray())
+                if (go.transform.parent == null) Object.DestroyNow(go);
+            foreach (GameObject go in GameObject.all.ToArray())
             {
                 foreach (Component c in go.components) c.destroyed = true;
                 go.destroyed = true;

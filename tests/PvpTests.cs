@@ -1,0 +1,429 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text.Json;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class PvpTests
+{
+	// Job 60: the base bar's PvP button pays the search cost, finds the opponent nearest in honour, downloads its base and opens it in a raid.
+	[Fact]
+	public void SearchPaysTheCostAndOpensTheOpponentsBase()
+	{
+		string defender = Defender(3000);
+		GameManager game = Player(3000);
+		BaseBar().LoadPvPSession();
+		Assert.Equal(950, game.gameSessionHandler.intel);
+		Assert.True(TestGame.Until(() => game.sceneSwitcher.CurrentLoadedLevel() == "Mission"));
+		Assert.Equal(defender, game.pvpController.currentOpponentId);
+		Assert.Equal(LOADED_LEVEL_TYPE.PVP, game.levelStates.LevelType);
+		Assert.True(File.Exists(Utility.DataPathWithDirectory("LocalDB/PvpUsers") + "/BaseSession1.json"));
+		Assert.True(File.Exists(Utility.DataPathWithDirectory("Replay") + "/BaseSession1.json"));
+		Assert.Equal(3000, game.gameSessionHandler.pvpGameSession.honorPoints);
+	}
+
+	// Job 62: Next in a raid pays the search cost again and loads the next opponent; short of intel it only shows an alert.
+	[Fact]
+	public void NextPaysAgainAndLoadsTheNextOpponent()
+	{
+		string first = Defender(3100);
+		string second = Defender(3101);
+		GameManager game = Player(3100);
+		MainDriver raid = RaidOn(first);
+		raid.PvpNextAction();
+		Assert.Equal(900, game.gameSessionHandler.intel);
+		Assert.True(TestGame.Until(() => game.pvpController.currentOpponentId == second && SceneManager.GetActiveScene().name == "Mission"));
+
+		raid = RaidOn(second);
+		game.gameSessionHandler.intel = 50;
+		raid.PvpNextAction();
+		Assert.Equal(50, game.gameSessionHandler.intel);
+		Assert.Equal(Text("noEnoughIntel"), AlertMessage(game));
+		TestGame.Frames(20);
+		Assert.Equal(second, game.pvpController.currentOpponentId);
+	}
+
+	// Jobs 62, 63, 67, 68: engage reports the battle; retreat moves honour and shields the defender by stars, reports, uploads its save and the replay.
+	[Theory]
+	[InlineData(0, -20, 0, "2")]
+	[InlineData(1, 15, 6, "1")]
+	[InlineData(3, 45, 24, "1")]
+	public void RetreatReportsTheBattleAndUpdatesTheDefender(int stars, int honor, int shieldHours, string status)
+	{
+		string defender = Defender(3200 + stars);
+		GameManager game = Player(3200 + stars);
+		MainDriver raid = RaidOn(defender);
+		raid.PvpEngageAction();
+		Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
+		string battle = game.skPvPHandler.currentBattleId;
+		raid.updateStars(stars);
+		Retreat(raid);
+		Assert.True(TestGame.Until(() => ServerRecord("battles", battle)?["sessionFile"] != ""));
+
+		Dictionary<string, string> result = ServerRecord("battles", battle);
+		Assert.Equal(status, result["status"]);
+		Assert.Equal(Math.Abs(honor).ToString(), result["honorPoints"]);
+		Assert.Equal(3200 + stars + honor, game.gameSessionHandler.honorPoints);
+		Assert.True(TestGame.Until(() => ServerRecord("users", game.skApiHandler.Username)["honorPoints"] == (3200 + stars + honor).ToString()));
+		Dictionary<string, string> opponent = ServerRecord("users", defender);
+		Assert.Equal("1", opponent["manuallyModified"]);
+		Assert.Equal((3200 + stars - honor).ToString(), opponent["honorPoints"]);
+		Assert.InRange(long.Parse(opponent["shieldEndTime"]) - ServerTimer.Instance.ServerTimeStamp, shieldHours * 3600 - 5, shieldHours * 3600 + 5);
+		Assert.Equal(1, game.gameSessionHandler.pvpGameSession.missionbase.levelOfDestruction);
+		Assert.True(File.Exists(Path.Combine(TestGame.Server.DataDir, "replays", battle + ".zip")));
+	}
+
+	// Job 60: the search costs the security room level's price (50, 100) and needs more intel than that, else an alert and no search.
+	[Theory]
+	[InlineData(1, 50, false)]
+	[InlineData(1, 51, true)]
+	[InlineData(2, 100, false)]
+	[InlineData(2, 101, true)]
+	public void SearchNeedsMoreIntelThanItsCost(int roomLevel, long intel, bool searches)
+	{
+		GameManager game = Player(3300);
+		SecurityRoom(game).objectLevel = roomLevel;
+		game.gameSessionHandler.intel = intel;
+		BaseBar().LoadPvPSession();
+		Assert.Equal(searches ? 1 : intel, game.gameSessionHandler.intel);
+		Assert.Equal(searches, game.levelStates.LevelType == LOADED_LEVEL_TYPE.PVP);
+		Assert.Equal(searches ? null : Text("noEnoughIntel"), AlertMessage(game));
+	}
+
+	// Job 64: bought shields run from now and add up, the save reports them; the PvP button asks first, and only YES drops the shield.
+	[Fact]
+	public void ShieldIsDroppedForARaidOnlyWhenThePlayerAgrees()
+	{
+		string defender = Defender(3400);
+		GameManager game = Player(3400);
+		game.gameSessionHandler.gameSession.pvpTutDone = true;
+		StoreModel shield = game.skDataHolder.storeInfo.Find(item => item.storeType == StoreModel.StoreType.Shield && item.count == 8);
+		long now = ServerTimer.Instance.ServerTimeStamp;
+		game.gameSessionHandler.BuyStoreItem(shield);
+		game.gameSessionHandler.BuyStoreItem(shield);
+		Assert.InRange(game.gameSessionHandler.shieldEndTime - now, 16 * 3600, 16 * 3600 + 5);
+		game.gameSessionHandler.SaveAndUploadSession(true, true);
+		string user = game.skApiHandler.Username;
+		Assert.True(TestGame.Until(() => ServerRecord("users", user)["shieldEndTime"] == game.gameSessionHandler.shieldEndTime.ToString()));
+
+		BaseBar().LoadPvPSession();
+		Assert.Equal(Text("canDisableShield"), AlertMessage(game));
+		Press(game, "RightButton");
+		Assert.True(game.gameSessionHandler.shieldEndTime > now);
+		Assert.NotEqual(LOADED_LEVEL_TYPE.PVP, game.levelStates.LevelType);
+
+		BaseBar().LoadPvPSession();
+		Press(game, "LeftButton");
+		Assert.Equal(0, game.gameSessionHandler.shieldEndTime);
+		Assert.Equal(0, game.gameSessionHandler.gameSession.shieldEndTime);
+		Assert.Equal(950, game.gameSessionHandler.intel);
+		Assert.True(TestGame.Until(() => game.pvpController.currentOpponentId == defender && SceneManager.GetActiveScene().name == "Mission"));
+	}
+
+	// Job 62: the security room's loot is the opponent's stored intel, cut by the level gap when the raider's room is higher (two levels: 60%).
+	[Theory]
+	[InlineData(1, 1000)]
+	[InlineData(3, 600)]
+	public void SecurityRoomLootFallsWithTheLevelGap(int raiderRoomLevel, long loot)
+	{
+		string defender = Defender(3500 + raiderRoomLevel);
+		GameManager game = Player(3500 + raiderRoomLevel);
+		SecurityRoom(game).objectLevel = raiderRoomLevel;
+		MainDriver raid = RaidOn(defender);
+		Assert.Equal(1000, game.gameSessionHandler.pvpGameSession.intel);
+		LevelManager.Instance.InitializeLootController();
+		Assert.Equal(loot, game.gameSessionHandler.ObjectOccurence("o1", "oc3", true)[0].collectiblePvpReward);
+		Assert.Equal(LevelManager.Instance.lootController.totalIntel.ToString(), raid.pvpuserIntel.text);
+	}
+
+	// Jobs 65, 66, 67: the raid's recorded moves are uploaded; the defender's launch fetches its defence log, whose replay button plays them.
+	[Fact]
+	public void RaidReplayIsRecordedUploadedAndWatchedByTheDefender()
+	{
+		string defender = Defender(3600);
+		string defenderDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+		GameManager game = Player(3600);
+		MainDriver raid = RaidOn(defender);
+		raid.PvpEngageAction();
+		game.replayManager.Init();
+		game.replayManager.saveSlots(new PlayerData { movementType = PlayerData.MovementType.DoorOpen });
+		TestGame.Frames(3);
+		game.replayManager.saveSlots(new PlayerData { movementType = PlayerData.MovementType.HideIn });
+		Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
+		string battle = game.skPvPHandler.currentBattleId;
+		Retreat(raid);
+		Assert.True(TestGame.Until(() => ServerRecord("battles", battle)?["sessionFile"] != ""));
+
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", defenderDevice);
+		game = TestGame.Launch(newDevice: false);
+		Assert.True(TestGame.Until(() => game.pvpController.offlineBattleLogs.ContainsKey("list")));
+		var log = (Dictionary<string, object>)((List<object>)game.pvpController.offlineBattleLogs["list"])[0];
+		Assert.Equal(battle, log["challengeId"]);
+		BattleLog row = Wired<BattleLog>(new GameObject("BattleLog"));
+		row.updateUI(log);
+		row.ReplayButtonAction();
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "Mission"));
+		Assert.Equal(LOADED_LEVEL_TYPE.LEVEL_REPLAY, game.levelStates.LevelType);
+		Assert.True(game.replayManager.playReplay);
+		List<TimeSlot> slots = game.replayManager.timeSlotDataController.allTimeSlots;
+		Assert.Equal(2, slots.Count);
+		Assert.Equal(PlayerData.MovementType.HideIn, slots[1].slotsPlayerData[0].movementType);
+		Assert.True(slots[1].time > slots[0].time);
+		Assert.NotNull(game.gameSessionHandler.pvpGameSession.missionbase);
+	}
+
+	// Job 65: the defender's revenge downloads the attacker's base, opens the revenge battle, and its result updates the attacker's save.
+	[Fact]
+	public void RevengeRaidsTheAttackerAndUpdatesItsBase()
+	{
+		string defender = Defender(3700);
+		string defenderDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+		GameManager game = Player(3700);
+		string attacker = game.skApiHandler.Username;
+		MainDriver raid = RaidOn(defender);
+		raid.PvpEngageAction();
+		Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
+		string battle = game.skPvPHandler.currentBattleId;
+		Retreat(raid);
+		Assert.True(TestGame.Until(() => ServerRecord("battles", battle)?["sessionFile"] != ""));
+
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", defenderDevice);
+		game = TestGame.Launch(newDevice: false);
+		game.pvpController.CanStartPvpRevengeBattle(attacker, battle, null);
+		raid = RaidOn(attacker);
+		Assert.True(game.pvpController.isRevengeBattle);
+		string revenge = ServerRecord("battles", battle)["revengeBattle"];
+		Assert.Equal(defender, ServerRecord("battles", revenge)["attacker"]);
+		raid.PvpEngageAction();
+		Retreat(raid);
+		Assert.True(TestGame.Until(() => ServerRecord("battles", revenge)["status"] == "2" && ServerRecord("users", attacker)["manuallyModified"] == "1"));
+	}
+
+	// Jobs 69, 70: the leaderboard lists the players by honour from the server; a row's view button opens that player's base.
+	[Fact]
+	public void LeaderboardListsPlayersAndOpensTheirBase()
+	{
+		string other = Defender(90000);
+		GameManager game = Player(80000);
+		game.gameSessionHandler.SaveAndUploadSession(true, true);
+		game.skApiHandler.RefreshLeaderBoardStatusFromServer();
+		Assert.True(TestGame.Until(() => "2".Equals(game.skApiHandler.globalLeaderBoardInfo?["usersRank"]) && game.skApiHandler.leagueLeaderBoardInfo != null));
+		LeaderBoardItem[] rows = LeaderBoard().GetComponentsInChildren<LeaderBoardItem>();
+		Assert.Equal("1", Field(rows[0], "rankText"));
+		Assert.Equal("90000", Field(rows[0], "honorPointsText"));
+		Assert.Equal("2", Field(rows[1], "rankText"));
+		Assert.Equal("80000", Field(rows[1], "honorPointsText"));
+
+		rows[0].ViewButtonAction();
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "Mission"));
+		Assert.Equal(LOADED_LEVEL_TYPE.VIEW_PROFILE, game.levelStates.LevelType);
+		Assert.Equal(90000, game.gameSessionHandler.pvpGameSession.honorPoints);
+	}
+
+	// Job 68: honour counts for the week on the server; at the league's end the leaderboard pays the rank's reward of the honour league once.
+	[Fact]
+	public void LeagueEndPaysTheRankRewardOnce()
+	{
+		GameManager game = Player(0);
+		game.gameSessionHandler.UpdateHonorPoints(5000);
+		string user = game.skApiHandler.Username;
+		Assert.True(TestGame.Until(() => ServerRecord("users", user)?["weeklyHonorPoints"] == "5000"));
+		game.skApiHandler.RefreshLeaderBoardStatusFromServer();
+		Assert.True(TestGame.Until(() => game.gameSessionHandler.gameSession.currentLeagueRank == 1 && "1".Equals(game.skApiHandler.leagueLeaderBoardInfo?["usersRank"])));
+		game.gameSessionHandler.gameSession.currentLeagueEndTimeStamp = ServerTimer.Instance.ServerTimeStamp - 1;
+		long intel = game.gameSessionHandler.intel;
+		LeaderBoard();
+		TestGame.Frames(60);
+		Assert.Equal(intel + 2000, game.gameSessionHandler.intel);
+		Assert.Equal(0, game.gameSessionHandler.gameSession.currentLeagueRank);
+	}
+
+	// Job 67: moves of one frame share a time slot, later ones open the next; playback records nothing; the replay file gives the slots back.
+	[Fact]
+	public void ReplaySlotsGroupMovesByTimeAndComeBackFromTheReplayFile()
+	{
+		GameManager game = Player(0);
+		ReplayManager replay = game.replayManager;
+		List<TimeSlot> slots = replay.timeSlotDataController.allTimeSlots;
+		slots.Add(new TimeSlot());
+		replay.Init();
+		Assert.Empty(slots);
+		replay.saveSlots(new PlayerData { movementType = PlayerData.MovementType.DoorOpen });
+		replay.saveSlots(new PlayerData { movementType = PlayerData.MovementType.DoorClose });
+		TestGame.Frames(2);
+		replay.saveSlots(new PlayerData { movementType = PlayerData.MovementType.HideIn });
+		replay.playReplay = true;
+		replay.saveSlots(new PlayerData { movementType = PlayerData.MovementType.HideOut });
+		replay.playReplay = false;
+		Assert.Equal(2, slots.Count);
+		Assert.Equal(2, slots[0].slotsPlayerData.Count);
+		Assert.InRange(slots[1].time - slots[0].time, 0.099f, 0.101f);
+
+		GameSession.SaveReplayToFile(slots);
+		List<TimeSlot> loaded = GameSession.LoadFromReplayFile();
+		Assert.Equal(2, loaded.Count);
+		Assert.Equal(PlayerData.MovementType.DoorClose, loaded[0].slotsPlayerData[1].movementType);
+		Assert.Equal(PlayerData.MovementType.HideIn, loaded[1].slotsPlayerData[0].movementType);
+		Assert.Equal(slots[1].time, loaded[1].time);
+	}
+
+	// A player whose base is built (builder stage II, base and PvP tutorials done), with these honour points and its save on the server.
+	static string Defender(int honor)
+	{
+		GameManager game = TestGame.Launch();
+		game.gameSessionHandler.gameSession.BBCompletedStage = GameSession.BaseBuilderStages.StageII;
+		game.gameSessionHandler.BaseBuilderTutorialFinished = true;
+		game.gameSessionHandler.PVPTutorialFinished = true;
+		game.gameSessionHandler.honorPoints = honor;
+		game.gameSessionHandler.SaveAndUploadSession(true, true);
+		string user = game.skApiHandler.Username;
+		Assert.True(TestGame.Until(() => ServerRecord("users", user)?["activeBase"] == "1"));
+		return user;
+	}
+
+	// A new player with these honour points, once its first scene has loaded.
+	static GameManager Player(int honor)
+	{
+		GameManager game = TestGame.Launch();
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == game.sceneSwitcher.CurrentLoadedLevel()));
+		game.gameSessionHandler.honorPoints = honor;
+		return game;
+	}
+
+	// The base builder's bottom bar; its scene objects stay inactive, as only their fields are read.
+	static BottomMenu BaseBar()
+	{
+		MainCanvas canvas = new GameObject("MainCanvas", typeof(Canvas)).AddComponent<MainCanvas>();
+		GameObject scene = new GameObject("BaseBuilderUI");
+		scene.SetActive(false);
+		canvas.baseBuilderUiHandler = scene.AddComponent<BaseBuilderUIHandler>();
+		canvas.baseBuilderUiHandler.tutorialController = scene.AddComponent<BaseBuilderTutorialController>();
+		return scene.AddComponent<BottomMenu>();
+	}
+
+	// The raid on this opponent, found from the base bar: the mission's level manager and driver as the Mission scene holds them. They stay
+	// inactive, as their Start and Update run the mission's level, which these tests don't build.
+	static MainDriver RaidOn(string opponent)
+	{
+		GameManager game = GameManager.Instance;
+		if (SceneManager.GetActiveScene().name != "Mission")
+			BaseBar().LoadPvPSession();
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "Mission" && game.pvpController.currentOpponentId == opponent));
+		GameObject scene = new GameObject("LevelManager");
+		scene.SetActive(false);
+		LevelManager level = scene.AddComponent<LevelManager>();
+		LevelManager.Instance = level;
+		level.objectiveController = new ObjectiveController();
+		level.damageController = new BaseDamageController();
+		level.inputController = scene.AddComponent<InputController>();
+		level.tutorialController = scene.AddComponent<TutorialController>();
+		level.playerController = scene.AddComponent<PlayerControl>();
+		GameObject camera = new GameObject("Main Camera");
+		camera.AddComponent<Camera>();
+		level.cameraController = camera.AddComponent<CameraController>();
+		camera.SetActive(false);
+		level.cameraController.playerTransform = level.playerController.transform;
+		level.cameraController.extents = scene.AddComponent<BoxCollider2D>();
+		level.mainDriver = Wired<MainDriver>(scene);
+		return level.mainDriver;
+	}
+
+	// The retreat button, pressed through the engine: the result screen it ends on is a prefab (not written), and the engine logs that failure.
+	static void Retreat(MainDriver raid)
+	{
+		raid.Invoke("PvpRetreatAction", 0f);
+	}
+
+	// The leaderboard panel on the base's canvas, with its inactive row templates in their lists as the panel prefab holds them; started.
+	static LeaderBoardHandler LeaderBoard()
+	{
+		BaseBar();
+		GameObject panel = new GameObject("LeaderBoardPanel");
+		panel.transform.SetParent(MainCanvas.MainCanvasInstance.transform, false);
+		LeaderBoardHandler board = panel.AddComponent<LeaderBoardHandler>();
+		foreach (string template in new[] { "_topLeaderBoardItem", "myLeagueItem", "_localLeaderBoardItem" })
+		{
+			GameObject row = Wired<LeaderBoardItem>(new GameObject(template)).gameObject;
+			row.transform.SetParent(new GameObject(template + "List").transform, false);
+			row.transform.parent.SetParent(panel.transform, false);
+			row.SetActive(false);
+			typeof(LeaderBoardHandler).GetField(template, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(board, row);
+		}
+		Wire(board);
+		TestGame.Frames(1);
+		return board;
+	}
+
+	// A behaviour as its scene or prefab holds it: each unset engine field (object, text, image, button ...) gets a plain object of its own,
+	// a button its label.
+	static T Wired<T>(GameObject holder) where T : MonoBehaviour
+	{
+		return Wire(holder.AddComponent<T>());
+	}
+
+	static T Wire<T>(T behaviour) where T : MonoBehaviour
+	{
+		foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+		{
+			Type type = field.FieldType;
+			if (type.Assembly != typeof(GameObject).Assembly || (field.GetValue(behaviour) as UnityEngine.Object) != null || (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)))
+				continue;
+			GameObject slot = new GameObject(field.Name + "Slot");
+			slot.transform.SetParent(behaviour.transform, false);
+			GameObject child = new GameObject(field.Name);
+			child.transform.SetParent(slot.transform, false);
+			field.SetValue(behaviour, type == typeof(GameObject) ? child : child.AddComponent(type));
+			if (type == typeof(Button))
+				new GameObject("Text", typeof(Text)).transform.SetParent(child.transform, false);
+		}
+		return behaviour;
+	}
+
+	static string Field(Component behaviour, string text)
+	{
+		return ((Text)behaviour.GetType().GetField(text, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(behaviour)).text;
+	}
+
+	static RoomModel SecurityRoom(GameManager game)
+	{
+		return game.gameSessionHandler.gameSession.missionbase.roomsList.Find(room => room.objectCode == "o1");
+	}
+
+	static void Press(GameManager game, string button)
+	{
+		game.uiManager.AlertControllerInstance.CurrentAlert.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+	}
+
+	static string Text(string key)
+	{
+		return LocalizationManager.Instance.GetText(key).ToUpper();
+	}
+
+	static string AlertMessage(GameManager game)
+	{
+		GameObject alert = game.uiManager.AlertControllerInstance.CurrentAlert;
+		return alert == null ? null : alert.transform.Find("Message").GetComponent<Text>().text;
+	}
+
+	// A record the server stand-in keeps (users, battles), read again while the server is writing it; null when there is none.
+	static Dictionary<string, string> ServerRecord(string kind, string id)
+	{
+		string path = Path.Combine(TestGame.Server.DataDir, kind, id + ".json");
+		for (int attempt = 0; File.Exists(path); attempt++)
+		{
+			try
+			{
+				return JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path));
+			}
+			catch (Exception e) when ((e is IOException || e is JsonException) && attempt < 100)
+			{
+				System.Threading.Thread.Sleep(5);
+			}
+		}
+		return null;
+	}
+}

@@ -1,0 +1,320 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ServicesTests
+{
+	// Job 79: the session starts with the first four quests of the list; progress counts only past the base tutorial and never in the campaign tutorial or a replay, and it is kept with the saved session.
+	[Fact]
+	public void QuestsStartWithTheSessionAndCountOnlyInPlay()
+	{
+		GameManager game = TestGame.Launch();
+		QuestManager quests = game.questManager;
+		GameSession session = game.gameSessionHandler.gameSession;
+		Assert.Equal(new[] { "iq1", "iq2", "iq3", "iq4" }, quests.activeQuests.Select(quest => quest.questCode));
+		Assert.Same(quests.activeQuests, session.ingameActiveQuests);
+		QuestModal win = quests.activeQuests[0];
+		Assert.Equal(GenericQuestType.WinCampaignLevel, win.genericQuestType);
+		Assert.Equal("Win 3 campaign levels", win.questDescription);
+
+		quests.UpdateInGameQuest(GenericQuestType.WinCampaignLevel);
+		Assert.Equal(0, win.currentCount);
+		session.BBCompletedStage = GameSession.BaseBuilderStages.StageII;
+		game.levelStates.LevelType = LOADED_LEVEL_TYPE.CAMPAIGN_TUTORIAL;
+		quests.UpdateInGameQuest(GenericQuestType.WinCampaignLevel);
+		game.levelStates.LevelType = LOADED_LEVEL_TYPE.LEVEL_REPLAY;
+		quests.UpdateInGameQuest(GenericQuestType.WinCampaignLevel);
+		Assert.Equal(0, win.currentCount);
+		game.levelStates.LevelType = LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL;
+		quests.UpdateInGameQuest(GenericQuestType.WinCampaignLevel);
+		quests.UpdateInGameQuest(GenericQuestType.CollectIntelInCampaign, 120);
+		Assert.Equal(1, win.currentCount);
+		Assert.Equal(120, quests.activeQuests[2].currentCount);
+		Assert.False(win.isCompleted);
+
+		game.gameSessionHandler.SaveAndUploadSession();
+		quests = TestGame.Launch(newDevice: false).questManager;
+		Assert.Equal(new[] { 1, 0, 120, 0 }, quests.activeQuests.Select(quest => quest.currentCount));
+		Assert.Equal("Win 3 campaign levels", quests.activeQuests[0].questDescription);
+		Assert.Equal(3, quests.activeQuests[0].totalCount);
+	}
+
+	// Job 79: quest points fill the bar toward the chest cycle's briefcase until its target shows the collect button; once the refresh time has passed, a collected quest leaves and the next of the list comes in.
+	[Fact]
+	public void QuestPointsFillTheBriefcaseBarAndTheListRefreshes()
+	{
+		GameManager game = TestGame.Launch();
+		QuestManager quests = game.questManager;
+		GameSession session = game.gameSessionHandler.gameSession;
+		BaseBuilderUIHandler ui = Part<BaseBuilderUIHandler>("BaseBuilderUIHandler");
+		new GameObject("MainCanvas").AddComponent<MainCanvas>().baseBuilderUiHandler = ui;
+		ui.questCollectButton.gameObject.SetActive(false);
+		quests.perfromQuestSetup();
+		Assert.Equal("wooden_box", ui.questBriefCaseRewardIcon.sprite.name);
+		Assert.False(quests.CheckAndAddQuestRewardsPoints(60));
+		Assert.Equal(0.6f, ui.questProgressbar.fillAmount, 3);
+		Assert.False(ui.questCollectButton.gameObject.activeSelf);
+		Assert.True(quests.CheckAndAddQuestRewardsPoints(40));
+		Assert.Equal(1f, ui.questProgressbar.fillAmount);
+		Assert.True(ui.questCollectButton.gameObject.activeSelf);
+		Assert.Equal(100, session.questRewardsPoints);
+
+		// The first quest's reward was collected; the list refills at the refresh time.
+		quests.activeQuests[0].rewardsCollected = true;
+		session.nextQuestRefrestTime = ServerTimer.Instance.ServerTimeStamp + 2;
+		quests.perfromQuestSetup();
+		Assert.Equal("NEXT QUEST IN \n00:00:02", ui.questTimerText.text);
+		Assert.Equal("iq1", quests.activeQuests[0].questCode);
+		TestGame.Frames(60);
+		quests.perfromQuestSetup();
+		Assert.Equal(new[] { "iq2", "iq3", "iq4", "iq5" }, quests.activeQuests.Select(quest => quest.questCode));
+		Assert.Equal(ServerTimer.Instance.ServerTimeStamp + 300, session.nextQuestRefrestTime);
+	}
+
+	// Job 80: the launch reads the announcements and shows the first offer, as often as its display count allows (once); claiming it adds its intel and badges and records it as redeemed.
+	[Fact]
+	public void OfferIsShownOnceAndItsClaimPaysIntelAndBadges()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		Assert.True(TestGame.Until(() => session.gameSession.offersShown.Contains("offer1"), 200));
+		OfferModal offer = game.offersController.allOffers.Single();
+		string shown = session.gameSession.offersShown;
+		session.CheckAndShowOffers();
+		Assert.Equal(shown, session.gameSession.offersShown);
+
+		long intel = session.intel;
+		int badges = session.badges;
+		OfferItem item = Part<OfferItem>("OfferPanel");
+		item.transform.SetParent(new GameObject("MainCanvas").AddComponent<MainCanvas>().transform, false);
+		game.uiManager.CreateScreen("OfferPanel", true, string.Empty, false);
+		item.SetUi(offer);
+		Assert.Equal("WELCOME AGENT", item.offerName.text);
+		Assert.Equal("500", item.intelIncome.text);
+		item.ClaimAction();
+		Assert.Equal(intel + 500, session.intel);
+		Assert.Equal(badges + 5, session.badges);
+		Assert.Contains("offer1", session.gameSession.offersRedeemed);
+		Assert.False(item.gameObject.activeSelf);
+	}
+
+	// Job 81: in a mission, xp reaching the next level's points raises the player level by one and leaves the level-up to be shown back on the map or at base.
+	[Fact]
+	public void XpReachingTheNextLevelsPointsRaisesTheLevel()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		game.LoadScene("Mission", "L1", LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL);
+		session.UpdateScore(99);
+		Assert.Equal(1, session.level);
+		Assert.False(session.levelValidator.canShowLevelUp);
+		session.UpdateScore(1);
+		Assert.Equal(2, session.level);
+		Assert.Equal(2, session.userInfo.userGameLevel);
+		Assert.True(session.levelValidator.canShowLevelUp);
+		session.UpdateScore(150);
+		Assert.Equal(3, session.level);
+		Assert.Equal(250, session.xp);
+	}
+
+	// Job 81: at the last level there is no next one: xp still adds up and the intel of the same reward is paid, the level stays.
+	[Fact]
+	public void XpAtTheLastLevelKeepsTheLevelAndPaysTheRest()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		int last = game.skDataHolder.levelsInfo.Count;
+		// A player at the last level.
+		session.level = last;
+		long intel = session.intel;
+		session.UpdateScore(500, 100);
+		Assert.Equal(last, session.level);
+		Assert.Equal(500, session.xp);
+		Assert.Equal(intel + 100, session.intel);
+	}
+
+	// Job 82: the free-video offer opens the ad, but no ad network ever has one here: no intel or energy is granted and no video counts as watched.
+	[Fact]
+	public void WithoutAnAdTheVideoOfferGrantsNothing()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		long intel = session.intel;
+		int energy = session.energyController.currentEnergy;
+		game.ShowWatchVideoAlert();
+		Assert.Equal("+" + game.skDataHolder.masterValues.videoIntelReward, AlertText(game, "Message"));
+		Press(game, "RightButton");
+		game.ShowVideoAd(false);
+		TestGame.Frames(100);
+		Assert.Equal(intel, session.intel);
+		Assert.Equal(energy, session.energyController.currentEnergy);
+		Assert.Equal(0, session.gameSession.videoWatchedTimeStamp);
+		Assert.True(session.canShowVideoAd());
+	}
+
+	// Job 82: five video tries a day; the sixth is turned away, a day later the count starts again. After a watched video the offer waits out the cooldown.
+	[Fact]
+	public void VideoTriesAreLimitedPerDayAndTheOfferWaitsForTheCooldown()
+	{
+		GameManager game = TestGame.Launch();
+		UserInfo user = game.gameSessionHandler.userInfo;
+		for (int i = 0; i < 5; i++)
+			game.ShowVideoAd(true);
+		Assert.Null(game.uiManager.AlertControllerInstance.CurrentAlert);
+		game.ShowVideoAd(true);
+		Assert.Equal(LocalizationManager.Instance.GetText("videosUnavailable"), AlertText(game, "Message"));
+		Assert.Equal(5, user.videoWatchedCount);
+		Press(game, "RightButton");
+		ServerTimer.Instance.ServerStartupTime = ServerTimer.Instance.ServerTimeStamp + 86401;
+		game.ShowVideoAd(true);
+		Assert.Null(game.uiManager.AlertControllerInstance.CurrentAlert);
+		Assert.Equal(1, user.videoWatchedCount);
+
+		game.gameSessionHandler.gameSession.SetVideoWatchedTime();
+		game.ShowWatchVideoAlert();
+		Assert.Null(game.uiManager.AlertControllerInstance.CurrentAlert);
+		ServerTimer.Instance.ServerStartupTime = ServerTimer.Instance.ServerTimeStamp + game.skDataHolder.masterValues.videoCoolDownTime + 1;
+		game.ShowWatchVideoAlert();
+		Assert.NotNull(game.uiManager.AlertControllerInstance.CurrentAlert);
+	}
+
+	// Job 83: the player is asked whether to be told of attacks, again after "not now"; "yes" turns notifications on and registers for push, but no token ever arrives, so none reaches the server.
+	[Fact]
+	public void SayingYesToNotificationsRegistersButNoTokenReachesTheServer()
+	{
+		GameManager game = TestGame.Launch();
+		PushNotifications push = game.GetComponent<PushNotifications>();
+		DailyRewardsModal daily = game.gameSessionHandler.gameSession.dailyReward;
+		// Today's daily reward is already collected, so answering opens no daily rewards screen.
+		daily.lastRewardDay = 1;
+		daily.lastRewardTimeStamp = ServerTimer.Instance.ServerTimeStamp;
+		Assert.True(push.showNotificationAlert());
+		Assert.Equal(LocalizationManager.Instance.GetText("knowWhenAttacked"), AlertText(game, "Message"));
+		Press(game, "RightButton");
+		Assert.False(push.IsLocalNotificationEnabled);
+		Assert.True(push.showNotificationAlert());
+		Press(game, "LeftButton");
+		Assert.True(push.IsLocalNotificationEnabled);
+		Assert.False(push.showNotificationAlert());
+		Assert.Null(game.uiManager.AlertControllerInstance.CurrentAlert);
+		TestGame.Frames(40);
+		string user = File.ReadAllText(Path.Combine(TestGame.Server.DataDir, "users", game.skApiHandler.Username + ".json"));
+		Assert.DoesNotContain("deviceToken", user);
+	}
+
+	// Job 84: with notifications on, going to the background schedules the reminders (daily reward when due, come back in two days, energy when full again); coming back cancels them.
+	[Fact]
+	public void PauseSchedulesRemindersAndResumeCancelsThem()
+	{
+		GameManager game = TestGame.Launch();
+		Dictionary<int, KeyValuePair<long, string>> pending = Prime31.EtceteraAndroid.scheduled;
+		game.gameObject.SendMessage("OnApplicationPause", true);
+		Assert.Empty(pending);
+		game.gameObject.SendMessage("OnApplicationPause", false);
+
+		game.GetComponent<PushNotifications>().IsLocalNotificationEnabled = true;
+		game.gameSessionHandler.gameSession.dailyReward.lastRewardTimeStamp = ServerTimer.Instance.ServerTimeStamp - 80000;
+		game.gameSessionHandler.energyController.currentEnergy -= 2;
+		game.gameObject.SendMessage("OnApplicationPause", true);
+		Assert.Equal(new long[] { 6400, 172800, 2 * game.gameSessionHandler.energyController.energyGenTime }, pending.OrderBy(p => p.Key).Select(p => p.Value.Key));
+		Assert.Equal(new[] { "dailyRewardReady", "comeBackToGame", "fullEnergyNotification" }.Select(LocalizationManager.Instance.GetText), pending.OrderBy(p => p.Key).Select(p => p.Value.Value));
+		Assert.Equal(3, PlayerPrefs.GetInt("NotificationCount"));
+		game.gameObject.SendMessage("OnApplicationPause", false);
+		Assert.Empty(pending);
+		Assert.Equal(0, PlayerPrefs.GetInt("NotificationCount"));
+		Assert.Equal(-1, PlayerPrefs.GetInt("Notification3"));
+	}
+
+	// Job 85: game events are queued as upload entries with their values; the upload has no address to reach, so they stay queued, are saved when the game quits and read back at the next start.
+	[Fact]
+	public void AnalyticsEventsStayQueuedAndAreSavedOnQuit()
+	{
+		// A new process: the analytics queue is a static that would still hold an earlier test's data folder.
+		typeof(SKAnalytics).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		GameManager game = TestGame.Launch();
+		for (int i = 1; i <= 12; i++)
+			AnalyticsManager.FireAnalyticsEvent("quest_reward_collected", new Dictionary<string, object> { { "questName", "Q" + i } });
+		TestGame.Frames(20);
+		game.gameObject.SendMessage("OnApplicationQuit", null);
+		string file = Path.Combine(Utility.DataPathWithDirectory("AnalyticsData"), "data.xml");
+		string data = File.ReadAllText(file);
+		Assert.Equal(12, data.Split("<url><![CDATA[events/add?name=quest_reward_collected&").Length - 1);
+		Assert.Contains("&udid=" + game.skApiHandler.Username, data);
+		Assert.Contains("&questName=Q12]]></url>", data);
+
+		TestGame.Launch(newDevice: false);
+		Assert.False(File.Exists(file));
+	}
+
+	// Job 86: nobody signs in to Google Play Games: the sign-in reports failure once, also past its time-out, and the achievements screen asks for a login.
+	[Fact]
+	public void WithoutASignInAchievementsAskForALogin()
+	{
+		GameManager game = TestGame.Launch();
+		GameCenterManager center = new GameCenterManager();
+		List<bool> answers = new List<bool>();
+		center.AuthenticateUser(answers.Add);
+		TestGame.Frames((int)(GameConstants.REQUEST_TIMEOUT / 0.05f) + 10);
+		Assert.Equal(new[] { false }, answers);
+		Assert.Equal(GCStatus.AUTH_FAILED, center.gameCenterStatus);
+		center.ShowAchivementsDeafultUI();
+		Assert.Equal("Need Google Login", AlertText(game, "Message"));
+	}
+
+	// Job 87: with the editor switches off, the select-all helper still works in play: moving or scaling it moves and scales every active object of its filter's type alike.
+	[Fact]
+	public void SelectAllMovesAndScalesEveryObjectOfItsType()
+	{
+		TestGame.Restart();
+		DemoScreen first = new GameObject("First").AddComponent<DemoScreen>();
+		DemoScreen second = new GameObject("Second").AddComponent<DemoScreen>();
+		DemoScreen hidden = new GameObject("Hidden").AddComponent<DemoScreen>();
+		second.transform.position = new Vector3(5, 0, 0);
+		hidden.gameObject.SetActive(false);
+		SelectAll helper = new GameObject("SelectAll").AddComponent<SelectAll>();
+		helper.behaviorFilter = first;
+		TestGame.Frames(1);
+		helper.transform.position += new Vector3(1, 2, 0);
+		helper.transform.localScale = new Vector3(2, 2, 2);
+		TestGame.Frames(1);
+		Assert.Equal(new Vector3(1, 2, 0), first.transform.position);
+		Assert.Equal(new Vector3(6, 2, 0), second.transform.position);
+		Assert.Equal(new Vector3(2, 2, 2), second.transform.localScale);
+		Assert.Equal(Vector3.zero, hidden.transform.position);
+		TestGame.Frames(1);
+		Assert.Equal(new Vector3(6, 2, 0), second.transform.position);
+	}
+
+	// A behaviour as its prefab holds it, not yet shown: each engine-typed field it reads is a child object of its own.
+	static T Part<T>(string name) where T : MonoBehaviour
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		T part = go.AddComponent<T>();
+		foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			Type type = field.FieldType;
+			if (field.GetValue(part) != null || type != typeof(GameObject) && !(typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(GameObject).Assembly))
+				continue;
+			GameObject child = new GameObject(field.Name);
+			child.transform.SetParent(go.transform, false);
+			field.SetValue(part, type == typeof(GameObject) ? child : (object)child.AddComponent(type));
+		}
+		return part;
+	}
+
+	static string AlertText(GameManager game, string part)
+	{
+		return game.uiManager.AlertControllerInstance.CurrentAlert.transform.Find(part).GetComponent<Text>().text;
+	}
+
+	static void Press(GameManager game, string button)
+	{
+		game.uiManager.AlertControllerInstance.CurrentAlert.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+	}
+}
