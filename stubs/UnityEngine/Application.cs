@@ -115,6 +115,10 @@ namespace UnityEngine
             }
             if (file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
                 return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+            if (PlayerLoopHost.prefabs.TryGetValue(path, out GameObject prefab) && (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(GameObject)))
+                return prefab;
+            if (prefab != null && typeof(Component).IsAssignableFrom(systemTypeInstance))
+                return prefab.GetComponent(systemTypeInstance);
             if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(GameObject) || systemTypeInstance == typeof(TextAsset) || !typeof(Object).IsAssignableFrom(systemTypeInstance)
                 || typeof(Component).IsAssignableFrom(systemTypeInstance) || systemTypeInstance.IsAbstract) return null;
             var art = (Object)Activator.CreateInstance(systemTypeInstance, true);

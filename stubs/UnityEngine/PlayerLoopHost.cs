@@ -65,8 +65,27 @@ namespace UnityEngine
             return done();
         }
 
+        // Test hook, not Unity: a prefab that a test builds for a Resources path (the game's prefabs are engine content and are not written).
+        // It is kept under an inactive holder, as an asset that nothing runs; Resources.Load hands it out.
+        internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
+        static GameObject prefabHolder;
+
+        public static GameObject NewPrefab(string path)
+        {
+            if (!prefabHolder)
+            {
+                prefabHolder = new GameObject("Prefabs");
+                prefabHolder.SetActive(false);
+                Object.DontDestroyOnLoad(prefabHolder);
+            }
+            GameObject prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+            prefab.transform.SetParent(prefabHolder.transform, false);
+            return prefabs[path] = prefab;
+        }
+
         public static void Reset()
         {
+            prefabs.Clear();
             foreach (GameObject go in GameObject.all.ToArray())
                 if (go.transform.parent == null) Object.DestroyNow(go);
             foreach (GameObject go in GameObject.all.ToArray())
