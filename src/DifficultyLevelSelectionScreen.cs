@@ -22,4 +22,17 @@ public class DifficultyLevelSelectionScreen : MonoBehaviour
     {
         pointer.localScale = new Vector3(-pointer.localScale.x, pointer.localScale.y, pointer.localScale.z);
     }
+
+    /// <summary>
+    /// The easy and hard buttons: the choice holds for the mission, and the loadout screen of the
+    /// level opens in this panel's place with the default weapons filled in.
+    /// </summary>
+    public void OnDifficultySelected(bool isHard)
+    {
+        GameManager.Instance.hardLevelSelected = isHard;
+        GameManager.Instance.gamePlayType = GamePlayType.Campaign;
+        GameObject levelSelection = GameManager.Instance.uiManager.CreateScreen("Map/LevelSelectionScreenV2", true, string.Empty, true);
+        GameManager.Instance.gameSessionHandler.FillDefaultSelectedWeaponList();
+        levelSelection.GetComponent<LevelScreen>().Init(GameManager.Instance.skDataHolder.GetLevel(GameManager.Instance.currentLevelCode));
+    }
 }

@@ -98,8 +98,15 @@ public class GameManager : MonoBehaviour
 		loadingAnim.animContainer = new GameObject("AnimContainer");
 		loadingAnim.animContainer.transform.SetParent(sceneLoadingPanel.transform, false);
 		loadingAnim.anim = loadingAnim.animContainer.AddComponent<Animator>();
-		loadingAnim.hintObjects = new GameObject[] { new GameObject("Hint") };
-		loadingAnim.hintObjects[0].transform.SetParent(loadingAnim.animContainer.transform, false);
+		System.Func<string, GameObject> hint = name => { GameObject part = new GameObject(name); part.transform.SetParent(loadingAnim.animContainer.transform, false); return part; };
+		loadingAnim.hintObjects = new GameObject[] { hint("Hint") };
+		loadingAnim.riffleActionHint = hint("RiffleActionHint");
+		loadingAnim.shoeKnifeActionHint = hint("ShoeKnifeActionHint");
+		loadingAnim.knifeActionHint = hint("KnifeActionHint");
+		loadingAnim.umbrellaGunActionHint = hint("UmbrellaGunActionHint");
+		loadingAnim.poisonDartActionHint = hint("PoisonDartActionHint");
+		loadingAnim.cufflinMineActionHint = hint("CufflinMineActionHint");
+		loadingAnim.gunActionHint = hint("GunActionHint");
 
 		SceneManager.sceneLoaded += OnSceneLoaded;
 	}

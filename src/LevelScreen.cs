@@ -34,6 +34,16 @@ public class LevelScreen : MonoBehaviour
         GameManager.Instance.gameSessionHandler.selectedArmories.Remove(armory);
     }
 
+    /// <summary>
+    /// The play button of a campaign level: the mission loads the level's base with the loadout
+    /// chosen here.
+    /// </summary>
+    public void OnPlayButtonClick()
+    {
+        GameManager.Instance.gameSessionHandler.currentLevel = levelModel.objectCode;
+        GameManager.Instance.LoadScene("Mission", levelModel.prefabName, LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, 2.5f);
+    }
+
     public void UpdateAnalytics(string action, string weaponName)
     {
         Dictionary<string, object> dict = new Dictionary<string, object>();

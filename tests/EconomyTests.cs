@@ -11,13 +11,24 @@ using Xunit;
 
 public class EconomyTests
 {
-	// A player on the level map with the scene's main canvas (no base builder, no HUD script).
-	static GameManager Map()
+	// A player on the level map, or at base (the base itself held), with the scene's main canvas (no base builder, no HUD script).
+	static GameManager Map(bool atBase = false)
 	{
-		// The store connection is kept in a static for the life of the process; a launch in a fresh process has none.
-		typeof(IAPController).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		GameManager game = TestGame.Launch();
 		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene", 600));
+		if (atBase)
+		{
+			game.LoadScene("BaseBuilder", string.Empty, LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR);
+			Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "BaseBuilder", 600));
+			GameObject camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+			// The base itself is held: its layout handler and the camera's gestures do not start.
+			PlayerLoopHost.NewPrefab("Prefabs/BaseBuilder/MissionBase").AddComponent<RoomLayoutHandler>().enabled = false;
+			PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/EditorLoadingAnimation");
+			BaseBuilderLoader loader = new GameObject("BaseBuilderLoader").AddComponent<BaseBuilderLoader>();
+			loader.roomLayoutHandler = loader.roomBase.GetComponent<RoomLayoutHandler>();
+			loader.roomLayoutHandler.gestureRecogniser = camera.AddComponent<GestureRecogniser>();
+			loader.roomLayoutHandler.gestureRecogniser.enabled = false;
+		}
 		GameObject canvas = new GameObject("MainCanvas");
 		canvas.AddComponent<Canvas>();
 		canvas.AddComponent<MainCanvas>();
@@ -280,6 +291,35 @@ public class EconomyTests
 		Assert.Equal(10, game.gameSessionHandler.badges);
 	}
 
+	// Job 72: a briefcase bought in the store for badges opens at once: the base's main menu turns to the briefcases, and a
+	// second later the gold briefcase opens, pays its intel, badges and blueprints and shows them.
+	[Fact]
+	public void StoreBriefcaseBoughtForBadgesOpensAtOnce()
+	{
+		GameManager game = Map(atBase: true);
+		GameSessionHandler session = game.gameSessionHandler;
+		Briefcases();
+		MainMenuHandler mainMenu = MainMenu(MainCanvas.MainCanvasInstance.baseBuilderUiHandler);
+		session.badges = 100;
+		long intel = session.intel;
+
+		StoreItem(game, "o240").BuyButtonClick();
+		Assert.Equal(40, session.badges);
+		Assert.True(TestGame.Until(() => RewardsAlert() != null, 200));
+		TestGame.Frames(2);
+
+		Assert.Equal(3, mainMenu.currentIndex);
+		Assert.InRange(session.intel - intel, 800, 1599);
+		Assert.InRange(session.badges - 40, 5, 9);
+		Assert.Equal((session.intel - intel).ToString(), RewardsAlert().intelIconText.text);
+		Assert.Equal((session.badges - 40).ToString(), RewardsAlert().badgeIconText.text);
+		Assert.Equal("gold_box", RewardsAlert().briefCaseImage.sprite.name);
+		ArmoryData armory = session.gameSession.armoryData;
+		int blueprints = armory.GetBluePrintCount(BluePrintModel.BluePrintType.AR) + armory.GetBluePrintCount(BluePrintModel.BluePrintType.automaticGun)
+			+ armory.GetBluePrintCount(BluePrintModel.BluePrintType.cufflinkMine);
+		Assert.InRange(blueprints, 8, 20);
+	}
+
 	// Job 73: the starter pack shows its price and rewards; its purchase ends unpaid and grants nothing.
 	[Fact]
 	public void StarterPackPurchaseEndsUnpaidAndGrantsNothing()
@@ -451,12 +491,13 @@ public class EconomyTests
 		Assert.Equal(1, session.gameSession.dailyReward.lastRewardDay);
 	}
 
-	// The base builder's briefcase menu with its three slots (the base builder UI itself is held, not started).
+	// The base builder's briefcase menu with its three slots (the base builder UI itself and its HUD are held, not started),
+	// and what opening a briefcase shows: the briefcase, the intel flying to the HUD, the rewards alert.
 	static BriefCaseUIHandler Briefcases()
 	{
 		GameObject baseUi = new GameObject("BaseBuilderUI");
 		baseUi.SetActive(false);
-		BaseBuilderUIHandler handler = baseUi.AddComponent<BaseBuilderUIHandler>();
+		BaseBuilderUIHandler handler = Build<BaseBuilderUIHandler>(baseUi);
 		handler.tutorialController = baseUi.AddComponent<BaseBuilderTutorialController>();
 		BriefCaseUIHandler menu = Panel<BriefCaseUIHandler>();
 		menu.breifcaseSlots = new List<BriefCase>();
@@ -468,6 +509,38 @@ public class EconomyTests
 		}
 		handler.breifCaseMenu = menu;
 		MainCanvas.MainCanvasInstance.baseBuilderUiHandler = handler;
+		MainCanvas.MainCanvasInstance.hudView = Build<HudView>(handler.hudView).gameObject;
+		for (int i = 1; i <= 5; i++)
+			PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Briefcases/BriefCase0" + i);
+		GameObject frame = new GameObject("Frame");
+		frame.transform.SetParent(PlayerLoopHost.NewPrefab("Prefabs/Effects/Intel_Collection").transform, false);
+		new GameObject("Icon", typeof(Image)).transform.SetParent(frame.transform, false);
+		Build<BriefCaseRewardAlert>(PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/BreifcaseRewardsAlert"));
+		return menu;
+	}
+
+	static BriefCaseRewardAlert RewardsAlert()
+	{
+		return MainCanvas.MainCanvasInstance.GetComponentInChildren<BriefCaseRewardAlert>();
+	}
+
+	// The base's main menu: its entries in a scrolling row; the fourth holds the briefcases, the fifth the store.
+	static MainMenuHandler MainMenu(BaseBuilderUIHandler handler)
+	{
+		MainMenuHandler menu = Build<MainMenuHandler>(handler.mainMenu);
+		menu.scrollMenu = new GameObject("ScrollMenu", typeof(RectTransform));
+		menu.scrollMenu.transform.SetParent(menu.transform, false);
+		menu.menuItems = new List<ScrollMenuItem>();
+		for (int i = 0; i < 7; i++)
+		{
+			GameObject item = new GameObject("Item" + i);
+			item.transform.SetParent(menu.scrollMenu.transform, false);
+			menu.menuItems.Add(item.AddComponent<ScrollMenuItem>());
+			menu.menuItems[i].index = i;
+		}
+		menu.baseItem = menu.menuItems[0];
+		menu.storeItem = menu.menuItems[4];
+		menu.menuItemName.gameObject.AddComponent<Animator>();
 		return menu;
 	}
 
@@ -478,7 +551,8 @@ public class EconomyTests
 	}
 
 	// Job 78: a briefcase won in a mission is unlocked, opens when its unlock time has passed on the server clock,
-	// and its collection rolls its blueprints into the armory.
+	// and its collection rolls its blueprints into the armory; after its opening animation it pays its intel and badges,
+	// shows them in the rewards alert and frees its slot.
 	[Fact]
 	public void BriefcaseUnlocksOverTimeAndIsCollected()
 	{
@@ -499,10 +573,21 @@ public class EconomyTests
 		Assert.Equal(1, briefcase.isOpen);
 		Assert.Equal("COLLECT", slot.timerLabel.text);
 
+		GameSessionHandler session = game.gameSessionHandler;
+		long intel = session.intel;
+		int badges = session.badges;
 		slot.breifCaseTapped();
 
 		int draws = int.Parse(briefcase.rewardsModal[0].bluePrintsRange);
-		Assert.InRange(game.gameSessionHandler.gameSession.armoryData.GetBluePrintCount(BluePrintModel.BluePrintType.pistol), draws, 100);
+		Assert.InRange(session.gameSession.armoryData.GetBluePrintCount(BluePrintModel.BluePrintType.pistol), draws, 100);
+		Assert.True(TestGame.Until(() => RewardsAlert() != null, 200));
+		TestGame.Frames(2);
+		Assert.True(session.intel > intel);
+		Assert.Equal((session.intel - intel).ToString(), RewardsAlert().intelIconText.text);
+		Assert.Equal((session.badges - badges).ToString(), RewardsAlert().badgeIconText.text);
+		Assert.Equal(session.intel.ToString(), MainCanvas.MainCanvasInstance.hudView.GetComponent<HudView>().intelText.text);
+		Assert.Null(slot.modal);
+		Assert.Empty(game.briefCaseController.briefCaseSlots);
 	}
 
 	// Job 78 rules: one briefcase unlocks at a time; skipping the wait costs badges by the time left, and without them

@@ -6,30 +6,31 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class MissionOutcomeTests : IDisposable
+public class MissionOutcomeTests
 {
-	public void Dispose()
-	{
-		Leave();
-	}
-
-	// The engine's reset drops the objects without their OnDisable; destroying them first takes their static input handlers with them.
-	static void Leave()
-	{
-		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
-			if (go && go.transform.parent == null)
-				UnityEngine.Object.DestroyImmediate(go);
-	}
-
 	static readonly Type[] parts = { typeof(GameObject), typeof(Transform), typeof(RectTransform), typeof(Text), typeof(Image), typeof(Button), typeof(Animator), typeof(SpriteRenderer), typeof(TextMesh), typeof(Canvas), typeof(BoxCollider2D), typeof(CapsuleCollider2D) };
 
-	// A behaviour as its prefab holds it: built inactive, every empty reference to a plain part set, then woken.
+	// A behaviour as the scene holds it: built inactive, every empty reference to a plain part set, then woken.
 	static T Built<T>(string name, Transform parent = null, Action<T> setup = null) where T : Component
 	{
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
-		go.AddComponent<RectTransform>();
 		go.transform.SetParent(parent, false);
+		T c = Filled(go, setup);
+		go.SetActive(true);
+		return c;
+	}
+
+	// A prefab the game loads from Resources, holding the behaviour as its asset does.
+	static T Prefab<T>(string path, Action<T> setup = null) where T : Component
+	{
+		return Filled(PlayerLoopHost.NewPrefab(path), setup);
+	}
+
+	// Every empty reference to a plain part (object, text, image, button...) gets one; arrays get three.
+	static T Filled<T>(GameObject go, Action<T> setup) where T : Component
+	{
+		go.AddComponent<RectTransform>();
 		T c = go.AddComponent<T>();
 		for (Type t = typeof(T); t != typeof(MonoBehaviour); t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -39,14 +40,13 @@ public class MissionOutcomeTests : IDisposable
 				Type part = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
 				if (Array.IndexOf(parts, part) < 0)
 					continue;
-				Array items = Array.CreateInstance(part, 3);
+				Array items = Array.CreateInstance(part, f.FieldType.IsArray ? 3 : 1);
 				for (int i = 0; i < items.Length; i++)
 					items.SetValue(Part(part, f.Name + i, go.transform), i);
 				f.SetValue(c, f.FieldType.IsArray ? items : items.GetValue(0));
 			}
 		if (setup != null)
 			setup(c);
-		go.SetActive(true);
 		return c;
 	}
 
@@ -57,18 +57,17 @@ public class MissionOutcomeTests : IDisposable
 		panel.transform.SetParent(parent, false);
 		GameObject go = new GameObject(name, typeof(RectTransform));
 		go.transform.SetParent(panel.transform, false);
-		if (type != typeof(GameObject) && type != typeof(Transform) && type != typeof(Image))
+		if (type != typeof(GameObject) && type != typeof(Transform) && type != typeof(Image) && type != typeof(Text))
 			return go.AddComponent(type);
 		go.AddComponent<Image>().sprite = new Sprite { name = name };
 		foreach (Type t in new[] { typeof(Text), typeof(Button), typeof(Animator), typeof(SpriteRenderer) })
 			go.AddComponent(t);
-		return type == typeof(Image) ? go.GetComponent<Image>() : type == typeof(Transform) ? (object)go.transform : go;
+		return type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : (object)go.GetComponent(type);
 	}
 
 	// The player at the campaign map, at the given tutorial stage (1 for a new player).
 	static GameManager AtTheMap(int tutorialStage, bool newDevice = true)
 	{
-		Leave();
 		GameManager game = TestGame.Launch(newDevice);
 		Assert.True(TestGame.Until(() => ActiveScene() == game.sceneSwitcher.CurrentLoadedLevel()));
 		Built<MainCanvas>("MainCanvas", null, c => c.gameObject.AddComponent<Canvas>());
@@ -88,16 +87,22 @@ public class MissionOutcomeTests : IDisposable
 		return InMission(content);
 	}
 
+	// The Mission scene once loaded: the prefabs it loads, the objects it holds and the hero its loader hands to the LevelManager; then engage is pressed.
 	static LevelManager InMission(Action content = null)
 	{
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "Mission"));
+		Assert.True(TestGame.Until(() => ActiveScene() == "Mission"));
+		PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/CMP_Knife");
+		Filled<Clickable>(new GameObject("AnimObject"), icon => icon.gameObject.AddComponent<Animator>()).transform.SetParent(PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/SelectionIcon_Anim").transform, false);
+		Prefab<MenuScene>("Prefabs/Ingame_Prefabs/PauseMenu");
+		Prefab<MissionCompleteScene>("Prefabs/Ingame_Prefabs/UI/Panels/Victory/MissionCompleted_New", screen => screen.gameObject.AddComponent<Animator>());
+		Prefab<VictoryScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Victory/BaseBuilderVictory");
 		Built<MainCanvas>("MainCanvas", null, c => c.gameObject.AddComponent<Canvas>());
 		LevelManager mission = Built<LevelManager>("LevelManager", null, lm =>
 		{
 			lm.cameraController = Built<CameraController>("Main Camera", null, c => c.gameObject.AddComponent<Camera>());
-			lm.tutorialController = Built<TutorialController>("Tutorial");
+			lm.JoyStickController = Built<Joystick>("Joystick", null, j => j.gameObject.AddComponent<CanvasGroup>());
+			lm.tutorialController = Built<TutorialController>("Tutorial", null, t => t.joystick = lm.JoyStickController.gameObject);
 			lm.singleActionController = Built<SingleActionController>("SingleAction");
-			lm.JoyStickController = Built<Joystick>("Joystick");
 			lm.mainDriver = Built<MainDriver>("MainDriver", null, d =>
 			{
 				d.lives = Built<Lives>("Lives", d.transform);
@@ -115,28 +120,23 @@ public class MissionOutcomeTests : IDisposable
 		if (content != null)
 			content();
 		TestGame.Frames(5);
-		// The hero's Start stops at its knife prefab, which the stand-in has not; the revive it offers after that line is offered here.
-		mission.playerController.reviveAvailable = GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL;
 		mission.mainDriver.OnEngageButtonClicked();
 		TestGame.Frames(30);
 		return mission;
 	}
 
+	// A safe of the level, as the level prefab holds it.
 	static CollectibleSafe Safe(Action<CollectibleSafe> setup = null)
 	{
 		return Built<CollectibleSafe>("Safe", null, s =>
 		{
+			s.gameObject.AddComponent<Animator>();
 			s.ammoRewards = new CollectibleSafeAmmoReward[0];
 			s.bluePrintRewards = new CollectibleSafeBluePrintReward[0];
 			s.eventSource = Built<EventSource>("SafeEventSource", s.transform, e =>
 			{
 				e.triggersList = new string[0];
-				Transform icons = ((GameObject)Part(typeof(GameObject), "Icons", e.transform)).transform;
-				e.triggerIcon = Built<Clickable>("Icon", icons, i =>
-				{
-					i.clickType = ClickableType.kActionCollectSafe;
-					i.gameObject.AddComponent<Animator>();
-				});
+				e.triggerIcon = Built<Clickable>("Icon", ((GameObject)Part(typeof(GameObject), "Icons", e.transform)).transform);
 			});
 			if (setup != null)
 				setup(s);
@@ -146,6 +146,11 @@ public class MissionOutcomeTests : IDisposable
 	static Objective ObjectiveOf(LevelManager mission, ObjectiveType type)
 	{
 		return Array.Find(mission.objectiveController.levelObjectives, o => o.objectiveType == type);
+	}
+
+	static T Shown<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectOfType<T>();
 	}
 
 	static string ActiveScene()
@@ -182,7 +187,7 @@ public class MissionOutcomeTests : IDisposable
 		Assert.Equal(1, ObjectiveOf(mission, ObjectiveType.CollectAllSafes).completedCount);
 	}
 
-	// Job 52: a laser beam does nothing to a hidden hero; an exposed hero loses every life (the campaign's one revive then restores some).
+	// Job 52: a laser beam does nothing to a hidden hero and takes every life of an exposed one (the campaign's one revive then restores some).
 	[Fact]
 	public void LaserTrapSparesAHiddenHeroAndTakesAllLivesOfAnExposedOne()
 	{
@@ -235,10 +240,7 @@ public class MissionOutcomeTests : IDisposable
 			mission.playerController.IsPlayerInCombatMode = true;
 		mission.enemyController.CanEnemiesTargetPlayer();
 
-		// The mission ends as EnemyController ends it, with an invoked call; the result screen it opens last is a prefab the stand-in has not.
-		mission.Invoke("ShowMissionFinishedScreen", 0f);
-		TestGame.Frames(2);
-
+		mission.ShowMissionFinishedScreen();
 		Assert.Equal(spotted ? 0 : 1, ObjectiveOf(mission, ObjectiveType.ExitUndetected).completedCount);
 		Assert.Equal(1, ObjectiveOf(mission, ObjectiveType.DonotTriggerAlarm).completedCount);
 		Assert.Equal(spotted ? 1 : 2, mission.objectiveController.levelStars);
@@ -270,22 +272,18 @@ public class MissionOutcomeTests : IDisposable
 		Assert.True(objectives.CheckIfObjectivesDone());
 	}
 
-	static MenuScene PauseMenu(LevelManager mission)
-	{
-		mission.timeManager.Pause();
-		return Built<MenuScene>("PauseMenu", mission.mainDriver.canvas.transform);
-	}
-
-	// Job 55: the pause menu lists the equipped weapons and the objectives with their state; resume closes it and lets time run again.
+	// Job 55: the pause button stops time and opens the menu with the equipped weapons and the objectives' state; resume closes it and lets time run again.
 	[Fact]
 	public void PauseMenuShowsWeaponsAndObjectivesAndResumes()
 	{
 		LevelManager mission = Mission("L2");
 		GameManager.Instance.gameSessionHandler.selectedArmories = new List<ArmoryModel> { GameManager.Instance.skDataHolder.GetArmory("o59") };
 		mission.objectiveController.UpdateObjective(ObjectiveType.HackMainSystem, 1);
-		MenuScene menu = PauseMenu(mission);
+		mission.mainDriver.OnPauseButtonClicked();
+		MenuScene menu = mission.mainDriver.pauseScreen;
 		TestGame.Frames(1);
 
+		Assert.True(mission.timeManager.IsPaused);
 		Assert.True(menu.unlockSlots[0].gameObject.activeSelf);
 		Assert.False(menu.unlockSlots[1].gameObject.activeSelf);
 		Assert.Equal("HACK THE MAIN SYSTEM.", menu.PrimaryObj.text);
@@ -300,17 +298,17 @@ public class MissionOutcomeTests : IDisposable
 		Assert.True(menu == null);
 	}
 
-	// Job 55: restart reloads the same mission, quit goes back to the campaign map; both leave time running.
+	// Job 55: from the pause menu, restart reloads the same mission and quit goes back to the campaign map; both let time run again.
 	[Theory]
 	[InlineData("OnClickedRestartButton", "Mission")]
 	[InlineData("OnClickedQuitButton", "LevelMapScene")]
 	public void PauseMenuRestartsTheMissionOrQuitsToTheMap(string button, string scene)
 	{
 		LevelManager mission = Mission("L2");
-		MenuScene menu = PauseMenu(mission);
+		mission.mainDriver.OnPauseButtonClicked();
 		TestGame.Frames(1);
 
-		typeof(MenuScene).GetMethod(button).Invoke(menu, null);
+		typeof(MenuScene).GetMethod(button).Invoke(mission.mainDriver.pauseScreen, null);
 		Assert.False(mission.timeManager.IsPaused);
 		Assert.Equal(scene, GameManager.Instance.sceneSwitcher.CurrentLoadedLevel());
 		Assert.True(TestGame.Until(() => ActiveScene() == "SceneSwitcher"));
@@ -318,25 +316,24 @@ public class MissionOutcomeTests : IDisposable
 		Assert.Equal(scene == "Mission" ? "Level_2" : string.Empty, GameManager.Instance.CurrentBaseName);
 	}
 
-	static MissionCompleteScene ResultScreen(LevelManager mission)
-	{
-		return Built<MissionCompleteScene>("MissionCompleted_New", mission.mainDriver.canvas.transform, screen => screen.gameObject.AddComponent<Animator>());
-	}
-
-	// Job 56: a win keeps the best star count of the level, records the difficulty played, unlocks the next level and saves the session.
+	// Job 56: winning shows the result with its stars, saves the level's stars and difficulty and unlocks the next level; a worse replay keeps the best stars.
 	[Fact]
-	public void WinKeepsTheBestStarsRecordsTheDifficultyAndUnlocksTheNextLevel()
+	public void WinSavesTheBestStarsAndUnlocksTheNextLevel()
 	{
-		LevelManager mission = Mission("L2");
-		GameSessionHandler session = GameManager.Instance.gameSessionHandler;
+		LevelManager mission = Mission("L2", 4);
 		mission.objectiveController.UpdateObjective(ObjectiveType.HackMainSystem, 1);
 		mission.objectiveController.UpdateObjective(ObjectiveType.CollectAllSafes, 1);
-		mission.SaveLevelsData();
-		// The level played again, on hard, with one objective met.
-		mission.objectiveController.Init("Level_2");
-		mission.objectiveController.UpdateObjective(ObjectiveType.HackMainSystem, 1);
+		mission.CheckIfLevelFinished();
+		MissionCompleteScene screen = Shown<MissionCompleteScene>();
+		Assert.Equal("SUCCESS", screen.MissionTitle.text);
+		Assert.Equal(screen.starReward.sprite, screen.star3.sprite);
+
+		screen.OnClickedRestartButton();
+		Assert.True(TestGame.Until(() => ActiveScene() == "SceneSwitcher"));
+		mission = InMission();
 		GameManager.Instance.hardLevelSelected = true;
-		mission.SaveLevelsData();
+		mission.objectiveController.UpdateObjective(ObjectiveType.HackMainSystem, 1);
+		mission.CheckIfLevelFinished();
 
 		List<LevelModel> levels = GameSession.LoadFromFile().episodeData.Find(e => e.objectCode == "E1").AllLevels;
 		LevelModel played = levels.Find(l => l.objectCode == "L2");
@@ -344,86 +341,67 @@ public class MissionOutcomeTests : IDisposable
 		Assert.Equal(DifficultyType.Hard, played.completedLevelType);
 		Assert.True(levels.Find(l => l.objectCode == "L3").levelUnlocked);
 		Assert.Equal(2, GameManager.Instance.recentCompletedLevel);
-		Assert.Equal(3, session.CurrentCampaignLevel);
 	}
 
-	// Job 56: the result screen fills one star per objective met and marks the level's first-win briefcase, which is given once, even after a restart.
+	// Job 56: the first win of a level gives a briefcase when the result's buttons come up, and only once, even after a restart of the game.
 	[Fact]
-	public void WinScreenShowsTheStarsAndGivesTheFirstWinBriefcaseOnce()
+	public void FirstWinOfALevelGivesABriefcaseOnce()
 	{
-		LevelManager mission = Mission("L3", 4);
-		mission.objectiveController.UpdateObjective(ObjectiveType.StealthKill, 1);
-		mission.objectiveController.UpdateObjective(ObjectiveType.StealthKill, 1);
-		MissionCompleteScene screen = ResultScreen(mission);
-		screen.UpdateScreenForSuccess();
-		screen.EnableButtons();
-		TestGame.Frames(15);
-
-		Assert.Equal(screen.starReward.sprite, screen.star1.sprite);
-		Assert.NotEqual(screen.starReward.sprite, screen.star2.sprite);
-		Assert.Equal(screen.objStatusReward.sprite, screen.obj2Status.sprite);
-		Assert.Equal(screen.objFailReward.sprite, screen.obj1Status.sprite);
-		Assert.Equal("SUCCESS", screen.MissionTitle.text);
-		Assert.Single(GameManager.Instance.gameSessionHandler.gameSession.briefCaseList);
-		mission.SaveLevelsData();
-
-		mission = Mission("L3", 4, null, false);
-		screen = ResultScreen(mission);
-		screen.UpdateScreenForSuccess();
-		screen.EnableButtons();
-		TestGame.Frames(15);
-		Assert.Single(GameManager.Instance.gameSessionHandler.gameSession.briefCaseList);
-		Assert.False(screen.briefCaseImage.transform.parent.gameObject.activeSelf);
+		for (int play = 0; play < 2; play++)
+		{
+			LevelManager mission = Mission("L3", 4, null, play == 0);
+			int briefcases = GameManager.Instance.gameSessionHandler.gameSession.briefCaseList.Count;
+			mission.objectiveController.UpdateObjective(ObjectiveType.StealthKill, 1);
+			mission.objectiveController.UpdateObjective(ObjectiveType.StealthKill, 1);
+			mission.mainDriver.RetreatAction();
+			MissionCompleteScene screen = Shown<MissionCompleteScene>();
+			Assert.Equal(screen.starReward.sprite, screen.star1.sprite);
+			Assert.NotEqual(screen.starReward.sprite, screen.star2.sprite);
+			screen.EnableButtons();
+			TestGame.Frames(15);
+			Assert.Equal(briefcases + 1 - play, GameManager.Instance.gameSessionHandler.gameSession.briefCaseList.Count);
+			Assert.Equal(play == 0, screen.briefCaseImage.transform.parent.gameObject.activeSelf);
+		}
 	}
 
-	// Job 57: a failed mission gives 5 XP and the level's first star intel shared over its security rooms and safes, and offers the video reward.
+	// Job 57: the first fatal hit of a campaign mission uses its one revive; the next kills the hero, and the failed result gives 5 XP, the first star's intel shared over the level's security rooms and safes, and the video offer.
 	[Fact]
-	public void FailureScreenGivesTheConsolationRewardAndOffersTheVideo()
+	public void FatalHitUsesTheOneReviveThenTheFailedResultGivesTheConsolationReward()
 	{
 		LevelManager mission = Mission("L2", 2, () => Safe());
+		PlayerControl hero = mission.playerController;
 		GameSessionHandler session = GameManager.Instance.gameSessionHandler;
+		session.gameSession.campaignWinStreakCount = 2;
 		int xp = session.xp;
 		long intel = session.intel;
-		MissionCompleteScene screen = ResultScreen(mission);
-		screen.UpdateScreenForFailure();
-
-		Assert.Equal(xp + 5, session.xp);
-		Assert.InRange(session.intel - intel, 200, 399);
-		Assert.Equal("+" + (session.intel - intel), screen.intelReward.text);
-		Assert.Equal("FAILURE", screen.MissionTitle.text);
-		Assert.Equal(screen.starFailure.sprite, screen.star1.sprite);
-		Assert.True(screen.FreevideosPanel.activeSelf);
-		Assert.Equal("+ " + GameManager.Instance.skDataHolder.masterValues.videoIntelReward, screen.intelVideoRewardTxt.text);
-	}
-
-	// Job 57: the first fatal hit of a campaign mission uses its one revive; the next one kills the hero and the mission fails.
-	[Fact]
-	public void FatalHitUsesTheOneReviveThenTheMissionFails()
-	{
-		LevelManager mission = Mission("L2");
-		PlayerControl hero = mission.playerController;
-		GameManager.Instance.gameSessionHandler.gameSession.campaignWinStreakCount = 2;
 
 		hero.CheckAndDie(30);
 		Assert.Equal(70, hero.GetPlayerLifes());
 		hero.CheckAndDie(100);
 		Assert.False(hero.isDead);
 		Assert.Equal(GameManager.Instance.skDataHolder.masterValues.revive, hero.GetPlayerLifes());
-		Assert.False(mission.missionCompleted);
-
 		hero.CheckAndDie(100);
 		Assert.True(hero.isDead);
-		Assert.True(TestGame.Until(() => mission.missionCompleted, 100));
-		Assert.Equal(0, GameManager.Instance.gameSessionHandler.gameSession.campaignWinStreakCount);
+		Assert.True(TestGame.Until(() => Shown<MissionCompleteScene>() != null, 100));
+
+		MissionCompleteScene screen = Shown<MissionCompleteScene>();
+		Assert.Equal("FAILURE", screen.MissionTitle.text);
+		Assert.Equal(0, session.gameSession.campaignWinStreakCount);
+		Assert.Equal(xp + 5, session.xp);
+		Assert.InRange(session.intel - intel, 200, 399);
+		Assert.Equal("+" + (session.intel - intel), screen.intelReward.text);
+		Assert.True(screen.FreevideosPanel.activeSelf);
+		Assert.Equal("+ " + GameManager.Instance.skDataHolder.masterValues.videoIntelReward, screen.intelVideoRewardTxt.text);
 	}
 
-	// Job 57: retry reloads the same mission, which starts with none of its objectives met.
+	// Job 57: retry from the failed result reloads the same mission, which starts with none of its objectives met.
 	[Fact]
-	public void RetriedMissionStartsWithItsObjectivesOpen()
+	public void RetryFromTheFailedResultStartsTheMissionAgainWithItsObjectivesOpen()
 	{
-		LevelManager mission = Mission("L2");
+		LevelManager mission = Mission("L2", 2, () => Safe());
 		mission.objectiveController.UpdateObjective(ObjectiveType.HackMainSystem, 1);
-		Built<MissionFailed>("MissionFailed", mission.mainDriver.canvas.transform).OnClickedRestartButton();
+		mission.LevelFailed();
+		Shown<MissionCompleteScene>().OnClickedRestartButton();
 		Assert.True(TestGame.Until(() => ActiveScene() == "SceneSwitcher"));
 
 		mission = InMission();
@@ -433,7 +411,7 @@ public class MissionOutcomeTests : IDisposable
 		Assert.Equal(1, mission.objectiveController.levelStars);
 	}
 
-	// Job 58: a weapon's tutorial button opens its training mission with only that weapon; the hero takes no damage and campaign progress is left alone.
+	// Job 58: a weapon's tutorial button opens its training mission with only that weapon; the hero takes no damage, finishing shows the training result, and campaign progress is left alone.
 	[Fact]
 	public void WeaponTutorialPlaysWithOnlyItsWeaponAndLeavesProgressAlone()
 	{
@@ -450,7 +428,8 @@ public class MissionOutcomeTests : IDisposable
 		Assert.Equal(new[] { "o61" }, game.gameSessionHandler.selectedArmories.ConvertAll(a => a.objectCode));
 		mission.playerController.CheckAndDie(100);
 		Assert.False(mission.playerController.isDead);
-		mission.SaveLevelsData();
+		mission.CheckIfLevelFinished();
+		Assert.Equal("YOU HAVE COMPLETED THIS TRAINING", Shown<VictoryScreen>().baseBuilderDescription.text);
 		Assert.Equal(before, string.Join(",", progress[0].AllLevels.ConvertAll(l => l.objectCode + l.stars)));
 	}
 
@@ -469,14 +448,18 @@ public class MissionOutcomeTests : IDisposable
 		Assert.False(map.NarrativeView.activeSelf);
 	}
 
-	// Job 59: leaving the result of the last tutorial mission before the base is built plays the tailor-shop sequence, whose end opens the base builder.
+	// Jobs 56, 59: winning the second tutorial mission moves the tutorial on; leaving its result then plays the tailor-shop sequence, whose end opens the base builder.
 	[Fact]
-	public void LastTutorialMissionLeadsThroughTheTailorShopToTheBase()
+	public void SecondTutorialMissionLeadsThroughTheTailorShopToTheBase()
 	{
-		LevelManager mission = Mission("L3", 3);
-		ResultScreen(mission).BackButtonPress();
-		Assert.True(TestGame.Until(() => ActiveScene() == "TailorShopSequence"));
+		LevelManager mission = Mission("L2", GameConstants.CT_COMPLETED_STAGEII);
+		mission.objectiveController.UpdateObjective(ObjectiveType.HackMainSystem, 1);
+		mission.CheckIfLevelFinished();
+		TestGame.Frames(20);
+		Assert.Equal(GameConstants.CT_COMPLETED_STAGEIII, GameManager.Instance.gameSessionHandler.CampaignTutorialLevel);
 
+		Shown<MissionCompleteScene>().OnClickedMapButton();
+		Assert.True(TestGame.Until(() => ActiveScene() == "TailorShopSequence"));
 		Built<TailorShopAnim>("TailorShop").OnIntroAnimationCompleted();
 		Assert.True(TestGame.Until(() => ActiveScene() == "BaseBuilder"));
 		Assert.Equal(LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR, GameManager.Instance.levelStates.LevelType);

@@ -123,20 +123,58 @@ public class MissionTests
 		return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
 	}
 
-	// Job 43: a campaign mission loads the hero and level bundles, and the Mission scene's level manager starts its drivers, resumes the
-	// clock the menus paused and keeps the player's loadout.
+	// Job 42: a tapped map node opens the difficulty panel; the hard choice holds for the mission and opens the level's loadout in the
+	// panel's place with the default weapons.
 	[Fact]
-	public void MissionLoadsItsBundlesAndStartsTheLevelDrivers()
+	public void DifficultyChoiceOpensTheLevelsLoadout()
 	{
 		GameManager game = TestGame.Launch();
 		Scene("LevelMapScene");
-		game.gameSessionHandler.currentLevel = "L1";
+		GameObject difficulty = PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/Map/DifficultySelectionScreen");
+		difficulty.AddComponent<RectTransform>();
+		Part<DifficultyLevelSelectionScreen>(difficulty, "Alert");
+		PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/Map/LevelSelectionScreenV2").AddComponent<LevelScreen>();
+		game.gameSessionHandler.gameSession.armoryData.UnlockArmory("o59");
+		game.gameSessionHandler.gameSession.armoryData.UnlockArmory("o88");
+		MainCanvas canvas = new GameObject("MainCanvas", typeof(RectTransform)).AddComponent<MainCanvas>();
+		GameObject map = new GameObject("Map", typeof(RectTransform)), episode = new GameObject("Episode1", typeof(RectTransform));
+		map.transform.SetParent(canvas.transform, false);
+		episode.transform.SetParent(map.transform, false);
+		Level node = Node(episode, "L1");
+		TestGame.Frames(1);
+
+		node.OnLevelClick();
+		TestGame.Frames(20);
+		DifficultyLevelSelectionScreen panel = UnityEngine.Object.FindObjectOfType<DifficultyLevelSelectionScreen>();
+		Assert.Equal("L1", game.currentLevelCode);
+		Assert.Same(node, panel.currentLevelRef);
+		Assert.Same(canvas.transform, panel.transform.parent.parent);
+
+		panel.OnDifficultySelected(true);
+		TestGame.Frames(1);
+		Assert.True(game.hardLevelSelected);
+		Assert.False(panel);
+		Assert.Equal("L1", UnityEngine.Object.FindObjectOfType<LevelScreen>().levelModel.objectCode);
+		Assert.Equal(new[] { "o59", "o88" }, game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
+	}
+
+	// Job 43: the loadout's play button starts the campaign level: its hero and level bundles load, and the Mission scene's level
+	// manager starts its drivers, resumes the clock the menus paused and keeps the player's loadout.
+	[Fact]
+	public void PlayButtonLoadsTheLevelAndStartsItsDrivers()
+	{
+		GameManager game = TestGame.Launch();
+		Scene("LevelMapScene");
+		LevelScreen loadout = new GameObject("LevelSelectionScreenV2").AddComponent<LevelScreen>();
+		loadout.Init(game.skDataHolder.GetLevel("L1"));
 		game.gameSessionHandler.selectedArmories = new List<ArmoryModel> { game.skDataHolder.GetArmory("o88") };
 		game.timeManager.Pause();
-		game.LoadScene("Mission", "KM_Level1", LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, 2.5f);
+		loadout.OnPlayButtonClick();
 		Scene("Mission");
+		Assert.Equal(LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, game.levelStates.LevelType);
+		Assert.Equal("L1", game.gameSessionHandler.currentLevel);
 		Assert.True(game.assetBundleManager.IsBundleLoaded("Hero"));
-		Assert.True(game.assetBundleManager.IsBundleLoaded("KM_Level1"));
+		Assert.True(game.assetBundleManager.IsBundleLoaded(game.skDataHolder.GetLevel("L1").prefabName));
 
 		LevelManager manager = new GameObject("LevelManager").AddComponent<LevelManager>();
 		TestGame.Frames(1);
@@ -166,6 +204,7 @@ public class MissionTests
 		game.LoadScene("Mission", "KM_Level3", LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, 2.5f);
 		Scene("Mission");
 
+		PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/CMP_Knife");
 		GameObject root = new GameObject("LevelManager");
 		root.SetActive(false);
 		LevelManager manager = root.AddComponent<LevelManager>();
@@ -187,6 +226,7 @@ public class MissionTests
 			wheel.weaponsList.Add(slot);
 		}
 		manager.playerController = Part<PlayerControl>(root, "Hero", typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(Trajectory));
+		manager.playerController.effectsManager = Part<EffectsManager>(manager.playerController.gameObject, "Effects");
 		root.SetActive(true);
 		TestGame.Frames(2);
 		return manager.playerController;
@@ -198,6 +238,13 @@ public class MissionTests
 		GameObject go = new GameObject(name, typeof(RectTransform));
 		go.SetActive(false);
 		go.transform.SetParent(parent.transform, false);
+		T component = Fill<T>(go, with);
+		go.SetActive(true);
+		return component;
+	}
+
+	static T Fill<T>(GameObject go, params Type[] with) where T : Component
+	{
 		foreach (Type type in with)
 			go.AddComponent(type);
 		T component = go.AddComponent<T>();
@@ -217,7 +264,6 @@ public class MissionTests
 				child.transform.SetParent(go.transform, false);
 				f.SetValue(component, type == typeof(GameObject) ? child : type == typeof(Transform) || type == typeof(RectTransform) ? child.transform : (object)child.AddComponent(type));
 			}
-		go.SetActive(true);
 		return component;
 	}
 
@@ -265,5 +311,189 @@ public class MissionTests
 		Assert.Equal(WeaponType.Gun, hero.weaponType);
 		Assert.Equal(GameManager.Instance.skDataHolder.GetArmoryLevelData("o88").ammoUseLimit, hero.availableAmmoCount);
 		Assert.Equal("o88", wheel.weaponsList[2].name);
+	}
+
+	// An icon prefab of Prefabs/DevPrefabs: the animated Clickable the game's code swaps in for a zone's or an enemy's icon.
+	static void IconPrefab(string name)
+	{
+		Clickable icon = Part<Clickable>(PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/" + name), "AnimObject", typeof(Animator));
+		icon.iconSprite.AddComponent<SpriteRenderer>();
+	}
+
+	// A level object's trigger zone with the icon it shows while the hero stands in it.
+	static EventSource Zone(GameObject parent)
+	{
+		EventSource zone = Part<EventSource>(parent, "EventSource", typeof(BoxCollider2D));
+		zone.triggersList = new string[0];
+		zone.triggerIcon = Part<Clickable>(zone.gameObject, "TriggerIcon");
+		zone.triggerIcon.iconSprite.AddComponent<SpriteRenderer>();
+		return zone;
+	}
+
+	// Raises the physics message the engine sends when a collider enters a trigger.
+	static void Enter(Component zone, Component other)
+	{
+		zone.GetType().GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(zone, new object[] { other.GetComponent<Collider2D>() });
+	}
+
+	// Job 48: in a hider's zone the action button hides the hero behind the cover at the hide point, and the joystick brings him out.
+	[Fact]
+	public void ActionButtonHidesTheHeroAndTheJoystickBringsHimOut()
+	{
+		PlayerControl hero = Mission("o59", "o88");
+		IconPrefab("SelectionIcon_Anim");
+		GameObject cover = new GameObject("Hider");
+		cover.SetActive(false);
+		EventSource zone = Zone(cover);
+		PlayerHider hider = Part<PlayerHider>(cover, "PlayerHider");
+		hider.eventSource = zone;
+		hider.hidePoint.transform.position = hero.transform.position + new Vector3(3f, 0f, 0f);
+		cover.SetActive(true);
+		TestGame.Frames(2);
+
+		Enter(zone, hero);
+		Assert.Equal(ClickableType.kActionHider, LevelManager.Instance.singleActionController.CurrentClickableObject.clickType);
+		LevelManager.Instance.singleActionController.performAction();
+		TestGame.Frames(20);
+		hero.HideCompleted(); // the hide animation's end event
+		Assert.True(hero.IsPlayerHidden);
+		Assert.Equal(new Vector3(hider.hidePoint.transform.position.x, hero.transform.position.y, 20f), hero.transform.position);
+
+		Joystick(Vector2.left, TouchState.Touching, JoyStickDirection.Left);
+		TestGame.Frames(20);
+		hero.HideCompleted();
+		Assert.False(hero.IsPlayerHidden);
+		Assert.Equal(11.5f, hero.transform.position.z);
+	}
+
+	// A computer of the level: its screen mesh, the SecurityRoom with its hack bar and zone, and a laser door it is linked to.
+	static SecurityRoom Computer()
+	{
+		IconPrefab("SelectionIcon_Anim");
+		PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/FX_Hacked");
+		CollectionAnimations rewards = Fill<CollectionAnimations>(PlayerLoopHost.NewPrefab("Prefabs/Effects/CollectionAnimations"), typeof(RectTransform));
+		rewards.slots = new[] { rewards.Parent };
+		rewards.images = new[] { rewards.Parent.AddComponent<Image>() };
+		rewards.Parent.AddComponent<Animator>();
+		GameObject computer = new GameObject("Computer");
+		computer.SetActive(false);
+		new GameObject("SM_Computer_LVL1", typeof(BoxCollider2D)).transform.SetParent(computer.transform, false);
+		SecurityRoom room = Part<SecurityRoom>(computer, "SecurityRoom");
+		room.eventSource = Zone(computer);
+		room.eventSource.doorLockedText = room.eventSource.lockIndicationColorObject = null;
+		room.healthBar.AddComponent<HealthBar>().progressBar = room.healthBar.AddComponent<SpriteRenderer>();
+		room.hackPad.AddComponent<Animator>();
+		room.ComputerBase.AddComponent<Animator>();
+		room.MainSystemAnimation = null;
+		room.effectedMaterials = new Material[0];
+		room.effectedObjects = new[] { new GameObject("LaserDoor") };
+		room.effectedObjects[0].SetActive(false);
+		computer.SetActive(true);
+		TestGame.Frames(5);
+		return room;
+	}
+
+	// Job 49: at a computer the action button walks the hero to it and starts the hack bar; when the bar has filled the computer is
+	// hacked, its linked objects switch on, the hero steps back and its intel is credited.
+	[Fact]
+	public void ActionButtonHacksTheComputer()
+	{
+		PlayerControl hero = Mission("o59", "o88");
+		SecurityRoom room = Computer();
+		float depth = hero.transform.position.z;
+
+		Enter(room.eventSource, hero);
+		LevelManager.Instance.singleActionController.performAction();
+		TestGame.Frames(20);
+		Assert.True(hero.isPlayerHacking);
+		Assert.Equal(18f, hero.transform.position.z);
+		Assert.False(room.isHacked);
+
+		Assert.True(TestGame.Until(() => room.isHacked, 200));
+		TestGame.Frames(20);
+		Assert.True(room.effectedObjects[0].activeSelf);
+		Assert.False(hero.isPlayerHacking);
+		Assert.Equal(depth, hero.transform.position.z);
+		Assert.Equal(50, LevelManager.Instance.mainDriver.collectedIntel);
+	}
+
+	// Job 49: a computer locked with a flash drive offers no action to a hero without the drive; with it, the action button spends the
+	// drive, lifts the lock and starts the hack.
+	[Fact]
+	public void LockedComputerTakesTheFlashDrive()
+	{
+		PlayerControl hero = Mission("o59", "o88");
+		SecurityRoom room = Computer();
+		room.EnableFlashKeyLock(new ECEnemyWithFlashDriveModal { roomObject = room });
+
+		Enter(room.eventSource, hero);
+		Assert.Null(LevelManager.Instance.singleActionController.CurrentClickableObject);
+
+		hero.AddFlashDrives(1);
+		Enter(room.eventSource, hero);
+		LevelManager.Instance.singleActionController.performAction();
+		Assert.Equal(0, hero.flashDrivesCount);
+		Assert.False(room.isDoorLocked);
+		Assert.True(hero.isPlayerHacking);
+		Assert.True(room.healthBar.activeSelf);
+	}
+
+	// A guard of the level, as the enemy loader places it: his action icons, his lives from his level's upgrade row, and his room.
+	static EnemyPatrol Guard(Vector3 position, BoxCollider2D room)
+	{
+		IconPrefab("ActionIcon_Anim");
+		GameObject go = new GameObject("Guard");
+		go.SetActive(false);
+		go.transform.position = position;
+		EnemyProperties properties = go.AddComponent<EnemyProperties>();
+		properties.objectCode = "o17";
+		properties.currentEnemyType = EnemyType.kNormal1;
+		EnemyPatrol guard = Fill<EnemyPatrol>(go, typeof(Animator), typeof(Spine.Unity.SkeletonAnimator), typeof(EnemyAttackBehaviour));
+		guard.propertiesComponent = properties;
+		guard.effectsManager = Part<EffectsManager>(go, "Effects");
+		guard.HealthProgressBar.AddComponent<SpriteRenderer>();
+		guard.stabButton = Part<Clickable>(go, "Stab");
+		guard.shootButton = Part<Clickable>(go, "Shoot");
+		guard.knifeButton = Part<Clickable>(go, "Knife");
+		guard.shoeKnifeButton = Part<Clickable>(go, "ShoeKnife");
+		guard.roomSizeCollider = room;
+		guard.patrolDisable = true;
+		guard.id = 1;
+		LevelManager.Instance.enemyController.enemiesList.Add(guard);
+		properties.GetEnemyInfo();
+		go.SetActive(true);
+		return guard;
+	}
+
+	// Job 46: with the gun, the fire button aims at the guard in the hero's room; the shot's animation fires a bullet at him, the
+	// bullet's hit takes the gun's damage off his lives, and the end of the shot spends one round.
+	[Fact]
+	public void FireButtonShootsTheGuardInTheRoom()
+	{
+		PlayerControl hero = Mission("o88", "o59");
+		hero.gameObject.layer = LayerMask.NameToLayer("Hero");
+		PlayerAnimationEventDispatcher events = hero.gameObject.AddComponent<PlayerAnimationEventDispatcher>();
+		events.gun = hero.gameObject.AddComponent<Gun>();
+		events.gun.bullet = PlayerLoopHost.NewPrefab("Bullet").AddComponent<Rigidbody2D>();
+		events.gun.bullet.gameObject.AddComponent<Bullet>();
+		GameObject room = new GameObject("Room", typeof(BoxCollider2D));
+		room.layer = LayerMask.NameToLayer("Room");
+		Enter(hero.gameObject.AddComponent<RoomCollider>(), room.GetComponent<BoxCollider2D>());
+		EnemyPatrol guard = Guard(hero.transform.position + new Vector3(20f, 0f, 0f), room.GetComponent<BoxCollider2D>());
+		TestGame.Frames(2);
+		int lives = guard.propertiesComponent.lives, rounds = hero.availableAmmoCount;
+
+		hero.WeaponAction();
+		Assert.True(hero.isShooting);
+		Assert.Same(guard.gameObject, hero.TargtedEnemy);
+		events.ShootBullet(); // the shot animation's fire event
+		Bullet bullet = UnityEngine.Object.FindObjectsOfType<Bullet>().Single();
+		Assert.True(bullet.GetComponent<Rigidbody2D>().velocity.x > 0f);
+		Enter(bullet, guard.boxCollider);
+		Assert.Equal(lives - GameManager.Instance.skDataHolder.GetArmoryLevelData("o88").damage, guard.propertiesComponent.lives);
+		events.DisableHands(); // the end of the shot
+		TestGame.Frames(10);
+		Assert.Equal(rounds - 1, hero.availableAmmoCount);
+		Assert.False(hero.isShooting);
 	}
 }

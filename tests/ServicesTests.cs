@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -51,8 +52,7 @@ public class ServicesTests
 		GameManager game = TestGame.Launch();
 		QuestManager quests = game.questManager;
 		GameSession session = game.gameSessionHandler.gameSession;
-		BaseBuilderUIHandler ui = Part<BaseBuilderUIHandler>("BaseBuilderUIHandler");
-		new GameObject("MainCanvas").AddComponent<MainCanvas>().baseBuilderUiHandler = ui;
+		BaseBuilderUIHandler ui = BaseUi();
 		ui.questCollectButton.gameObject.SetActive(false);
 		quests.perfromQuestSetup();
 		Assert.Equal("wooden_box", ui.questBriefCaseRewardIcon.sprite.name);
@@ -76,31 +76,95 @@ public class ServicesTests
 		Assert.Equal(ServerTimer.Instance.ServerTimeStamp + 300, session.nextQuestRefrestTime);
 	}
 
-	// Job 80: the launch reads the announcements and shows the first offer, as often as its display count allows (once); claiming it adds its intel and badges and records it as redeemed.
+	// Job 79: a quest reaching its count is completed and announced by the pop-up for a few seconds; collecting its reward in the quest list pays its intel, adds its points to the briefcase bar and lists the quests again without it.
+	[Fact]
+	public void ACompletedQuestIsAnnouncedAndItsRewardCollected()
+	{
+		GameManager game = TestGame.Launch();
+		QuestManager quests = game.questManager;
+		GameSessionHandler session = game.gameSessionHandler;
+		session.gameSession.BBCompletedStage = GameSession.BaseBuilderStages.StageII;
+		BaseBuilderUIHandler ui = BaseUi();
+		Prefab<QuestPopUp>("Prefabs/DevPrefabs/QuestPopUp");
+		PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/QuestsPanel");
+		QuestModal win = quests.activeQuests[0];
+		for (int i = 0; i < 3; i++)
+			quests.UpdateInGameQuest(GenericQuestType.WinCampaignLevel);
+		QuestPopUp popUp = MainCanvas.MainCanvasInstance.GetComponentInChildren<QuestPopUp>();
+		Assert.Equal("WIN 3 CAMPAIGN LEVELS", popUp.questDescription.text);
+		Assert.Equal("100", popUp.questIntelReward.text);
+		Assert.True(win.isCompleted);
+		TestGame.Frames(150);
+		Assert.True(popUp == null);
+
+		ui.QuestsInfoAction();
+		QuestItemView row = ui.questItems[0];
+		Assert.True(row.collectButton.gameObject.activeSelf);
+		long intel = session.intel;
+		row.CollectAction(0);
+		Assert.Equal(intel + 100, session.intel);
+		Assert.Equal((intel + 100).ToString(), MainCanvas.MainCanvasInstance.hudView.GetComponent<HudView>().intelText.text);
+		Assert.Equal(10, session.gameSession.questRewardsPoints);
+		Assert.Equal(new[] { "iq2", "iq3", "iq4" }, quests.activeQuests.Select(quest => quest.questCode));
+		Assert.Equal(quests.activeQuests[0].questDescription.ToUpper(), row.QuestDesc.text);
+		Assert.False(ui.questItems[3].gameObject.activeSelf);
+	}
+
+	// Job 79: the full bar's collect button opens the chest cycle's briefcase: its intel and badges are paid and shown in the rewards alert, and the bar starts again toward the next briefcase.
+	[Fact]
+	public void TheFullQuestBarOpensItsBriefcase()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		BaseBuilderUIHandler ui = BaseUi();
+		Prefab<BriefCaseRewardAlert>("Prefabs/Ingame_Prefabs/UI/Panels/BreifcaseRewardsAlert");
+		game.questManager.perfromQuestSetup();
+		Assert.True(game.questManager.CheckAndAddQuestRewardsPoints(100));
+		long intel = session.intel;
+		int badges = session.badges;
+
+		ui.QuestCollectAction();
+		TestGame.Frames(2);
+
+		BriefCaseRewardAlert alert = MainCanvas.MainCanvasInstance.GetComponentInChildren<BriefCaseRewardAlert>();
+		Assert.InRange(session.intel - intel, 100, 199);
+		Assert.InRange(session.badges - badges, 1, 2);
+		Assert.Equal((session.intel - intel).ToString(), alert.intelIconText.text);
+		Assert.Equal((session.badges - badges).ToString(), alert.badgeIconText.text);
+		Assert.Equal("wooden_box", alert.briefCaseImage.sprite.name);
+		Assert.False(ui.questCollectButton.gameObject.activeSelf);
+		Assert.Equal(0, session.gameSession.questRewardsPoints);
+		Assert.Equal(1, session.gameSession.questBriefCaseIndex);
+		Assert.Equal(0f, ui.questProgressbar.fillAmount);
+		Assert.Equal("silver_box", ui.questBriefCaseRewardIcon.sprite.name);
+	}
+
+	// Job 80: the launch reads the announcements and opens the first offer's panel on the map, as often as its display count allows (once); claiming it adds its intel and badges, records it as redeemed and closes the panel.
 	[Fact]
 	public void OfferIsShownOnceAndItsClaimPaysIntelAndBadges()
 	{
 		GameManager game = TestGame.Launch();
 		GameSessionHandler session = game.gameSessionHandler;
-		Assert.True(TestGame.Until(() => session.gameSession.offersShown.Contains("offer1"), 200));
-		OfferModal offer = game.offersController.allOffers.Single();
+		Prefab<OfferItem>("Prefabs/Ingame_Prefabs/UI/Panels/OfferPanel");
+		MainCanvas canvas = MapCanvas();
+		Assert.True(TestGame.Until(() => canvas.GetComponentInChildren<OfferItem>() != null, 200));
+		OfferItem item = canvas.GetComponentInChildren<OfferItem>();
+		Assert.Equal("WELCOME AGENT", item.offerName.text);
+		Assert.Equal("500", item.intelIncome.text);
 		string shown = session.gameSession.offersShown;
+		Assert.Contains("offer1", shown);
 		session.CheckAndShowOffers();
 		Assert.Equal(shown, session.gameSession.offersShown);
+		Assert.Single(canvas.GetComponentsInChildren<OfferItem>());
 
 		long intel = session.intel;
 		int badges = session.badges;
-		OfferItem item = Part<OfferItem>("OfferPanel");
-		item.transform.SetParent(new GameObject("MainCanvas").AddComponent<MainCanvas>().transform, false);
-		game.uiManager.CreateScreen("OfferPanel", true, string.Empty, false);
-		item.SetUi(offer);
-		Assert.Equal("WELCOME AGENT", item.offerName.text);
-		Assert.Equal("500", item.intelIncome.text);
 		item.ClaimAction();
+		TestGame.Frames(1);
 		Assert.Equal(intel + 500, session.intel);
 		Assert.Equal(badges + 5, session.badges);
 		Assert.Contains("offer1", session.gameSession.offersRedeemed);
-		Assert.False(item.gameObject.activeSelf);
+		Assert.True(item == null);
 	}
 
 	// Job 81: in a mission, xp reaching the next level's points raises the player level by one and leaves the level-up to be shown back on the map or at base.
@@ -120,6 +184,41 @@ public class ServicesTests
 		session.UpdateScore(150);
 		Assert.Equal(3, session.level);
 		Assert.Equal(250, session.xp);
+
+		// Back on the map the level-up left pending is shown, once.
+		Prefab<LevelUpScreen>("Prefabs/UI/LevelUpScreen");
+		game.LoadScene("LevelMapScene");
+		MainCanvas canvas = MapCanvas();
+		new GameObject("Camera", typeof(Camera));
+		Part<CampaignLevelsManager>("MapCanvas").gameObject.SetActive(true);
+		TestGame.Frames(1);
+		Assert.Equal("2", canvas.GetComponentInChildren<LevelUpScreen>().levelText.text);
+		Assert.False(session.levelValidator.canShowLevelUp);
+	}
+
+	// Job 81: on the map, xp reaching the next level's points opens the level-up screen at once with the new level's rewards; it counts up from the old level and closes.
+	[Fact]
+	public void LevelUpOnTheMapShowsTheNewLevelsRewards()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		Prefab<LevelUpScreen>("Prefabs/UI/LevelUpScreen");
+		MainCanvas canvas = MapCanvas();
+
+		session.UpdateScore(100);
+
+		LevelUpScreen screen = canvas.GetComponentInChildren<LevelUpScreen>();
+		Assert.Equal(2, session.level);
+		Assert.False(session.levelValidator.canShowLevelUp);
+		Assert.Equal("1", screen.levelText.text);
+		Assert.Equal("1500", screen.intelReward.text);
+		Assert.Equal("100", screen.xpReward.text);
+		Assert.Equal("15", screen.tokensReward.text);
+		screen.SetTheLevelNumber();
+		Assert.Equal("2", screen.levelText.text);
+		screen.CloseAction();
+		TestGame.Frames(1);
+		Assert.True(screen == null);
 	}
 
 	// Job 81: at the last level there is no next one: xp still adds up and the intel of the same reward is paid, the level stays.
@@ -234,8 +333,6 @@ public class ServicesTests
 	[Fact]
 	public void AnalyticsEventsStayQueuedAndAreSavedOnQuit()
 	{
-		// A new process: the analytics queue is a static that would still hold an earlier test's data folder.
-		typeof(SKAnalytics).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		GameManager game = TestGame.Launch();
 		for (int i = 1; i <= 12; i++)
 			AnalyticsManager.FireAnalyticsEvent("quest_reward_collected", new Dictionary<string, object> { { "questName", "Q" + i } });
@@ -290,22 +387,57 @@ public class ServicesTests
 		Assert.Equal(new Vector3(6, 2, 0), second.transform.position);
 	}
 
-	// A behaviour as its prefab holds it, not yet shown: each engine-typed field it reads is a child object of its own.
+	// A behaviour as its prefab holds it, not yet shown: each engine-typed field it reads is a labelled child object in a row of its own.
 	static T Part<T>(string name) where T : MonoBehaviour
 	{
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
-		T part = go.AddComponent<T>();
+		return Fill(go.AddComponent<T>());
+	}
+
+	// The prefab the game loads from Resources at this path.
+	static T Prefab<T>(string path) where T : MonoBehaviour
+	{
+		return Fill(PlayerLoopHost.NewPrefab(path).AddComponent<T>());
+	}
+
+	static T Fill<T>(T part) where T : MonoBehaviour
+	{
 		foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
 		{
 			Type type = field.FieldType;
 			if (field.GetValue(part) != null || type != typeof(GameObject) && !(typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(GameObject).Assembly))
 				continue;
+			GameObject row = new GameObject(field.Name + "Row");
+			row.transform.SetParent(part.transform, false);
 			GameObject child = new GameObject(field.Name);
-			child.transform.SetParent(go.transform, false);
+			child.transform.SetParent(row.transform, false);
+			new GameObject("Label", typeof(Text)).transform.SetParent(child.transform, false);
 			field.SetValue(part, type == typeof(GameObject) ? child : (object)child.AddComponent(type));
 		}
 		return part;
+	}
+
+	// The level map's main canvas, once the game has reached the map.
+	static MainCanvas MapCanvas()
+	{
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		return new GameObject("MainCanvas").AddComponent<MainCanvas>();
+	}
+
+	// The main canvas with the base screen's UI held (not started): the HUD, the quest bar and the quest list's rows; the
+	// collected intel flies to the HUD.
+	static BaseBuilderUIHandler BaseUi()
+	{
+		MainCanvas canvas = MapCanvas();
+		BaseBuilderUIHandler ui = canvas.baseBuilderUiHandler = Part<BaseBuilderUIHandler>("BaseBuilderUIHandler");
+		ui.tutorialController = ui.gameObject.AddComponent<BaseBuilderTutorialController>();
+		ui.questItems = Enumerable.Range(0, 4).Select(i => Part<QuestItemView>("Quest" + i)).ToList();
+		canvas.hudView = Part<HudView>("HudView").gameObject;
+		GameObject frame = new GameObject("Frame");
+		frame.transform.SetParent(PlayerLoopHost.NewPrefab("Prefabs/Effects/Intel_Collection").transform, false);
+		new GameObject("Icon", typeof(Image)).transform.SetParent(frame.transform, false);
+		return ui;
 	}
 
 	static string AlertText(GameManager game, string part)

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -39,6 +40,9 @@ public static class TestGame
 	public static string Restart(bool newDevice = true)
 	{
 		PlayerLoopHost.Reset();
+		// As in a new process, the game's statics kept for the life of the process start empty: the store connection, the analytics queue.
+		typeof(IAPController).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(SKAnalytics).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		if (newDevice)
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", NewFolder("device"));
 		SceneManager.LoadScene("Launch");

@@ -67,7 +67,8 @@ namespace UnityEngine
         {
             MethodInfo m = FindMethod(GetType(), methodName);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            return Run((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }), methodName);
+            object routine = m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+            return routine == null ? null : Run((IEnumerator)routine, methodName);
         }
         Coroutine Run(IEnumerator routine, string methodName)
         {

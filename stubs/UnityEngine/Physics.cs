@@ -59,6 +59,7 @@ namespace UnityEngine
     public sealed class Collision2D
     {
         public Collider2D collider { get; internal set; }
+        public Collision2D(Collider2D collider) { this.collider = collider; }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
     }
 
