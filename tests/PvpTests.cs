@@ -271,18 +271,97 @@ public class PvpTests
 		Assert.Equal(slots[1].time, loaded[1].time);
 	}
 
+	// Job 61: with no other player to raid, the search plays the bundled bots in turn, Next pays for each; past the last one an alert leads home.
+	[Fact]
+	public void SearchWithoutOpponentsRaidsTheBotsInTurn()
+	{
+		GameManager game = Player(3800);
+		// The server stand-in serves the whole run: the other players' records are put aside while this player searches.
+		string users = Path.Combine(TestGame.Server.DataDir, "users");
+		string aside = TestGame.NewFolder("users");
+		foreach (string file in Directory.GetFiles(users))
+			if (Path.GetFileNameWithoutExtension(file) != game.skApiHandler.Username)
+				File.Move(file, Path.Combine(aside, Path.GetFileName(file)));
+		try
+		{
+			BaseBar().LoadPvPSession();
+			Assert.True(TestGame.Until(() => game.pvpController.isBotGameplay && SceneManager.GetActiveScene().name == "Mission"));
+			Assert.Equal(("Night_Owl", 300L, 1), (game.pvpController.currentGuestName, game.gameSessionHandler.pvpGameSession.intel, SecurityRoomLevel(game)));
+			Assert.True(File.Exists(Utility.DataPathWithDirectory("Replay") + "/BaseSession1.json"));
+			Next(Raid());
+			Assert.Equal(("IronMask", 400L, 2), (game.pvpController.currentGuestName, game.gameSessionHandler.pvpGameSession.intel, SecurityRoomLevel(game)));
+			Next(Raid());
+			Assert.Equal(("Silent_Jack", 500L, 3), (game.pvpController.currentGuestName, game.gameSessionHandler.pvpGameSession.intel, SecurityRoomLevel(game)));
+			Assert.Equal(850, game.gameSessionHandler.intel);
+
+			Raid().PvpNextAction();
+			Assert.Equal(Text("noOpponentFound"), AlertMessage(game));
+			Press(game, "RightButton");
+			Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "BaseBuilder"));
+		}
+		finally
+		{
+			foreach (string file in Directory.GetFiles(aside))
+				File.Move(file, Path.Combine(users, Path.GetFileName(file)));
+		}
+	}
+
+	// Job 61: past builder stage II the first searches raid the scripted bot bases, counted in the save; when they run out a player is found.
+	[Fact]
+	public void FirstSearchesPastStageTwoRaidTheScriptedBots()
+	{
+		string defender = Defender(3900);
+		GameManager game = Player(3900);
+		BaseBuilt(game);
+		BaseBar().LoadPvPSession();
+		Assert.True(TestGame.Until(() => game.pvpController.isPvpBotGamePlay && SceneManager.GetActiveScene().name == "Mission"));
+		Assert.Equal((200L, 1, 1), (game.gameSessionHandler.pvpGameSession.intel, SecurityRoomLevel(game), game.gameSessionHandler.userInfo.pvpBotBattleCount));
+		Assert.NotEqual(defender, game.pvpController.currentOpponentId);
+		Next(Raid());
+		Assert.Equal((250L, 2, 2), (game.gameSessionHandler.pvpGameSession.intel, SecurityRoomLevel(game), game.gameSessionHandler.userInfo.pvpBotBattleCount));
+
+		Next(Raid());
+		Assert.Equal(defender, game.pvpController.currentOpponentId);
+		Assert.False(game.pvpController.isPvpBotGamePlay);
+		Assert.Equal(5, game.gameSessionHandler.userInfo.pvpBotBattleCount);
+		Assert.Equal(3900, game.gameSessionHandler.pvpGameSession.honorPoints);
+	}
+
+	// Job 61: the PvP tutorial raids the tutorial bot, free: its first step the bundled bot1 base, later steps bot2.
+	[Theory]
+	[InlineData("PVP-Open", 100)]
+	[InlineData("PVP-Play", 150)]
+	public void TutorialRaidsTheTutorialBot(string step, long botIntel)
+	{
+		GameManager game = Player(0);
+		BaseBar();
+		MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.currentTutorialStep = new TutorialStep { location = step };
+		game.pvpController.LoadPvPTutorialSession();
+		Assert.Equal(botIntel, game.gameSessionHandler.pvpGameSession.intel);
+		Assert.Equal("DeathStar", game.pvpController.currentGuestName);
+		Assert.True(File.Exists(Utility.DataPathWithDirectory("Replay") + "/BaseSession1.json"));
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "Mission"));
+		Assert.Equal(LOADED_LEVEL_TYPE.PVP, game.levelStates.LevelType);
+		Assert.Equal(1000, game.gameSessionHandler.intel);
+	}
+
 	// A player whose base is built (builder stage II, base and PvP tutorials done), with these honour points and its save on the server.
 	static string Defender(int honor)
 	{
 		GameManager game = TestGame.Launch();
-		game.gameSessionHandler.gameSession.BBCompletedStage = GameSession.BaseBuilderStages.StageII;
-		game.gameSessionHandler.BaseBuilderTutorialFinished = true;
-		game.gameSessionHandler.PVPTutorialFinished = true;
+		BaseBuilt(game);
 		game.gameSessionHandler.honorPoints = honor;
 		game.gameSessionHandler.SaveAndUploadSession(true, true);
 		string user = game.skApiHandler.Username;
 		Assert.True(TestGame.Until(() => ServerRecord("users", user)?["activeBase"] == "1"));
 		return user;
+	}
+
+	static void BaseBuilt(GameManager game)
+	{
+		game.gameSessionHandler.gameSession.BBCompletedStage = GameSession.BaseBuilderStages.StageII;
+		game.gameSessionHandler.BaseBuilderTutorialFinished = true;
+		game.gameSessionHandler.PVPTutorialFinished = true;
 	}
 
 	// A new player with these honour points, once its first scene has loaded.
@@ -313,6 +392,11 @@ public class PvpTests
 		if (SceneManager.GetActiveScene().name != "Mission")
 			BaseBar().LoadPvPSession();
 		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "Mission" && game.pvpController.currentOpponentId == opponent));
+		return Raid();
+	}
+
+	static MainDriver Raid()
+	{
 		GameObject scene = new GameObject("LevelManager");
 		scene.SetActive(false);
 		LevelManager level = scene.AddComponent<LevelManager>();
@@ -330,6 +414,14 @@ public class PvpTests
 		level.cameraController.extents = scene.AddComponent<BoxCollider2D>();
 		level.mainDriver = Wired<MainDriver>(scene);
 		return level.mainDriver;
+	}
+
+	// The raid's Next button: the mission scene is left for the loading scene and loaded again.
+	static void Next(MainDriver raid)
+	{
+		raid.PvpNextAction();
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "SceneSwitcher"));
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "Mission"));
 	}
 
 	// The retreat button, pressed through the engine: the result screen it ends on is a prefab (not written), and the engine logs that failure.
@@ -386,6 +478,11 @@ public class PvpTests
 	static string Field(Component behaviour, string text)
 	{
 		return ((Text)behaviour.GetType().GetField(text, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(behaviour)).text;
+	}
+
+	static int SecurityRoomLevel(GameManager game)
+	{
+		return game.gameSessionHandler.pvpGameSession.missionbase.roomsList.Find(room => room.objectCode == "o1").objectLevel;
 	}
 
 	static RoomModel SecurityRoom(GameManager game)
