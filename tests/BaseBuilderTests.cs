@@ -59,30 +59,231 @@ public class BaseBuilderTests
 		Assert.False(screen.gameObject.activeSelf);
 	}
 
-	// Job 37 (its checks): the security room upgrades only below the player level's limit and with the intel; a refusal charges nothing.
+	// Job 27: the edit button saves the viewed base and swaps it for the edited one under the builder options and grid; again, back.
 	[Fact]
-	public void SecurityRoomUpgradeIsRefusedAboveThePlayersLimitOrWithoutTheIntel()
+	public void EditButtonSwapsTheSavedBaseForTheEditedOne()
+	{
+		GameManager game = TestGame.Launch();
+		RoomLayoutHandler layout = OpenBase(game);
+		BaseBuilderUIHandler ui = MainCanvas.MainCanvasInstance.baseBuilderUiHandler;
+		string saved = Path.Combine(Utility.DataPathWithDirectory("ServerDB"), "BaseSession1.json");
+		File.Delete(saved);
+		game.gameSessionHandler.gameSession.inactiveMissionBase.roomsList.Add(new RoomModel { categoryCode = "oc4", objectCode = "o2", assetName = "Room_1x1", ID = 5, gridPosition = new Vector3(2, -2, 0) });
+
+		ui.SwitchMode();
+		Assert.True(File.Exists(saved));
+		Assert.True(TestGame.Until(() => layout.gridSystem.items.Count == 3, 60));
+		Assert.Equal(new Vector3(60, -60, 0), layout.gridSystem.items[2].transform.position);
+		Assert.False(layout.gestureRecogniser.spectate);
+		Assert.True(ui.baseBuildeMenu.activeSelf && layout.gridSystem.gridLayout.activeSelf);
+		Assert.False(ui.mainMenu.activeSelf || ui.hudView.activeSelf);
+
+		ui.SwitchMode();
+		Assert.True(TestGame.Until(() => layout.gridSystem.items.Count == 2, 60));
+		Assert.True(layout.gestureRecogniser.spectate);
+		Assert.True(ui.mainMenu.activeSelf && ui.hudView.activeSelf);
+		Assert.False(ui.baseBuildeMenu.activeSelf || layout.gridSystem.gridLayout.activeSelf);
+	}
+
+	// Job 28: a room bought in edit mode lands on the cell at the screen's centre, walled, unpaid until confirmed; the confirmation
+	// charges its intel and keeps it in the edited base.
+	[Fact]
+	public void BoughtRoomIsPlacedWalledAndPaidOnConfirmation()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		RoomLayoutHandler layout = EditBase(game);
+		StoreItem cell = StoreCell((SKBaseModal)game.skDataHolder.GetRoomDataInfoForEntity("oc4", "o2"));
+		long intel = session.intel;
+		Camera.main.transform.position = new Vector3(75, -45, -300);
+		cell.BuyButtonClick();
+		RoomModel room = session.gameSession.inactiveMissionBase.roomsList[2];
+		Assert.Equal(("o2", new Vector3(2, -2, 0), false), (room.objectCode, room.gridPosition, room.isPurchased));
+		TestGame.Frames(2);
+		Assert.True(layout.baseBuilder_optionController.ObjectSave.activeSelf);
+		Assert.Equal(new[] { Direction.Left, Direction.Right }, room.wallsList.ConvertAll(w => w.direction));
+
+		layout.baseBuilder_optionController.ObjectSaveClick();
+		Assert.True(room.isPurchased);
+		Assert.Equal(intel - 100, session.intel);
+		Assert.Null(layout.lastEditedObject);
+	}
+
+	// Job 29: with a room tapped, a computer bought from the store is placed in it, unpaid until confirmed. The security room
+	// takes no computer: bought with it tapped, the computer is left outside the rooms and can't be confirmed.
+	[Fact]
+	public void BoughtPropGoesIntoTheTappedRoomButNotIntoTheSecurityRoom()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		RoomLayoutHandler layout = EditBase(game);
+		BaseBuilderOptionsController options = layout.baseBuilder_optionController;
+		StoreItem cell = StoreCell((SKBaseModal)game.skDataHolder.GetRoomDataInfoForEntity("oc6", "o13"));
+		long intel = session.intel;
+		Tap(layout.gridSystem.items[0]);
+		cell.BuyButtonClick();
+		TestGame.Frames(2);
+		RoomPropModel computer = Assert.Single(session.gameSession.inactiveMissionBase.roomsList[0].roomPropsList);
+		Assert.Equal(("o13", false), (computer.objectCode, computer.isPurchased));
+		Assert.True(options.ObjectSave.activeSelf);
+		options.ObjectSaveClick();
+		Assert.True(computer.isPurchased);
+		Assert.Equal(intel - 300, session.intel);
+
+		Tap(layout.gridSystem.items[1]);
+		cell.BuyButtonClick();
+		TestGame.Frames(2);
+		GridItem outside = layout.transform.Find("FreeFlow").GetComponentInChildren<GridItem>();
+		Assert.Equal("o13", outside.gridItemModel.objectCode);
+		Assert.Empty(session.gameSession.inactiveMissionBase.roomsList[1].roomPropsList);
+		options.ObjectSaveClick();
+		Assert.False(outside.gridItemModel.isPurchased);
+		Assert.Equal(intel - 300, session.intel);
+	}
+
+	// Job 30: a room dragged to a free cell moves there in the edited base, walled again; dropped onto another room it goes back.
+	[Fact]
+	public void DraggedRoomMovesToAFreeCellAndBackFromAnOccupiedOne()
+	{
+		GameManager game = TestGame.Launch();
+		RoomModel room = new RoomModel { categoryCode = "oc4", objectCode = "o2", assetName = "Room_1x1", ID = 5, gridPosition = new Vector3(2, -2, 0), isPurchased = true };
+		game.gameSessionHandler.gameSession.inactiveMissionBase.roomsList.Add(room);
+		RoomLayoutHandler layout = EditBase(game);
+		GridItem item = layout.gridSystem.items[2];
+		Drag(item, new Vector2(45, -75));
+		Assert.Equal(new Vector3(1, -3, 0), room.gridPosition);
+		Assert.Equal(new Vector3(30, -90, 0), item.transform.position);
+		Assert.Equal(2, item.GetComponent<PartitionHandler>().wallParent_Transform.childCount);
+		Assert.True(layout.baseDistorted);
+
+		Drag(item, new Vector2(135, -45));
+		Assert.Equal(new Vector3(1, -3, 0), room.gridPosition);
+	}
+
+	// Jobs 30, 33: a computer removed from its room goes to the inventory tray; dragged from the tray with a room tapped, it is
+	// placed there again with its ID and level, free, and leaves the inventory.
+	[Fact]
+	public void RemovedPropGoesToTheInventoryAndComesBackFromItFree()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		List<RoomPropModel> props = session.gameSession.inactiveMissionBase.roomsList[0].roomPropsList;
+		props.Add(new RoomPropModel { categoryCode = "oc6", objectCode = "o13", assetName = "Computer", ID = 7, objectLevel = 2, isPurchased = true, gridPosition = new Vector3(10, 0, 0) });
+		RoomLayoutHandler layout = EditBase(game);
+		Tap(layout.gridSystem.items[0].GetComponent<PartitionHandler>().gridSystem_RoomBase.items[0]);
+		layout.baseBuilder_optionController.ObjectRemoveClick();
+		Assert.Empty(props);
+		InventoryModel stored = Assert.Single(session.gameSession.inventory);
+		Assert.Equal(("o13", 7L, 2, 1), (stored.objectCode, stored.ID, stored.objectLevel, stored.count));
+		StoreItem trayItem = layout.baseBuilder_optionController.InventoryPanel.GetComponentInChildren<StoreItem>();
+		Assert.Equal("1", trayItem.inventoryCount.text);
+
+		long intel = session.intel;
+		Tap(layout.gridSystem.items[0]);
+		TestGame.Frames(1);
+		trayItem.OnBeginDrag(new PointerEventData(null) { position = new Vector2(900, 100) });
+		trayItem.OnDrag(new PointerEventData(null) { position = new Vector2(900, 400) });
+		TestGame.Frames(2);
+		RoomPropModel placed = Assert.Single(props);
+		Assert.Equal(("o13", 7L, 2, true), (placed.objectCode, placed.ID, placed.objectLevel, placed.isPurchased));
+		Assert.Empty(session.gameSession.inventory);
+		Assert.Equal(intel, session.intel);
+		Assert.True(trayItem == null);
+	}
+
+	// Job 31: a balcony bought for a tapped two-floor room goes on a free side of its upper floor and is saved with the room; the
+	// next takes the other side; with both taken, another is refused.
+	[Fact]
+	public void BalconiesTakeTheFreeSidesOfAnUpperFloor()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		RoomModel room = new RoomModel { categoryCode = "oc4", objectCode = "o5", assetName = "Room_2x2", ID = 5, gridPosition = new Vector3(1, -3, 0), isPurchased = true };
+		session.gameSession.inactiveMissionBase.roomsList.Add(room);
+		RoomLayoutHandler layout = EditBase(game);
+		StoreItem cell = StoreCell((SKBaseModal)game.skDataHolder.GetRoomDataInfoForEntity("oc7", "o24"));
+		long intel = session.intel;
+		for (int i = 0; i < 2; i++)
+		{
+			Tap(layout.gridSystem.items[2]);
+			cell.BuyButtonClick();
+			TestGame.Frames(2);
+			layout.baseBuilder_optionController.ObjectSaveClick();
+		}
+		Assert.Equal(new[] { (Direction.Left, 1, true), (Direction.Right, 1, true) }, room.balconyList.ConvertAll(b => (b.direction, b.floorNumber, b.isPurchased)));
+		Assert.Equal(intel - 200, session.intel);
+
+		Tap(layout.gridSystem.items[2]);
+		cell.BuyButtonClick();
+		TestGame.Frames(2);
+		Assert.Equal(LocalizationManager.Instance.GetText("cantPlaceBalconies").ToUpper(), CloseAlert(game));
+		Assert.Equal(2, room.balconyList.Count);
+	}
+
+	// Job 32: in view mode a tapped room shows the colour palette; a colour repaints the room with that theme's mesh and keeps the
+	// theme in the saved and the edited base.
+	[Fact]
+	public void ChosenColourRepaintsTheRoomInBothBases()
+	{
+		GameManager game = TestGame.Launch();
+		GameSession saved = game.gameSessionHandler.gameSession;
+		saved.chamberThemeNumber = 4;
+		RoomLayoutHandler layout = OpenBase(game);
+		GridItem entry = layout.gridSystem.items[0];
+		Assert.True(TestGame.Until(() => entry.transform.Find("SM_KB2_Room_1X2_LVL4") != null, 40));
+		ViewTap(entry);
+		Assert.True(MainCanvas.MainCanvasInstance.transform.Find("UpgradePanel/Colorpallette").gameObject.activeSelf);
+
+		layout.baseBuilder_optionController.ChamberColorOptions(2);
+		TestGame.Frames(1);
+		Assert.NotNull(entry.transform.Find("SM_KB2_Room_1X2_LVL2"));
+		Assert.Null(entry.transform.Find("SM_KB2_Room_1X2_LVL4"));
+		Assert.Equal((2, 2), (saved.missionbase.roomsList[0].themeIndex, saved.inactiveMissionBase.roomsList[0].themeIndex));
+		Assert.Equal(new[] { false, true, false, false }, Array.ConvertAll(layout.baseBuilder_optionController.chamberGlowItems, glow => glow.activeSelf));
+	}
+
+	// Job 37: the security room's upgrade, opened from its panel in view mode, is refused (silently) above the player level's limit
+	// and (with an alert) without its intel; then it pays, raises the room's level in both bases, swaps in the next computer and
+	// raises the intel cap; when its progress bar ends the session is saved and the screen closes.
+	[Fact]
+	public void SecurityRoomUpgradeIsHeldToTheLimitAndIntelThenPaysAndSwapsTheComputer()
 	{
 		GameManager game = TestGame.Launch();
 		GameSessionHandler session = game.gameSessionHandler;
 		RoomLayoutHandler layout = OpenBase(game);
-		RoomModel securityRoom = session.gameSession.inactiveMissionBase.roomsList[1];
-		GridItem room = Item(layout.transform, securityRoom, ElementType.Room);
-		UpgradeSecurityScreen screen = OpenScreen<UpgradeSecurityScreen>(game, "SecurityRoomUpdateScreen");
-		screen.Init(securityRoom, room.gameObject);
-		TestGame.Frames(1);
+		UpgradeSecurityScreen prefab = PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/Upgarde/SecurityRoomUpdateScreen").AddComponent<UpgradeSecurityScreen>();
+		prefab.maxStorage = Child(prefab.transform, "Stats/Storage/Value", typeof(Text)).GetComponent<Text>();
+		prefab.intelGenerationRate = Child(prefab.transform, "Stats/Rate/Value", typeof(Text)).GetComponent<Text>();
+		prefab.upgradeFiller = Child(prefab.transform, "Progress/Bar/Filler", typeof(Image)).GetComponent<Image>();
+		Fill(prefab);
+		GridItem securityRoom = layout.gridSystem.items[1];
+		ViewTap(securityRoom);
 		session.intel = 5000;
+		UpgradeSecurityScreen screen = OpenUpgrade<UpgradeSecurityScreen>();
 		screen.UpgradeButtonClick();
 		Assert.Null(game.uiManager.AlertControllerInstance.CurrentAlert);
 		Assert.Equal(5000, session.intel);
 
 		session.level = 2;
-		screen.Init(securityRoom, room.gameObject);
 		session.intel = 600;
+		screen = OpenUpgrade<UpgradeSecurityScreen>();
+		Assert.Equal("2", screen.levelText.text);
 		screen.UpgradeButtonClick();
 		Assert.Equal(Text("moreIntel", 400), CloseAlert(game));
 		Assert.Equal(600, session.intel);
-		Assert.Equal(1, securityRoom.objectLevel);
+		Assert.Equal(1, securityRoom.gridItemModel.objectLevel);
+
+		session.intel = 1500;
+		long cap = session.totalIntelStorage;
+		screen.UpgradeButtonClick();
+		Assert.Equal(500, session.intel);
+		Assert.Equal(cap + 5000, session.totalIntelStorage);
+		Assert.Equal((2, 2), (session.gameSession.missionbase.roomsList[1].objectLevel, session.gameSession.inactiveMissionBase.roomsList[1].objectLevel));
+		TestGame.Frames(1);
+		Assert.Equal("SM_SecurityRoomComputer_LVL2(Clone)", securityRoom.GetComponent<PartitionHandler>().securityRoomComputer.name);
+		Assert.Single(securityRoom.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("SM_SecurityRoomComputer"));
+		Assert.True(TestGame.Until(() => screen == null, 120));
+		Assert.Equal(2, MissionBaseModel.LoadFromFile(false).roomsList[1].objectLevel);
 	}
 
 	// Job 38: a damaged defence is repaired for its repair intel; repair-all pays once for every damaged defence in the base.
@@ -128,16 +329,13 @@ public class BaseBuilderTests
 	{
 		GameManager game = TestGame.Launch();
 		GameSessionHandler session = game.gameSessionHandler;
-		RoomLayoutHandler layout = OpenBase(game);
-		// The base in view mode, where the computers show their intel bubbles; two hours of generation are waiting.
-		layout.gestureRecogniser.spectate = true;
-		RoomPropModel computer = AddProp(session, "oc6", "o13", "Computer", 10);
-		computer.timestamp = ServerTimer.Instance.ServerTimeStamp - 7200;
-		GridItem item = Place(layout, computer)[0];
-		TestGame.Frames(1);
+		// A computer of the saved base with two hours of generation waiting, shown with its intel bubble in view mode.
+		RoomPropModel computer = new RoomPropModel { categoryCode = "oc6", objectCode = "o13", assetName = "Computer", ID = 10, isPurchased = true, timestamp = ServerTimer.Instance.ServerTimeStamp - 7200 };
+		session.gameSession.missionbase.roomsList[0].roomPropsList.Add(computer);
+		GridItem item = OpenBase(game).gridSystem.items[0].GetComponent<PartitionHandler>().gridSystem_RoomBase.items[0];
 		Assert.Equal(200, item.generatedIntel);
 		session.intel = session.totalIntelStorage - 100;
-		item.GetComponent<Clickable>().PerformClickAction();
+		item.txtNormalIntelText.transform.parent.GetComponent<Clickable>().PerformClickAction();
 		Assert.Equal(session.totalIntelStorage, session.intel);
 		Assert.Equal(100, computer.previouslyRemainedIntel);
 		Assert.Equal(100, item.generatedIntel);
@@ -150,17 +348,9 @@ public class BaseBuilderTests
 	{
 		GameManager game = TestGame.Launch();
 		GameSessionHandler session = game.gameSessionHandler;
-		OpenBase(game);
-		Transform list = new GameObject("StoreItemsScreen", typeof(ScrollRect)).transform;
-		foreach (string part in new[] { "Viewport", "Content" })
-		{
-			Transform child = new GameObject(part).transform;
-			child.SetParent(list, false);
-			list = child;
-		}
-		StoreItem cell = Make<StoreItem>("RoomItem", list);
+		EditBase(game);
 		SKBaseModal room = (SKBaseModal)game.skDataHolder.GetRoomDataInfoForEntity("oc4", "o3");
-		cell.Init(room);
+		StoreItem cell = StoreCell(room);
 		Assert.Equal("200", cell.costLabel.text);
 		Assert.Equal(Text("itemsAvailable", null) + 2, cell.itemsLeftText.text);
 
@@ -169,7 +359,6 @@ public class BaseBuilderTests
 		cell.Init(room);
 		Assert.Equal("400", cell.costLabel.text);
 		Assert.Equal(Text("itemsAvailable", null) + 1, cell.itemsLeftText.text);
-		TestGame.Frames(1);
 		session.intel = 300;
 		cell.BuyButtonClick();
 		Assert.Equal(Text("getMissingIntel", 100), CloseAlert(game));
@@ -289,32 +478,234 @@ public class BaseBuilderTests
 		return item;
 	}
 
-	// The BaseBuilder scene as its scene file and the MissionBase prefab would hold it (neither is written): the game loads
-	// the scene, then the objects the base builder code reads are built plainly. The loader's Awake logs the missing prefab.
+	// The BaseBuilder scene as its scene file holds it (camera, lift and staircase controller, main canvas with the base UI) and the
+	// prefabs the base builder instantiates, each with only what the game's code reads on it; the game's own loader then brings in
+	// the mission base, which resumes the saved base. The player here is past the base tutorial.
 	static RoomLayoutHandler OpenBase(GameManager game)
 	{
 		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		game.gameSessionHandler.gameSession.BBCompletedStage = GameSession.BaseBuilderStages.StageII;
 		game.LoadScene("BaseBuilder", string.Empty, LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR);
 		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "BaseBuilder"));
-		new GameObject("BaseBuilderLoader").AddComponent<BaseBuilderLoader>();
-		GameObject missionBase = new GameObject("MissionBase", typeof(BoxCollider2D), typeof(GridSystem));
-		RoomLayoutHandler layout = BaseBuilderLoader.Instance.roomLayoutHandler = Disabled(missionBase.AddComponent<RoomLayoutHandler>());
-		layout.gridSystem = missionBase.GetComponent<GridSystem>();
-		layout.elevatorAndStairController = new GameObject("LiftAndStaircase").AddComponent<ElevatorStaircaseController>();
+		Prefabs();
+		new GameObject("LiftAndStaircase").AddComponent<ElevatorStaircaseController>();
 		new GameObject("EventSystem", typeof(EventSystem));
-		GameObject camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
-		layout.cameraFollowZoom = camera.AddComponent<CameraFollowAndZoom>();
-		layout.gestureRecogniser = Disabled(camera.AddComponent<GestureRecogniser>());
-		MainCanvas canvas = Make<MainCanvas>("MainCanvas");
-		HudView hud = Make<HudView>("HudView", canvas.transform, typeof(RectTransform));
+		new GameObject("Main Camera", typeof(Camera), typeof(CameraFollowAndZoom), typeof(GestureRecogniser)) { tag = "MainCamera" };
+		GameObject root = new GameObject("MainCanvas", typeof(Canvas));
+		root.SetActive(false);
+		MainCanvas canvas = root.AddComponent<MainCanvas>();
+		HudView hud = Make<HudView>("HudView", root.transform, typeof(RectTransform));
 		hud.intelAnim.AddComponent<Animator>();
 		canvas.hudView = hud.gameObject;
-		canvas.baseBuilderUiHandler = layout.base_builder_UI_handler = Disabled(Fill(canvas.gameObject.AddComponent<BaseBuilderUIHandler>()));
-		canvas.baseBuilderUiHandler.tutorialController = Disabled(Make<BaseBuilderTutorialController>("Tutorial", canvas.transform));
-		layout.baseBuilder_optionController = Make<BaseBuilderOptionsController>("BaseBuilderOptions", canvas.transform);
-		// The launch's special offer comes up in the base (its panel is a prefab too); screens open after it.
-		Assert.True(TestGame.Until(() => game.gameSessionHandler.gameSession.offersShown.Length > 0));
+		BaseBuilderUIHandler ui = canvas.baseBuilderUiHandler = root.AddComponent<BaseBuilderUIHandler>();
+		ui.tutorialController = Make<BaseBuilderTutorialController>("Tutorial", root.transform);
+		BaseBuilderOptionsController options = Make<BaseBuilderOptionsController>("BaseBuilderOptions", root.transform);
+		options.selectedObjectNameText.gameObject.AddComponent<Animator>();
+		options.CollectIntel.AddComponent<Button>();
+		options.chamberGlowItems = new GameObject[4];
+		for (int i = 0; i < 4; i++)
+			options.chamberGlowItems[i] = Child(Child(options.transform, "Colour" + i, typeof(Image)).transform, "Glow");
+		ui.baseBuildeMenu = options.gameObject;
+		options.gameObject.SetActive(false);
+		options.InventoryPanel = Child(options.transform, "InventoryBottom", typeof(ScrollRect));
+		Child(options.InventoryPanel.transform, "Viewport/content", typeof(InventoryPopulator));
+		MainMenuHandler menu = Make<MainMenuHandler>("MainMenu", root.transform);
+		ui.mainMenu = menu.gameObject;
+		menu.scrollMenu.AddComponent<HorizontalLayoutGroup>();
+		menu.menuItemName.gameObject.AddComponent<Animator>();
+		menu.baseItem = Make<ScrollMenuItem>("Base", menu.scrollMenu.transform, typeof(LayoutElement));
+		menu.baseItem.stars = null;
+		menu.menuItems = new List<ScrollMenuItem> { menu.baseItem };
+		Transform upgradePanel = Child(root.transform, "UpgradePanel/Colorpallette").transform.parent;
+		ui.spectateModeUpgradePanel = (RectTransform)Part(typeof(RectTransform), "SpectatePanel", upgradePanel);
+		foreach (string part in new[] { "Info", "Upgrade", "Repair", "RoomName" })
+			Part(typeof(RectTransform), part, ui.spectateModeUpgradePanel);
+		Child(ui.spectateModeUpgradePanel, "RoomName/name", typeof(Text));
+		Fill(ui);
+		root.SetActive(true);
+		new GameObject("BaseBuilderLoader").AddComponent<BaseBuilderLoader>();
+		RoomLayoutHandler layout = BaseBuilderLoader.Instance.roomLayoutHandler = GameObject.Find("MissionBase").GetComponent<RoomLayoutHandler>();
+		Assert.True(TestGame.Until(() => layout.gridSystem != null && layout.gridSystem.items.Count == 2 && game.gameSessionHandler.gameSession.offersShown.Length > 0));
 		return layout;
+	}
+
+	// The prefabs of the mission base, its rooms and what they instantiate.
+	static void Prefabs()
+	{
+		GameObject missionBase = Prefab("MissionBase", typeof(BoxCollider2D), typeof(GridSystem), typeof(RoomLayoutHandler), typeof(PathValidatorAI));
+		GridSystem grid = missionBase.GetComponent<GridSystem>();
+		grid.numCellsX = grid.numCellsY = 10;
+		missionBase.GetComponent<BoxCollider2D>().offset = new Vector2(150, -150);
+		missionBase.GetComponent<RoomLayoutHandler>().TopObject = Child(missionBase.transform, "TopObject");
+		foreach (string shop in new[] { "SM_Tailorshops", "SM_Tailorshop_05" })
+			Child(missionBase.transform, "TopParent/SM_Street02/" + shop, typeof(MeshRenderer));
+		GameObject freeFlow = Child(missionBase.transform, "FreeFlow", typeof(BoxCollider2D), typeof(GridSystem), typeof(PropsLayoutHandler));
+		freeFlow.GetComponent<GridSystem>().numCellsX = freeFlow.GetComponent<GridSystem>().numCellsY = 300;
+		freeFlow.GetComponent<BoxCollider2D>().size = new Vector2(300, 300);
+		freeFlow.GetComponent<BoxCollider2D>().offset = new Vector2(150, -150);
+		Prefab("GridLayout", typeof(GridRenderer));
+		PropPrefab("Computer", "Computer/Normal/SM_Computer_LVL");
+		GameObject balcony = Prefab("Props/Balcony", typeof(BoxCollider2D), typeof(GridItem), typeof(CustomDragHandler), typeof(PropMobility), typeof(Balcony), typeof(PropRules));
+		balcony.GetComponent<GridItem>().numCellsX = 10;
+		balcony.GetComponent<GridItem>().numCellsY = 30;
+		balcony.GetComponent<BoxCollider2D>().size = new Vector2(10, 30);
+		balcony.GetComponent<BoxCollider2D>().offset = new Vector2(5, 15);
+		Child(balcony.transform, "Highlight", typeof(MeshRenderer));
+		Child(balcony.transform, "Arrows");
+		Child(balcony.transform, "Balcony");
+		GameObject arrows = Prefab("Arrows");
+		foreach (string arrow in new[] { "Left", "Right", "Top", "Bottom" })
+			Child(arrows.transform, arrow);
+		Fill(PlayerLoopHost.NewPrefab("Prefabs/BaseBuilder/UIElements/InventoryMenuItem").AddComponent<StoreItem>());
+		PlayerLoopHost.NewPrefab("Prefabs/Effects/Intel_Collection").AddComponent<RectTransform>();
+		Prefab("RoomBase", typeof(BoxCollider2D), typeof(GridSystem), typeof(PropsLayoutHandler));
+		GameObject editor = Prefab("EditorObjects");
+		foreach (string arrow in new[] { "Left", "Right", "Top", "Bottom" })
+			Child(editor.transform, "Arrows/" + arrow);
+		Prefab("ChamberSlot");
+		Prefab("Tutorial_Hand");
+		BaseLoadingAnim doors = PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/EditorLoadingAnimation").AddComponent<BaseLoadingAnim>();
+		doors.animContainer = Child(doors.transform, "Container", typeof(Animator));
+		doors.anim = doors.animContainer.GetComponent<Animator>();
+		Room("Room_1x2", 2, 1);
+		Room("Room_1x1", 1, 1);
+		Room("Room_2x2", 2, 2);
+		GameObject securityRoom = Room("SecurityRoom", 3, 2);
+		for (int i = 1; i <= 8; i++)
+		{
+			Child(securityRoom.transform, "SM_SecurityRoom_LVL" + i);
+			Prefab("SecurityRoomComputers/SM_SecurityRoomComputer_LVL" + i);
+			Prefab("UpgradeMesh/1X2EX/SM_KB2_1X2_Room_EX_LVL" + i);
+			Prefab("UpgradeMesh/1X1/SM_KB2_Room_1X1_LVL" + i);
+			Prefab("UpgradeMesh/2X2/SM_KB2_Room_2X2_LVL" + i);
+		}
+		foreach (string wall in new[] { "CL_SZ_KB2_Wall", "CL_SZ_KB2_WallDoor", "CL_SZ_KB2_GlassWall" })
+		{
+			GameObject prefab = Prefab(wall, typeof(MeshRenderer));
+			for (int i = 1; i <= 8; i++)
+				Child(prefab.transform, "SM_KB2_" + i);
+		}
+	}
+
+	// A room prefab: a collider over its cells from its corner, the highlight, arrows and frame its scripts find, a parent for walls.
+	static GameObject Room(string asset, int columns, int rows)
+	{
+		GameObject room = Prefab(asset, typeof(BoxCollider2D), typeof(GridItem), typeof(CustomDragHandler), typeof(PartitionHandler));
+		BoxCollider2D box = room.GetComponent<BoxCollider2D>();
+		box.size = new Vector2(30 * columns, 30 * rows);
+		box.offset = box.size * 0.5f;
+		room.GetComponent<GridItem>().numCellsX = columns;
+		room.GetComponent<GridItem>().numCellsY = rows;
+		Child(room.transform, "Highlight", typeof(MeshRenderer));
+		Child(room.transform, "Arrows");
+		foreach (string part in new[] { "Strip0", "Strip1", "Strip2", "Strip3" })
+			Child(room.transform, "SZ_frame/" + part, typeof(SpriteRenderer));
+		Child(room.transform, "SZ_frame/Intel_Green");
+		Child(room.transform, "SZ_frame/Intel_Red");
+		Child(room.transform, "WallsParent");
+		return room;
+	}
+
+	// A prop prefab: a collider over four cells from its corner, its intel bubble, arrows and highlight, and the computer system
+	// that computers and servers hold; with the level meshes the game puts on it.
+	static void PropPrefab(string asset, string mesh)
+	{
+		GameObject prop = Prefab("Props/" + asset, typeof(BoxCollider2D), typeof(GridItem), typeof(CustomDragHandler));
+		prop.tag = "Prop";
+		prop.GetComponent<BoxCollider2D>().size = new Vector2(4, 4);
+		prop.GetComponent<BoxCollider2D>().offset = new Vector2(2, 2);
+		GridItem item = prop.GetComponent<GridItem>();
+		item.numCellsX = item.numCellsY = 4;
+		Child(prop.transform, "Highlight", typeof(MeshRenderer));
+		item.txtNormalIntelText = Child(prop.transform, "Intel/Text", typeof(TextMesh)).GetComponent<TextMesh>();
+		item.intelIcon = Child(prop.transform, "Intel/Icon", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		Child(prop.transform, "Intel", typeof(Clickable));
+		prop.GetComponent<CustomDragHandler>().mobilityArrows = Child(prop.transform, "Arrows");
+		Child(prop.transform, "CMP_SecuritySystem", typeof(SecurityRoom));
+		for (int i = 1; i <= 3; i++)
+			Prefab("Props/UpgradeMesh/" + mesh + i);
+	}
+
+	static GameObject Prefab(string name, params Type[] with)
+	{
+		GameObject prefab = PlayerLoopHost.NewPrefab("Prefabs/BaseBuilder/" + name);
+		foreach (Type type in with)
+			prefab.AddComponent(type);
+		return prefab;
+	}
+
+	// A child found by its path under the parent, made with its parts if it is not there yet.
+	static GameObject Child(Transform parent, string path, params Type[] with)
+	{
+		foreach (string name in path.Split('/'))
+		{
+			Transform child = parent.Find(name) ?? new GameObject(name).transform;
+			child.SetParent(parent, false);
+			parent = child;
+		}
+		foreach (Type type in with)
+			parent.gameObject.AddComponent(type);
+		return parent.gameObject;
+	}
+
+	// The base opened and switched to edit mode with its edit button.
+	static RoomLayoutHandler EditBase(GameManager game)
+	{
+		RoomLayoutHandler layout = OpenBase(game);
+		MainCanvas.MainCanvasInstance.baseBuilderUiHandler.SwitchMode();
+		// Until the rooms are rebuilt and their grid rows unlocked for moves.
+		Assert.True(TestGame.Until(() => layout.gridSystem.items.Count > 1 && layout.gridSystem.items.TrueForAll(i => i.gridUnlockLevel > 0), 100));
+		return layout;
+	}
+
+	// A tap on a room (seen from the rooms zoom) or a prop (zoomed in): what the gesture recogniser does with the object its ray hits
+	// (the stand-in computes no ray).
+	static void Tap(GridItem item)
+	{
+		bool room = item.element_type == ElementType.Room;
+		Camera.main.GetComponent<CameraFollowAndZoom>().ChangeLayoutMode(room ? LayoutEditMode.Rooms : LayoutEditMode.RoomProps);
+		CustomDragHandler drag = item.GetComponent<CustomDragHandler>();
+		Vector3 point = Camera.main.WorldToScreenPoint(item.transform.position);
+		drag.OnBeginDrag(point);
+		drag.OnEndDrag(point, room);
+	}
+
+	// A tap on a room in view mode: the gesture recogniser sends the camera to it, and the room's panel opens when it arrives.
+	static void ViewTap(GridItem room)
+	{
+		CustomDragHandler drag = room.GetComponent<CustomDragHandler>();
+		drag.SetCameraZoomPos();
+		drag.SendCameraToThisPos(false);
+		Assert.True(TestGame.Until(() => MainCanvas.MainCanvasInstance.baseBuilderUiHandler.currentSelectedGridItem == room, 60));
+	}
+
+	// The upgrade button of the selected object's panel, and the upgrade screen it opens.
+	static T OpenUpgrade<T>() where T : Component
+	{
+		MainCanvas.MainCanvasInstance.baseBuilderUiHandler.UpgradeButtonClick();
+		TestGame.Frames(1);
+		return MainCanvas.MainCanvasInstance.GetComponentInChildren<T>();
+	}
+
+	// A drag of a room from its centre to a world point, held past the tap time, as the gesture recogniser passes it on.
+	static void Drag(GridItem room, Vector2 to)
+	{
+		CustomDragHandler drag = room.GetComponent<CustomDragHandler>();
+		drag.OnBeginDrag(Camera.main.WorldToScreenPoint(room.Bounds.center));
+		TestGame.Frames(8);
+		Vector3 point = Camera.main.WorldToScreenPoint(to);
+		drag.OnDrag(point);
+		drag.OnEndDrag(point);
+	}
+
+	// A cell of the store's item list, as the list's prefab holds it, showing the item.
+	static StoreItem StoreCell(SKBaseModal item)
+	{
+		Transform list = Child(new GameObject("StoreItemsScreen", typeof(ScrollRect)).transform, "Viewport/Content").transform;
+		StoreItem cell = Make<StoreItem>("RoomItem", list);
+		cell.Init(item);
+		TestGame.Frames(1);
+		return cell;
 	}
 
 	// A prop of the edited base, in the entry room.
@@ -325,32 +716,21 @@ public class BaseBuilderTests
 		return prop;
 	}
 
-	// The entry room with its RoomBase grid and the props in it, as the room and prop prefabs hold them, joined to their saved
-	// models the way RoomLayoutHandler.CreateRoom and PropsLayoutHandler.ResumeProp join them.
+	// Props in the entry room's grid as the prop prefabs hold them, joined to their saved models the way
+	// PropsLayoutHandler.ResumeProp joins them.
 	static GridItem[] Place(RoomLayoutHandler layout, params RoomPropModel[] props)
 	{
-		RoomModel roomModel = GameManager.Instance.gameSessionHandler.gameSession.inactiveMissionBase.roomsList[0];
-		GridItem room = Item(layout.transform, roomModel, ElementType.Room);
-		Disabled(room.gameObject.AddComponent<CustomDragHandler>());
-		layout.gridSystem.AddGridItem(room);
-		GameObject roomBase = new GameObject("RoomBase", typeof(BoxCollider2D), typeof(GridSystem), typeof(PropsLayoutHandler));
-		roomBase.transform.SetParent(room.transform, false);
+		GridSystem roomBase = layout.gridSystem.items[0].GetComponent<PartitionHandler>().gridSystem_RoomBase;
 		return Array.ConvertAll(props, prop =>
 		{
-			GridItem item = Item(roomBase.transform, prop, ElementType.Prop);
+			GridItem item = Make<GridItem>(prop.assetName, roomBase.transform, typeof(BoxCollider2D), typeof(Clickable));
+			item.element_type = ElementType.Prop;
+			item.UpdateSavedModel(prop);
 			if (prop.objectCode == "o13" || prop.objectCode == "o14")
 				new GameObject("CMP_SecuritySystem", typeof(SecurityRoom)).transform.SetParent(item.transform, false);
-			roomBase.GetComponent<GridSystem>().AddGridItem(item);
+			roomBase.AddGridItem(item);
 			return item;
 		});
-	}
-
-	static GridItem Item(Transform parent, GridItemModel model, ElementType type)
-	{
-		GridItem item = Make<GridItem>(model.assetName, parent, typeof(BoxCollider2D), typeof(Clickable));
-		item.element_type = type;
-		item.UpdateSavedModel(model);
-		return item;
 	}
 
 	// A screen the game loads from its prefab, held on the canvas as the prefab holds it and opened through the game's panel switcher.
@@ -375,12 +755,6 @@ public class BaseBuilderTests
 	static string Text(string key, object value)
 	{
 		return LocalizationManager.Instance.GetText(key).ToUpper().Replace("#", value + string.Empty);
-	}
-
-	static T Disabled<T>(T behaviour) where T : Behaviour
-	{
-		behaviour.enabled = false;
-		return behaviour;
 	}
 
 	// A screen or scene object as its prefab holds it: the game's component, its Inspector fields (objects, texts, images, buttons)

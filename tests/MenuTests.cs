@@ -226,6 +226,64 @@ public class MenuTests
 		Assert.True(ui.storeMenu.activeSelf);
 	}
 
+	// Job 20: the armory item opens the armory over the base with a cell for each weapon on show; its close button goes back.
+	[Fact]
+	public void ArmoryItemOpensTheArmoryOverTheBase()
+	{
+		GameManager game = TestGame.Launch();
+		MainMenuHandler menu = BaseScene(game).mainMenu.GetComponent<MainMenuHandler>();
+		Assert.True(TestGame.Until(() => game.gameSessionHandler.gameSession.offersShown.Length > 0));
+		ArmoryUpgradeScreen prefab = Prefab<ArmoryUpgradeScreen>("Upgarde/ArmoryPanel");
+		ArmoryUpgradeCell cell = prefab.transform.Find("armoryCell").gameObject.AddComponent<ArmoryUpgradeCell>();
+		Wire(cell);
+		// The cell hides these parts' areas when a weapon has no upgrade or usage limit.
+		foreach (string part in new[] { "unLockPanel", "usageLimmitText" })
+			cell.transform.Find(part).SetParent(Child(part + "Area", cell.transform).transform, false);
+		menu.ArmoryButtonClick();
+		TestGame.Frames(1);
+		ArmoryUpgradeScreen screen = MainCanvas.MainCanvasInstance.GetComponentInChildren<ArmoryUpgradeScreen>();
+		Assert.Equal(game.skDataHolder.GetAllVisibleArmory().Select(weapon => weapon.objectName), screen.GetComponentsInChildren<ArmoryUpgradeCell>().Select(row => row.name));
+		screen.CloseButtonClick();
+		TestGame.Frames(1);
+		Assert.True(screen == null);
+	}
+
+	// Job 21: the HUD's shortcuts open the profile (the player's name), the leaderboard (the player's league) and the play-time
+	// rewards, each in place of the one before.
+	[Fact]
+	public void HudShortcutsOpenProfileLeaderboardAndPlayTimeRewards()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		HudView hud = BaseScene(game).hudView.GetComponent<HudView>();
+		// The launch's offer has come up and the league's status (its end) has come from the server.
+		Assert.True(TestGame.Until(() => session.gameSession.offersShown.Length > 0 && session.gameSession.currentLeagueEndTimeStamp > ServerTimer.Instance.ServerTimeStamp));
+		ProfileScreen profile = Prefab<ProfileScreen>("ProfilePanel");
+		profile.armoryItem = Panel<ProfileArmoryItem>("ArmoryItem", profile.transform);
+		profile.baseItem = Panel<ProfileBaseItem>("BaseItem", profile.transform);
+		LeaderBoardHandler board = Prefab<LeaderBoardHandler>("LeaderBoardPanel_New");
+		board.leaderboardInfoItems = board.leaderboardInfoItems2 = new LeaderBoardItem[0];
+		foreach (string row in new[] { "_topLeaderBoardItem", "myLeagueItem", "_localLeaderBoardItem" })
+			Wire(board.transform.Find(row).gameObject.AddComponent<LeaderBoardItem>());
+		Prefab<TimeBasedRewardAlert>("TimeBasedRewardsAlert_New");
+		session.userInfo.profileName = "Agent Ace";
+
+		hud.ShowProfileScreen();
+		TestGame.Frames(1);
+		Assert.Equal("Agent Ace", MainCanvas.MainCanvasInstance.GetComponentInChildren<ProfileScreen>().playerNameTxt.text);
+		hud.ShowLeaderBoard();
+		TestGame.Frames(1);
+		Assert.Null(MainCanvas.MainCanvasInstance.GetComponentInChildren<ProfileScreen>());
+		Text band = MainCanvas.MainCanvasInstance.GetComponentInChildren<LeaderBoardHandler>().transform.Find("bandName").GetComponent<Text>();
+		Assert.Equal(game.skDataHolder.GetHonorLeagueForPoints(session.honorPoints).LeagueName.ToUpper(), band.text);
+		Assert.False(hud.honorLeaguebadge.activeSelf);
+		hud.ShowTimeRewardsBoard();
+		TestGame.Frames(1);
+		Assert.Null(MainCanvas.MainCanvasInstance.GetComponentInChildren<LeaderBoardHandler>());
+		Assert.NotNull(MainCanvas.MainCanvasInstance.GetComponentInChildren<TimeBasedRewardAlert>());
+		Assert.Equal(3, game.uiManager.panelSwitcher.ScreenTraceStack.Count);
+	}
+
 	// Job 21: the HUD shows the session's intel, badges, level, energy and cap, and counts the shield down by the server clock.
 	[Fact]
 	public void HudShowsCurrenciesAndCountsTheShieldDown()
@@ -463,17 +521,25 @@ public class MenuTests
 	static void Wire(MonoBehaviour view)
 	{
 		Assembly engine = typeof(GameObject).Assembly;
-		foreach (FieldInfo field in view.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		foreach (FieldInfo field in view.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
 		{
 			Type type = field.FieldType;
 			bool part = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && type.Assembly == engine && !type.IsAbstract;
-			if (!part || field.DeclaringType.Assembly == engine || field.GetValue(view) as UnityEngine.Object != null)
+			if (!part || !field.IsPublic && !field.IsDefined(typeof(SerializeField)) || field.DeclaringType.Assembly == engine || field.GetValue(view) as UnityEngine.Object != null)
 				continue;
 			GameObject child = Child(field.Name, view.transform);
 			field.SetValue(view, type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.AddComponent(type));
 			if (type == typeof(InputField))
 				((InputField)field.GetValue(view)).placeholder = Child("Placeholder", child.transform).AddComponent<Text>();
 		}
+	}
+
+	// A panel prefab the game loads with CreateScreen: its screen component, every UI field pointing at a child of its own.
+	static T Prefab<T>(string path) where T : MonoBehaviour
+	{
+		T view = PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/" + path).AddComponent<T>();
+		Wire(view);
+		return view;
 	}
 
 	static GameObject Child(string name, Transform parent)

@@ -8,7 +8,7 @@ using Xunit;
 
 public class MissionOutcomeTests
 {
-	static readonly Type[] parts = { typeof(GameObject), typeof(Transform), typeof(RectTransform), typeof(Text), typeof(Image), typeof(Button), typeof(Animator), typeof(SpriteRenderer), typeof(TextMesh), typeof(Canvas), typeof(BoxCollider2D), typeof(CapsuleCollider2D) };
+	static readonly Type[] parts = { typeof(GameObject), typeof(Transform), typeof(RectTransform), typeof(Text), typeof(Image), typeof(Button), typeof(Animator), typeof(SpriteRenderer), typeof(TextMesh), typeof(Canvas), typeof(BoxCollider2D), typeof(CapsuleCollider2D), typeof(CircleCollider2D) };
 
 	// A behaviour as the scene holds it: built inactive, every empty reference to a plain part set, then woken.
 	static T Built<T>(string name, Transform parent = null, Action<T> setup = null) where T : Component
@@ -133,14 +133,145 @@ public class MissionOutcomeTests
 			s.gameObject.AddComponent<Animator>();
 			s.ammoRewards = new CollectibleSafeAmmoReward[0];
 			s.bluePrintRewards = new CollectibleSafeBluePrintReward[0];
-			s.eventSource = Built<EventSource>("SafeEventSource", s.transform, e =>
-			{
-				e.triggersList = new string[0];
-				e.triggerIcon = Built<Clickable>("Icon", ((GameObject)Part(typeof(GameObject), "Icons", e.transform)).transform);
-			});
+			s.eventSource = Zone(s.transform);
 			if (setup != null)
 				setup(s);
 		});
+	}
+
+	// The physics message of a collider of the other object touching this one (a trigger's enter by default).
+	static void Touches(Component at, Component other, string message = "OnTriggerEnter2D")
+	{
+		Collider2D collider = other.GetComponent<Collider2D>();
+		at.gameObject.SendMessage(message, message.StartsWith("OnCollision") ? new Collision2D(collider) : (object)collider);
+	}
+
+	// A room of the level: the collider the camera follows while the hero is inside.
+	static BoxCollider2D Room(string name = "Room")
+	{
+		GameObject room = new GameObject(name, typeof(BoxCollider2D));
+		room.layer = LayerMask.NameToLayer("Room");
+		return room.GetComponent<BoxCollider2D>();
+	}
+
+	// A level object's trigger zone with the icon it shows while the hero stands in it.
+	static EventSource Zone(Transform parent)
+	{
+		return Built<EventSource>("EventSource", parent, e =>
+		{
+			e.triggersList = new string[0];
+			e.triggerIcon = Built<Clickable>("Icon", ((GameObject)Part(typeof(GameObject), "Icons", e.transform)).transform);
+			e.doorLockedText.AddComponent<TextPopUp>().text = ((TextMesh)Part(typeof(TextMesh), "Text", e.doorLockedText.transform)).gameObject;
+		});
+	}
+
+	// A door of the level: its zone, two panels sliding apart and the collider that bars the way while it is shut.
+	static TwoPanelDoor Door()
+	{
+		return Built<TwoPanelDoor>("Door", null, d =>
+		{
+			d.eventSources = new[] { Zone(d.transform) };
+			d.doorPanels = new[] { d.doorPanels[0], d.doorPanels[1] };
+			d.distance = new[] { new Vector3(-5f, 0f, 0f), new Vector3(5f, 0f, 0f) };
+			d.openState = new Vector3[2];
+			d.closedState = new Vector3[2];
+			d.directHackSources = new SecurityRoom[0];
+			d.doorCollider.gameObject.AddComponent<DoorCollider>();
+		});
+	}
+
+	// The level's components loader as the level prefab holds it, started the way the mission loader starts it.
+	static void LevelLoads(Action<ComponentsLoader> setup)
+	{
+		ComponentsLoader loader = Built<ComponentsLoader>("ComponentsLoader", null, setup);
+		LevelManager.Instance.componentLoader = loader;
+		loader.StartCoroutine(loader.AssignComponentsOnDelay());
+	}
+
+	// The action icon prefab the game's code swaps in for an enemy's or a barrel's icon.
+	static void ActionIcon()
+	{
+		if (Resources.Load("Prefabs/DevPrefabs/ActionIcon_Anim") != null)
+			return;
+		Filled<Clickable>(new GameObject("AnimObject"), icon =>
+		{
+			icon.gameObject.AddComponent<Animator>();
+			icon.gameObject.AddComponent<BoxCollider2D>();
+		}).transform.SetParent(PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/ActionIcon_Anim").transform, false);
+	}
+
+	// A group of two explosive barrels of the level: the collider shots aim at, its blast zone and the barrels with their hidden blast effects.
+	static ExplosiveBarrel Barrels(float x)
+	{
+		ActionIcon();
+		GameObject group = new GameObject("Barrels", typeof(BoxCollider2D));
+		group.transform.position = new Vector3(x, 0f, 0f);
+		return Built<ExplosiveBarrel>("Blast", group.transform, b =>
+		{
+			b.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+			b.barrals = new List<Barrals> { Built<Barrals>("Barrel1", group.transform), Built<Barrals>("Barrel2", group.transform) };
+			b.barrals.ForEach(barrel => barrel.effectedObj.SetActive(false));
+		});
+	}
+
+	// A guard of the level as the enemy loader places him: his action icons, his lives from his level's upgrade row, and his room.
+	static EnemyPatrol Guard(Vector3 position, BoxCollider2D room, Action<EnemyProperties> setup = null)
+	{
+		ActionIcon();
+		EnemyPatrol guard = Built<EnemyPatrol>("Guard", null, g =>
+		{
+			g.gameObject.AddComponent<Animator>();
+			g.gameObject.AddComponent<Spine.Unity.SkeletonAnimator>();
+			g.gameObject.AddComponent<EnemyAttackBehaviour>();
+			g.transform.position = position;
+			g.propertiesComponent = g.gameObject.AddComponent<EnemyProperties>();
+			g.propertiesComponent.objectCode = "o17";
+			g.propertiesComponent.currentEnemyType = EnemyType.kNormal1;
+			g.effectsManager = Built<EffectsManager>("Effects", g.transform);
+			g.boxCollider = new GameObject("Body", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+			g.boxCollider.transform.SetParent(g.transform, false);
+			g.stabButton = Built<Clickable>("Stab", ((GameObject)Part(typeof(GameObject), "Buttons", g.transform)).transform);
+			g.shootButton = Built<Clickable>("Shoot", g.stabButton.transform.parent);
+			g.knifeButton = Built<Clickable>("Knife", g.stabButton.transform.parent);
+			g.shoeKnifeButton = Built<Clickable>("ShoeKnife", g.stabButton.transform.parent);
+			g.roomSizeCollider = room;
+			g.patrolDisable = true;
+			g.id = LevelManager.Instance.enemyController.enemiesList.Count + 1;
+			if (setup != null)
+				setup(g.propertiesComponent);
+		});
+		guard.CalculateBounds();
+		LevelManager.Instance.enemyController.enemiesList.Add(guard);
+		guard.propertiesComponent.GetEnemyInfo();
+		return guard;
+	}
+
+	// The hero armed with the pistol from the weapon wheel, the gun as his prefab holds it: the shot animation's events fire its bullets.
+	static PlayerAnimationEventDispatcher Pistol(PlayerControl hero)
+	{
+		GameManager.Instance.gameSessionHandler.selectedArmories = new List<ArmoryModel> { GameManager.Instance.gameSessionHandler.gameSession.armoryData.UnlockArmory("o88") };
+		hero.UpdateSelectedWeapon("o88");
+		hero.gameObject.layer = LayerMask.NameToLayer("Hero");
+		PlayerAnimationEventDispatcher events = hero.gameObject.AddComponent<PlayerAnimationEventDispatcher>();
+		events.gun = hero.gameObject.AddComponent<Gun>();
+		events.gun.bullet = PlayerLoopHost.NewPrefab("Bullet").AddComponent<Rigidbody2D>();
+		events.gun.bullet.gameObject.AddComponent<Bullet>();
+		return events;
+	}
+
+	// The bullet in flight.
+	static Bullet Flying()
+	{
+		return Array.Find(UnityEngine.Object.FindObjectsOfType<Bullet>(), b => b.gameObject.activeInHierarchy);
+	}
+
+	// The shot animation's fire event, the bullet reaching what it hits, and the end of the shot.
+	static void Fires(PlayerAnimationEventDispatcher events, Component hit)
+	{
+		events.ShootBullet();
+		Touches(Flying(), hit);
+		events.DisableHands();
+		TestGame.Frames(10);
 	}
 
 	static Objective ObjectiveOf(LevelManager mission, ObjectiveType type)
@@ -463,5 +594,242 @@ public class MissionOutcomeTests
 		Built<TailorShopAnim>("TailorShop").OnIntroAnimationCompleted();
 		Assert.True(TestGame.Until(() => ActiveScene() == "BaseBuilder"));
 		Assert.Equal(LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR, GameManager.Instance.levelStates.LevelType);
+	}
+
+	// Job 51: a medikit heals a hurt hero by its health, up to his full health, once, and is gone after the health effect; a hero at full health leaves it.
+	[Fact]
+	public void MedikitHealsAHurtHeroOnceAndGoes()
+	{
+		LevelManager mission = Mission("L2");
+		PlayerControl hero = mission.playerController;
+		PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/HealthUp");
+		Medikit kit = Built<Medikit>("Medikit"), spare = Built<Medikit>("Medikit");
+		TestGame.Frames(1);
+
+		hero.CheckAndDie(20);
+		Touches(kit, hero);
+		Assert.Equal(100, hero.GetPlayerLifes());
+		Assert.True(hero.effectsManager.HealthEffect.activeSelf);
+		Touches(spare, hero);
+		Assert.Equal(30, spare.LivesAvailable);
+
+		hero.CheckAndDie(40);
+		Touches(kit, hero);
+		Assert.Equal(60, hero.GetPlayerLifes());
+		TestGame.Frames(31);
+		Assert.True(kit == null);
+		Assert.False(hero.effectsManager.HealthEffect.activeSelf);
+		Touches(spare, hero);
+		Assert.Equal(90, hero.GetPlayerLifes());
+	}
+
+	// Jobs 51, 53: a door locked with a key stays shut for a hero without one; the guard who carried the key drops it to the hero once he falls, and at the door the action button opens it and spends the key.
+	[Fact]
+	public void KeyDroppedByAGuardOpensTheLockedDoor()
+	{
+		TwoPanelDoor door = null;
+		EnemyPatrol guard = null;
+		LevelManager mission = Mission("L2", 4, () =>
+		{
+			guard = Guard(new Vector3(20f, 0f, 0f), Room(), g => g.hasKeyCard = true);
+			door = Door();
+			LevelLoads(loader => loader.itemsLockedWithKeys = new List<ECEnemyWithKeysModal> { new ECEnemyWithKeysModal { doorObject = door } });
+		});
+		PlayerControl hero = mission.playerController;
+		mission.tutorialController.DismissTutorialView(); // the player closes the mission's opening dialogue
+		EventSource zone = door.eventSources[0];
+		Vector3 shut = door.doorPanels[1].transform.position;
+		Assert.True(door.isDoorLocked);
+
+		Touches(zone, hero);
+		Assert.Null(mission.singleActionController.CurrentClickableObject);
+		Assert.Equal("THE DOOR IS LOCKED", zone.doorLockedText.GetComponent<TextPopUp>().text.GetComponent<TextMesh>().text);
+		Touches(zone, hero, "OnTriggerExit2D");
+
+		PlayerAnimationEventDispatcher pistol = Pistol(hero);
+		Touches(hero.gameObject.AddComponent<RoomCollider>(), guard.roomSizeCollider);
+		mission.mainDriver.arCamera = new GameObject("ARCamera").AddComponent<Camera>();
+		Filled<CollectionAnimations>(PlayerLoopHost.NewPrefab("Prefabs/Effects/CollectionAnimations"), null);
+		for (int shot = 0; shot < 5; shot++)
+		{
+			hero.WeaponAction();
+			Fires(pistol, guard.boxCollider);
+		}
+		Assert.True(guard.isEnemyDied);
+		Assert.Equal(0, hero.keysCount);
+		TestGame.Frames(30);
+		Assert.Equal(1, hero.keysCount);
+
+		Touches(zone, hero);
+		Assert.Same(zone.triggerIcon, mission.singleActionController.CurrentClickableObject);
+		mission.singleActionController.performAction();
+		TestGame.Frames(10);
+		Assert.True(door.isOpen);
+		Assert.False(door.isDoorLocked);
+		Assert.Equal(shut + new Vector3(4f, 0f, 0f), door.doorPanels[1].transform.position);
+		Assert.False(door.doorCollider.enabled);
+		Assert.Equal(0, hero.keysCount);
+	}
+
+	// Job 51: a door locked with two keys, retina keys or documents offers no action to a hero holding one; with two, the action button opens it and spends both.
+	[Theory]
+	[InlineData("key")]
+	[InlineData("retina")]
+	[InlineData("documents")]
+	public void LockedDoorOpensOnlyWithAsManyItemsAsItsLockNeeds(string item)
+	{
+		TwoPanelDoor door = null;
+		LevelManager mission = Mission("L2", 4, () =>
+		{
+			door = Door();
+			LevelLoads(loader =>
+			{
+				if (item == "key")
+					loader.itemsLockedWithKeys = new List<ECEnemyWithKeysModal> { new ECEnemyWithKeysModal { doorObject = door, keyCount = 2 } };
+				else if (item == "retina")
+					loader.itemsLockedWithRetinaKeys = new List<ECEnemyWithRetinaKeyModal> { new ECEnemyWithRetinaKeyModal { doorObject = door, keyCount = 2 } };
+				else
+					loader.itemsLockedWithDocs = new List<ECEnemyWithDocsModal> { new ECEnemyWithDocsModal { doorObject = door, keyCount = 2 } };
+			});
+		});
+		PlayerControl hero = mission.playerController;
+		mission.tutorialController.DismissTutorialView(); // the player closes the mission's opening dialogue
+		Func<int> held = () => item == "key" ? hero.keysCount : item == "retina" ? hero.retinakeysCount : hero.docKeysCount;
+		Action<int> picks = count =>
+		{
+			if (item == "key")
+				hero.AddKeys(count);
+			else if (item == "retina")
+				hero.AddRetinaKeys(count);
+			else
+				hero.AddDocumentKeys(count);
+		};
+		EventSource zone = door.eventSources[0];
+
+		picks(1);
+		Touches(zone, hero);
+		Assert.Null(mission.singleActionController.CurrentClickableObject);
+		mission.singleActionController.performAction();
+		TestGame.Frames(10);
+		Assert.False(door.isOpen);
+		Touches(zone, hero, "OnTriggerExit2D");
+
+		picks(1);
+		Touches(zone, hero);
+		mission.singleActionController.performAction();
+		TestGame.Frames(10);
+		Assert.True(door.isOpen);
+		Assert.Equal(0, held());
+	}
+
+	// Job 52: a living hero falling into acid fails the mission with the failure's reward; the body of a hero already dead changes nothing.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void AcidFailsTheMissionOfALivingHero(bool dead)
+	{
+		LevelManager mission = Mission("L2", 2, () => Safe());
+		PlayerControl hero = mission.playerController;
+		hero.gameObject.layer = LayerMask.NameToLayer("Hero");
+		AcidRoomHandler acid = Built<AcidRoomHandler>("AcidRoom");
+		while (dead && !hero.isDead)
+			hero.CheckAndDie(100);
+		Assert.True(TestGame.Until(() => dead == (Shown<MissionCompleteScene>() != null), 100));
+		int xp = GameManager.Instance.gameSessionHandler.xp;
+
+		Touches(acid, hero, "OnCollisionEnter2D");
+		TestGame.Frames(5);
+		Assert.True(mission.missionCompleted);
+		Assert.Equal("FAILURE", Shown<MissionCompleteScene>().MissionTitle.text);
+		Assert.Equal(dead ? xp : xp + 5, GameManager.Instance.gameSessionHandler.xp);
+	}
+
+	// Jobs 52, 53: walking into a glass pane leaves it whole; a dash through it shatters it and opens the way, and the guards of the room the camera shows hear it:
+	// after their two seconds of suspicion they turn to the hero and search for him, while a guard in another room keeps his post.
+	[Fact]
+	public void DashThroughGlassShattersItAndAlertsTheGuardsOfTheRoom()
+	{
+		GlassScattering glass = null;
+		EnemyPatrol near = null, far = null;
+		LevelManager mission = Mission("L2", 4, () =>
+		{
+			near = Guard(new Vector3(20f, 0f, 0f), Room());
+			far = Guard(new Vector3(40f, 0f, 0f), Room("OtherRoom"));
+			glass = Built<GlassScattering>("Glass", null, g =>
+			{
+				g.gameObject.AddComponent<BoxCollider2D>();
+				((BoxCollider2D)Part(typeof(BoxCollider2D), "Obstacle", g.transform)).tag = "Obstacles";
+				g.brokenGlassObj.SetActive(false);
+			});
+		});
+		PlayerControl hero = mission.playerController;
+		mission.tutorialController.DismissTutorialView(); // the player closes the mission's opening dialogue
+		PlayerCollider body = Built<PlayerCollider>("PlayerCollider", hero.transform, c => c.gameObject.AddComponent<BoxCollider2D>());
+		Touches(hero.gameObject.AddComponent<RoomCollider>(), near.roomSizeCollider);
+		PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/Glasseffect");
+		Prefab<EnemyModeIndicator>("Prefabs/Ingame_Prefabs/ModeIndicator");
+		TestGame.Frames(1);
+
+		Touches(glass, body);
+		Assert.False(glass.glassBreaked);
+		Assert.True(glass.glassObj.activeSelf);
+		Assert.False(glass.brokenGlassObj.activeSelf);
+
+		hero.StartDash(Vector2.right, hero.transform.position + new Vector3(10f, 0f, 0f));
+		Touches(glass, body);
+		Assert.True(glass.glassBreaked);
+		Assert.False(glass.glassObj.activeSelf);
+		Assert.True(glass.brokenGlassObj.activeSelf);
+		Assert.True(glass.GetComponent<BoxCollider2D>().isTrigger);
+		Assert.False(glass.transform.Find("ObstaclePanel/Obstacle").gameObject.activeSelf);
+		Assert.True(near.IsFacingRight);
+
+		TestGame.Frames(45);
+		Assert.False(near.IsFacingRight);
+		Assert.True(near.GetComponentInChildren<EnemyModeIndicator>().QuestionMark.activeSelf);
+		Assert.True(far.IsFacingRight);
+		Assert.Null(far.GetComponentInChildren<EnemyModeIndicator>());
+	}
+
+	// Job 52: a shot at a barrel blows up its group, one barrel after the other: the hero within five units of the blast takes three kicks' damage, a guard
+	// further off loses as many lives as the group has barrels, and a group of barrels within its blast goes off too.
+	[Fact]
+	public void ShotBarrelsBlowUpAndHurtWhatIsInTheirBlast()
+	{
+		ExplosiveBarrel barrels = null, next = null;
+		EnemyPatrol guard = null;
+		LevelManager mission = Mission("L2", 4, () =>
+		{
+			guard = Guard(new Vector3(13f, 0f, 0f), Room());
+			barrels = Barrels(3f);
+			next = Barrels(20f);
+		});
+		PlayerControl hero = mission.playerController;
+		mission.tutorialController.DismissTutorialView(); // the player closes the mission's opening dialogue
+		PlayerAnimationEventDispatcher pistol = Pistol(hero);
+		Touches(barrels, hero);
+		Touches(barrels, guard.boxCollider);
+		Touches(barrels, next, "OnTriggerStay2D");
+		int lives = guard.propertiesComponent.lives, kick = GameManager.Instance.skDataHolder.masterValues.playerKickDamage;
+		Assert.Same(barrels.gameObject, hero.nearExplosiveBarrel);
+
+		barrels.barrals[0].actualObj.transform.Find("ShootIcon/Shoot").GetComponent<Clickable>().PerformClickAction();
+		Assert.True(hero.isShooting);
+		pistol.ShootBullet(); // the shot animation's fire event
+		Touches(Flying(), barrels.transform.parent);
+		Assert.False(barrels.canShoot);
+		Assert.Equal(100 - 3 * kick, hero.GetPlayerLifes());
+		Assert.Equal(lives - 2, guard.propertiesComponent.lives);
+		Assert.False(next.canShoot);
+		Assert.Null(hero.nearExplosiveBarrel);
+
+		TestGame.Frames(1);
+		Assert.False(barrels.barrals[0].actualObj.activeSelf);
+		Assert.True(barrels.barrals[0].effectedObj.activeSelf);
+		Assert.True(barrels.barrals[1].actualObj.activeSelf);
+		TestGame.Frames(7);
+		Assert.False(barrels.barrals[1].actualObj.activeSelf);
+		Assert.True(barrels.barrals[1].effectedObj.activeSelf);
+		Assert.True(next.barrals[1].effectedObj.activeSelf);
 	}
 }
