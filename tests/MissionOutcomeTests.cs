@@ -384,7 +384,7 @@ public class MissionOutcomeTests
 		LevelManager mission = Mission("L3");
 		ObjectiveController objectives = mission.objectiveController;
 		Assert.Equal(3, objectives.levelObjectives.Length);
-		Assert.Equal(ObjectiveType.RetrieveDocuments, objectives.GetPrimaryObjectiveType());
+		Assert.Equal(ObjectiveType.CollectAllSafes, objectives.GetPrimaryObjectiveType());
 
 		objectives.UpdateObjective(ObjectiveType.StealthKill, 1);
 		Assert.Equal(0, objectives.levelStars);
@@ -396,8 +396,8 @@ public class MissionOutcomeTests
 		Assert.Equal(2, ObjectiveOf(mission, ObjectiveType.StealthKill).completedCount);
 		Assert.False(objectives.CheckIfObjectivesDone());
 
-		objectives.UpdateObjective(ObjectiveType.RetrieveDocuments, 1);
-		objectives.UpdateObjective(ObjectiveType.ExitLevel, 1);
+		objectives.UpdateObjective(ObjectiveType.CollectAllSafes, 1);
+		objectives.UpdateObjective(ObjectiveType.ReachSpecificPlace, 1);
 		Assert.Equal(3, objectives.levelStars);
 		Assert.True(objectives.IsPrimaryObjectiveCompleted());
 		Assert.True(objectives.CheckIfObjectivesDone());
@@ -444,7 +444,7 @@ public class MissionOutcomeTests
 		Assert.Equal(scene, GameManager.Instance.sceneSwitcher.CurrentLoadedLevel());
 		Assert.True(TestGame.Until(() => ActiveScene() == "SceneSwitcher"));
 		Assert.True(TestGame.Until(() => ActiveScene() == scene));
-		Assert.Equal(scene == "Mission" ? "Level_2" : string.Empty, GameManager.Instance.CurrentBaseName);
+		Assert.Equal(scene == "Mission" ? "KM_Level2" : string.Empty, GameManager.Instance.CurrentBaseName);
 	}
 
 	// Job 56: winning shows the result with its stars, saves the level's stars and difficulty and unlocks the next level; a worse replay keeps the best stars.
@@ -536,7 +536,7 @@ public class MissionOutcomeTests
 		Assert.True(TestGame.Until(() => ActiveScene() == "SceneSwitcher"));
 
 		mission = InMission();
-		Assert.Equal("Level_2", GameManager.Instance.CurrentBaseName);
+		Assert.Equal("KM_Level2", GameManager.Instance.CurrentBaseName);
 		Assert.All(mission.objectiveController.levelObjectives, o => Assert.Equal(0, o.completedCount));
 		mission.objectiveController.UpdateObjective(ObjectiveType.HackMainSystem, 1);
 		Assert.Equal(1, mission.objectiveController.levelStars);
