@@ -146,7 +146,7 @@ public class GameManager : MonoBehaviour
 
 	void OnSkOperationsCompleted()
 	{
-		Debug.Log("Launch: user " + skApiHandler.Username + " synced, game info refined, session ready");
+		Debug.Log("Launch: user " + skApiHandler.Username + " synced, game info and session ready");
 		StartCoroutine(LaunchGame());
 	}
 
