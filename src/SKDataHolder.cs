@@ -433,8 +433,7 @@ public class SKDataHolder
 
 	public int GetSearchCostForSecurityRoomLevel(int level)
 	{
-		SKPVPSearchCostModal info = searchCostInfo.Find(e => e.securityRoomLevel == level);
-		return info != null ? info.searchCost : 0;
+		return searchCostInfo.Find(e => e.securityRoomLevel == level).searchCost;
 	}
 	#endregion
 
