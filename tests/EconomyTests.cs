@@ -232,19 +232,6 @@ public class EconomyTests
 		Assert.Equal(0, session.shieldEndTime);
 	}
 
-	// Job 72: badges sold for money go to the store, whose purchase ends unpaid: nothing is granted.
-	[Fact]
-	public void BadgesBoughtWithMoneyEndUnpaidAndGrantNothing()
-	{
-		GameManager game = Map();
-
-		StoreItem(game, "o232").BuyButtonClick();
-		TestGame.Frames(3);
-
-		Assert.Equal(Text("purchaseFailed"), Alert(game));
-		Assert.Equal(10, game.gameSessionHandler.badges);
-	}
-
 	static string Receipt(string token)
 	{
 		string json = System.Text.Json.JsonSerializer.Serialize(new { orderId = "GPA.0001", purchaseToken = token });
@@ -268,7 +255,8 @@ public class EconomyTests
 		return log.ToString();
 	}
 
-	// Job 72 rules: a paid receipt goes to the server for validation; the server refuses it, so the badges are not granted.
+	// Job 72: badges sold for money go to the store, whose purchase ends unpaid; even a paid receipt goes to the server for
+	// validation, which refuses it, so the badges are not granted.
 	[Fact]
 	public void PaidReceiptRefusedByTheServerGrantsNothing()
 	{

@@ -11,34 +11,24 @@ using Xunit;
 
 public class MenuTests
 {
-	// Job 22: the settings panel reads the saved toggles and flips music, sound and the aiming direction; help opens the support panel.
+	// Job 22: the settings panel reads the saved toggles and flips the aiming direction; help opens the support panel (music and sound: BootTests, job 18).
 	[Fact]
-	public void SettingsFlipMusicSoundAndAimingAndOpenSupport()
+	public void SettingsFlipAimingAndOpenSupport()
 	{
 		GameManager game = TestGame.Launch();
 		UserInfo user = game.gameSessionHandler.userInfo;
 		Canvas();
 		SettingsHandler settings = Panel<SettingsHandler>("SettingsPanel");
-		bool music = user.musicOn, sound = user.soundOn, aim = game.IsTrajectoryControlReversed;
+		bool music = user.musicOn, aim = game.IsTrajectoryControlReversed;
 		settings.gameObject.SetActive(true);
 		Assert.Equal(music, settings.isMusicOn);
 		Assert.False(settings.languageButton.activeSelf);
 		Assert.Equal("Language: ENGLISH", settings.currentLanguage.text);
 
-		settings.MusicBtnCkick();
-		settings.SoundButtonClick();
 		settings.TrajectroyButtonClick();
-		Assert.Equal(!music, user.musicOn);
-		Assert.Equal(music, SoundManager.Instance.MusicMute);
-		Assert.Equal(!sound, user.soundOn);
-		Assert.Equal(sound, SoundManager.Instance.SoundMute);
 		Assert.Equal(!aim, game.IsTrajectoryControlReversed);
 		Assert.Equal(!aim, user.trajectroyReversed);
 		Assert.Equal(aim ? 1f : -1f, settings.trajectroyIcon.transform.localScale.x);
-		settings.MusicBtnCkick();
-		settings.SoundButtonClick();
-		Assert.Equal(!music, SoundManager.Instance.MusicMute);
-		Assert.Equal(!sound, SoundManager.Instance.SoundMute);
 
 		GameObject support = new GameObject("SupportPanel");
 		support.transform.SetParent(MainCanvas.MainCanvasInstance.transform, false);

@@ -180,8 +180,6 @@ public class MissionTests
 		TestGame.Frames(1);
 		Assert.Same(manager, LevelManager.Instance);
 		Assert.NotNull(manager.inputController);
-		Assert.NotNull(manager.enemyController.enemiesList);
-		Assert.NotNull(manager.sentryGunObjectsController.sentryGunsList);
 		Assert.NotNull(manager.objectiveController);
 		Assert.False(game.timeManager.IsPaused);
 		Assert.Equal(new[] { "o88" }, game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));

@@ -254,7 +254,7 @@ namespace UnityEngine
         public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
 
-    // A Java class or plugin that a stand-in provides is the loaded type of the same full name (e.g. com.tsw.zipper); any other answers nothing.
+    // A Java class or plugin that a stand-in provides is the loaded type of the same full name; any other answers nothing.
     public class AndroidJavaObject : IDisposable
     {
         readonly Type type;

@@ -41,7 +41,6 @@ namespace UnityEngine
             if (!obj) return;
             PlayerLoopHost.destroyQueue.Add(Tuple.Create(obj, Time.time + t));
         }
-        public static void DestroyImmediate(Object obj) { DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -194,8 +193,7 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (r != null && GetComponent(r) == null) AddComponent(r);
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             if (componentType == typeof(Transform)) return transform;
             if (componentType == typeof(RectTransform))
             {
@@ -377,10 +375,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
 
     public class ScriptableObject : Object { }

@@ -13,7 +13,6 @@ namespace UnityEngine.SceneManagement
         internal int handle;
         internal string sceneName;
         public string name { get { return sceneName ?? ""; } }
-        public bool IsValid() { return handle != 0; }
     }
 
     public static class SceneManager
@@ -98,11 +97,7 @@ namespace UnityEngine.SocialPlatforms
     {
         string userName { get; }
         string id { get; }
-        bool isFriend { get; }
-        UserState state { get; }
-        Texture2D image { get; }
     }
-    public enum UserState { Online, OnlineAndAway, OnlineAndBusy, Offline, Playing }
     public interface ILocalUser : IUserProfile
     {
         void Authenticate(Action<bool> callback);
@@ -142,9 +137,6 @@ namespace UnityEngine.SocialPlatforms
         public ILocalUser localUser { get { return this; } }
         public string userName { get { return ""; } }
         public string id { get { return "0"; } }
-        public bool isFriend { get { return false; } }
-        public UserState state { get { return UserState.Offline; } }
-        public Texture2D image { get { return null; } }
         public bool authenticated { get { return false; } }
         public bool underage { get { return false; } }
         public void Authenticate(Action<bool> callback) { callback?.Invoke(false); }
@@ -154,14 +146,6 @@ namespace UnityEngine.SocialPlatforms
         public void LoadAchievementDescriptions(Action<IAchievementDescription[]> callback) { callback?.Invoke(new IAchievementDescription[0]); }
         public void ShowAchievementsUI() { }
         public void ShowLeaderboardUI() { }
-    }
-}
-
-namespace UnityEngine.SocialPlatforms.GameCenter
-{
-    public class GameCenterPlatform
-    {
-        public static void ShowDefaultAchievementCompletionBanner(bool value) { }
     }
 }
 

@@ -74,7 +74,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) { return Find(n); }
 
         List<Transform> Siblings { get { return parentT != null ? parentT.children : SceneManager.Roots(); } }
         public int GetSiblingIndex() { return Siblings.IndexOf(this); }

@@ -149,7 +149,7 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public float minValue, maxValue = 1f, value;
+        public float value;
     }
 
     public class InputField : Selectable

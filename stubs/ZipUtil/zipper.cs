@@ -1,4 +1,4 @@
-// Stands in for the native zip plugin that src/ZipUtil.cs calls through the Android bridge (the Java class com.tsw.zipper): real zip archives with System.IO.Compression, entries named by file name.
+// Stands in for the native zip plugin that src/ZipUtil.cs calls through the Android bridge: real zip archives with System.IO.Compression, entries named by file name.
 using System.IO;
 using System.IO.Compression;
 
