@@ -194,14 +194,13 @@ public sealed class Server : IDisposable
 		}
 		case "/sprites/get.json": return Fail("no sprite stored", 404);
 		case "/iap/gauthorize.json": return Fail("purchase not verified");
-		case "/inapp-purchase.json": return Fail("no purchase to acknowledge");
 		}
 		return Fail("unknown endpoint", 404);
 	}
 
 	Reply LatestVersion(Rec user, NameValueCollection p)
 	{
-		var r = new Obj { ["ts"] = Now, ["version"] = GameInfoVersion(), ["isLogin"] = user != null, ["isUserSessionExists"] = user != null && File.Exists(SessionPath(user["username"])),
+		var r = new Obj { ["ts"] = Now, ["version"] = gameInfoVersion, ["isLogin"] = user != null, ["isUserSessionExists"] = user != null && File.Exists(SessionPath(user["username"])),
 			["manuallyModified"] = N(Get(user, "manuallyModified")), ["level"] = N(Get(user, "level")), ["sessionCount"] = N(Get(user, "sessionCount")),
 			["sessionSaveCount"] = N(Get(user, "sessionSaveCount")), ["honorPoints"] = N(Get(user, "honorPoints")), ["whp"] = Whp(user), ["underAttack"] = 0,
 			["LeagueExpiry"] = WeekEnd(), ["lgid"] = WeekId(), ["lRank"] = 0, ["name"] = Name(user) };
@@ -243,7 +242,7 @@ public sealed class Server : IDisposable
 		using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
 			foreach (string f in new[] { "GameInfo.json", "announcements.json" })
 				if (File.Exists(Path.Combine(dir, f))) zip.CreateEntryFromFile(Path.Combine(dir, f), f);
-		return Zip(ms.ToArray(), "game info " + GameInfoVersion());
+		return Zip(ms.ToArray(), "game info " + gameInfoVersion);
 	}
 
 	Reply AddSession(Rec user, NameValueCollection p, Dictionary<string, byte[]> files)
@@ -418,16 +417,17 @@ public sealed class Server : IDisposable
 	List<Rec> Users() => All("users");
 	List<Rec> Battles() => All("battles");
 
-	/// <summary>GameInfo.json and announcements.json: from the data folder's GameInfo/ if present, else the Data/ kept beside the server.</summary>
-	string GameInfoDir()
+	/// <summary>GameInfo.json and announcements.json: from the Data/ copied beside the server.</summary>
+	static string GameInfoDir()
 	{
-		var dirs = new List<string> { Path.Combine(DataDir, "GameInfo"), Path.Combine(AppContext.BaseDirectory, "Data") };
-		for (string d = Directory.GetCurrentDirectory(); d != null; d = Path.GetDirectoryName(d))
-			dirs.Add(Path.Combine(d, "stubs", "GameServer", "Data"));
-		return dirs.FirstOrDefault(d => File.Exists(Path.Combine(d, "GameInfo.json")));
+		string dir = Path.Combine(AppContext.BaseDirectory, "Data");
+		return File.Exists(Path.Combine(dir, "GameInfo.json")) ? dir : null;
 	}
 
-	string GameInfoVersion()
+	// Hashed once per server start: the files don't change while it runs.
+	readonly string gameInfoVersion = GameInfoVersion();
+
+	static string GameInfoVersion()
 	{
 		string dir = GameInfoDir();
 		if (dir == null) return "0";

@@ -39,5 +39,11 @@ public abstract class AbstractGoTween
 		return true;
 	}
 
+	// The runner's step; true once the tween is to leave it.
+	internal bool step(float deltaTime)
+	{
+		return tick(deltaTime) && autoRemoveOnComplete;
+	}
+
 	protected abstract bool update(float deltaTime);
 }

@@ -1,12 +1,6 @@
-// Stands in for GoKit's Go: runs the tweens and chains from a hidden object's Update, one step per engine frame.
-using System.Collections.Generic;
-using UnityEngine;
-
-public class Go : MonoBehaviour
+// Stands in for GoKit's Go: runs the tweens and chains, one step per engine frame from SdkCallbacks' runner.
+public static class Go
 {
-	static Go instance;
-	static readonly List<AbstractGoTween> tweens = new List<AbstractGoTween>();
-
 	public static GoTween to(object target, float duration, GoTweenConfig config)
 	{
 		var tween = new GoTween(target, duration, config);
@@ -16,23 +10,12 @@ public class Go : MonoBehaviour
 
 	internal static void addTween(AbstractGoTween tween)
 	{
-		if (instance == null)
-		{
-			tweens.Clear();
-			instance = new GameObject("GoKit").AddComponent<Go>();
-			DontDestroyOnLoad(instance.gameObject);
-		}
-		if (!tweens.Contains(tween)) tweens.Add(tween);
+		var steps = SdkCallbacks.Runner();
+		if (!steps.Contains(tween.step)) steps.Add(tween.step);
 	}
 
 	internal static void removeTween(AbstractGoTween tween)
 	{
-		tweens.Remove(tween);
-	}
-
-	void Update()
-	{
-		foreach (var tween in tweens.ToArray())
-			if (tween.tick(Time.deltaTime) && tween.autoRemoveOnComplete) tweens.Remove(tween);
+		SdkCallbacks.steps.Remove(tween.step);
 	}
 }

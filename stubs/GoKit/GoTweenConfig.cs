@@ -12,17 +12,17 @@ public class GoTweenConfig
 
 	public GoTweenConfig position(Vector3 endValue, bool isRelative = false)
 	{
-		return Add(t => t as Transform, t => t.position, (t, v) => t.position = v, endValue, isRelative, (a, b) => a + b, (a, b, k) => a + (b - a) * k);
+		return Vec3(t => t.position, (t, v) => t.position = v, endValue, isRelative);
 	}
 
 	public GoTweenConfig localPosition(Vector3 endValue, bool isRelative = false)
 	{
-		return Add(t => t as Transform, t => t.localPosition, (t, v) => t.localPosition = v, endValue, isRelative, (a, b) => a + b, (a, b, k) => a + (b - a) * k);
+		return Vec3(t => t.localPosition, (t, v) => t.localPosition = v, endValue, isRelative);
 	}
 
 	public GoTweenConfig scale(Vector3 endValue, bool isRelative = false)
 	{
-		return Add(t => t as Transform, t => t.localScale, (t, v) => t.localScale = v, endValue, isRelative, (a, b) => a + b, (a, b, k) => a + (b - a) * k);
+		return Vec3(t => t.localScale, (t, v) => t.localScale = v, endValue, isRelative);
 	}
 
 	public GoTweenConfig rotation(Quaternion endValue, bool isRelative = false)
@@ -37,26 +37,26 @@ public class GoTweenConfig
 
 	public GoTweenConfig anchoredPosition(Vector2 endValue, bool isRelative = false)
 	{
-		return Add(Rect, t => t.anchoredPosition, (t, v) => t.anchoredPosition = v, endValue, isRelative, (a, b) => a + b, (a, b, k) => a + (b - a) * k);
+		return Vec2(t => t.anchoredPosition, (t, v) => t.anchoredPosition = v, endValue, isRelative);
 	}
 
 	public GoTweenConfig anchorMin(Vector2 endValue, bool isRelative = false)
 	{
-		return Add(Rect, t => t.anchorMin, (t, v) => t.anchorMin = v, endValue, isRelative, (a, b) => a + b, (a, b, k) => a + (b - a) * k);
+		return Vec2(t => t.anchorMin, (t, v) => t.anchorMin = v, endValue, isRelative);
 	}
 
 	public GoTweenConfig anchorMax(Vector2 endValue, bool isRelative = false)
 	{
-		return Add(Rect, t => t.anchorMax, (t, v) => t.anchorMax = v, endValue, isRelative, (a, b) => a + b, (a, b, k) => a + (b - a) * k);
+		return Vec2(t => t.anchorMax, (t, v) => t.anchorMax = v, endValue, isRelative);
 	}
 
 	// Tweens a Color property or field of the target (e.g. an Image's or Text's "color") found by name.
 	public GoTweenConfig colorProp(string propertyName, Color endValue, bool isRelative = false)
 	{
 		Func<object, MemberInfo> member = t => t == null ? null : (MemberInfo)t.GetType().GetProperty(propertyName) ?? t.GetType().GetField(propertyName);
-		return Add(t => member(t) != null ? t : null,
-			t => (Color)(member(t) is PropertyInfo ? ((PropertyInfo)member(t)).GetValue(t) : ((FieldInfo)member(t)).GetValue(t)),
-			(t, v) => { if (member(t) is PropertyInfo) ((PropertyInfo)member(t)).SetValue(t, v); else ((FieldInfo)member(t)).SetValue(t, v); },
+		return Add(t => member(t) is MemberInfo m ? Tuple.Create(t, m) : null,
+			p => (Color)(p.Item2 is PropertyInfo ? ((PropertyInfo)p.Item2).GetValue(p.Item1) : ((FieldInfo)p.Item2).GetValue(p.Item1)),
+			(p, v) => { if (p.Item2 is PropertyInfo) ((PropertyInfo)p.Item2).SetValue(p.Item1, v); else ((FieldInfo)p.Item2).SetValue(p.Item1, v); },
 			endValue, isRelative, (a, b) => a + b, Color.Lerp);
 	}
 
@@ -87,6 +87,16 @@ public class GoTweenConfig
 	static RectTransform Rect(object target)
 	{
 		return target as RectTransform ?? (target is Component ? ((Component)target).GetComponent<RectTransform>() : null);
+	}
+
+	GoTweenConfig Vec3(Func<Transform, Vector3> get, Action<Transform, Vector3> set, Vector3 endValue, bool isRelative)
+	{
+		return Add(t => t as Transform, get, set, endValue, isRelative, (a, b) => a + b, (a, b, k) => a + (b - a) * k);
+	}
+
+	GoTweenConfig Vec2(Func<RectTransform, Vector2> get, Action<RectTransform, Vector2> set, Vector2 endValue, bool isRelative)
+	{
+		return Add(Rect, get, set, endValue, isRelative, (a, b) => a + b, (a, b, k) => a + (b - a) * k);
 	}
 
 	// Adds a property that, when the tween begins on a fitting target, reads its start value and then sets it along the eased time.

@@ -1,8 +1,4 @@
-// Stands in for HOTween: tweens a target's Vector3 properties (straight or along a curved path) from a hidden object's Update, one step per engine frame.
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-
+// Stands in for HOTween: tweens a target's Vector3 properties (straight or along a curved path) one step per engine frame from SdkCallbacks' runner.
 namespace Holoville.HOTween
 {
 	public enum EaseType
@@ -16,26 +12,11 @@ namespace Holoville.HOTween
 		Curve
 	}
 
-	public class HOTween : MonoBehaviour
+	public static class HOTween
 	{
-		static HOTween instance;
-		static readonly List<Func<float, bool>> tweens = new List<Func<float, bool>>();
-
 		public static void To(object target, float duration, TweenParms parms)
 		{
-			if (instance == null)
-			{
-				tweens.Clear();
-				instance = new GameObject("HOTween").AddComponent<HOTween>();
-				DontDestroyOnLoad(instance.gameObject);
-			}
-			tweens.Add(parms.Start(target, duration));
-		}
-
-		void Update()
-		{
-			foreach (var step in tweens.ToArray())
-				if (step(Time.deltaTime)) tweens.Remove(step);
+			SdkCallbacks.Runner().Add(parms.Start(target, duration));
 		}
 	}
 }
