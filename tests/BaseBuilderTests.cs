@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using WyrmTale;
 using Xunit;
@@ -27,7 +25,7 @@ public class BaseBuilderTests
 
 		session.intel = 5000;
 		screen.UpgradeButtonClick();
-		Assert.Equal(Text("upgradeSecurityRoom", 2), CloseAlert(game));
+		Assert.Equal(TestGame.Text("upgradeSecurityRoom", 2), CloseAlert(game));
 		Assert.Equal(5000, session.intel);
 		Assert.Equal(0, server.upgradeTimeStamp);
 
@@ -36,7 +34,7 @@ public class BaseBuilderTests
 		screen.Init(server, item.gameObject);
 		session.intel = 700;
 		screen.UpgradeButtonClick();
-		Assert.Equal(Text("moreIntel", 100), CloseAlert(game));
+		Assert.Equal(TestGame.Text("moreIntel", 100), CloseAlert(game));
 		Assert.Equal(700, session.intel);
 		Assert.Equal(0, server.upgradeTimeStamp);
 
@@ -255,7 +253,7 @@ public class BaseBuilderTests
 		prefab.maxStorage = Child(prefab.transform, "Stats/Storage/Value", typeof(Text)).GetComponent<Text>();
 		prefab.intelGenerationRate = Child(prefab.transform, "Stats/Rate/Value", typeof(Text)).GetComponent<Text>();
 		prefab.upgradeFiller = Child(prefab.transform, "Progress/Bar/Filler", typeof(Image)).GetComponent<Image>();
-		Fill(prefab);
+		TestGame.Wire(prefab);
 		GridItem securityRoom = layout.gridSystem.items[1];
 		ViewTap(securityRoom);
 		session.intel = 5000;
@@ -269,7 +267,7 @@ public class BaseBuilderTests
 		screen = OpenUpgrade<UpgradeSecurityScreen>();
 		Assert.Equal("2", screen.levelText.text);
 		screen.UpgradeButtonClick();
-		Assert.Equal(Text("moreIntel", 400), CloseAlert(game));
+		Assert.Equal(TestGame.Text("moreIntel", 400), CloseAlert(game));
 		Assert.Equal(600, session.intel);
 		Assert.Equal(1, securityRoom.gridItemModel.objectLevel);
 
@@ -301,7 +299,7 @@ public class BaseBuilderTests
 		screen.Init(gun, items[0].gameObject, items[0].currentObjectUpgradeModal);
 		session.intel = 50;
 		screen.RepairButtonClick();
-		Assert.Equal(Text("moreIntel", 10), CloseAlert(game));
+		Assert.Equal(TestGame.Text("moreIntel", 10), CloseAlert(game));
 		Assert.True(gun.isDamaged);
 		Assert.Equal(50, session.intel);
 		session.intel = 100;
@@ -315,7 +313,7 @@ public class BaseBuilderTests
 		screen.Init(gun, items[0].gameObject, items[0].currentObjectUpgradeModal);
 		session.intel = 80;
 		screen.RepairAllButtonClick();
-		Assert.Equal(Text("moreIntel", 10), CloseAlert(game));
+		Assert.Equal(TestGame.Text("moreIntel", 10), CloseAlert(game));
 		Assert.True(gun.isDamaged && camera.isDamaged);
 		session.intel = 100;
 		screen.RepairAllButtonClick();
@@ -352,16 +350,16 @@ public class BaseBuilderTests
 		SKBaseModal room = (SKBaseModal)game.skDataHolder.GetRoomDataInfoForEntity("oc4", "o3");
 		StoreItem cell = StoreCell(room);
 		Assert.Equal("200", cell.costLabel.text);
-		Assert.Equal(Text("itemsAvailable", null) + 2, cell.itemsLeftText.text);
+		Assert.Equal(TestGame.Text("itemsAvailable", string.Empty) + 2, cell.itemsLeftText.text);
 
 		List<RoomModel> rooms = session.gameSession.inactiveMissionBase.roomsList;
 		rooms.Add(new RoomModel { categoryCode = "oc4", objectCode = "o3", assetName = room.prefabName, ID = 11, isPurchased = true });
 		cell.Init(room);
 		Assert.Equal("400", cell.costLabel.text);
-		Assert.Equal(Text("itemsAvailable", null) + 1, cell.itemsLeftText.text);
+		Assert.Equal(TestGame.Text("itemsAvailable", string.Empty) + 1, cell.itemsLeftText.text);
 		session.intel = 300;
 		cell.BuyButtonClick();
-		Assert.Equal(Text("getMissingIntel", 100), CloseAlert(game));
+		Assert.Equal(TestGame.Text("getMissingIntel", 100), CloseAlert(game));
 		Assert.Equal(3, rooms.Count);
 		Assert.Equal(300, session.intel);
 
@@ -369,7 +367,7 @@ public class BaseBuilderTests
 		cell.Init(room);
 		Assert.False(cell.buyButton.gameObject.activeSelf);
 		Assert.True(cell.lockPanel.activeSelf);
-		Assert.Equal(Text("unlocksAtLevel", 2), cell.unlocksAtText.text);
+		Assert.Equal(TestGame.Text("unlocksAtLevel", 2), cell.unlocksAtText.text);
 	}
 
 	// Job 34: saving commits the edited base, recomputes intel storage from the security room and servers, and uploads the base.
@@ -483,10 +481,10 @@ public class BaseBuilderTests
 	// the mission base, which resumes the saved base. The player here is past the base tutorial.
 	static RoomLayoutHandler OpenBase(GameManager game)
 	{
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		TestGame.Scene("LevelMapScene");
 		game.gameSessionHandler.gameSession.BBCompletedStage = GameSession.BaseBuilderStages.StageII;
 		game.LoadScene("BaseBuilder", string.Empty, LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR);
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "BaseBuilder"));
+		TestGame.Scene("BaseBuilder");
 		Prefabs();
 		new GameObject("LiftAndStaircase").AddComponent<ElevatorStaircaseController>();
 		new GameObject("EventSystem", typeof(EventSystem));
@@ -494,12 +492,12 @@ public class BaseBuilderTests
 		GameObject root = new GameObject("MainCanvas", typeof(Canvas));
 		root.SetActive(false);
 		MainCanvas canvas = root.AddComponent<MainCanvas>();
-		HudView hud = Make<HudView>("HudView", root.transform, typeof(RectTransform));
+		HudView hud = TestGame.Built<HudView>("HudView", root.transform, null, typeof(RectTransform));
 		hud.intelAnim.AddComponent<Animator>();
 		canvas.hudView = hud.gameObject;
 		BaseBuilderUIHandler ui = canvas.baseBuilderUiHandler = root.AddComponent<BaseBuilderUIHandler>();
-		ui.tutorialController = Make<BaseBuilderTutorialController>("Tutorial", root.transform);
-		BaseBuilderOptionsController options = Make<BaseBuilderOptionsController>("BaseBuilderOptions", root.transform);
+		ui.tutorialController = TestGame.Built<BaseBuilderTutorialController>("Tutorial", root.transform);
+		BaseBuilderOptionsController options = TestGame.Built<BaseBuilderOptionsController>("BaseBuilderOptions", root.transform);
 		options.selectedObjectNameText.gameObject.AddComponent<Animator>();
 		options.CollectIntel.AddComponent<Button>();
 		options.chamberGlowItems = new GameObject[4];
@@ -509,19 +507,19 @@ public class BaseBuilderTests
 		options.gameObject.SetActive(false);
 		options.InventoryPanel = Child(options.transform, "InventoryBottom", typeof(ScrollRect));
 		Child(options.InventoryPanel.transform, "Viewport/content", typeof(InventoryPopulator));
-		MainMenuHandler menu = Make<MainMenuHandler>("MainMenu", root.transform);
+		MainMenuHandler menu = TestGame.Built<MainMenuHandler>("MainMenu", root.transform);
 		ui.mainMenu = menu.gameObject;
 		menu.scrollMenu.AddComponent<HorizontalLayoutGroup>();
 		menu.menuItemName.gameObject.AddComponent<Animator>();
-		menu.baseItem = Make<ScrollMenuItem>("Base", menu.scrollMenu.transform, typeof(LayoutElement));
+		menu.baseItem = TestGame.Built<ScrollMenuItem>("Base", menu.scrollMenu.transform, null, typeof(LayoutElement));
 		menu.baseItem.stars = null;
 		menu.menuItems = new List<ScrollMenuItem> { menu.baseItem };
 		Transform upgradePanel = Child(root.transform, "UpgradePanel/Colorpallette").transform.parent;
-		ui.spectateModeUpgradePanel = (RectTransform)Part(typeof(RectTransform), "SpectatePanel", upgradePanel);
+		ui.spectateModeUpgradePanel = (RectTransform)Child(upgradePanel, "SpectatePanel", typeof(RectTransform)).transform;
 		foreach (string part in new[] { "Info", "Upgrade", "Repair", "RoomName" })
-			Part(typeof(RectTransform), part, ui.spectateModeUpgradePanel);
+			Child(ui.spectateModeUpgradePanel, part, typeof(RectTransform));
 		Child(ui.spectateModeUpgradePanel, "RoomName/name", typeof(Text));
-		Fill(ui);
+		TestGame.Wire(ui);
 		root.SetActive(true);
 		new GameObject("BaseBuilderLoader").AddComponent<BaseBuilderLoader>();
 		RoomLayoutHandler layout = BaseBuilderLoader.Instance.roomLayoutHandler = GameObject.Find("MissionBase").GetComponent<RoomLayoutHandler>();
@@ -556,7 +554,7 @@ public class BaseBuilderTests
 		GameObject arrows = Prefab("Arrows");
 		foreach (string arrow in new[] { "Left", "Right", "Top", "Bottom" })
 			Child(arrows.transform, arrow);
-		Fill(PlayerLoopHost.NewPrefab("Prefabs/BaseBuilder/UIElements/InventoryMenuItem").AddComponent<StoreItem>());
+		TestGame.Prefab<StoreItem>("Prefabs/BaseBuilder/UIElements/InventoryMenuItem");
 		PlayerLoopHost.NewPrefab("Prefabs/Effects/Intel_Collection").AddComponent<RectTransform>();
 		Prefab("RoomBase", typeof(BoxCollider2D), typeof(GridSystem), typeof(PropsLayoutHandler));
 		GameObject editor = Prefab("EditorObjects");
@@ -702,7 +700,7 @@ public class BaseBuilderTests
 	static StoreItem StoreCell(SKBaseModal item)
 	{
 		Transform list = Child(new GameObject("StoreItemsScreen", typeof(ScrollRect)).transform, "Viewport/Content").transform;
-		StoreItem cell = Make<StoreItem>("RoomItem", list);
+		StoreItem cell = TestGame.Built<StoreItem>("RoomItem", list);
 		cell.Init(item);
 		TestGame.Frames(1);
 		return cell;
@@ -723,7 +721,7 @@ public class BaseBuilderTests
 		GridSystem roomBase = layout.gridSystem.items[0].GetComponent<PartitionHandler>().gridSystem_RoomBase;
 		return Array.ConvertAll(props, prop =>
 		{
-			GridItem item = Make<GridItem>(prop.assetName, roomBase.transform, typeof(BoxCollider2D), typeof(Clickable));
+			GridItem item = TestGame.Built<GridItem>(prop.assetName, roomBase.transform, null, typeof(BoxCollider2D), typeof(Clickable));
 			item.element_type = ElementType.Prop;
 			item.UpdateSavedModel(prop);
 			if (prop.objectCode == "o13" || prop.objectCode == "o14")
@@ -736,7 +734,7 @@ public class BaseBuilderTests
 	// A screen the game loads from its prefab, held on the canvas as the prefab holds it and opened through the game's panel switcher.
 	static T OpenScreen<T>(GameManager game, string name) where T : Component
 	{
-		T screen = Make<T>(name, MainCanvas.MainCanvasInstance.transform);
+		T screen = TestGame.Built<T>(name, MainCanvas.MainCanvasInstance.transform);
 		Assert.Equal(screen.gameObject, game.uiManager.CreateScreen(name, false, string.Empty, false));
 		return screen;
 	}
@@ -749,54 +747,5 @@ public class BaseBuilderTests
 		Transform button = alert.transform.Find("LeftButton") ?? alert.transform.Find("RightButton");
 		button.GetComponent<Button>().onClick.Invoke();
 		return alert.transform.Find("Message").GetComponent<Text>().text;
-	}
-
-	// A localized message as the game shows it, its "#" replaced by the value.
-	static string Text(string key, object value)
-	{
-		return LocalizationManager.Instance.GetText(key).ToUpper().Replace("#", value + string.Empty);
-	}
-
-	// A screen or scene object as its prefab holds it: the game's component, its Inspector fields (objects, texts, images, buttons)
-	// set to plain objects under it before Awake runs.
-	static T Make<T>(string name, Transform parent = null, params Type[] with) where T : Component
-	{
-		GameObject go = new GameObject(name, with);
-		go.SetActive(false);
-		go.transform.SetParent(parent, false);
-		T component = Fill(go.AddComponent<T>());
-		go.SetActive(true);
-		return component;
-	}
-
-	static T Fill<T>(T component) where T : Component
-	{
-		foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-			if ((field.GetValue(component) == null || field.GetValue(component) is Array { Length: 0 }) && (field.IsPublic || field.IsDefined(typeof(SerializeField))))
-				field.SetValue(component, Part(field.FieldType, field.Name, component.transform));
-		return component;
-	}
-
-	static bool IsPart(Type type)
-	{
-		return type == typeof(GameObject) || type == typeof(Text) || type == typeof(TextMesh) || type == typeof(SpriteRenderer) || type == typeof(Image) || type == typeof(Button) || type == typeof(RectTransform);
-	}
-
-	static object Part(Type type, string name, Transform parent)
-	{
-		if (type.IsArray && IsPart(type.GetElementType()))
-		{
-			Array parts = Array.CreateInstance(type.GetElementType(), 3);
-			for (int i = 0; i < parts.Length; i++)
-				parts.SetValue(Part(type.GetElementType(), name + i, parent), i);
-			return parts;
-		}
-		if (!IsPart(type))
-			return null;
-		GameObject go = new GameObject(name, typeof(RectTransform));
-		go.transform.SetParent(parent, false);
-		if (type == typeof(Text))
-			new GameObject("Value", typeof(Text)).transform.SetParent(go.transform, false);
-		return type == typeof(GameObject) ? go : (object)(type == typeof(RectTransform) ? go.transform : go.AddComponent(type));
 	}
 }

@@ -40,12 +40,11 @@ public class BootTests
 	// The server's record of a player, as another device's saves leave it.
 	static Dictionary<string, string> Record(string user, string key = null, string value = null)
 	{
-		string path = Path.Combine(server.DataDir, "users", user + ".json");
-		var record = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path));
+		var record = TestGame.ServerRecord("users", user);
 		if (key != null)
 		{
 			record[key] = value;
-			File.WriteAllText(path, JsonSerializer.Serialize(record));
+			File.WriteAllText(Path.Combine(server.DataDir, "users", user + ".json"), JsonSerializer.Serialize(record));
 		}
 		return record;
 	}
@@ -58,26 +57,10 @@ public class BootTests
 		return GameManager.Instance;
 	}
 
-	static bool FirstScene()
-	{
-		return TestGame.Until(() => SceneManager.GetActiveScene().name != "Launch", 4000);
-	}
-
 	static GameObject Alert(GameManager game)
 	{
 		Assert.True(TestGame.Until(() => game.uiManager.AlertControllerInstance.CurrentAlert != null, 600), "no alert");
 		return game.uiManager.AlertControllerInstance.CurrentAlert;
-	}
-
-	static string Label(GameObject alert, string path)
-	{
-		Transform t = alert.transform.Find(path);
-		return t == null ? null : t.GetComponent<Text>().text;
-	}
-
-	static void Press(GameObject alert, string button)
-	{
-		alert.transform.Find(button).GetComponent<Button>().onClick.Invoke();
 	}
 
 	// A device that played online before now starts without the server and takes the offline offer.
@@ -85,10 +68,10 @@ public class BootTests
 	{
 		ServerDown();
 		GameManager game = StartGame(false);
-		GameObject alert = Alert(game);
-		Assert.Equal(LocalizationManager.Instance.GetText("launchInOffline"), Label(alert, "Message"));
-		Press(alert, "RightButton");
-		Assert.True(FirstScene());
+		Alert(game);
+		Assert.Equal(LocalizationManager.Instance.GetText("launchInOffline"), TestGame.AlertText("Message"));
+		TestGame.Press("RightButton");
+		Assert.True(TestGame.FirstScene());
 		return game;
 	}
 
@@ -185,10 +168,10 @@ public class BootTests
 		{
 			ServerUp();
 		}
-		Assert.Equal(LocalizationManager.Instance.GetText("networkFirstLaunch"), Label(alert, "Message"));
+		Assert.Equal(LocalizationManager.Instance.GetText("networkFirstLaunch"), TestGame.AlertText("Message"));
 		Assert.Null(alert.transform.Find("LeftButton"));
-		Press(alert, "RightButton");
-		Assert.True(FirstScene());
+		TestGame.Press("RightButton");
+		Assert.True(TestGame.FirstScene());
 		Assert.False(game.isOfflineMode);
 		Assert.True(File.Exists(Path.Combine(server.DataDir, "users", game.skApiHandler.Username + ".json")));
 	}
@@ -201,9 +184,9 @@ public class BootTests
 		try
 		{
 			GameManager game = StartGame(true);
-			GameObject alert = Alert(game);
-			Assert.Equal(LocalizationManager.Instance.GetText("updateRequired").ToUpper(), Label(alert, "Title"));
-			Press(alert, "RightButton");
+			Alert(game);
+			Assert.Equal(LocalizationManager.Instance.GetText("updateRequired").ToUpper(), TestGame.AlertText("Title"));
+			TestGame.Press("RightButton");
 			TestGame.Frames(100);
 			Assert.Equal("Launch", SceneManager.GetActiveScene().name);
 			Assert.Equal(string.Empty, game.sceneSwitcher.CurrentLoadedLevel());
@@ -241,16 +224,16 @@ public class BootTests
 		string battle = Ask("/battle/startPvPBattle.json?username=" + attacker + "&neighbour=" + me)["battleId"].GetString();
 
 		GameManager game = StartGame(false);
-		GameObject alert = Alert(game);
+		Alert(game);
 		string wait = LocalizationManager.Instance.GetText("youAreUnderAttack");
-		Assert.StartsWith(wait.Substring(0, wait.IndexOf('#')), Label(alert, "Message"));
-		Assert.DoesNotContain("#", Label(alert, "Message"));
+		Assert.StartsWith(wait.Substring(0, wait.IndexOf('#')), TestGame.AlertText("Message"));
+		Assert.DoesNotContain("#", TestGame.AlertText("Message"));
 		TestGame.Frames(60);
 		Assert.Equal("Launch", SceneManager.GetActiveScene().name);
 
 		Ask("/battle/endPvPBattle.json?username=" + attacker + "&battleId=" + battle + "&status=1&honorPoints=10");
-		Press(alert, "RightButton");
-		Assert.True(FirstScene());
+		TestGame.Press("RightButton");
+		Assert.True(TestGame.FirstScene());
 		Assert.Equal(me, game.skApiHandler.Username);
 	}
 
@@ -338,14 +321,14 @@ public class BootTests
 	public void SceneLoadGoesThroughTheLoadingSceneAndBackToThePreviousOne()
 	{
 		GameManager game = TestGame.Launch();
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		TestGame.Scene("LevelMapScene");
 		List<string> loaded = new List<string>();
 		game.sceneSwitcher.OnLevelLoaded += loaded.Add;
 
 		game.LoadScene("BaseBuilder", string.Empty, LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR);
 		Assert.True(game.sceneLoadingPanel.GetComponent<SceneLoadingAnim>().animContainer.activeSelf);
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "SceneSwitcher"));
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "BaseBuilder"));
+		TestGame.Scene("SceneSwitcher");
+		TestGame.Scene("BaseBuilder");
 		// The base builder scene holds the main canvas, which the loading screen turns to on leaving it.
 		Canvas();
 		Assert.Equal(new[] { "BaseBuilder" }, loaded);
@@ -353,7 +336,7 @@ public class BootTests
 		Assert.Equal("LevelMapScene", game.sceneSwitcher.PreviousLoadedLevel());
 
 		game.sceneSwitcher.LoadPreviousLevel();
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		TestGame.Scene("LevelMapScene");
 		Assert.Equal(new[] { "BaseBuilder", "LevelMapScene" }, loaded);
 	}
 
@@ -362,7 +345,7 @@ public class BootTests
 	public void BackKeyClosesAlertThenScreenThenLeavesTheMap()
 	{
 		GameManager game = TestGame.Launch();
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		TestGame.Scene("LevelMapScene");
 		new GameObject("BackButton").AddComponent<BackButtonController>();
 		GameObject panel = Canvas("SettingsPanel").transform.Find("SettingsPanel").gameObject;
 		game.uiManager.CreateScreen("SettingsPanel", true, string.Empty, false);
@@ -419,9 +402,8 @@ public class BootTests
 		bool? right = null;
 		ui.AlertControllerInstance.ShowCommonAlert("RESET GAME", "SURE?", "CANCEL", "RESET", AlertType.NormalOkCancelAlert);
 		ui.AlertControllerInstance.AlertDismissAction += (r, b) => right = r;
-		GameObject alert = ui.AlertControllerInstance.CurrentAlert;
-		Assert.Equal("CANCEL", Label(alert, "LeftButton/Text"));
-		Press(alert, "RightButton");
+		Assert.Equal("CANCEL", TestGame.AlertText("LeftButton/Text"));
+		TestGame.Press("RightButton");
 		Assert.True(right);
 		Assert.False(ui.AlertControllerInstance.AlertActiveInHierarchy());
 	}
@@ -547,7 +529,7 @@ public class BootTests
 
 		SettingsHandler settings = SettingsPanel();
 		settings.LanguageButtonClick(2);
-		Press(game.uiManager.AlertControllerInstance.CurrentAlert, "RightButton");
+		TestGame.Press("RightButton");
 		Assert.Equal(1, PlayerPrefs.GetInt("LanguageSwitched"));
 		Assert.True(TestGame.Until(() => loads.Count > 0));
 		Assert.Equal("LevelMapScene", loads[0]);

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -15,11 +14,11 @@ public class EconomyTests
 	static GameManager Map(bool atBase = false)
 	{
 		GameManager game = TestGame.Launch();
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene", 600));
+		TestGame.Scene("LevelMapScene");
 		if (atBase)
 		{
 			game.LoadScene("BaseBuilder", string.Empty, LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR);
-			Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "BaseBuilder", 600));
+			TestGame.Scene("BaseBuilder");
 			GameObject camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
 			// The base itself is held: its layout handler and the camera's gestures do not start.
 			PlayerLoopHost.NewPrefab("Prefabs/BaseBuilder/MissionBase").AddComponent<RoomLayoutHandler>().enabled = false;
@@ -36,76 +35,6 @@ public class EconomyTests
 		return game;
 	}
 
-	// A screen or row as its prefab holds it: each UI reference the class serializes is a child object of its own.
-	static T Panel<T>() where T : MonoBehaviour
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.transform.SetParent(MainCanvas.MainCanvasInstance.transform, false);
-		return Build<T>(go);
-	}
-
-	static T Build<T>(GameObject go) where T : MonoBehaviour
-	{
-		T behaviour = go.AddComponent<T>();
-		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-		{
-			object value = f.GetValue(behaviour);
-			if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && (value == null || value is Array none && none.Length == 0))
-			{
-				if (f.FieldType.IsArray && IsUi(f.FieldType.GetElementType()))
-				{
-					Array parts = Array.CreateInstance(f.FieldType.GetElementType(), 8);
-					for (int i = 0; i < parts.Length; i++)
-						parts.SetValue(Part(go, f.Name + i, f.FieldType.GetElementType()), i);
-					f.SetValue(behaviour, parts);
-				}
-				else if (IsUi(f.FieldType))
-					f.SetValue(behaviour, Part(go, f.Name, f.FieldType));
-			}
-		}
-		return behaviour;
-	}
-
-	static bool IsUi(Type type)
-	{
-		return type == typeof(GameObject) || type.IsSubclassOf(typeof(Component)) && type.Assembly == typeof(Component).Assembly;
-	}
-
-	static object Part(GameObject owner, string name, Type type)
-	{
-		GameObject slot = new GameObject(name + "Slot");
-		slot.transform.SetParent(owner.transform, false);
-		GameObject part = new GameObject(name);
-		part.transform.SetParent(slot.transform, false);
-		GameObject label = new GameObject("Label");
-		label.transform.SetParent(part.transform, false);
-		label.AddComponent<Text>();
-		if (type == typeof(Button))
-			part.AddComponent<Image>();
-		if (type == typeof(Image))
-			part.AddComponent<Animator>();
-		if (type == typeof(GameObject))
-			return part;
-		return part.GetComponent(type) ?? part.AddComponent(type);
-	}
-
-	static string Alert(GameManager game)
-	{
-		GameObject alert = game.uiManager.AlertControllerInstance.CurrentAlert;
-		return alert == null ? null : alert.transform.Find("Message").GetComponent<Text>().text;
-	}
-
-	static void Press(GameManager game, string button)
-	{
-		game.uiManager.AlertControllerInstance.CurrentAlert.transform.Find(button).GetComponent<Button>().onClick.Invoke();
-	}
-
-	static string Text(string key, object shortfall = null)
-	{
-		string text = LocalizationManager.Instance.GetText(key).ToUpper();
-		return shortfall == null ? text : text.Replace("#", shortfall.ToString());
-	}
-
 	static ArmoryUpgradeCell Cell(ArmoryUpgradeScreen screen, string code)
 	{
 		return screen.GetComponentsInChildren<ArmoryUpgradeCell>().First(c => c.getArmoryData() != null && c.getArmoryData().objectCode == code);
@@ -113,9 +42,9 @@ public class EconomyTests
 
 	static ArmoryUpgradeScreen Armory()
 	{
-		ArmoryUpgradeScreen screen = Panel<ArmoryUpgradeScreen>();
+		ArmoryUpgradeScreen screen = TestGame.Built<ArmoryUpgradeScreen>("ArmoryUpgradeScreen", MainCanvas.MainCanvasInstance.transform);
 		GameObject cell = (GameObject)typeof(ArmoryUpgradeScreen).GetField("armoryCell", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
-		Build<ArmoryUpgradeCell>(cell);
+		TestGame.Filled<ArmoryUpgradeCell>(cell);
 		TestGame.Frames(2);
 		return screen;
 	}
@@ -155,19 +84,19 @@ public class EconomyTests
 		ArmoryUpgradeScreen screen = Armory();
 
 		Cell(screen, "o61").ArmoryBuyClick();
-		Assert.Equal(Text("moreIntel", 15), Alert(game));
+		Assert.Equal(TestGame.Text("moreIntel", 15), TestGame.AlertText());
 		Assert.True(armory.IsArmoryUnlocked("o61"));
 
 		ArmoryUpgradeCell knife = Cell(screen, "o59");
 		knife.ArmoryUpgradeClick();
 		knife.ArmoryUpgradeClick();
-		Assert.Equal(Text("moreBadgesType", 2).Replace("$", "knife"), Alert(game));
+		Assert.Equal(TestGame.Text("moreBadgesType", 2).Replace("$", "knife"), TestGame.AlertText());
 		Assert.Equal(2, armory.GetArmoryLevel("o59"));
 		Assert.Equal(3, armory.GetBluePrintCount(BluePrintModel.BluePrintType.knife));
 
 		ArmoryUpgradeCell pistol = Cell(screen, "o88");
 		pistol.AmmoPACKPurchasePanelClick();
-		Assert.Equal(Text("moreIntel", pistol.ammoPackCost - 10), Alert(game));
+		Assert.Equal(TestGame.Text("moreIntel", pistol.ammoPackCost - 10), TestGame.AlertText());
 		session.intel = 1000;
 		pistol.AmmoPACKPurchasePanelClick();
 		Assert.Equal(pistol.getArmoryLevelData().ammoMaxStorage, armory.GetArmoryAmmoCount("o88"));
@@ -198,7 +127,7 @@ public class EconomyTests
 
 	static CurrencyStoreItem StoreItem(GameManager game, string code)
 	{
-		CurrencyStoreItem item = Panel<CurrencyStoreItem>();
+		CurrencyStoreItem item = TestGame.Built<CurrencyStoreItem>("CurrencyStoreItem", MainCanvas.MainCanvasInstance.transform);
 		item.Init(game.skDataHolder.storeInfo.Find(s => s.objectCode == code), game.GetComponent<IAPController>());
 		return item;
 	}
@@ -227,7 +156,7 @@ public class EconomyTests
 
 		StoreItem(game, "o235").BuyButtonClick();
 
-		Assert.Equal(Text("moreBadges", 90), Alert(game));
+		Assert.Equal(TestGame.Text("moreBadges", 90), TestGame.AlertText());
 		Assert.Equal(10, session.badges);
 		Assert.Equal(0, session.shieldEndTime);
 	}
@@ -275,7 +204,7 @@ public class EconomyTests
 		Assert.False(paid.Value);
 		Assert.Contains("/iap/gauthorize.json user=" + game.skApiHandler.Username + " -> 200 failure", log);
 		Assert.DoesNotContain("/inapp-purchase.json", log);
-		Assert.Equal(Text("purchaseFailed"), Alert(game));
+		Assert.Equal(TestGame.Text("purchaseFailed"), TestGame.AlertText());
 		Assert.Equal(10, game.gameSessionHandler.badges);
 	}
 
@@ -314,7 +243,7 @@ public class EconomyTests
 	{
 		GameManager game = Map();
 		GameSessionHandler session = game.gameSessionHandler;
-		SpecialPack pack = Panel<SpecialPack>();
+		SpecialPack pack = TestGame.Built<SpecialPack>("SpecialPack", MainCanvas.MainCanvasInstance.transform);
 		pack.panelType = PackType.StarterPack;
 		TestGame.Frames(2);
 		Assert.Equal("$1.99", pack.buyButtonText.text);
@@ -323,7 +252,7 @@ public class EconomyTests
 		pack.BuySpecialPackAction();
 		TestGame.Frames(3);
 
-		Assert.Equal(Text("purchaseFailed"), Alert(game));
+		Assert.Equal(TestGame.Text("purchaseFailed"), TestGame.AlertText());
 		Assert.Equal(1000, session.intel);
 		Assert.Equal(10, session.badges);
 		Assert.Equal(0, session.energyFreeTime);
@@ -335,15 +264,15 @@ public class EconomyTests
 	public void EnergyPanelUnlimitedEnergyPurchaseEndsUnpaid()
 	{
 		GameManager game = Map();
-		EnergyPanel panel = Panel<EnergyPanel>();
+		EnergyPanel panel = TestGame.Built<EnergyPanel>("EnergyPanel", MainCanvas.MainCanvasInstance.transform);
 		TestGame.Frames(2);
 		Assert.Equal("10", panel.fullEnergyCost.text);
-		Assert.Equal("1 " + Text("hours"), panel.unlimitedEnergyTime.text);
+		Assert.Equal("1 " + TestGame.Text("hours"), panel.unlimitedEnergyTime.text);
 
 		panel.EnergyAction(2);
 		TestGame.Frames(3);
 
-		Assert.Equal(Text("purchaseFailed"), Alert(game));
+		Assert.Equal(TestGame.Text("purchaseFailed"), TestGame.AlertText());
 		Assert.Equal(0, game.gameSessionHandler.energyFreeTime);
 		Assert.True(panel != null);
 	}
@@ -377,9 +306,9 @@ public class EconomyTests
 	{
 		GameManager game = Map();
 		GameSessionHandler session = game.gameSessionHandler;
-		DailyRewardHandler panel = Panel<DailyRewardHandler>();
+		DailyRewardHandler panel = TestGame.Built<DailyRewardHandler>("DailyRewardHandler", MainCanvas.MainCanvasInstance.transform);
 		GameObject row = (GameObject)typeof(DailyRewardHandler).GetField("dailyRewardItem", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
-		Build<DailyRewardItem>(row);
+		TestGame.Filled<DailyRewardItem>(row);
 		TestGame.Frames(2);
 		Assert.Equal(7 + 1, row.transform.parent.childCount);
 
@@ -428,7 +357,7 @@ public class EconomyTests
 		GameSessionHandler session = game.gameSessionHandler;
 		session.gameSession.dailyReward.lastRewardDay = 1;
 		session.gameSession.currentDayActiveTime = 600;
-		TimeBasedRewardItem rewards = Panel<TimeBasedRewardItem>();
+		TimeBasedRewardItem rewards = TestGame.Built<TimeBasedRewardItem>("TimeBasedRewardItem", MainCanvas.MainCanvasInstance.transform);
 		rewards.lockImage.gameObject.SetActive(false);
 		TestGame.Frames(25);
 		Assert.Equal("COLLECT", Label(Slot(rewards, 1)));
@@ -457,7 +386,7 @@ public class EconomyTests
 		GameManager game = Map();
 		GameSessionHandler session = game.gameSessionHandler;
 		session.gameSession.currentDayActiveTime = 4000;
-		spinWheel wheel = Panel<spinWheel>();
+		spinWheel wheel = TestGame.Built<spinWheel>("spinWheel", MainCanvas.MainCanvasInstance.transform);
 		wheel.spinButtonText.transform.parent.gameObject.AddComponent<Button>();
 		foreach (Image glow in wheel.rewardHighlightImages)
 			glow.GetComponent<Animator>().enabled = false;
@@ -475,7 +404,7 @@ public class EconomyTests
 		Assert.Equal(10 + (intel ? 0 : reward.rewardValue), session.badges);
 
 		wheel.startRotate();
-		Assert.True(TestGame.Until(() => Alert(game) == Text("purchaseFailed"), 20));
+		Assert.True(TestGame.Until(() => TestGame.AlertText() == TestGame.Text("purchaseFailed"), 20));
 		Assert.Equal(1, session.gameSession.dailyReward.lastRewardDay);
 	}
 
@@ -485,25 +414,25 @@ public class EconomyTests
 	{
 		GameObject baseUi = new GameObject("BaseBuilderUI");
 		baseUi.SetActive(false);
-		BaseBuilderUIHandler handler = Build<BaseBuilderUIHandler>(baseUi);
+		BaseBuilderUIHandler handler = TestGame.Filled<BaseBuilderUIHandler>(baseUi);
 		handler.tutorialController = baseUi.AddComponent<BaseBuilderTutorialController>();
-		BriefCaseUIHandler menu = Panel<BriefCaseUIHandler>();
+		BriefCaseUIHandler menu = TestGame.Built<BriefCaseUIHandler>("BriefCaseUIHandler", MainCanvas.MainCanvasInstance.transform);
 		menu.breifcaseSlots = new List<BriefCase>();
 		for (int i = 0; i < 3; i++)
 		{
 			GameObject slot = new GameObject("Slot" + i);
 			slot.transform.SetParent(menu.transform, false);
-			menu.breifcaseSlots.Add(Build<BriefCase>(slot));
+			menu.breifcaseSlots.Add(TestGame.Filled<BriefCase>(slot));
 		}
 		handler.breifCaseMenu = menu;
 		MainCanvas.MainCanvasInstance.baseBuilderUiHandler = handler;
-		MainCanvas.MainCanvasInstance.hudView = Build<HudView>(handler.hudView).gameObject;
+		MainCanvas.MainCanvasInstance.hudView = TestGame.Filled<HudView>(handler.hudView).gameObject;
 		for (int i = 1; i <= 5; i++)
 			PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Briefcases/BriefCase0" + i);
 		GameObject frame = new GameObject("Frame");
 		frame.transform.SetParent(PlayerLoopHost.NewPrefab("Prefabs/Effects/Intel_Collection").transform, false);
 		new GameObject("Icon", typeof(Image)).transform.SetParent(frame.transform, false);
-		Build<BriefCaseRewardAlert>(PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/BreifcaseRewardsAlert"));
+		TestGame.Filled<BriefCaseRewardAlert>(PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/BreifcaseRewardsAlert"));
 		return menu;
 	}
 
@@ -515,7 +444,7 @@ public class EconomyTests
 	// The base's main menu: its entries in a scrolling row; the fourth holds the briefcases, the fifth the store.
 	static MainMenuHandler MainMenu(BaseBuilderUIHandler handler)
 	{
-		MainMenuHandler menu = Build<MainMenuHandler>(handler.mainMenu);
+		MainMenuHandler menu = TestGame.Filled<MainMenuHandler>(handler.mainMenu);
 		menu.scrollMenu = new GameObject("ScrollMenu", typeof(RectTransform));
 		menu.scrollMenu.transform.SetParent(menu.transform, false);
 		menu.menuItems = new List<ScrollMenuItem>();
@@ -553,7 +482,7 @@ public class EconomyTests
 		Assert.Equal(won.type, briefcase.type);
 
 		slot.breifCaseTapped();
-		Press(game, "RightButton");
+		TestGame.Press("RightButton");
 		Assert.Equal(1, briefcase.isUnlocked);
 		MoveServerClock(briefcase.unlockTime - 3);
 		Assert.Equal(0, briefcase.isOpen);
@@ -592,10 +521,10 @@ public class EconomyTests
 		BriefCase first = menu.breifcaseSlots[0];
 		BriefCase second = menu.breifcaseSlots[1];
 		first.breifCaseTapped();
-		Press(game, "RightButton");
+		TestGame.Press("RightButton");
 
 		second.breifCaseTapped();
-		Assert.Equal("Finish the current unlock before unlocking new briefcase", Alert(game));
+		Assert.Equal("Finish the current unlock before unlocking new briefcase", TestGame.AlertText());
 		Assert.Equal(0, second.modal.isUnlocked);
 
 		MoveServerClock(60);
@@ -603,15 +532,15 @@ public class EconomyTests
 		Assert.Equal(Utility.GetSpeedUpCostForRemainingTime(first.modal.unlockTime - first.modal.currentTime), cost);
 		Assert.True(cost > session.badges);
 		first.breifCaseTapped();
-		Assert.Equal(" Do You want to collect now for " + cost + " Badges", Alert(game));
-		Press(game, "RightButton");
-		Assert.Equal("You do not have enough badges.", Alert(game));
+		Assert.Equal(" Do You want to collect now for " + cost + " Badges", TestGame.AlertText());
+		TestGame.Press("RightButton");
+		Assert.Equal("You do not have enough badges.", TestGame.AlertText());
 		Assert.Equal(10, session.badges);
 		Assert.Equal(0, session.gameSession.armoryData.GetBluePrintCount(BluePrintModel.BluePrintType.pistol));
 
 		session.badges = cost + 5;
 		first.breifCaseTapped();
-		Press(game, "RightButton");
+		TestGame.Press("RightButton");
 		Assert.Equal(5, session.badges);
 		Assert.True(session.gameSession.armoryData.GetBluePrintCount(BluePrintModel.BluePrintType.pistol) > 0);
 	}

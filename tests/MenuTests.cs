@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -52,7 +50,7 @@ public class MenuTests
 		string mail = Mails(game).Single();
 		Assert.Contains("player@mail.example", mail);
 		Assert.Contains("My base is gone", mail);
-		Assert.Equal(LocalizationManager.Instance.GetText("messageReceived"), AlertText("Message"));
+		Assert.Equal(LocalizationManager.Instance.GetText("messageReceived"), TestGame.AlertText("Message"));
 	}
 
 	// Job 23: a malformed address is refused on the spot (field cleared, alert) and nothing is sent.
@@ -65,7 +63,7 @@ public class MenuTests
 		settings.OnEmailFieldEdited("player@x");
 		settings.OnSubjectFieldEdited("Help");
 		Assert.Equal(string.Empty, settings.email.text);
-		Assert.Equal(LocalizationManager.Instance.GetText("enterEmailId"), AlertText("Message"));
+		Assert.Equal(LocalizationManager.Instance.GetText("enterEmailId"), TestGame.AlertText("Message"));
 		settings.SupportSendButtonAction();
 		TestGame.Frames(20);
 		Assert.Empty(Mails(game));
@@ -82,15 +80,15 @@ public class MenuTests
 		session.UpdateScore(0, -intel, 0, 0);
 		session.SaveAndUploadSession(true, true);
 		Assert.True(TestGame.Until(() => ServerUser(game).Contains("\"intel\":\"0\"")));
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		TestGame.Scene("LevelMapScene");
 		Assert.Equal("Launch", game.sceneSwitcher.PreviousLoadedLevel());
 
 		SettingsHandler settings = Panel<SettingsHandler>("SettingsPanel");
 		settings.ResetGame();
-		Press("LeftButton");
+		TestGame.Press("LeftButton");
 		Assert.Equal(0, session.intel);
 		settings.ResetGame();
-		Press("RightButton");
+		TestGame.Press("RightButton");
 		Assert.Equal(intel, session.intel);
 		Assert.False(settings.resetButton.interactable);
 		Assert.True(TestGame.Until(() => ServerUser(game).Contains("\"intel\":\"" + intel + "\"")));
@@ -108,13 +106,13 @@ public class MenuTests
 		string save = Path.Combine(Utility.DataPathWithDirectory("ServerDB"), "GameSession.json");
 		SettingsHandler settings = Panel<SettingsHandler>("SettingsPanel");
 		settings.DeleteButtonClick();
-		Press("LeftButton");
+		TestGame.Press("LeftButton");
 		TestGame.Frames(20);
 		Assert.True(File.Exists(userFile));
 		Assert.True(File.Exists(save));
 
 		settings.DeleteButtonClick();
-		Press("RightButton");
+		TestGame.Press("RightButton");
 		Assert.True(TestGame.Until(() => !File.Exists(save)));
 		Assert.False(File.Exists(userFile));
 		Assert.False(File.Exists(Path.Combine(TestGame.Server.DataDir, "sessions", user + ".zip")));
@@ -223,12 +221,9 @@ public class MenuTests
 		GameManager game = TestGame.Launch();
 		MainMenuHandler menu = BaseScene(game).mainMenu.GetComponent<MainMenuHandler>();
 		Assert.True(TestGame.Until(() => game.gameSessionHandler.gameSession.offersShown.Length > 0));
-		ArmoryUpgradeScreen prefab = Prefab<ArmoryUpgradeScreen>("Upgarde/ArmoryPanel");
-		ArmoryUpgradeCell cell = prefab.transform.Find("armoryCell").gameObject.AddComponent<ArmoryUpgradeCell>();
-		Wire(cell);
-		// The cell hides these parts' areas when a weapon has no upgrade or usage limit.
-		foreach (string part in new[] { "unLockPanel", "usageLimmitText" })
-			cell.transform.Find(part).SetParent(Child(part + "Area", cell.transform).transform, false);
+		ArmoryUpgradeScreen prefab = TestGame.Prefab<ArmoryUpgradeScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Upgarde/ArmoryPanel");
+		ArmoryUpgradeCell cell = prefab.transform.Find("armoryCellPanel/armoryCell").gameObject.AddComponent<ArmoryUpgradeCell>();
+		TestGame.Wire(cell);
 		menu.ArmoryButtonClick();
 		TestGame.Frames(1);
 		ArmoryUpgradeScreen screen = MainCanvas.MainCanvasInstance.GetComponentInChildren<ArmoryUpgradeScreen>();
@@ -248,14 +243,14 @@ public class MenuTests
 		HudView hud = BaseScene(game).hudView.GetComponent<HudView>();
 		// The launch's offer has come up and the league's status (its end) has come from the server.
 		Assert.True(TestGame.Until(() => session.gameSession.offersShown.Length > 0 && session.gameSession.currentLeagueEndTimeStamp > ServerTimer.Instance.ServerTimeStamp));
-		ProfileScreen profile = Prefab<ProfileScreen>("ProfilePanel");
+		ProfileScreen profile = TestGame.Prefab<ProfileScreen>("Prefabs/Ingame_Prefabs/UI/Panels/ProfilePanel");
 		profile.armoryItem = Panel<ProfileArmoryItem>("ArmoryItem", profile.transform);
 		profile.baseItem = Panel<ProfileBaseItem>("BaseItem", profile.transform);
-		LeaderBoardHandler board = Prefab<LeaderBoardHandler>("LeaderBoardPanel_New");
+		LeaderBoardHandler board = TestGame.Prefab<LeaderBoardHandler>("Prefabs/Ingame_Prefabs/UI/Panels/LeaderBoardPanel_New");
 		board.leaderboardInfoItems = board.leaderboardInfoItems2 = new LeaderBoardItem[0];
 		foreach (string row in new[] { "_topLeaderBoardItem", "myLeagueItem", "_localLeaderBoardItem" })
-			Wire(board.transform.Find(row).gameObject.AddComponent<LeaderBoardItem>());
-		Prefab<TimeBasedRewardAlert>("TimeBasedRewardsAlert_New");
+			TestGame.Filled<LeaderBoardItem>(board.transform.Find(row + "Panel/" + row).gameObject);
+		TestGame.Prefab<TimeBasedRewardAlert>("Prefabs/Ingame_Prefabs/UI/Panels/TimeBasedRewardsAlert_New");
 		session.userInfo.profileName = "Agent Ace";
 
 		hud.ShowProfileScreen();
@@ -264,7 +259,7 @@ public class MenuTests
 		hud.ShowLeaderBoard();
 		TestGame.Frames(1);
 		Assert.Null(MainCanvas.MainCanvasInstance.GetComponentInChildren<ProfileScreen>());
-		Text band = MainCanvas.MainCanvasInstance.GetComponentInChildren<LeaderBoardHandler>().transform.Find("bandName").GetComponent<Text>();
+		Text band = MainCanvas.MainCanvasInstance.GetComponentInChildren<LeaderBoardHandler>().transform.Find("bandNamePanel/bandName").GetComponent<Text>();
 		Assert.Equal(game.skDataHolder.GetHonorLeagueForPoints(session.honorPoints).LeagueName.ToUpper(), band.text);
 		Assert.False(hud.honorLeaguebadge.activeSelf);
 		hud.ShowTimeRewardsBoard();
@@ -347,10 +342,10 @@ public class MenuTests
 	public void MissionTutorialBriefingPausesUntilTapped()
 	{
 		GameManager game = TestGame.Launch();
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		TestGame.Scene("LevelMapScene");
 		game.gameSessionHandler.currentLevel = "L1";
 		game.LoadScene("Mission", string.Empty, LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL);
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "Mission"));
+		TestGame.Scene("Mission");
 		MainCanvas canvas = Canvas();
 		// The mission's world (level prefab, player, enemies) is not built: only the references the tutorial reads.
 		GameObject world = new GameObject("LevelManager");
@@ -409,7 +404,7 @@ public class MenuTests
 		Assert.True(layout.gestureRecogniser.spectate);
 
 		ui.OnClickedExitButton();
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		TestGame.Scene("LevelMapScene");
 	}
 
 	static string Ring(MainMenuHandler menu)
@@ -427,9 +422,9 @@ public class MenuTests
 	// tutorial, builder options).
 	static BaseBuilderUIHandler BaseScene(GameManager game)
 	{
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		TestGame.Scene("LevelMapScene");
 		game.LoadScene("BaseBuilder", string.Empty, LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR);
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "BaseBuilder"));
+		TestGame.Scene("BaseBuilder");
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
@@ -487,8 +482,8 @@ public class MenuTests
 		}
 		menu.baseItem = menu.menuItems[3];
 		menu.storeItem = menu.menuItems[4];
-		Wire(canvas);
-		Wire(ui);
+		TestGame.Wire(canvas);
+		TestGame.Wire(ui);
 		ui.objectToDelete = null;
 		ui.storeMenu.SetActive(false);
 		ui.hudView.SetActive(true);
@@ -503,33 +498,7 @@ public class MenuTests
 	{
 		GameObject go = Child(name, parent);
 		go.SetActive(false);
-		T view = go.AddComponent<T>();
-		Wire(view);
-		return view;
-	}
-
-	static void Wire(MonoBehaviour view)
-	{
-		Assembly engine = typeof(GameObject).Assembly;
-		foreach (FieldInfo field in view.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-		{
-			Type type = field.FieldType;
-			bool part = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && type.Assembly == engine && !type.IsAbstract;
-			if (!part || !field.IsPublic && !field.IsDefined(typeof(SerializeField)) || field.DeclaringType.Assembly == engine || field.GetValue(view) as UnityEngine.Object != null)
-				continue;
-			GameObject child = Child(field.Name, view.transform);
-			field.SetValue(view, type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.AddComponent(type));
-			if (type == typeof(InputField))
-				((InputField)field.GetValue(view)).placeholder = Child("Placeholder", child.transform).AddComponent<Text>();
-		}
-	}
-
-	// A panel prefab the game loads with CreateScreen: its screen component, every UI field pointing at a child of its own.
-	static T Prefab<T>(string path) where T : MonoBehaviour
-	{
-		T view = PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/" + path).AddComponent<T>();
-		Wire(view);
-		return view;
+		return TestGame.Filled<T>(go);
 	}
 
 	static GameObject Child(string name, Transform parent)
@@ -538,17 +507,6 @@ public class MenuTests
 		if (parent != null)
 			go.transform.SetParent(parent, false);
 		return go;
-	}
-
-	static void Press(string button)
-	{
-		GameObject alert = GameManager.Instance.uiManager.AlertControllerInstance.CurrentAlert;
-		alert.transform.Find(button).GetComponent<Button>().onClick.Invoke();
-	}
-
-	static string AlertText(string part)
-	{
-		return GameManager.Instance.uiManager.AlertControllerInstance.CurrentAlert.transform.Find(part).GetComponent<Text>().text;
 	}
 
 	static string[] Mails(GameManager game)

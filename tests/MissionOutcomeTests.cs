@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -8,69 +7,12 @@ using Xunit;
 
 public class MissionOutcomeTests
 {
-	static readonly Type[] parts = { typeof(GameObject), typeof(Transform), typeof(RectTransform), typeof(Text), typeof(Image), typeof(Button), typeof(Animator), typeof(SpriteRenderer), typeof(TextMesh), typeof(Canvas), typeof(BoxCollider2D), typeof(CapsuleCollider2D), typeof(CircleCollider2D) };
-
-	// A behaviour as the scene holds it: built inactive, every empty reference to a plain part set, then woken.
-	static T Built<T>(string name, Transform parent = null, Action<T> setup = null) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		go.transform.SetParent(parent, false);
-		T c = Filled(go, setup);
-		go.SetActive(true);
-		return c;
-	}
-
-	// A prefab the game loads from Resources, holding the behaviour as its asset does.
-	static T Prefab<T>(string path, Action<T> setup = null) where T : Component
-	{
-		return Filled(PlayerLoopHost.NewPrefab(path), setup);
-	}
-
-	// Every empty reference to a plain part (object, text, image, button...) gets one; arrays get three.
-	static T Filled<T>(GameObject go, Action<T> setup) where T : Component
-	{
-		go.AddComponent<RectTransform>();
-		T c = go.AddComponent<T>();
-		for (Type t = typeof(T); t != typeof(MonoBehaviour); t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetCustomAttribute<HideInInspector>() != null || (f.GetValue(c) is Array set ? set.Length > 0 : f.GetValue(c) != null))
-					continue;
-				Type part = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-				if (Array.IndexOf(parts, part) < 0)
-					continue;
-				Array items = Array.CreateInstance(part, f.FieldType.IsArray ? 3 : 1);
-				for (int i = 0; i < items.Length; i++)
-					items.SetValue(Part(part, f.Name + i, go.transform), i);
-				f.SetValue(c, f.FieldType.IsArray ? items : items.GetValue(0));
-			}
-		if (setup != null)
-			setup(c);
-		return c;
-	}
-
-	// A part sits in a panel of its own, as prefab parts do.
-	static object Part(Type type, string name, Transform parent)
-	{
-		GameObject panel = new GameObject(name + "Panel", typeof(RectTransform));
-		panel.transform.SetParent(parent, false);
-		GameObject go = new GameObject(name, typeof(RectTransform));
-		go.transform.SetParent(panel.transform, false);
-		if (type != typeof(GameObject) && type != typeof(Transform) && type != typeof(Image) && type != typeof(Text))
-			return go.AddComponent(type);
-		go.AddComponent<Image>().sprite = new Sprite { name = name };
-		foreach (Type t in new[] { typeof(Text), typeof(Button), typeof(Animator), typeof(SpriteRenderer) })
-			go.AddComponent(t);
-		return type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : (object)go.GetComponent(type);
-	}
-
 	// The player at the campaign map, at the given tutorial stage (1 for a new player).
 	static GameManager AtTheMap(int tutorialStage, bool newDevice = true)
 	{
 		GameManager game = TestGame.Launch(newDevice);
-		Assert.True(TestGame.Until(() => ActiveScene() == game.sceneSwitcher.CurrentLoadedLevel()));
-		Built<MainCanvas>("MainCanvas", null, c => c.gameObject.AddComponent<Canvas>());
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == game.sceneSwitcher.CurrentLoadedLevel()));
+		TestGame.Built<MainCanvas>("MainCanvas", null, c => c.gameObject.AddComponent<Canvas>());
 		game.gameSessionHandler.CampaignTutorialLevel = tutorialStage;
 		return game;
 	}
@@ -90,32 +32,32 @@ public class MissionOutcomeTests
 	// The Mission scene once loaded: the prefabs it loads, the objects it holds and the hero its loader hands to the LevelManager; then engage is pressed.
 	static LevelManager InMission(Action content = null)
 	{
-		Assert.True(TestGame.Until(() => ActiveScene() == "Mission"));
+		TestGame.Scene("Mission");
 		PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/CMP_Knife");
-		Filled<Clickable>(new GameObject("AnimObject"), icon => icon.gameObject.AddComponent<Animator>()).transform.SetParent(PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/SelectionIcon_Anim").transform, false);
-		Prefab<MenuScene>("Prefabs/Ingame_Prefabs/PauseMenu");
-		Prefab<MissionCompleteScene>("Prefabs/Ingame_Prefabs/UI/Panels/Victory/MissionCompleted_New", screen => screen.gameObject.AddComponent<Animator>());
-		Prefab<VictoryScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Victory/BaseBuilderVictory");
-		Built<MainCanvas>("MainCanvas", null, c => c.gameObject.AddComponent<Canvas>());
-		LevelManager mission = Built<LevelManager>("LevelManager", null, lm =>
+		TestGame.Filled<Clickable>(new GameObject("AnimObject"), icon => icon.gameObject.AddComponent<Animator>()).transform.SetParent(PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/SelectionIcon_Anim").transform, false);
+		TestGame.Prefab<MenuScene>("Prefabs/Ingame_Prefabs/PauseMenu");
+		TestGame.Prefab<MissionCompleteScene>("Prefabs/Ingame_Prefabs/UI/Panels/Victory/MissionCompleted_New", screen => screen.gameObject.AddComponent<Animator>());
+		TestGame.Prefab<VictoryScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Victory/BaseBuilderVictory");
+		TestGame.Built<MainCanvas>("MainCanvas", null, c => c.gameObject.AddComponent<Canvas>());
+		LevelManager mission = TestGame.Built<LevelManager>("LevelManager", null, lm =>
 		{
-			lm.cameraController = Built<CameraController>("Main Camera", null, c => c.gameObject.AddComponent<Camera>());
-			lm.JoyStickController = Built<Joystick>("Joystick", null, j => j.gameObject.AddComponent<CanvasGroup>());
-			lm.tutorialController = Built<TutorialController>("Tutorial", null, t => t.joystick = lm.JoyStickController.gameObject);
-			lm.singleActionController = Built<SingleActionController>("SingleAction");
-			lm.mainDriver = Built<MainDriver>("MainDriver", null, d =>
+			lm.cameraController = TestGame.Built<CameraController>("Main Camera", null, c => c.gameObject.AddComponent<Camera>());
+			lm.JoyStickController = TestGame.Built<Joystick>("Joystick", null, j => j.gameObject.AddComponent<CanvasGroup>());
+			lm.tutorialController = TestGame.Built<TutorialController>("Tutorial", null, t => t.joystick = lm.JoyStickController.gameObject);
+			lm.singleActionController = TestGame.Built<SingleActionController>("SingleAction");
+			lm.mainDriver = TestGame.Built<MainDriver>("MainDriver", null, d =>
 			{
-				d.lives = Built<Lives>("Lives", d.transform);
-				d.weaponSelectionScript = Built<WeaponScroll>("Weapons", d.transform);
+				d.lives = TestGame.Built<Lives>("Lives", d.transform);
+				d.weaponSelectionScript = TestGame.Built<WeaponScroll>("Weapons", d.transform);
 				d.cameraProgressFill.fillAmount = 0f;
 			});
 		});
-		mission.playerController = Built<PlayerControl>("Hero", null, hero =>
+		mission.playerController = TestGame.Built<PlayerControl>("Hero", null, hero =>
 		{
 			hero.gameObject.AddComponent<Rigidbody2D>();
 			hero.gameObject.AddComponent<CapsuleCollider2D>();
-			Part(typeof(Animator), "Body", hero.transform);
-			hero.effectsManager = Built<EffectsManager>("Effects", hero.transform);
+			TestGame.Part(typeof(Animator), "Body", hero.transform);
+			hero.effectsManager = TestGame.Built<EffectsManager>("Effects", hero.transform);
 		});
 		if (content != null)
 			content();
@@ -128,7 +70,7 @@ public class MissionOutcomeTests
 	// A safe of the level, as the level prefab holds it.
 	static CollectibleSafe Safe(Action<CollectibleSafe> setup = null)
 	{
-		return Built<CollectibleSafe>("Safe", null, s =>
+		return TestGame.Built<CollectibleSafe>("Safe", null, s =>
 		{
 			s.gameObject.AddComponent<Animator>();
 			s.ammoRewards = new CollectibleSafeAmmoReward[0];
@@ -157,18 +99,18 @@ public class MissionOutcomeTests
 	// A level object's trigger zone with the icon it shows while the hero stands in it.
 	static EventSource Zone(Transform parent)
 	{
-		return Built<EventSource>("EventSource", parent, e =>
+		return TestGame.Built<EventSource>("EventSource", parent, e =>
 		{
 			e.triggersList = new string[0];
-			e.triggerIcon = Built<Clickable>("Icon", ((GameObject)Part(typeof(GameObject), "Icons", e.transform)).transform);
-			e.doorLockedText.AddComponent<TextPopUp>().text = ((TextMesh)Part(typeof(TextMesh), "Text", e.doorLockedText.transform)).gameObject;
+			e.triggerIcon = TestGame.Built<Clickable>("Icon", ((GameObject)TestGame.Part(typeof(GameObject), "Icons", e.transform)).transform);
+			e.doorLockedText.AddComponent<TextPopUp>().text = ((TextMesh)TestGame.Part(typeof(TextMesh), "Text", e.doorLockedText.transform)).gameObject;
 		});
 	}
 
 	// A door of the level: its zone, two panels sliding apart and the collider that bars the way while it is shut.
 	static TwoPanelDoor Door()
 	{
-		return Built<TwoPanelDoor>("Door", null, d =>
+		return TestGame.Built<TwoPanelDoor>("Door", null, d =>
 		{
 			d.eventSources = new[] { Zone(d.transform) };
 			d.doorPanels = new[] { d.doorPanels[0], d.doorPanels[1] };
@@ -183,7 +125,7 @@ public class MissionOutcomeTests
 	// The level's components loader as the level prefab holds it, started the way the mission loader starts it.
 	static void LevelLoads(Action<ComponentsLoader> setup)
 	{
-		ComponentsLoader loader = Built<ComponentsLoader>("ComponentsLoader", null, setup);
+		ComponentsLoader loader = TestGame.Built<ComponentsLoader>("ComponentsLoader", null, setup);
 		LevelManager.Instance.componentLoader = loader;
 		loader.StartCoroutine(loader.AssignComponentsOnDelay());
 	}
@@ -193,7 +135,7 @@ public class MissionOutcomeTests
 	{
 		if (Resources.Load("Prefabs/DevPrefabs/ActionIcon_Anim") != null)
 			return;
-		Filled<Clickable>(new GameObject("AnimObject"), icon =>
+		TestGame.Filled<Clickable>(new GameObject("AnimObject"), icon =>
 		{
 			icon.gameObject.AddComponent<Animator>();
 			icon.gameObject.AddComponent<BoxCollider2D>();
@@ -206,10 +148,10 @@ public class MissionOutcomeTests
 		ActionIcon();
 		GameObject group = new GameObject("Barrels", typeof(BoxCollider2D));
 		group.transform.position = new Vector3(x, 0f, 0f);
-		return Built<ExplosiveBarrel>("Blast", group.transform, b =>
+		return TestGame.Built<ExplosiveBarrel>("Blast", group.transform, b =>
 		{
 			b.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-			b.barrals = new List<Barrals> { Built<Barrals>("Barrel1", group.transform), Built<Barrals>("Barrel2", group.transform) };
+			b.barrals = new List<Barrals> { TestGame.Built<Barrals>("Barrel1", group.transform), TestGame.Built<Barrals>("Barrel2", group.transform) };
 			b.barrals.ForEach(barrel => barrel.effectedObj.SetActive(false));
 		});
 	}
@@ -218,7 +160,7 @@ public class MissionOutcomeTests
 	static EnemyPatrol Guard(Vector3 position, BoxCollider2D room, Action<EnemyProperties> setup = null)
 	{
 		ActionIcon();
-		EnemyPatrol guard = Built<EnemyPatrol>("Guard", null, g =>
+		EnemyPatrol guard = TestGame.Built<EnemyPatrol>("Guard", null, g =>
 		{
 			g.gameObject.AddComponent<Animator>();
 			g.gameObject.AddComponent<Spine.Unity.SkeletonAnimator>();
@@ -227,13 +169,13 @@ public class MissionOutcomeTests
 			g.propertiesComponent = g.gameObject.AddComponent<EnemyProperties>();
 			g.propertiesComponent.objectCode = "o17";
 			g.propertiesComponent.currentEnemyType = EnemyType.kNormal1;
-			g.effectsManager = Built<EffectsManager>("Effects", g.transform);
+			g.effectsManager = TestGame.Built<EffectsManager>("Effects", g.transform);
 			g.boxCollider = new GameObject("Body", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
 			g.boxCollider.transform.SetParent(g.transform, false);
-			g.stabButton = Built<Clickable>("Stab", ((GameObject)Part(typeof(GameObject), "Buttons", g.transform)).transform);
-			g.shootButton = Built<Clickable>("Shoot", g.stabButton.transform.parent);
-			g.knifeButton = Built<Clickable>("Knife", g.stabButton.transform.parent);
-			g.shoeKnifeButton = Built<Clickable>("ShoeKnife", g.stabButton.transform.parent);
+			g.stabButton = TestGame.Built<Clickable>("Stab", ((GameObject)TestGame.Part(typeof(GameObject), "Buttons", g.transform)).transform);
+			g.shootButton = TestGame.Built<Clickable>("Shoot", g.stabButton.transform.parent);
+			g.knifeButton = TestGame.Built<Clickable>("Knife", g.stabButton.transform.parent);
+			g.shoeKnifeButton = TestGame.Built<Clickable>("ShoeKnife", g.stabButton.transform.parent);
 			g.roomSizeCollider = room;
 			g.patrolDisable = true;
 			g.id = LevelManager.Instance.enemyController.enemiesList.Count + 1;
@@ -284,11 +226,6 @@ public class MissionOutcomeTests
 		return UnityEngine.Object.FindObjectOfType<T>();
 	}
 
-	static string ActiveScene()
-	{
-		return SceneManager.GetActiveScene().name;
-	}
-
 	// Job 51: the player steps up to a safe and opens it with the action button: its ammo, blueprints and documents are given once.
 	[Fact]
 	public void SafeOpenedWithTheActionButtonGivesItsRewardsOnce()
@@ -324,7 +261,7 @@ public class MissionOutcomeTests
 	{
 		LevelManager mission = Mission("L2");
 		PlayerControl hero = mission.playerController;
-		LaserTrap trap = Built<LaserTrap>("LaserTrap");
+		LaserTrap trap = TestGame.Built<LaserTrap>("LaserTrap");
 		TestGame.Frames(1);
 
 		hero.IsPlayerHidden = true;
@@ -442,8 +379,8 @@ public class MissionOutcomeTests
 		typeof(MenuScene).GetMethod(button).Invoke(mission.mainDriver.pauseScreen, null);
 		Assert.False(mission.timeManager.IsPaused);
 		Assert.Equal(scene, GameManager.Instance.sceneSwitcher.CurrentLoadedLevel());
-		Assert.True(TestGame.Until(() => ActiveScene() == "SceneSwitcher"));
-		Assert.True(TestGame.Until(() => ActiveScene() == scene));
+		TestGame.Scene("SceneSwitcher");
+		TestGame.Scene(scene);
 		Assert.Equal(scene == "Mission" ? "KM_Level2" : string.Empty, GameManager.Instance.CurrentBaseName);
 	}
 
@@ -460,7 +397,7 @@ public class MissionOutcomeTests
 		Assert.Equal(screen.starReward.sprite, screen.star3.sprite);
 
 		screen.OnClickedRestartButton();
-		Assert.True(TestGame.Until(() => ActiveScene() == "SceneSwitcher"));
+		TestGame.Scene("SceneSwitcher");
 		mission = InMission();
 		GameManager.Instance.hardLevelSelected = true;
 		mission.objectiveController.UpdateObjective(ObjectiveType.HackMainSystem, 1);
@@ -533,7 +470,7 @@ public class MissionOutcomeTests
 		mission.objectiveController.UpdateObjective(ObjectiveType.HackMainSystem, 1);
 		mission.LevelFailed();
 		Shown<MissionCompleteScene>().OnClickedRestartButton();
-		Assert.True(TestGame.Until(() => ActiveScene() == "SceneSwitcher"));
+		TestGame.Scene("SceneSwitcher");
 
 		mission = InMission();
 		Assert.Equal("KM_Level2", GameManager.Instance.CurrentBaseName);
@@ -549,7 +486,7 @@ public class MissionOutcomeTests
 		GameManager game = AtTheMap(4);
 		List<EpisodeModel> progress = game.gameSessionHandler.gameSession.episodeData;
 		string before = string.Join(",", progress[0].AllLevels.ConvertAll(l => l.objectCode + l.stars));
-		ArmoryUpgradeCell cell = Built<ArmoryUpgradeCell>("ShoeKnife");
+		ArmoryUpgradeCell cell = TestGame.Built<ArmoryUpgradeCell>("ShoeKnife");
 		cell.Init(game.skDataHolder.GetArmory("o61"), null);
 		cell.TutorialButtonAction();
 		Assert.Equal("ShoeKnife_Tutorial", game.CurrentBaseName);
@@ -570,7 +507,7 @@ public class MissionOutcomeTests
 	{
 		AtTheMap(1);
 		new GameObject("Camera").AddComponent<Camera>();
-		CampaignLevelsManager map = Built<CampaignLevelsManager>("MapCanvas", null, m => m.NarrativeView.SetActive(false));
+		CampaignLevelsManager map = TestGame.Built<CampaignLevelsManager>("MapCanvas", null, m => m.NarrativeView.SetActive(false));
 		TestGame.Frames(2);
 		Assert.True(map.NarrativeView.activeSelf);
 		Assert.StartsWith("GOOD TO HAVE YOU BACK AGENT", map.NarrativeText.text);
@@ -590,9 +527,9 @@ public class MissionOutcomeTests
 		Assert.Equal(GameConstants.CT_COMPLETED_STAGEIII, GameManager.Instance.gameSessionHandler.CampaignTutorialLevel);
 
 		Shown<MissionCompleteScene>().OnClickedMapButton();
-		Assert.True(TestGame.Until(() => ActiveScene() == "TailorShopSequence"));
-		Built<TailorShopAnim>("TailorShop").OnIntroAnimationCompleted();
-		Assert.True(TestGame.Until(() => ActiveScene() == "BaseBuilder"));
+		TestGame.Scene("TailorShopSequence");
+		TestGame.Built<TailorShopAnim>("TailorShop").OnIntroAnimationCompleted();
+		TestGame.Scene("BaseBuilder");
 		Assert.Equal(LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR, GameManager.Instance.levelStates.LevelType);
 	}
 
@@ -603,7 +540,7 @@ public class MissionOutcomeTests
 		LevelManager mission = Mission("L2");
 		PlayerControl hero = mission.playerController;
 		PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/HealthUp");
-		Medikit kit = Built<Medikit>("Medikit"), spare = Built<Medikit>("Medikit");
+		Medikit kit = TestGame.Built<Medikit>("Medikit"), spare = TestGame.Built<Medikit>("Medikit");
 		TestGame.Frames(1);
 
 		hero.CheckAndDie(20);
@@ -649,7 +586,7 @@ public class MissionOutcomeTests
 		PlayerAnimationEventDispatcher pistol = Pistol(hero);
 		Touches(hero.gameObject.AddComponent<RoomCollider>(), guard.roomSizeCollider);
 		mission.mainDriver.arCamera = new GameObject("ARCamera").AddComponent<Camera>();
-		Filled<CollectionAnimations>(PlayerLoopHost.NewPrefab("Prefabs/Effects/CollectionAnimations"), null);
+		TestGame.Prefab<CollectionAnimations>("Prefabs/Effects/CollectionAnimations");
 		for (int shot = 0; shot < 5; shot++)
 		{
 			hero.WeaponAction();
@@ -731,7 +668,7 @@ public class MissionOutcomeTests
 		LevelManager mission = Mission("L2", 2, () => Safe());
 		PlayerControl hero = mission.playerController;
 		hero.gameObject.layer = LayerMask.NameToLayer("Hero");
-		AcidRoomHandler acid = Built<AcidRoomHandler>("AcidRoom");
+		AcidRoomHandler acid = TestGame.Built<AcidRoomHandler>("AcidRoom");
 		while (dead && !hero.isDead)
 			hero.CheckAndDie(100);
 		Assert.True(TestGame.Until(() => dead == (Shown<MissionCompleteScene>() != null), 100));
@@ -755,19 +692,19 @@ public class MissionOutcomeTests
 		{
 			near = Guard(new Vector3(20f, 0f, 0f), Room());
 			far = Guard(new Vector3(40f, 0f, 0f), Room("OtherRoom"));
-			glass = Built<GlassScattering>("Glass", null, g =>
+			glass = TestGame.Built<GlassScattering>("Glass", null, g =>
 			{
 				g.gameObject.AddComponent<BoxCollider2D>();
-				((BoxCollider2D)Part(typeof(BoxCollider2D), "Obstacle", g.transform)).tag = "Obstacles";
+				((BoxCollider2D)TestGame.Part(typeof(BoxCollider2D), "Obstacle", g.transform)).tag = "Obstacles";
 				g.brokenGlassObj.SetActive(false);
 			});
 		});
 		PlayerControl hero = mission.playerController;
 		mission.tutorialController.DismissTutorialView(); // the player closes the mission's opening dialogue
-		PlayerCollider body = Built<PlayerCollider>("PlayerCollider", hero.transform, c => c.gameObject.AddComponent<BoxCollider2D>());
+		PlayerCollider body = TestGame.Built<PlayerCollider>("PlayerCollider", hero.transform, c => c.gameObject.AddComponent<BoxCollider2D>());
 		Touches(hero.gameObject.AddComponent<RoomCollider>(), near.roomSizeCollider);
 		PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/Glasseffect");
-		Prefab<EnemyModeIndicator>("Prefabs/Ingame_Prefabs/ModeIndicator");
+		TestGame.Prefab<EnemyModeIndicator>("Prefabs/Ingame_Prefabs/ModeIndicator");
 		TestGame.Frames(1);
 
 		Touches(glass, body);

@@ -3,24 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 public class MissionTests
 {
-	static void Scene(string name)
-	{
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == name), "scene " + name + " was not loaded");
-	}
-
 	// Job 41: the map shows the campaign progress: the finished level plays its stars and unlocks the next one, later levels stay
 	// locked, and the episode buttons switch maps.
 	[Fact]
 	public void MapUnlocksTheNextLevelAndSwitchesEpisodes()
 	{
 		GameManager game = TestGame.Launch();
-		Scene("LevelMapScene");
+		TestGame.Scene("LevelMapScene");
 		EpisodeModel episode = game.gameSessionHandler.gameSession.episodeData[0];
 		episode.AllLevels[0].stars = 3;
 		episode.AllLevels.Add(new LevelModel { objectCode = "L2", levelUnlocked = true });
@@ -30,7 +24,7 @@ public class MissionTests
 		new GameObject("Camera", typeof(Camera));
 		GameObject map = new GameObject("Map");
 		map.SetActive(false);
-		CampaignLevelsManager manager = Part<CampaignLevelsManager>(map, "LevelsManager");
+		CampaignLevelsManager manager = TestGame.Built<CampaignLevelsManager>("LevelsManager", map.transform);
 		manager.pvpArrow.SetActive(false);
 		manager.episodeMaps.AddRange(new[] { new GameObject("Episode1"), new GameObject("Episode2") });
 		manager.episodeButtons.AddRange(new[] { new GameObject("Button1", typeof(Image)), new GameObject("Button2", typeof(Image)) });
@@ -56,7 +50,7 @@ public class MissionTests
 
 	static Level Node(GameObject canvas, string code)
 	{
-		Level node = Part<Level>(canvas, code, typeof(Animator));
+		Level node = TestGame.Built<Level>(code, canvas.transform, null, typeof(Animator));
 		node.levelCode = code;
 		node.stars = Enumerable.Range(0, 3).Select(i => new GameObject("Star", typeof(Image)).GetComponent<Image>()).ToArray();
 		node.lineGlow.AddComponent<Image>();
@@ -71,7 +65,7 @@ public class MissionTests
 	public void LoadoutFillsTheOpenSlotsAndATappedSlotGivesItsWeaponBack(int securityRoomLevel, string[] loadout)
 	{
 		GameManager game = TestGame.Launch();
-		Scene("LevelMapScene");
+		TestGame.Scene("LevelMapScene");
 		game.gameSessionHandler.gameSession.missionbase.roomsList.RemoveAll(room => room.objectCode == "o1");
 		game.gameSessionHandler.gameSession.missionbase.roomsList.Add(new RoomModel { objectCode = "o1", objectLevel = securityRoomLevel });
 		GameObject screen = new GameObject("LevelSelectionScreenV2");
@@ -80,7 +74,7 @@ public class MissionTests
 		Dictionary<string, MapArmoryUpgradeCell> cells = new Dictionary<string, MapArmoryUpgradeCell>();
 		foreach (ArmoryModel armory in game.skDataHolder.GetAllVisibleArmory())
 		{
-			cells[armory.objectCode] = Part<MapArmoryUpgradeCell>(screen, armory.objectCode);
+			cells[armory.objectCode] = TestGame.Built<MapArmoryUpgradeCell>(armory.objectCode, screen.transform);
 			cells[armory.objectCode].Init(armory, null);
 		}
 		Assert.Equal(game.skDataHolder.GetAllVisibleArmory().Where(a => a.unlockLevel <= securityRoomLevel).Select(a => a.objectCode),
@@ -107,7 +101,7 @@ public class MissionTests
 		GameObject go = new GameObject("Slot" + number);
 		go.SetActive(false);
 		go.transform.SetParent(screen.transform, false);
-		SelectedArmoryCell cell = Part<SelectedArmoryCell>(go, "Cell");
+		SelectedArmoryCell cell = TestGame.Built<SelectedArmoryCell>("Cell", go.transform);
 		cell.gameObject.SetActive(false);
 		Field<Image>(cell, "icon").transform.SetParent(new GameObject("IconHolder").transform, false);
 		Field<Image>(cell, "icon").transform.parent.SetParent(cell.transform, false);
@@ -129,10 +123,10 @@ public class MissionTests
 	public void DifficultyChoiceOpensTheLevelsLoadout()
 	{
 		GameManager game = TestGame.Launch();
-		Scene("LevelMapScene");
+		TestGame.Scene("LevelMapScene");
 		GameObject difficulty = PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/Map/DifficultySelectionScreen");
 		difficulty.AddComponent<RectTransform>();
-		Part<DifficultyLevelSelectionScreen>(difficulty, "Alert");
+		TestGame.Built<DifficultyLevelSelectionScreen>("Alert", difficulty.transform);
 		PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/Map/LevelSelectionScreenV2").AddComponent<LevelScreen>();
 		game.gameSessionHandler.gameSession.armoryData.UnlockArmory("o59");
 		game.gameSessionHandler.gameSession.armoryData.UnlockArmory("o88");
@@ -164,13 +158,13 @@ public class MissionTests
 	public void PlayButtonLoadsTheLevelAndStartsItsDrivers()
 	{
 		GameManager game = TestGame.Launch();
-		Scene("LevelMapScene");
+		TestGame.Scene("LevelMapScene");
 		LevelScreen loadout = new GameObject("LevelSelectionScreenV2").AddComponent<LevelScreen>();
 		loadout.Init(game.skDataHolder.GetLevel("L1"));
 		game.gameSessionHandler.selectedArmories = new List<ArmoryModel> { game.skDataHolder.GetArmory("o88") };
 		game.timeManager.Pause();
 		loadout.OnPlayButtonClick();
-		Scene("Mission");
+		TestGame.Scene("Mission");
 		Assert.Equal(LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, game.levelStates.LevelType);
 		Assert.Equal("L1", game.gameSessionHandler.currentLevel);
 		Assert.True(game.assetBundleManager.IsBundleLoaded("Hero"));
@@ -190,7 +184,7 @@ public class MissionTests
 	static PlayerControl Mission(params string[] weapons)
 	{
 		GameManager game = TestGame.Launch();
-		Scene("LevelMapScene");
+		TestGame.Scene("LevelMapScene");
 		game.gameSessionHandler.currentLevel = "L3";
 		game.gameSessionHandler.CampaignTutorialLevel = GameConstants.CT_COMPLETED_STAGEIV;
 		TutorialData.MoveDataToDocumentsPath("Steps");
@@ -200,21 +194,21 @@ public class MissionTests
 		TutorialData.SaveData(steps, "Steps");
 		game.gameSessionHandler.selectedArmories = weapons.Select(code => game.gameSessionHandler.gameSession.armoryData.UnlockArmory(code)).ToList();
 		game.LoadScene("Mission", "KM_Level3", LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, 2.5f);
-		Scene("Mission");
+		TestGame.Scene("Mission");
 
 		PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/CMP_Knife");
 		GameObject root = new GameObject("LevelManager");
 		root.SetActive(false);
 		LevelManager manager = root.AddComponent<LevelManager>();
-		manager.cameraController = Part<CameraController>(root, "Camera", typeof(Camera));
+		manager.cameraController = TestGame.Built<CameraController>("Camera", root.transform, null, typeof(Camera));
 		manager.cameraController.tag = "MainCamera";
-		manager.tutorialController = Part<TutorialController>(root, "Tutorial");
-		manager.singleActionController = Part<SingleActionController>(root, "SingleAction");
-		MainDriver hud = manager.mainDriver = Part<MainDriver>(root, "HUD");
+		manager.tutorialController = TestGame.Built<TutorialController>("Tutorial", root.transform);
+		manager.singleActionController = TestGame.Built<SingleActionController>("SingleAction", root.transform);
+		MainDriver hud = manager.mainDriver = TestGame.Built<MainDriver>("HUD", root.transform);
 		hud.arButton.AddComponent<Button>();
 		hud.countDownTimerText.SetActive(false);
-		hud.lives = Part<Lives>(hud.gameObject, "Lives");
-		WeaponScroll wheel = hud.weaponSelectionScript = Part<WeaponScroll>(hud.gameObject, "WeaponScroll");
+		hud.lives = TestGame.Built<Lives>("Lives", hud.transform);
+		WeaponScroll wheel = hud.weaponSelectionScript = TestGame.Built<WeaponScroll>("WeaponScroll", hud.transform);
 		wheel.wheel.AddComponent<Animator>();
 		for (int i = 0; i < 5; i++)
 		{
@@ -223,46 +217,11 @@ public class MissionTests
 			slot.transform.SetParent(wheel.transform, false);
 			wheel.weaponsList.Add(slot);
 		}
-		manager.playerController = Part<PlayerControl>(root, "Hero", typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(Trajectory));
-		manager.playerController.effectsManager = Part<EffectsManager>(manager.playerController.gameObject, "Effects");
+		manager.playerController = TestGame.Built<PlayerControl>("Hero", root.transform, null, typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(Trajectory));
+		manager.playerController.effectsManager = TestGame.Built<EffectsManager>("Effects", manager.playerController.transform);
 		root.SetActive(true);
 		TestGame.Frames(2);
 		return manager.playerController;
-	}
-
-	// A part of a prefab: the component with its engine-typed fields (objects, UI and sprite parts) filled with plain children.
-	static T Part<T>(GameObject parent, string name, params Type[] with) where T : Component
-	{
-		GameObject go = new GameObject(name, typeof(RectTransform));
-		go.SetActive(false);
-		go.transform.SetParent(parent.transform, false);
-		T component = Fill<T>(go, with);
-		go.SetActive(true);
-		return component;
-	}
-
-	static T Fill<T>(GameObject go, params Type[] with) where T : Component
-	{
-		foreach (Type type in with)
-			go.AddComponent(type);
-		T component = go.AddComponent<T>();
-		for (Type t = typeof(T); t != typeof(MonoBehaviour); t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				Type type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.GetValue(component) as UnityEngine.Object || f.FieldType.IsArray && f.GetValue(component) != null
-					|| type.Assembly != typeof(GameObject).Assembly || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) || type.IsAbstract)
-					continue;
-				if (f.FieldType.IsArray)
-				{
-					f.SetValue(component, Array.CreateInstance(type, 0));
-					continue;
-				}
-				GameObject child = new GameObject(f.Name, typeof(RectTransform));
-				child.transform.SetParent(go.transform, false);
-				f.SetValue(component, type == typeof(GameObject) ? child : type == typeof(Transform) || type == typeof(RectTransform) ? child.transform : (object)child.AddComponent(type));
-			}
-		return component;
 	}
 
 	// Raises the joystick's input event as InputController does for a touch on the left half of the screen.
@@ -314,16 +273,16 @@ public class MissionTests
 	// An icon prefab of Prefabs/DevPrefabs: the animated Clickable the game's code swaps in for a zone's or an enemy's icon.
 	static void IconPrefab(string name)
 	{
-		Clickable icon = Part<Clickable>(PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/" + name), "AnimObject", typeof(Animator));
+		Clickable icon = TestGame.Built<Clickable>("AnimObject", PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/" + name).transform, null, typeof(Animator));
 		icon.iconSprite.AddComponent<SpriteRenderer>();
 	}
 
 	// A level object's trigger zone with the icon it shows while the hero stands in it.
 	static EventSource Zone(GameObject parent)
 	{
-		EventSource zone = Part<EventSource>(parent, "EventSource", typeof(BoxCollider2D));
+		EventSource zone = TestGame.Built<EventSource>("EventSource", parent.transform, null, typeof(BoxCollider2D));
 		zone.triggersList = new string[0];
-		zone.triggerIcon = Part<Clickable>(zone.gameObject, "TriggerIcon");
+		zone.triggerIcon = TestGame.Built<Clickable>("TriggerIcon", zone.transform);
 		zone.triggerIcon.iconSprite.AddComponent<SpriteRenderer>();
 		return zone;
 	}
@@ -343,7 +302,7 @@ public class MissionTests
 		GameObject cover = new GameObject("Hider");
 		cover.SetActive(false);
 		EventSource zone = Zone(cover);
-		PlayerHider hider = Part<PlayerHider>(cover, "PlayerHider");
+		PlayerHider hider = TestGame.Built<PlayerHider>("PlayerHider", cover.transform);
 		hider.eventSource = zone;
 		hider.hidePoint.transform.position = hero.transform.position + new Vector3(3f, 0f, 0f);
 		cover.SetActive(true);
@@ -369,14 +328,14 @@ public class MissionTests
 	{
 		IconPrefab("SelectionIcon_Anim");
 		PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/FX_Hacked");
-		CollectionAnimations rewards = Fill<CollectionAnimations>(PlayerLoopHost.NewPrefab("Prefabs/Effects/CollectionAnimations"), typeof(RectTransform));
+		CollectionAnimations rewards = TestGame.Prefab<CollectionAnimations>("Prefabs/Effects/CollectionAnimations");
 		rewards.slots = new[] { rewards.Parent };
 		rewards.images = new[] { rewards.Parent.AddComponent<Image>() };
 		rewards.Parent.AddComponent<Animator>();
 		GameObject computer = new GameObject("Computer");
 		computer.SetActive(false);
 		new GameObject("SM_Computer_LVL1", typeof(BoxCollider2D)).transform.SetParent(computer.transform, false);
-		SecurityRoom room = Part<SecurityRoom>(computer, "SecurityRoom");
+		SecurityRoom room = TestGame.Built<SecurityRoom>("SecurityRoom", computer.transform);
 		room.eventSource = Zone(computer);
 		room.eventSource.doorLockedText = room.eventSource.lockIndicationColorObject = null;
 		room.healthBar.AddComponent<HealthBar>().progressBar = room.healthBar.AddComponent<SpriteRenderer>();
@@ -446,14 +405,14 @@ public class MissionTests
 		EnemyProperties properties = go.AddComponent<EnemyProperties>();
 		properties.objectCode = "o17";
 		properties.currentEnemyType = EnemyType.kNormal1;
-		EnemyPatrol guard = Fill<EnemyPatrol>(go, typeof(Animator), typeof(Spine.Unity.SkeletonAnimator), typeof(EnemyAttackBehaviour));
+		EnemyPatrol guard = TestGame.Filled<EnemyPatrol>(go, null, typeof(Animator), typeof(Spine.Unity.SkeletonAnimator), typeof(EnemyAttackBehaviour));
 		guard.propertiesComponent = properties;
-		guard.effectsManager = Part<EffectsManager>(go, "Effects");
+		guard.effectsManager = TestGame.Built<EffectsManager>("Effects", go.transform);
 		guard.HealthProgressBar.AddComponent<SpriteRenderer>();
-		guard.stabButton = Part<Clickable>(go, "Stab");
-		guard.shootButton = Part<Clickable>(go, "Shoot");
-		guard.knifeButton = Part<Clickable>(go, "Knife");
-		guard.shoeKnifeButton = Part<Clickable>(go, "ShoeKnife");
+		guard.stabButton = TestGame.Built<Clickable>("Stab", go.transform);
+		guard.shootButton = TestGame.Built<Clickable>("Shoot", go.transform);
+		guard.knifeButton = TestGame.Built<Clickable>("Knife", go.transform);
+		guard.shoeKnifeButton = TestGame.Built<Clickable>("ShoeKnife", go.transform);
 		guard.roomSizeCollider = room;
 		guard.patrolDisable = true;
 		guard.id = 1;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Text.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -42,7 +41,7 @@ public class PvpTests
 		game.gameSessionHandler.intel = 50;
 		raid.PvpNextAction();
 		Assert.Equal(50, game.gameSessionHandler.intel);
-		Assert.Equal(Text("noEnoughIntel"), AlertMessage(game));
+		Assert.Equal(TestGame.Text("noEnoughIntel"), TestGame.AlertText());
 		TestGame.Frames(20);
 		Assert.Equal(second, game.pvpController.currentOpponentId);
 	}
@@ -62,14 +61,14 @@ public class PvpTests
 		string battle = game.skPvPHandler.currentBattleId;
 		raid.updateStars(stars);
 		Retreat(raid);
-		Assert.True(TestGame.Until(() => ServerRecord("battles", battle)?["sessionFile"] != ""));
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", battle)?["sessionFile"] != ""));
 
-		Dictionary<string, string> result = ServerRecord("battles", battle);
+		Dictionary<string, string> result = TestGame.ServerRecord("battles", battle);
 		Assert.Equal(status, result["status"]);
 		Assert.Equal(Math.Abs(honor).ToString(), result["honorPoints"]);
 		Assert.Equal(3200 + stars + honor, game.gameSessionHandler.honorPoints);
-		Assert.True(TestGame.Until(() => ServerRecord("users", game.skApiHandler.Username)["honorPoints"] == (3200 + stars + honor).ToString()));
-		Dictionary<string, string> opponent = ServerRecord("users", defender);
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("users", game.skApiHandler.Username)["honorPoints"] == (3200 + stars + honor).ToString()));
+		Dictionary<string, string> opponent = TestGame.ServerRecord("users", defender);
 		Assert.Equal("1", opponent["manuallyModified"]);
 		Assert.Equal((3200 + stars - honor).ToString(), opponent["honorPoints"]);
 		Assert.InRange(long.Parse(opponent["shieldEndTime"]) - ServerTimer.Instance.ServerTimeStamp, shieldHours * 3600 - 5, shieldHours * 3600 + 5);
@@ -91,7 +90,7 @@ public class PvpTests
 		BaseBar().LoadPvPSession();
 		Assert.Equal(searches ? 1 : intel, game.gameSessionHandler.intel);
 		Assert.Equal(searches, game.levelStates.LevelType == LOADED_LEVEL_TYPE.PVP);
-		Assert.Equal(searches ? null : Text("noEnoughIntel"), AlertMessage(game));
+		Assert.Equal(searches ? null : TestGame.Text("noEnoughIntel"), TestGame.AlertText());
 	}
 
 	// Job 64: bought shields run from now and add up, the save reports them; the PvP button asks first, and only YES drops the shield.
@@ -108,16 +107,16 @@ public class PvpTests
 		Assert.InRange(game.gameSessionHandler.shieldEndTime - now, 16 * 3600, 16 * 3600 + 5);
 		game.gameSessionHandler.SaveAndUploadSession(true, true);
 		string user = game.skApiHandler.Username;
-		Assert.True(TestGame.Until(() => ServerRecord("users", user)["shieldEndTime"] == game.gameSessionHandler.shieldEndTime.ToString()));
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("users", user)["shieldEndTime"] == game.gameSessionHandler.shieldEndTime.ToString()));
 
 		BaseBar().LoadPvPSession();
-		Assert.Equal(Text("canDisableShield"), AlertMessage(game));
-		Press(game, "RightButton");
+		Assert.Equal(TestGame.Text("canDisableShield"), TestGame.AlertText());
+		TestGame.Press("RightButton");
 		Assert.True(game.gameSessionHandler.shieldEndTime > now);
 		Assert.NotEqual(LOADED_LEVEL_TYPE.PVP, game.levelStates.LevelType);
 
 		BaseBar().LoadPvPSession();
-		Press(game, "LeftButton");
+		TestGame.Press("LeftButton");
 		Assert.Equal(0, game.gameSessionHandler.shieldEndTime);
 		Assert.Equal(0, game.gameSessionHandler.gameSession.shieldEndTime);
 		Assert.Equal(950, game.gameSessionHandler.intel);
@@ -156,17 +155,17 @@ public class PvpTests
 		Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
 		string battle = game.skPvPHandler.currentBattleId;
 		Retreat(raid);
-		Assert.True(TestGame.Until(() => ServerRecord("battles", battle)?["sessionFile"] != ""));
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", battle)?["sessionFile"] != ""));
 
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", defenderDevice);
 		game = TestGame.Launch(newDevice: false);
 		Assert.True(TestGame.Until(() => game.pvpController.offlineBattleLogs.ContainsKey("list")));
 		var log = (Dictionary<string, object>)((List<object>)game.pvpController.offlineBattleLogs["list"])[0];
 		Assert.Equal(battle, log["challengeId"]);
-		BattleLog row = Wired<BattleLog>(new GameObject("BattleLog"));
+		BattleLog row = TestGame.Filled<BattleLog>(new GameObject("BattleLog"));
 		row.updateUI(log);
 		row.ReplayButtonAction();
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "Mission"));
+		TestGame.Scene("Mission");
 		Assert.Equal(LOADED_LEVEL_TYPE.LEVEL_REPLAY, game.levelStates.LevelType);
 		Assert.True(game.replayManager.playReplay);
 		List<TimeSlot> slots = game.replayManager.timeSlotDataController.allTimeSlots;
@@ -189,18 +188,18 @@ public class PvpTests
 		Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
 		string battle = game.skPvPHandler.currentBattleId;
 		Retreat(raid);
-		Assert.True(TestGame.Until(() => ServerRecord("battles", battle)?["sessionFile"] != ""));
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", battle)?["sessionFile"] != ""));
 
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", defenderDevice);
 		game = TestGame.Launch(newDevice: false);
 		game.pvpController.CanStartPvpRevengeBattle(attacker, battle, null);
 		raid = RaidOn(attacker);
 		Assert.True(game.pvpController.isRevengeBattle);
-		string revenge = ServerRecord("battles", battle)["revengeBattle"];
-		Assert.Equal(defender, ServerRecord("battles", revenge)["attacker"]);
+		string revenge = TestGame.ServerRecord("battles", battle)["revengeBattle"];
+		Assert.Equal(defender, TestGame.ServerRecord("battles", revenge)["attacker"]);
 		raid.PvpEngageAction();
 		Retreat(raid);
-		Assert.True(TestGame.Until(() => ServerRecord("battles", revenge)["status"] == "2" && ServerRecord("users", attacker)["manuallyModified"] == "1"));
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", revenge)["status"] == "2" && TestGame.ServerRecord("users", attacker)["manuallyModified"] == "1"));
 	}
 
 	// Jobs 69, 70: the leaderboard lists the players by honour from the server; a row's view button opens that player's base.
@@ -219,7 +218,7 @@ public class PvpTests
 		Assert.Equal("80000", Field(rows[1], "honorPointsText"));
 
 		rows[0].ViewButtonAction();
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "Mission"));
+		TestGame.Scene("Mission");
 		Assert.Equal(LOADED_LEVEL_TYPE.VIEW_PROFILE, game.levelStates.LevelType);
 		Assert.Equal(90000, game.gameSessionHandler.pvpGameSession.honorPoints);
 	}
@@ -231,7 +230,7 @@ public class PvpTests
 		GameManager game = Player(0);
 		game.gameSessionHandler.UpdateHonorPoints(5000);
 		string user = game.skApiHandler.Username;
-		Assert.True(TestGame.Until(() => ServerRecord("users", user)?["weeklyHonorPoints"] == "5000"));
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("users", user)?["weeklyHonorPoints"] == "5000"));
 		game.skApiHandler.RefreshLeaderBoardStatusFromServer();
 		Assert.True(TestGame.Until(() => game.gameSessionHandler.gameSession.currentLeagueRank == 1 && "1".Equals(game.skApiHandler.leagueLeaderBoardInfo?["usersRank"])));
 		game.gameSessionHandler.gameSession.currentLeagueEndTimeStamp = ServerTimer.Instance.ServerTimeStamp - 1;
@@ -295,9 +294,9 @@ public class PvpTests
 			Assert.Equal(850, game.gameSessionHandler.intel);
 
 			Raid().PvpNextAction();
-			Assert.Equal(Text("noOpponentFound"), AlertMessage(game));
-			Press(game, "RightButton");
-			Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "BaseBuilder"));
+			Assert.Equal(TestGame.Text("noOpponentFound"), TestGame.AlertText());
+			TestGame.Press("RightButton");
+			TestGame.Scene("BaseBuilder");
 		}
 		finally
 		{
@@ -340,7 +339,7 @@ public class PvpTests
 		Assert.Equal(botIntel, game.gameSessionHandler.pvpGameSession.intel);
 		Assert.Equal("DeathStar", game.pvpController.currentGuestName);
 		Assert.True(File.Exists(Utility.DataPathWithDirectory("Replay") + "/BaseSession1.json"));
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "Mission"));
+		TestGame.Scene("Mission");
 		Assert.Equal(LOADED_LEVEL_TYPE.PVP, game.levelStates.LevelType);
 		Assert.Equal(1000, game.gameSessionHandler.intel);
 	}
@@ -353,7 +352,7 @@ public class PvpTests
 		game.gameSessionHandler.honorPoints = honor;
 		game.gameSessionHandler.SaveAndUploadSession(true, true);
 		string user = game.skApiHandler.Username;
-		Assert.True(TestGame.Until(() => ServerRecord("users", user)?["activeBase"] == "1"));
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("users", user)?["activeBase"] == "1"));
 		return user;
 	}
 
@@ -412,7 +411,7 @@ public class PvpTests
 		camera.SetActive(false);
 		level.cameraController.playerTransform = level.playerController.transform;
 		level.cameraController.extents = scene.AddComponent<BoxCollider2D>();
-		level.mainDriver = Wired<MainDriver>(scene);
+		level.mainDriver = TestGame.Filled<MainDriver>(scene);
 		return level.mainDriver;
 	}
 
@@ -420,8 +419,8 @@ public class PvpTests
 	static void Next(MainDriver raid)
 	{
 		raid.PvpNextAction();
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "SceneSwitcher"));
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "Mission"));
+		TestGame.Scene("SceneSwitcher");
+		TestGame.Scene("Mission");
 	}
 
 	// The retreat button, pressed through the engine: the result screen it ends on is a prefab (not written), and the engine logs that failure.
@@ -439,40 +438,15 @@ public class PvpTests
 		LeaderBoardHandler board = panel.AddComponent<LeaderBoardHandler>();
 		foreach (string template in new[] { "_topLeaderBoardItem", "myLeagueItem", "_localLeaderBoardItem" })
 		{
-			GameObject row = Wired<LeaderBoardItem>(new GameObject(template)).gameObject;
+			GameObject row = TestGame.Filled<LeaderBoardItem>(new GameObject(template)).gameObject;
 			row.transform.SetParent(new GameObject(template + "List").transform, false);
 			row.transform.parent.SetParent(panel.transform, false);
 			row.SetActive(false);
 			typeof(LeaderBoardHandler).GetField(template, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(board, row);
 		}
-		Wire(board);
+		TestGame.Wire(board);
 		TestGame.Frames(1);
 		return board;
-	}
-
-	// A behaviour as its scene or prefab holds it: each unset engine field (object, text, image, button ...) gets a plain object of its own,
-	// a button its label.
-	static T Wired<T>(GameObject holder) where T : MonoBehaviour
-	{
-		return Wire(holder.AddComponent<T>());
-	}
-
-	static T Wire<T>(T behaviour) where T : MonoBehaviour
-	{
-		foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-		{
-			Type type = field.FieldType;
-			if (type.Assembly != typeof(GameObject).Assembly || (field.GetValue(behaviour) as UnityEngine.Object) != null || (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)))
-				continue;
-			GameObject slot = new GameObject(field.Name + "Slot");
-			slot.transform.SetParent(behaviour.transform, false);
-			GameObject child = new GameObject(field.Name);
-			child.transform.SetParent(slot.transform, false);
-			field.SetValue(behaviour, type == typeof(GameObject) ? child : child.AddComponent(type));
-			if (type == typeof(Button))
-				new GameObject("Text", typeof(Text)).transform.SetParent(child.transform, false);
-		}
-		return behaviour;
 	}
 
 	static string Field(Component behaviour, string text)
@@ -488,39 +462,5 @@ public class PvpTests
 	static RoomModel SecurityRoom(GameManager game)
 	{
 		return game.gameSessionHandler.gameSession.missionbase.roomsList.Find(room => room.objectCode == "o1");
-	}
-
-	static void Press(GameManager game, string button)
-	{
-		game.uiManager.AlertControllerInstance.CurrentAlert.transform.Find(button).GetComponent<Button>().onClick.Invoke();
-	}
-
-	static string Text(string key)
-	{
-		return LocalizationManager.Instance.GetText(key).ToUpper();
-	}
-
-	static string AlertMessage(GameManager game)
-	{
-		GameObject alert = game.uiManager.AlertControllerInstance.CurrentAlert;
-		return alert == null ? null : alert.transform.Find("Message").GetComponent<Text>().text;
-	}
-
-	// A record the server stand-in keeps (users, battles), read again while the server is writing it; null when there is none.
-	static Dictionary<string, string> ServerRecord(string kind, string id)
-	{
-		string path = Path.Combine(TestGame.Server.DataDir, kind, id + ".json");
-		for (int attempt = 0; File.Exists(path); attempt++)
-		{
-			try
-			{
-				return JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path));
-			}
-			catch (Exception e) when ((e is IOException || e is JsonException) && attempt < 100)
-			{
-				System.Threading.Thread.Sleep(5);
-			}
-		}
-		return null;
 	}
 }

@@ -1,10 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -85,7 +82,7 @@ public class ServicesTests
 		GameSessionHandler session = game.gameSessionHandler;
 		session.gameSession.BBCompletedStage = GameSession.BaseBuilderStages.StageII;
 		BaseBuilderUIHandler ui = BaseUi();
-		Prefab<QuestPopUp>("Prefabs/DevPrefabs/QuestPopUp");
+		TestGame.Prefab<QuestPopUp>("Prefabs/DevPrefabs/QuestPopUp");
 		PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/QuestsPanel");
 		QuestModal win = quests.activeQuests[0];
 		for (int i = 0; i < 3; i++)
@@ -117,7 +114,7 @@ public class ServicesTests
 		GameManager game = TestGame.Launch();
 		GameSessionHandler session = game.gameSessionHandler;
 		BaseBuilderUIHandler ui = BaseUi();
-		Prefab<BriefCaseRewardAlert>("Prefabs/Ingame_Prefabs/UI/Panels/BreifcaseRewardsAlert");
+		TestGame.Prefab<BriefCaseRewardAlert>("Prefabs/Ingame_Prefabs/UI/Panels/BreifcaseRewardsAlert");
 		game.questManager.perfromQuestSetup();
 		Assert.True(game.questManager.CheckAndAddQuestRewardsPoints(100));
 		long intel = session.intel;
@@ -145,7 +142,7 @@ public class ServicesTests
 	{
 		GameManager game = TestGame.Launch();
 		GameSessionHandler session = game.gameSessionHandler;
-		Prefab<OfferItem>("Prefabs/Ingame_Prefabs/UI/Panels/OfferPanel");
+		TestGame.Prefab<OfferItem>("Prefabs/Ingame_Prefabs/UI/Panels/OfferPanel");
 		MainCanvas canvas = MapCanvas();
 		Assert.True(TestGame.Until(() => canvas.GetComponentInChildren<OfferItem>() != null, 200));
 		OfferItem item = canvas.GetComponentInChildren<OfferItem>();
@@ -186,7 +183,7 @@ public class ServicesTests
 		Assert.Equal(250, session.xp);
 
 		// Back on the map the level-up left pending is shown, once.
-		Prefab<LevelUpScreen>("Prefabs/UI/LevelUpScreen");
+		TestGame.Prefab<LevelUpScreen>("Prefabs/UI/LevelUpScreen");
 		game.LoadScene("LevelMapScene");
 		MainCanvas canvas = MapCanvas();
 		new GameObject("Camera", typeof(Camera));
@@ -202,7 +199,7 @@ public class ServicesTests
 	{
 		GameManager game = TestGame.Launch();
 		GameSessionHandler session = game.gameSessionHandler;
-		Prefab<LevelUpScreen>("Prefabs/UI/LevelUpScreen");
+		TestGame.Prefab<LevelUpScreen>("Prefabs/UI/LevelUpScreen");
 		MainCanvas canvas = MapCanvas();
 
 		session.UpdateScore(100);
@@ -246,8 +243,8 @@ public class ServicesTests
 		long intel = session.intel;
 		int energy = session.energyController.currentEnergy;
 		game.ShowWatchVideoAlert();
-		Assert.Equal("+" + game.skDataHolder.masterValues.videoIntelReward, AlertText(game, "Message"));
-		Press(game, "RightButton");
+		Assert.Equal("+" + game.skDataHolder.masterValues.videoIntelReward, TestGame.AlertText("Message"));
+		TestGame.Press("RightButton");
 		game.ShowVideoAd(false);
 		TestGame.Frames(100);
 		Assert.Equal(intel, session.intel);
@@ -266,9 +263,9 @@ public class ServicesTests
 			game.ShowVideoAd(true);
 		Assert.Null(game.uiManager.AlertControllerInstance.CurrentAlert);
 		game.ShowVideoAd(true);
-		Assert.Equal(LocalizationManager.Instance.GetText("videosUnavailable"), AlertText(game, "Message"));
+		Assert.Equal(LocalizationManager.Instance.GetText("videosUnavailable"), TestGame.AlertText("Message"));
 		Assert.Equal(5, user.videoWatchedCount);
-		Press(game, "RightButton");
+		TestGame.Press("RightButton");
 		ServerTimer.Instance.ServerStartupTime = ServerTimer.Instance.ServerTimeStamp + 86401;
 		game.ShowVideoAd(true);
 		Assert.Null(game.uiManager.AlertControllerInstance.CurrentAlert);
@@ -293,11 +290,11 @@ public class ServicesTests
 		daily.lastRewardDay = 1;
 		daily.lastRewardTimeStamp = ServerTimer.Instance.ServerTimeStamp;
 		Assert.True(push.showNotificationAlert());
-		Assert.Equal(LocalizationManager.Instance.GetText("knowWhenAttacked"), AlertText(game, "Message"));
-		Press(game, "RightButton");
+		Assert.Equal(LocalizationManager.Instance.GetText("knowWhenAttacked"), TestGame.AlertText("Message"));
+		TestGame.Press("RightButton");
 		Assert.False(push.IsLocalNotificationEnabled);
 		Assert.True(push.showNotificationAlert());
-		Press(game, "LeftButton");
+		TestGame.Press("LeftButton");
 		Assert.True(push.IsLocalNotificationEnabled);
 		Assert.False(push.showNotificationAlert());
 		Assert.Null(game.uiManager.AlertControllerInstance.CurrentAlert);
@@ -360,7 +357,7 @@ public class ServicesTests
 		Assert.Equal(new[] { false }, answers);
 		Assert.Equal(GCStatus.AUTH_FAILED, center.gameCenterStatus);
 		center.ShowAchivementsDeafultUI();
-		Assert.Equal("Need Google Login", AlertText(game, "Message"));
+		Assert.Equal("Need Google Login", TestGame.AlertText("Message"));
 	}
 
 	// Job 87: with the editor switches off, the select-all helper still works in play: moving or scaling it moves and scales every active object of its filter's type alike.
@@ -387,41 +384,18 @@ public class ServicesTests
 		Assert.Equal(new Vector3(6, 2, 0), second.transform.position);
 	}
 
-	// A behaviour as its prefab holds it, not yet shown: each engine-typed field it reads is a labelled child object in a row of its own.
+	// A behaviour as its prefab holds it, not yet shown.
 	static T Part<T>(string name) where T : MonoBehaviour
 	{
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
-		return Fill(go.AddComponent<T>());
-	}
-
-	// The prefab the game loads from Resources at this path.
-	static T Prefab<T>(string path) where T : MonoBehaviour
-	{
-		return Fill(PlayerLoopHost.NewPrefab(path).AddComponent<T>());
-	}
-
-	static T Fill<T>(T part) where T : MonoBehaviour
-	{
-		foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
-		{
-			Type type = field.FieldType;
-			if (field.GetValue(part) != null || type != typeof(GameObject) && !(typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(GameObject).Assembly))
-				continue;
-			GameObject row = new GameObject(field.Name + "Row");
-			row.transform.SetParent(part.transform, false);
-			GameObject child = new GameObject(field.Name);
-			child.transform.SetParent(row.transform, false);
-			new GameObject("Label", typeof(Text)).transform.SetParent(child.transform, false);
-			field.SetValue(part, type == typeof(GameObject) ? child : (object)child.AddComponent(type));
-		}
-		return part;
+		return TestGame.Filled<T>(go);
 	}
 
 	// The level map's main canvas, once the game has reached the map.
 	static MainCanvas MapCanvas()
 	{
-		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "LevelMapScene"));
+		TestGame.Scene("LevelMapScene");
 		return new GameObject("MainCanvas").AddComponent<MainCanvas>();
 	}
 
@@ -438,15 +412,5 @@ public class ServicesTests
 		frame.transform.SetParent(PlayerLoopHost.NewPrefab("Prefabs/Effects/Intel_Collection").transform, false);
 		new GameObject("Icon", typeof(Image)).transform.SetParent(frame.transform, false);
 		return ui;
-	}
-
-	static string AlertText(GameManager game, string part)
-	{
-		return game.uiManager.AlertControllerInstance.CurrentAlert.transform.Find(part).GetComponent<Text>().text;
-	}
-
-	static void Press(GameManager game, string button)
-	{
-		game.uiManager.AlertControllerInstance.CurrentAlert.transform.Find(button).GetComponent<Button>().onClick.Invoke();
 	}
 }
