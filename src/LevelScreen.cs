@@ -35,13 +35,36 @@ public class LevelScreen : MonoBehaviour
     }
 
     /// <summary>
-    /// The play button of a campaign level: the mission loads the level's base with the loadout
-    /// chosen here.
+    /// The play button, with the loadout chosen here: a campaign level loads its base; a PvP raid
+    /// pays the search cost (intel must be more than it) and searches for an opponent; a base play
+    /// test loads the player's own base.
     /// </summary>
     public void OnPlayButtonClick()
     {
-        GameManager.Instance.gameSessionHandler.currentLevel = levelModel.objectCode;
-        GameManager.Instance.LoadScene("Mission", levelModel.prefabName, LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, 2.5f);
+        GameManager game = GameManager.Instance;
+        if (game.gamePlayType == GamePlayType.PVP)
+        {
+            long searchCost = game.pvpController.pvpSearchCost();
+            if (game.gameSessionHandler.intel > searchCost)
+            {
+                game.gameSessionHandler.UpdateScore(0, -searchCost);
+                game.pvpController.GetRandomPVPusers();
+            }
+            else
+            {
+                game.uiManager.AlertControllerInstance.ShowCommonAlert(LocalizationManager.Instance.GetText("searchOpponent").ToUpper(), LocalizationManager.Instance.GetText("noEnoughIntel").ToUpper(),
+                    LocalizationManager.Instance.GetText("okay").ToUpper(), LocalizationManager.Instance.GetText("okay").ToUpper(), AlertType.NormalOkAlert);
+            }
+        }
+        else if (game.gamePlayType == GamePlayType.CampaignTestPlay)
+        {
+            game.LoadScene("Mission", string.Empty, LOADED_LEVEL_TYPE.BASE_BUILDER_PLAY_TEST, 2.5f);
+        }
+        else
+        {
+            game.gameSessionHandler.currentLevel = levelModel.objectCode;
+            game.LoadScene("Mission", levelModel.prefabName, LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, 2.5f);
+        }
     }
 
     public void UpdateAnalytics(string action, string weaponName)

@@ -25,6 +25,22 @@ public class PvpTests
 		Assert.Equal(3000, game.gameSessionHandler.pvpGameSession.honorPoints);
 	}
 
+	// Job 60: the raid loadout that the menus open (LevelSelectionScreenV2 for PvP) pays the search cost on play and opens the opponent's base.
+	[Fact]
+	public void RaidLoadoutPlayPaysTheCostAndSearches()
+	{
+		string defender = Defender(3050);
+		GameManager game = Player(3050);
+		game.gamePlayType = GamePlayType.PVP;
+		LevelScreen loadout = TestGame.Built<LevelScreen>("LevelSelectionScreenV2");
+		loadout.Init();
+		loadout.OnPlayButtonClick();
+		Assert.Equal(950, game.gameSessionHandler.intel);
+		Assert.True(TestGame.Until(() => game.sceneSwitcher.CurrentLoadedLevel() == "Mission"));
+		Assert.Equal(defender, game.pvpController.currentOpponentId);
+		Assert.Equal(LOADED_LEVEL_TYPE.PVP, game.levelStates.LevelType);
+	}
+
 	// Job 62: Next in a raid pays the search cost again and loads the next opponent; short of intel it only shows an alert.
 	[Fact]
 	public void NextPaysAgainAndLoadsTheNextOpponent()
