@@ -36,8 +36,9 @@ public class LevelScreen : MonoBehaviour
 
     /// <summary>
     /// The play button, with the loadout chosen here: a campaign level loads its base; a PvP raid
-    /// pays the search cost (intel must be more than it) and searches for an opponent; a base play
-    /// test loads the player's own base.
+    /// pays the search cost (intel must be more than it) and searches for an opponent, or raids the
+    /// tutorial bot for free while the PvP tutorial is unfinished; a base play test loads the
+    /// player's own base.
     /// </summary>
     public void OnPlayButtonClick()
     {
@@ -45,7 +46,11 @@ public class LevelScreen : MonoBehaviour
         if (game.gamePlayType == GamePlayType.PVP)
         {
             long searchCost = game.pvpController.pvpSearchCost();
-            if (game.gameSessionHandler.intel > searchCost)
+            if (!game.gameSessionHandler.PVPTutorialFinished)
+            {
+                game.pvpController.LoadPvPTutorialSession();
+            }
+            else if (game.gameSessionHandler.intel > searchCost)
             {
                 game.gameSessionHandler.UpdateScore(0, -searchCost);
                 game.pvpController.GetRandomPVPusers();

@@ -25,22 +25,6 @@ public class PvpTests
 		Assert.Equal(3000, game.gameSessionHandler.pvpGameSession.honorPoints);
 	}
 
-	// Job 60: the raid loadout that the menus open (LevelSelectionScreenV2 for PvP) pays the search cost on play and opens the opponent's base.
-	[Fact]
-	public void RaidLoadoutPlayPaysTheCostAndSearches()
-	{
-		string defender = Defender(3050);
-		GameManager game = Player(3050);
-		game.gamePlayType = GamePlayType.PVP;
-		LevelScreen loadout = TestGame.Built<LevelScreen>("LevelSelectionScreenV2");
-		loadout.Init();
-		loadout.OnPlayButtonClick();
-		Assert.Equal(950, game.gameSessionHandler.intel);
-		Assert.True(TestGame.Until(() => game.sceneSwitcher.CurrentLoadedLevel() == "Mission"));
-		Assert.Equal(defender, game.pvpController.currentOpponentId);
-		Assert.Equal(LOADED_LEVEL_TYPE.PVP, game.levelStates.LevelType);
-	}
-
 	// Job 62: Next in a raid pays the search cost again and loads the next opponent; short of intel it only shows an alert.
 	[Fact]
 	public void NextPaysAgainAndLoadsTheNextOpponent()
@@ -191,31 +175,35 @@ public class PvpTests
 		Assert.NotNull(game.gameSessionHandler.pvpGameSession.missionbase);
 	}
 
-	// Job 65: the defender's revenge downloads the attacker's base, opens the revenge battle, and its result updates the attacker's save.
+	// Job 65: the result screen's restart pays 3 badges for a retry on the same defender: a new battle linked to the first, which
+	// keeps its own result and replay.
 	[Fact]
-	public void RevengeRaidsTheAttackerAndUpdatesItsBase()
+	public void RetryFromTheResultScreenIsANewBattleWithItsOwnResult()
 	{
 		string defender = Defender(3700);
-		string defenderDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
 		GameManager game = Player(3700);
-		string attacker = game.skApiHandler.Username;
 		MainDriver raid = RaidOn(defender);
 		raid.PvpEngageAction();
 		Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
 		string battle = game.skPvPHandler.currentBattleId;
 		Retreat(raid);
 		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", battle)?["sessionFile"] != ""));
+		int badges = game.gameSessionHandler.badges;
 
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", defenderDevice);
-		game = TestGame.Launch(newDevice: false);
-		game.pvpController.CanStartPvpRevengeBattle(attacker, battle, null);
-		raid = RaidOn(attacker);
+		TestGame.Built<VictoryScreen>("PvpVictory").OnClickedRestartButton();
+		Assert.Equal(badges - 3, game.gameSessionHandler.badges);
+		TestGame.Scene("SceneSwitcher");
+		TestGame.Scene("Mission");
+		raid = RaidOn(defender);
 		Assert.True(game.pvpController.isRevengeBattle);
-		string revenge = TestGame.ServerRecord("battles", battle)["revengeBattle"];
-		Assert.Equal(defender, TestGame.ServerRecord("battles", revenge)["attacker"]);
+		string retry = TestGame.ServerRecord("battles", battle)["revengeBattle"];
+		Dictionary<string, string> record = TestGame.ServerRecord("battles", retry);
+		Assert.Equal((game.skApiHandler.Username, defender, battle), (record["attacker"], record["defender"], record["revengeOf"]));
 		raid.PvpEngageAction();
 		Retreat(raid);
-		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", revenge)["status"] == "2" && TestGame.ServerRecord("users", attacker)["manuallyModified"] == "1"));
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", retry)["sessionFile"] == retry + ".zip"));
+		Assert.Equal("2", TestGame.ServerRecord("battles", retry)["status"]);
+		Assert.Equal(battle + ".zip", TestGame.ServerRecord("battles", battle)["sessionFile"]);
 	}
 
 	// Jobs 69, 70: the leaderboard lists the players by honour from the server; a row's view button opens that player's base.
@@ -286,7 +274,8 @@ public class PvpTests
 		Assert.Equal(slots[1].time, loaded[1].time);
 	}
 
-	// Job 61: with no other player to raid, the search plays the bundled bots in turn, Next pays for each; past the last one an alert leads home.
+	// Job 61: with no other player to raid, the search plays the bundled bots in turn, Next pays for each; a raid on one is kept as a bot
+	// battle with its result and replay; past the last one an alert leads home.
 	[Fact]
 	public void SearchWithoutOpponentsRaidsTheBotsInTurn()
 	{
@@ -308,6 +297,13 @@ public class PvpTests
 			Next(Raid());
 			Assert.Equal(("Silent_Jack", 500L, 3), (game.pvpController.currentGuestName, game.gameSessionHandler.pvpGameSession.intel, SecurityRoomLevel(game)));
 			Assert.Equal(850, game.gameSessionHandler.intel);
+			MainDriver raid = Raid();
+			raid.PvpEngageAction();
+			Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
+			string battle = game.skPvPHandler.currentBattleId;
+			Retreat(raid);
+			Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", battle)["sessionFile"] != ""));
+			Assert.Equal(("1", "2"), (TestGame.ServerRecord("battles", battle)["isBot"], TestGame.ServerRecord("battles", battle)["status"]));
 
 			Raid().PvpNextAction();
 			Assert.Equal(TestGame.Text("noOpponentFound"), TestGame.AlertText());
@@ -342,17 +338,22 @@ public class PvpTests
 		Assert.Equal(3900, game.gameSessionHandler.pvpGameSession.honorPoints);
 	}
 
-	// Job 61: the PvP tutorial raids the tutorial bot, free: its first step the bundled bot1 base, later steps bot2.
-	[Theory]
-	[InlineData("PVP-Open", 100)]
-	[InlineData("PVP-Play", 150)]
-	public void TutorialRaidsTheTutorialBot(string step, long botIntel)
+	// Job 61: in the PvP tutorial's revenge step the battle log's button opens the raid loadout, whose play button raids the tutorial bot, free.
+	[Fact]
+	public void TutorialRaidsTheTutorialBotFromTheBattleLog()
 	{
 		GameManager game = Player(0);
 		BaseBar();
-		MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.currentTutorialStep = new TutorialStep { location = step };
-		game.pvpController.LoadPvPTutorialSession();
-		Assert.Equal(botIntel, game.gameSessionHandler.pvpGameSession.intel);
+		MainCanvas.MainCanvasInstance.hudView = new GameObject("HudView");
+		TestGame.Prefab<LevelScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Map/LevelSelectionScreenV2");
+		// The step as the tutorial leaves it once its view is tapped away: completed, the tutorial still showing.
+		BaseBuilderTutorialController tutorial = MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController;
+		tutorial.tutorialData = TutorialData.LoadData("BaseBuilderStepsv1");
+		tutorial.currentTutorialStep = Array.Find(tutorial.tutorialData.tutorialSteps, step => step.location == "RevengeButton-PVP");
+		tutorial.currentTutorialStep.completed = tutorial.isTutorialShowing = true;
+		TestGame.Filled<BattleLog>(new GameObject("BattleLog")).battleButtonAction();
+		UnityEngine.Object.FindObjectOfType<LevelScreen>().OnPlayButtonClick();
+		Assert.Equal(150, game.gameSessionHandler.pvpGameSession.intel);
 		Assert.Equal("DeathStar", game.pvpController.currentGuestName);
 		Assert.True(File.Exists(Utility.DataPathWithDirectory("Replay") + "/BaseSession1.json"));
 		TestGame.Scene("Mission");

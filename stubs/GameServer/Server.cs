@@ -169,7 +169,8 @@ public sealed class Server : IDisposable
 		case "/users/weeklyLeaderBoard.json": return Board(user, p, true, "users", 20);
 		case "/battle/validBaseUsers.json": return ValidBaseUsers(user, p);
 		case "/battle/startPvPBattle.json":
-			if (user == null || string.IsNullOrEmpty(p["neighbour"])) return Fail("unknown user or opponent");
+			// The fallback bots have no opponent id; only a bot battle may come without one.
+			if (user == null || string.IsNullOrEmpty(p["neighbour"]) && p["isBot"] != "1") return Fail("unknown user or opponent");
 			return Ok(new Obj { ["battleId"] = NewBattle(user["username"], p["neighbour"], p["isBot"] == "1" ? "1" : "0")["challengeId"] }, "battle started");
 		case "/battle/endPvPBattle.json": return EndBattle(Resolve(p["battleId"], user), p);
 		case "/battle/revenge.json": return Revenge(user, LoadRec("battles", p["battleId"]));
@@ -293,12 +294,13 @@ public sealed class Server : IDisposable
 		return Ok(new Obj { ["battleId"] = b["challengeId"], ["result"] = b["status"] }, "battle " + b["challengeId"] + " ended " + b["status"]);
 	}
 
-	/// <summary>username is the attacker of battleId; the attacked player now strikes back in a new battle.</summary>
+	/// <summary>username is one player of battleId, the other now raids it in a new battle: the attacked player's revenge from the
+	/// battle log (username its attacker) or the attacker's paid retry from the result screen (username its defender).</summary>
 	Reply Revenge(Rec user, Rec b)
 	{
-		if (b == null || user == null || b["attacker"] != user["username"] || b["status"] == "0") return Fail("unknown battle");
+		if (b == null || user == null || b["attacker"] != user["username"] && b["defender"] != user["username"] || b["status"] == "0") return Fail("unknown battle");
 		if (Get(b, "revengeBattle") != "") return Fail("revenge already taken");
-		Rec nb = NewBattle(b["defender"], b["attacker"], "0");
+		Rec nb = NewBattle(b["attacker"] == user["username"] ? b["defender"] : b["attacker"], user["username"], "0");
 		nb["revengeOf"] = b["challengeId"];
 		SaveRec("battles", nb["challengeId"], nb);
 		b["revenge"] = "1";
@@ -367,14 +369,15 @@ public sealed class Server : IDisposable
 		return b;
 	}
 
-	/// <summary>The battle the user fights as attacker under this id, following a revenge from the battle it answers.</summary>
+	/// <summary>The battle the user fights as attacker under this id, following a revenge or retry from the battle it answers.</summary>
 	Rec Resolve(string battleId, Rec user)
 	{
 		Rec b = LoadRec("battles", battleId);
 		if (b == null || user == null) return null;
-		if (b["attacker"] != user["username"] && b["defender"] == user["username"] && Get(b, "revengeBattle") != "")
-			b = LoadRec("battles", b["revengeBattle"]);
-		return b != null && b["attacker"] == user["username"] ? b : null;
+		Rec next = LoadRec("battles", Get(b, "revengeBattle"));
+		if (next != null && next["attacker"] == user["username"])
+			b = next;
+		return b["attacker"] == user["username"] ? b : null;
 	}
 
 	Reply Mark(Rec user, Rec fields)
