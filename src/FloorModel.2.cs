@@ -4,9 +4,12 @@ using WyrmTale;
 /// <summary>
 /// Floor piece on the grid with a facing and a floor number.
 /// </summary>
-public partial class FloorModel : GridItemModel {
+public class FloorModel : GridItemModel {
 	public Direction direction;
 	public int floorNumber;
+
+    public FloorModel() {
+    }
 
     #region Overloaded Methods
     public static JSON GetBaseJson1(FloorModel Rhs) {

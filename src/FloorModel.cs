@@ -2,15 +2,8 @@ using System;
 using WyrmTale;
 
 
-public partial class FloorModel
+public class FloorModel : SKBaseModal
 {
-    public int availability;
-    public long buildTimestamp;
-    public Cost operationalCost;
-    public Cost upgradeCost;
-    public Cost repairCost;
-    public RoomPositions roomPosition;
-
     public FloorModel()
     {
         availability = 0;
@@ -20,7 +13,7 @@ public partial class FloorModel
     /// Costs are written as strings and rebuilt with the Cost string constructor on read.
     /// roomPosition is stored as an int.
     /// </summary>
-    public static WyrmTale.JSON GetBaseJson2(FloorModel Rhs)
+    public static WyrmTale.JSON GetBaseJson1(FloorModel Rhs)
     {
         WyrmTale.JSON t_json = new WyrmTale.JSON();
         t_json["objectCode"] = Rhs.objectCode;
@@ -31,14 +24,14 @@ public partial class FloorModel
         t_json["operationalCost"] = Rhs.operationalCost.ToString();
         t_json["upgradeCost"] = Rhs.upgradeCost.ToString();
         t_json["repairCost"] = Rhs.repairCost.ToString();
-        t_json["upgradeTimestamp"] = Rhs.upgradeTimeStamp;
+        t_json["upgradeTimestamp"] = Rhs.upgradeTimestamp;
         t_json["isDamaged"] = Rhs.isDamaged;
         t_json["roomPosition"] = (int)Rhs.roomPosition;
 
         return t_json;
     }
 
-    public static void GetBaseModel2<T>(WyrmTale.JSON Rhs, ref T Result) where T : FloorModel
+    public static void GetBaseModel1<T>(WyrmTale.JSON Rhs, ref T Result) where T : FloorModel
     {
         Result.categoryCode = Rhs.ToString("categoryCode");
         Result.objectCode = Rhs.ToString("objectCode");
@@ -49,7 +42,7 @@ public partial class FloorModel
         Result.operationalCost = new Cost(Rhs.ToString("operationalCost"));
         Result.upgradeCost = new Cost(Rhs.ToString("upgradeCost"));
         Result.repairCost = new Cost(Rhs.ToString("repairCost"));
-        Result.upgradeTimeStamp = Rhs.ToInt("upgradeTimestamp");
+        Result.upgradeTimestamp = Rhs.ToInt("upgradeTimestamp");
         string _str = Rhs.ToString("isDamaged");
         // A missing isDamaged leaves the current value unchanged. A value that is not "true" or
         // "false" makes Boolean.Parse throw.
