@@ -326,7 +326,7 @@ public class ServicesTests
 		Assert.Equal(-1, PlayerPrefs.GetInt("Notification3"));
 	}
 
-	// Job 85: game events are queued as upload entries with their values; the upload has no address to reach, so they stay queued, are saved when the game quits and read back at the next start.
+	// Job 85: the session start and game events are queued as upload entries with their values; the upload has no address to reach, so they stay queued, are saved when the game quits and read back at the next start.
 	[Fact]
 	public void AnalyticsEventsStayQueuedAndAreSavedOnQuit()
 	{
@@ -340,6 +340,7 @@ public class ServicesTests
 		Assert.Equal(12, data.Split("<url><![CDATA[events/add?name=quest_reward_collected&").Length - 1);
 		Assert.Contains("&udid=" + game.skApiHandler.Username, data);
 		Assert.Contains("&questName=Q12]]></url>", data);
+		Assert.Contains("&segment=&level=" + game.gameSessionHandler.level + "&jailBroken=0&deviceToken=&idfa=00000000-0000-0000-0000-000000000000]]></url>", data);
 
 		TestGame.Launch(newDevice: false);
 		Assert.False(File.Exists(file));

@@ -2,9 +2,9 @@ namespace GooglePlayGames
 {
     using System;
     using GooglePlayGames.BasicApi;
+    using GooglePlayGames.Native.PInvoke;
 
 #if UNITY_ANDROID
-    using GooglePlayGames.Android;
     using GooglePlayGames.Native;
 #endif
 

@@ -53,3 +53,10 @@ namespace GooglePlayGames.BasicApi
 	{
 	}
 }
+
+namespace GooglePlayGames.Native.PInvoke
+{
+	public class PlatformConfiguration
+	{
+	}
+}
