@@ -429,9 +429,9 @@ public class MissionCompleteScene : UIBase
 
         LevelModel currentLevel = null;
 
-        List<EpisodeModel> episodes = GameManager.Instance.gameSessionHandler.gameSession.episodeData;
-        // The current level is looked up in the saved campaign progress, through its episode and
-        // matched by object code, so the reward flag is saved with the session.
+        List<EpisodeModel> episodes = GameManager.Instance.skDataHolder.episodes;
+        // The current level is looked up through its episode and matched by object code, apart
+        // from the GetLevel result above.
         EpisodeModel eModel = episodes.Find((e) => e.objectCode == GameManager.Instance.gameSessionHandler.currentEpisode);
         if (eModel != null)
         {

@@ -411,13 +411,19 @@ public class MissionOutcomeTests
 		Assert.Equal(2, GameManager.Instance.recentCompletedLevel);
 	}
 
-	// Job 56: the first win of a level gives a briefcase when the result's buttons come up, and only once, even after a restart of the game.
+	// Job 56: the first win of a level gives a briefcase when the result's buttons come up, and only once: a replay of the level gives none.
 	[Fact]
 	public void FirstWinOfALevelGivesABriefcaseOnce()
 	{
+		LevelManager mission = Mission("L3", 4);
 		for (int play = 0; play < 2; play++)
 		{
-			LevelManager mission = Mission("L3", 4, null, play == 0);
+			if (play == 1)
+			{
+				Shown<MissionCompleteScene>().OnClickedRestartButton();
+				TestGame.Scene("SceneSwitcher");
+				mission = InMission();
+			}
 			int briefcases = GameManager.Instance.gameSessionHandler.gameSession.briefCaseList.Count;
 			mission.objectiveController.UpdateObjective(ObjectiveType.StealthKill, 1);
 			mission.objectiveController.UpdateObjective(ObjectiveType.StealthKill, 1);
