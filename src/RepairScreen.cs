@@ -60,7 +60,7 @@ public class RepairScreen : MonoBehaviour
             // props whose model is flagged damaged.
             for (int i = 0; i < BaseBuilderLoader.Instance.roomLayoutHandler.gridSystem.items.Count; ++i)
             {
-                PropsLayoutHandler propsLayoutHandler = BaseBuilderLoader.Instance.roomLayoutHandler.gridSystem.items[i].GetComponentInChildren<PropsLayoutHandler>();
+                PropsLayoutHandler propsLayoutHandler = BaseBuilderLoader.Instance.roomLayoutHandler.gridSystem.items[i].GetComponent<PropsLayoutHandler>();
                 if (propsLayoutHandler != null && propsLayoutHandler.gridSystem.items != null && propsLayoutHandler.gridSystem.items.Count > 0)
                 {
                     for (int j = 0; j < propsLayoutHandler.gridSystem.items.Count; j++)

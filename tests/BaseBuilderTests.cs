@@ -294,6 +294,9 @@ public class BaseBuilderTests
 		RoomPropModel gun = AddProp(session, "oc5", "o10", "SentryGun", 8);
 		RoomPropModel camera = AddProp(session, "oc5", "o9", "CCCamera", 9);
 		GridItem[] items = Place(layout, gun, camera);
+		// The room holds the layout handler of its props' grid, where the repair screen looks for it.
+		GridItem room = layout.gridSystem.items[0];
+		room.gameObject.AddComponent<PropsLayoutHandler>().gridSystem = room.GetComponent<PartitionHandler>().gridSystem_RoomBase;
 		gun.isDamaged = true;
 		RepairScreen screen = OpenScreen<RepairScreen>(game, "RepairScreen");
 		screen.Init(gun, items[0].gameObject, items[0].currentObjectUpgradeModal);
