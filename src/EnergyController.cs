@@ -124,10 +124,17 @@ public class EnergyController : MonoBehaviour
             }
             GameManager.Instance.gameSessionHandler.UpdateScore(0, 0, 0, 0, false);
         }
+        GameManager.Instance.gameSessionHandler.gameSession.currentEnergy = currentEnergy;
     }
 
     void Update()
     {
+        secondPulse -= Time.deltaTime;
+        if (secondPulse <= 0)
+        {
+            secondPulse = 1f;
+            UpdateEnergy();
+        }
     }
 
     /// <summary>
@@ -143,7 +150,7 @@ public class EnergyController : MonoBehaviour
     {
         get
         {
-            return 100;
+            return currentEnergy;
         }
 
         set
@@ -158,16 +165,50 @@ public class EnergyController : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Runs each second: the same rule as RefineEnergyTimers, and the time left to the next unit
+    /// for the energy panel, 0 when full.
+    /// </summary>
     void UpdateEnergy()
     {
+        if (currentEnergy >= currentEnergySlots)
+        {
+            nextEnergyTime = 0;
+            return;
+        }
+        int diffSeconds = (int)(ServerTimer.Instance.ServerTimeStamp - startTime);
+        if (diffSeconds >= energyGenTime)
+        {
+            CurrentEnergy = Mathf.Min(currentEnergy + diffSeconds / energyGenTime, currentEnergySlots);
+            diffSeconds = diffSeconds % energyGenTime;
+            SetStartTime(ServerTimer.Instance.ServerTimeStamp - diffSeconds);
+            GameManager.Instance.gameSessionHandler.UpdateHud();
+        }
+        nextEnergyTime = energyGenTime - diffSeconds;
     }
 
+    /// <summary>
+    /// Energy never goes below zero, where the menus' empty-energy checks stop the next play. From
+    /// a full bar the next unit is counted from now.
+    /// </summary>
     public void DeductEnergy(int energy)
     {
+        if (currentEnergy >= currentEnergySlots)
+        {
+            SetStartTime(ServerTimer.Instance.ServerTimeStamp);
+        }
+        CurrentEnergy = Mathf.Max(currentEnergy - energy, 0);
+        UpdateEnergy();
+        GameManager.Instance.gameSessionHandler.UpdateHud();
     }
 
+    /// <summary>
+    /// Purchases and rewards are not capped at the slot count.
+    /// </summary>
     public void AddEnergy(int energy)
     {
+        CurrentEnergy = currentEnergy + energy;
+        GameManager.Instance.gameSessionHandler.UpdateHud();
     }
 
     /// <summary>

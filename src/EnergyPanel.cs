@@ -166,6 +166,7 @@ public class EnergyPanel : MonoBehaviour {
             	int purchasedEnergy = totalEnergy - currentEnergy;                                                  //10 -1 will be 9 slots caluculation
             	// Fills every empty slot with purchased energy, e.g. 10 slots with 1 held adds 9.
             	GameManager.Instance.gameSessionHandler.AddPurchasedEnergy(purchasedEnergy);
+            	GameManager.Instance.gameSessionHandler.UpdateScore(0, 0, -GameManager.Instance.skDataHolder.masterValues.fullEnergyCost);
 
 
         }

@@ -1202,6 +1202,8 @@ public class GameSessionHandler : MonoBehaviour
 
 	public void UpdateEnergy(int energyToDeduct)
 	{
+		// Callers pass the energy used as a negative change.
+		energyController.DeductEnergy(-energyToDeduct);
 	}
 
 	public void AddPurchasedEnergy(int energyToAdd)
