@@ -256,12 +256,14 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the rewards of the level just reached.
+	/// Shows and pays the rewards of the level just reached.
 	/// </summary>
 	public void ShowLevelUpAlertWithInfo()
 	{
 		int level = gameSessionHandler.level;
 		SKLevelsInfo levelInfo = skDataHolder.levelsInfo[level - 1];
+		if (levelInfo.income != null)
+			gameSessionHandler.UpdateScore(0, levelInfo.income.intel, levelInfo.income.badges);
 		Dictionary<string, object> info = new Dictionary<string, object>();
 		info.Add("name", level.ToString());
 		info.Add("intelReward", levelInfo.income != null ? levelInfo.income.intel.ToString() : string.Empty);
