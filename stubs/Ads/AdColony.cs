@@ -1,4 +1,5 @@
 // Stands in for the AdColony SDK: configuration completes, but no interstitial is ever filled on this machine.
+// Test hook, for tests only: Ads.RaiseOnClosed() raises the SDK's OnClosed, as it does when a shown ad has been watched and closed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,6 +46,11 @@ namespace AdColony
 
 		public static void ShowAd(InterstitialAd ad)
 		{
+		}
+
+		public static void RaiseOnClosed()
+		{
+			if (OnClosed != null) OnClosed(new InterstitialAd());
 		}
 	}
 }
