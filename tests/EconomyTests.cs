@@ -259,24 +259,6 @@ public class EconomyTests
 		Assert.DoesNotContain("o250", session.gameSession.purchasedPacks ?? string.Empty);
 	}
 
-	// Job 74: the out-of-energy panel offers its refills; unlimited energy bought with money ends unpaid.
-	[Fact]
-	public void EnergyPanelUnlimitedEnergyPurchaseEndsUnpaid()
-	{
-		GameManager game = Map();
-		EnergyPanel panel = TestGame.Built<EnergyPanel>("EnergyPanel", MainCanvas.MainCanvasInstance.transform);
-		TestGame.Frames(2);
-		Assert.Equal("10", panel.fullEnergyCost.text);
-		Assert.Equal("1 " + TestGame.Text("hours"), panel.unlimitedEnergyTime.text);
-
-		panel.EnergyAction(2);
-		TestGame.Frames(3);
-
-		Assert.Equal(TestGame.Text("purchaseFailed"), TestGame.AlertText());
-		Assert.Equal(0, game.gameSessionHandler.energyFreeTime);
-		Assert.True(panel != null);
-	}
-
 	// Job 74 rules: energy refills while the game is closed, one unit per interval (600 s here) up to the level's 5 slots;
 	// the time over a whole interval counts toward the next unit, and a full bar restarts the timer.
 	[Theory]

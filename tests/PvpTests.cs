@@ -360,6 +360,52 @@ public class PvpTests
 		Assert.Equal(1000, game.gameSessionHandler.intel);
 	}
 
+	// Job 74: a raid left for home spends its loadout's energy; a unit comes back per interval (600 s), the energy panel counts down to
+	// the next one, and its first button fills the bar for badges.
+	[Fact]
+	public void RaidSpendsEnergyThatComesBackAndIsBought()
+	{
+		string defender = Defender(3800);
+		GameManager game = Player(3800);
+		GameSessionHandler session = game.gameSessionHandler;
+		session.selectedArmories = new List<ArmoryModel> { game.skDataHolder.GetArmory("o59"), game.skDataHolder.GetArmory("o88") };
+		RaidOn(defender).HomeAction();
+		Assert.Equal(3, session.GetAvailableEnergy());
+		Assert.Equal(3, session.gameSession.currentEnergy);
+
+		ServerTimer.Instance.ServerStartupTime = ServerTimer.Instance.ServerTimeStamp + 605;
+		Assert.True(TestGame.Until(() => session.GetAvailableEnergy() == 4, 40));
+		TestGame.Scene("BaseBuilder");
+		EnergyPanel panel = TestGame.Built<EnergyPanel>("EnergyPanel");
+		TestGame.Frames(1);
+		Assert.StartsWith("00:09:5", panel.energytime.text);
+		panel.EnergyAction(1);
+		Assert.Equal(5, session.GetAvailableEnergy());
+		Assert.Equal(0, session.badges);
+	}
+
+	// Job 74 rules: a raid costing more energy than is left empties the bar, no lower; the next search then stops at the energy panel.
+	[Fact]
+	public void EmptyEnergyStopsTheNextSearchAtTheEnergyPanel()
+	{
+		string defender = Defender(3850);
+		GameManager game = Player(3850);
+		GameSessionHandler session = game.gameSessionHandler;
+		session.energyController.currentEnergy = 1;
+		session.selectedArmories = new List<ArmoryModel> { game.skDataHolder.GetArmory("o59"), game.skDataHolder.GetArmory("o88") };
+		RaidOn(defender).HomeAction();
+		Assert.Equal(0, session.GetAvailableEnergy());
+
+		TestGame.Scene("BaseBuilder");
+		TestGame.Prefab<EnergyPanel>("Prefabs/Ingame_Prefabs/UI/Panels/EnergyPanel");
+		long intel = session.intel;
+		BaseBar().LoadPvPSession();
+		TestGame.Frames(20);
+		Assert.NotNull(MainCanvas.MainCanvasInstance.GetComponentInChildren<EnergyPanel>());
+		Assert.Equal(intel, session.intel);
+		Assert.Equal(LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR, game.levelStates.LevelType);
+	}
+
 	// A player whose base is built (builder stage II, base and PvP tutorials done), with these honour points and its save on the server.
 	static string Defender(int honor)
 	{

@@ -164,12 +164,15 @@ public class ServicesTests
 		Assert.True(item == null);
 	}
 
-	// Job 81: in a mission, xp reaching the next level's points raises the player level by one and leaves the level-up to be shown back on the map or at base.
+	// Job 81: in a mission, xp reaching the next level's points raises the player level by one and leaves the level-up to be shown back on the map or at base,
+	// which pays the rewards of the level reached.
 	[Fact]
 	public void XpReachingTheNextLevelsPointsRaisesTheLevel()
 	{
 		GameManager game = TestGame.Launch();
 		GameSessionHandler session = game.gameSessionHandler;
+		long intel = session.intel;
+		int badges = session.badges;
 		game.LoadScene("Mission", "L1", LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL);
 		session.UpdateScore(99);
 		Assert.Equal(1, session.level);
@@ -181,6 +184,7 @@ public class ServicesTests
 		session.UpdateScore(150);
 		Assert.Equal(3, session.level);
 		Assert.Equal(250, session.xp);
+		Assert.Equal(intel, session.intel);
 
 		// Back on the map the level-up left pending is shown, once.
 		TestGame.Prefab<LevelUpScreen>("Prefabs/UI/LevelUpScreen");
@@ -191,14 +195,19 @@ public class ServicesTests
 		TestGame.Frames(1);
 		Assert.Equal("2", canvas.GetComponentInChildren<LevelUpScreen>().levelText.text);
 		Assert.False(session.levelValidator.canShowLevelUp);
+		Assert.Equal(intel + 2000, session.intel);
+		Assert.Equal(badges + 20, session.badges);
 	}
 
-	// Job 81: on the map, xp reaching the next level's points opens the level-up screen at once with the new level's rewards; it counts up from the old level and closes.
+	// Job 81: on the map, xp reaching the next level's points opens the level-up screen at once with the new level's rewards, and pays them; it counts up
+	// from the old level and closes.
 	[Fact]
 	public void LevelUpOnTheMapShowsTheNewLevelsRewards()
 	{
 		GameManager game = TestGame.Launch();
 		GameSessionHandler session = game.gameSessionHandler;
+		long intel = session.intel;
+		int badges = session.badges;
 		TestGame.Prefab<LevelUpScreen>("Prefabs/UI/LevelUpScreen");
 		MainCanvas canvas = MapCanvas();
 
@@ -211,6 +220,8 @@ public class ServicesTests
 		Assert.Equal("1500", screen.intelReward.text);
 		Assert.Equal("100", screen.xpReward.text);
 		Assert.Equal("15", screen.tokensReward.text);
+		Assert.Equal(intel + 1500, session.intel);
+		Assert.Equal(badges + 15, session.badges);
 		screen.SetTheLevelNumber();
 		Assert.Equal("2", screen.levelText.text);
 		screen.CloseAction();
@@ -234,23 +245,27 @@ public class ServicesTests
 		Assert.Equal(intel + 100, session.intel);
 	}
 
-	// Job 82: the free-video offer opens the ad, but no ad network ever has one here: no intel or energy is granted and no video counts as watched.
+	// Job 82: the energy panel's video button counts a try and grants nothing while no ad has been watched; the ad network's
+	// closed event then grants the video's energy, once, and starts the offer's cooldown.
 	[Fact]
-	public void WithoutAnAdTheVideoOfferGrantsNothing()
+	public void EnergyVideoGrantsItsRewardOnceTheAdCloses()
 	{
 		GameManager game = TestGame.Launch();
 		GameSessionHandler session = game.gameSessionHandler;
-		long intel = session.intel;
-		int energy = session.energyController.currentEnergy;
-		game.ShowWatchVideoAlert();
-		Assert.Equal("+" + game.skDataHolder.masterValues.videoIntelReward, TestGame.AlertText("Message"));
-		TestGame.Press("RightButton");
-		game.ShowVideoAd(false);
-		TestGame.Frames(100);
-		Assert.Equal(intel, session.intel);
-		Assert.Equal(energy, session.energyController.currentEnergy);
-		Assert.Equal(0, session.gameSession.videoWatchedTimeStamp);
+		int energy = session.GetAvailableEnergy();
+		EnergyPanel panel = TestGame.Built<EnergyPanel>("EnergyPanel");
+		TestGame.Frames(1);
+		panel.EnergyAction(3);
+		TestGame.Frames(20);
+		Assert.Equal(1, session.userInfo.videoWatchedCount);
+		Assert.Equal(energy, session.GetAvailableEnergy());
 		Assert.True(session.canShowVideoAd());
+
+		AdColony.Ads.RaiseOnClosed();
+		AdColony.Ads.RaiseOnClosed();
+		Assert.Equal(energy + game.skDataHolder.masterValues.videoEnergyReward, session.GetAvailableEnergy());
+		Assert.Equal(session.GetAvailableEnergy(), session.gameSession.currentEnergy);
+		Assert.False(session.canShowVideoAd());
 	}
 
 	// Job 82: five video tries a day; the sixth is turned away, a day later the count starts again. After a watched video the offer waits out the cooldown.
