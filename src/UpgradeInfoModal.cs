@@ -13,10 +13,10 @@ public class UpgradeInfoModal
     public int damage;
     public int health;
     public string behaviour;
-    public Cost upgradeCost;
-    public Cost repairCost;
-    public Cost resaleCost;
-    public Cost income;
-    public Cost maxStorage;
-    public Cost recurringIncom;
+    public Cost upgradeCost = new Cost();
+    public Cost repairCost = new Cost();
+    public Cost resaleCost = new Cost();
+    public Cost income = new Cost();
+    public Cost maxStorage = new Cost();
+    public Cost recurringIncom = new Cost();
 }

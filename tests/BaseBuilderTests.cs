@@ -10,18 +10,18 @@ using Xunit;
 
 public class BaseBuilderTests
 {
-	// Job 36: a server is upgraded only up to the security room's limit and with enough intel; the timed upgrade is finished with badges.
+	// Job 36: a server's upgrade button upgrades it only up to the security room's limit and with enough intel; the timed upgrade is
+	// finished with badges.
 	[Fact]
 	public void ServerUpgradeIsCappedByTheSecurityRoomPaidInIntelAndFinishedWithBadges()
 	{
 		GameManager game = TestGame.Launch();
 		GameSessionHandler session = game.gameSessionHandler;
-		RoomLayoutHandler layout = OpenBase(game);
 		RoomPropModel server = AddProp(session, "oc6", "o14", "Server", 7);
-		GridItem item = Place(layout, server)[0];
-		UpgradeScreen screen = OpenScreen<UpgradeScreen>(game, "ResourceUpdateScreen");
-		screen.Init(server, item.gameObject);
-		TestGame.Frames(1);
+		RoomLayoutHandler layout = EditBase(game);
+		TestGame.Prefab<UpgradeScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Upgarde/ResourceUpdateScreen");
+		Tap(layout.gridSystem.items[0].GetComponent<PartitionHandler>().gridSystem_RoomBase.items[0]);
+		UpgradeScreen screen = ObjectUpgrade(layout);
 
 		session.intel = 5000;
 		screen.UpgradeButtonClick();
@@ -31,7 +31,7 @@ public class BaseBuilderTests
 
 		// The security room has reached level 2 and the screen is opened again.
 		session.gameSession.missionbase.roomsList.Find(r => r.objectCode == "o1").objectLevel = 2;
-		screen.Init(server, item.gameObject);
+		screen = ObjectUpgrade(layout);
 		session.intel = 700;
 		screen.UpgradeButtonClick();
 		Assert.Equal(TestGame.Text("moreIntel", 100), CloseAlert(game));
@@ -54,7 +54,7 @@ public class BaseBuilderTests
 		Assert.Equal(0, server.upgradeTimeStamp);
 		Assert.Equal(cap + 5000, session.totalIntelStorage);
 		Assert.Equal(2, MissionBaseModel.LoadFromFile(false).roomsList[0].roomPropsList[0].objectLevel);
-		Assert.False(screen.gameObject.activeSelf);
+		Assert.True(TestGame.Until(() => screen == null, 2));
 	}
 
 	// Job 27: the edit button saves the viewed base and swaps it for the edited one under the builder options and grid; again, back.
@@ -189,6 +189,41 @@ public class BaseBuilderTests
 		Assert.True(trayItem == null);
 	}
 
+	// Jobs 29, 30, 33, 36: a sentry gun bought with a room tapped is placed there and paid on confirmation; tapped again it turns
+	// with the rotate button, its upgrade button opens the upgrade that pays intel, and removed it goes to the inventory tray.
+	[Fact]
+	public void BoughtSentryGunTurnsUpgradesAndGoesToTheInventory()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		RoomLayoutHandler layout = EditBase(game);
+		BaseBuilderOptionsController options = layout.baseBuilder_optionController;
+		TestGame.Prefab<UpgradeScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Upgarde/ResourceUpdateScreen");
+		session.intel = 1600;
+		Tap(layout.gridSystem.items[0]);
+		StoreCell((SKBaseModal)game.skDataHolder.GetRoomDataInfoForEntity("oc5", "o10")).BuyButtonClick();
+		TestGame.Frames(2);
+		options.ObjectSaveClick();
+		List<RoomPropModel> props = session.gameSession.inactiveMissionBase.roomsList[0].roomPropsList;
+		RoomPropModel gun = Assert.Single(props);
+		Assert.Equal(("o10", true), (gun.objectCode, gun.isPurchased));
+		Assert.Equal(1000, session.intel);
+
+		GridItem item = layout.gridSystem.items[0].GetComponent<PartitionHandler>().gridSystem_RoomBase.items[0];
+		Tap(item);
+		options.RotateButtonClick();
+		Assert.Equal(-1, item.transform.localScale.x);
+		session.gameSession.missionbase.roomsList.Find(r => r.objectCode == "o1").objectLevel = 2;
+		ObjectUpgrade(layout).UpgradeButtonClick();
+		Assert.Equal(400, session.intel);
+		Assert.True(gun.upgradeTimeStamp > 0);
+
+		Tap(item);
+		options.ObjectRemoveClick();
+		Assert.Empty(props);
+		Assert.Equal("o10", Assert.Single(session.gameSession.inventory).objectCode);
+	}
+
 	// Job 31: a balcony bought for a tapped two-floor room goes on a free side of its upper floor and is saved with the room; the
 	// next takes the other side; with both taken, another is refused.
 	[Fact]
@@ -284,19 +319,27 @@ public class BaseBuilderTests
 		Assert.Equal(2, MissionBaseModel.LoadFromFile(false).roomsList[1].objectLevel);
 	}
 
-	// Job 38: a damaged defence is repaired for its repair intel; repair-all pays once for every damaged defence in the base.
+	// Job 38: a damaged sentry gun's repair button opens its repair for its repair intel; repair-all pays once for every damaged
+	// defence in the base.
 	[Fact]
 	public void RepairCostsIntelAndRepairAllCoversEveryDamagedDefence()
 	{
 		GameManager game = TestGame.Launch();
 		GameSessionHandler session = game.gameSessionHandler;
+		session.gameSession.missionbase.roomsList[0].roomPropsList.Add(new RoomPropModel { categoryCode = "oc5", objectCode = "o10", assetName = "SentryGun", ID = 8, isPurchased = true, isDamaged = true });
 		RoomLayoutHandler layout = OpenBase(game);
-		RoomPropModel gun = AddProp(session, "oc5", "o10", "SentryGun", 8);
+		TestGame.Prefab<RepairScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Upgarde/RepairScreen");
+		GridItem entry = layout.gridSystem.items[0];
+		// The entry room's props, held on the room where the repair screen looks for them.
+		PropsLayoutHandler roomProps = entry.gameObject.AddComponent<PropsLayoutHandler>();
+		roomProps.enabled = false;
+		roomProps.gridSystem = entry.GetComponent<PartitionHandler>().gridSystem_RoomBase;
+		SentryGun sentryGun = entry.GetComponentInChildren<SentryGun>();
+		GridItemModel gun = sentryGun.GetComponentInParent<GridItem>().gridItemModel;
 		RoomPropModel camera = AddProp(session, "oc5", "o9", "CCCamera", 9);
-		GridItem[] items = Place(layout, gun, camera);
-		gun.isDamaged = true;
-		RepairScreen screen = OpenScreen<RepairScreen>(game, "RepairScreen");
-		screen.Init(gun, items[0].gameObject, items[0].currentObjectUpgradeModal);
+		Place(layout, camera);
+		sentryGun.RepairButtonClick(null);
+		RepairScreen screen = MainCanvas.MainCanvasInstance.GetComponentInChildren<RepairScreen>();
 		session.intel = 50;
 		screen.RepairButtonClick();
 		Assert.Equal(TestGame.Text("moreIntel", 10), CloseAlert(game));
@@ -306,11 +349,11 @@ public class BaseBuilderTests
 		screen.RepairButtonClick();
 		Assert.False(gun.isDamaged);
 		Assert.Equal(40, session.intel);
-		Assert.False(screen.gameObject.activeSelf);
+		Assert.True(TestGame.Until(() => screen == null, 2));
 
 		gun.isDamaged = camera.isDamaged = true;
-		screen = OpenScreen<RepairScreen>(game, "RepairAllScreen");
-		screen.Init(gun, items[0].gameObject, items[0].currentObjectUpgradeModal);
+		sentryGun.RepairButtonClick(null);
+		screen = MainCanvas.MainCanvasInstance.GetComponentInChildren<RepairScreen>();
 		session.intel = 80;
 		screen.RepairAllButtonClick();
 		Assert.Equal(TestGame.Text("moreIntel", 10), CloseAlert(game));
@@ -368,6 +411,7 @@ public class BaseBuilderTests
 		Assert.False(cell.buyButton.gameObject.activeSelf);
 		Assert.True(cell.lockPanel.activeSelf);
 		Assert.Equal(TestGame.Text("unlocksAtLevel", 2), cell.unlocksAtText.text);
+
 	}
 
 	// Job 34: saving commits the edited base, recomputes intel storage from the security room and servers, and uploads the base.
@@ -378,10 +422,16 @@ public class BaseBuilderTests
 		GameSessionHandler session = game.gameSessionHandler;
 		RoomPropModel server = AddProp(session, "oc6", "o14", "Server", 77);
 		server.objectLevel = 2;
+		RoomLayoutHandler layout = EditBase(game);
 		Assert.DoesNotContain(session.gameSession.missionbase.roomsList[0].roomPropsList, p => p.ID == 77);
 
-		session.SaveBaseSession();
+		// The Save button's path check finds the rooms' doors by ray (none here), so it refuses; what it runs past the check commits.
+		layout.baseBuilder_optionController.SaveClick();
+		Assert.Equal(TestGame.Text("mustHaveValiConnections"), CloseAlert(game));
+		Assert.DoesNotContain(session.gameSession.missionbase.roomsList[0].roomPropsList, p => p.ID == 77);
+		layout.baseBuilder_optionController.MoveToSpectateMode();
 		Assert.Contains(session.gameSession.missionbase.roomsList[0].roomPropsList, p => p.ID == 77);
+		Assert.True(layout.gestureRecogniser.spectate);
 		Assert.Contains(MissionBaseModel.LoadFromFile(true).roomsList[0].roomPropsList, p => p.ID == 77);
 		Assert.Equal(5000 + 10000, session.totalIntelStorage);
 
@@ -542,7 +592,20 @@ public class BaseBuilderTests
 		freeFlow.GetComponent<BoxCollider2D>().size = new Vector2(300, 300);
 		freeFlow.GetComponent<BoxCollider2D>().offset = new Vector2(150, -150);
 		Prefab("GridLayout", typeof(GridRenderer));
-		PropPrefab("Computer", "Computer/Normal/SM_Computer_LVL");
+		Child(PropPrefab("Computer", "Computer/Normal/SM_Computer_LVL").transform, "CMP_SecuritySystem", typeof(SecurityRoom));
+		Child(PropPrefab("Server", "Servers/Normal/SM_Server_LVL").transform, "CMP_SecuritySystem", typeof(SecurityRoom));
+		// The sentry gun: its turret two levels down, with the ranges, repair button and effects it finds about it.
+		GameObject sentryGun = PropPrefab("SentryGun", "SentryGun/Normal/SM_SentryGun_LVL0");
+		foreach (string range in new[] { "LeftRange", "RightRange" })
+			Child(sentryGun.transform, range, typeof(SpriteRenderer));
+		Child(sentryGun.transform, "RepairPanel");
+		Child(sentryGun.transform, "FX_Repairing");
+		Child(sentryGun.transform, "Rotatable/FX_SentryGunExplosion");
+		sentryGun.AddComponent<MeshFilter>();
+		foreach (string side in new[] { "Left", "Right" })
+			PlayerLoopHost.NewPrefab("Mesh/BaseBuilder/CL_SZ_SentryGun-Grid" + side).AddComponent<MeshFilter>();
+		TestGame.Wire(Child(sentryGun.transform, "Rotatable/Turret").AddComponent<SentryGun>());
+		Prefab("Props/UpgradeMesh/SentryGun/Destroyed/SM_SentryGun_D_LVL01");
 		GameObject balcony = Prefab("Props/Balcony", typeof(BoxCollider2D), typeof(GridItem), typeof(CustomDragHandler), typeof(PropMobility), typeof(Balcony), typeof(PropRules));
 		balcony.GetComponent<GridItem>().numCellsX = 10;
 		balcony.GetComponent<GridItem>().numCellsY = 30;
@@ -604,9 +667,9 @@ public class BaseBuilderTests
 		return room;
 	}
 
-	// A prop prefab: a collider over four cells from its corner, its intel bubble, arrows and highlight, and the computer system
-	// that computers and servers hold; with the level meshes the game puts on it.
-	static void PropPrefab(string asset, string mesh)
+	// A prop prefab: a collider over four cells from its corner, its intel bubble, arrows and highlight; with the level meshes the
+	// game puts on it.
+	static GameObject PropPrefab(string asset, string mesh)
 	{
 		GameObject prop = Prefab("Props/" + asset, typeof(BoxCollider2D), typeof(GridItem), typeof(CustomDragHandler));
 		prop.tag = "Prop";
@@ -619,9 +682,9 @@ public class BaseBuilderTests
 		item.intelIcon = Child(prop.transform, "Intel/Icon", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 		Child(prop.transform, "Intel", typeof(Clickable));
 		prop.GetComponent<CustomDragHandler>().mobilityArrows = Child(prop.transform, "Arrows");
-		Child(prop.transform, "CMP_SecuritySystem", typeof(SecurityRoom));
 		for (int i = 1; i <= 3; i++)
 			Prefab("Props/UpgradeMesh/" + mesh + i);
+		return prop;
 	}
 
 	static GameObject Prefab(string name, params Type[] with)
@@ -677,6 +740,14 @@ public class BaseBuilderTests
 		Assert.True(TestGame.Until(() => MainCanvas.MainCanvasInstance.baseBuilderUiHandler.currentSelectedGridItem == room, 60));
 	}
 
+	// The upgrade button of the selected object's options in edit mode, and the upgrade screen it opens.
+	static UpgradeScreen ObjectUpgrade(RoomLayoutHandler layout)
+	{
+		layout.baseBuilder_optionController.ObjectUpgradeClick();
+		TestGame.Frames(1);
+		return MainCanvas.MainCanvasInstance.GetComponentInChildren<UpgradeScreen>();
+	}
+
 	// The upgrade button of the selected object's panel, and the upgrade screen it opens.
 	static T OpenUpgrade<T>() where T : Component
 	{
@@ -729,14 +800,6 @@ public class BaseBuilderTests
 			roomBase.AddGridItem(item);
 			return item;
 		});
-	}
-
-	// A screen the game loads from its prefab, held on the canvas as the prefab holds it and opened through the game's panel switcher.
-	static T OpenScreen<T>(GameManager game, string name) where T : Component
-	{
-		T screen = TestGame.Built<T>(name, MainCanvas.MainCanvasInstance.transform);
-		Assert.Equal(screen.gameObject, game.uiManager.CreateScreen(name, false, string.Empty, false));
-		return screen;
 	}
 
 	// Dismisses the alert on screen (cancel, or its only button) and returns its message.
