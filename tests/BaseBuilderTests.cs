@@ -383,7 +383,8 @@ public class BaseBuilderTests
 		Assert.True(ServerTimer.Instance.ServerTimeStamp - computer.timestamp < 5);
 	}
 
-	// Job 40: the store prices each copy of a room higher, refuses a buy the intel does not cover, and locks at the level's count.
+	// Job 40: the store prices each copy of a room higher, refuses a buy the intel does not cover, and locks at the level's count;
+	// premium generators are priced in badges.
 	[Fact]
 	public void StorePricesEachCopyHigherRefusesUnaffordableBuysAndLocksAtTheCount()
 	{
@@ -412,6 +413,14 @@ public class BaseBuilderTests
 		Assert.True(cell.lockPanel.activeSelf);
 		Assert.Equal(TestGame.Text("unlocksAtLevel", 2), cell.unlocksAtText.text);
 
+		// From security room level 2 a premium computer is sold for badges, and refused without them.
+		session.gameSession.missionbase.roomsList.Find(r => r.objectCode == "o1").objectLevel = 2;
+		StoreItem premium = StoreCell((SKBaseModal)game.skDataHolder.GetRoomDataInfoForEntity("oc6", "o143"));
+		Assert.Equal("50", premium.costLabel.text);
+		session.badges = 30;
+		premium.BuyButtonClick();
+		Assert.Equal(TestGame.Text("getMissingbadges", 20), CloseAlert(game));
+		Assert.Equal(30, session.badges);
 	}
 
 	// Job 34: saving commits the edited base, recomputes intel storage from the security room and servers, and uploads the base.
