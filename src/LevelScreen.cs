@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Loadout screen opened before a campaign mission, a PvP raid or a base play test (prefab
@@ -18,12 +19,129 @@ public class LevelScreen : MonoBehaviour
     [HideInInspector]
     public LevelModel levelModel;
 
+    [SerializeField]
+    private GameObject armoryCell;
+
+    [SerializeField]
+    private SelectedArmoryCell[] selectedArmoryCells;
+
+    [SerializeField]
+    private GameObject ammoPurchasePanel;
+
+    [SerializeField]
+    private Text armoryLevelNoText;
+
+    [SerializeField]
+    private Text ammoCountText;
+
+    [SerializeField]
+    private Text ammoPackBuyText;
+
+    [SerializeField]
+    private Text ammoCostText;
+
+    [SerializeField]
+    private Text ammoPackCost;
+
+    private MapArmoryUpgradeCell currentArmoryAmmoPanel;
+    private List<MapArmoryUpgradeCell> armoryCells = new List<MapArmoryUpgradeCell>();
+    private ArmoryModel[] slotArmories;
+
     /// <summary>
     /// PvP and base play test pass no level.
     /// </summary>
     public void Init(LevelModel level = null)
     {
         levelModel = level;
+    }
+
+    /// <summary>
+    /// One row per visible weapon, cloned from the template row, and the open slots holding the
+    /// loadout the opener filled.
+    /// </summary>
+    void Start()
+    {
+        List<ArmoryModel> allVisibleArmory = GameManager.Instance.skDataHolder.GetAllVisibleArmory();
+        for (int i = 0; i < allVisibleArmory.Count; i++)
+        {
+            MapArmoryUpgradeCell component = Instantiate(armoryCell, armoryCell.transform.parent, false).GetComponent<MapArmoryUpgradeCell>();
+            component.Init(allVisibleArmory[i], new OnAmmoButtonClick(OnAmmoClick));
+            component.GetComponent<Button>().onClick.AddListener(() => OnArmorySelected(component));
+            armoryCells.Add(component);
+        }
+        armoryCell.SetActive(false);
+        slotArmories = new ArmoryModel[selectedArmoryCells.Length];
+        List<ArmoryModel> selected = GameManager.Instance.gameSessionHandler.selectedArmories;
+        for (int i = 0; i < selected.Count && i < slotArmories.Length; i++)
+        {
+            FillSlot(i, selected[i]);
+        }
+    }
+
+    void FillSlot(int slot, ArmoryModel armory)
+    {
+        slotArmories[slot] = armory;
+        selectedArmoryCells[slot].Init(armory, armoryCells.Find(cell => cell.getArmoryData().objectCode == armory.objectCode));
+    }
+
+    /// <summary>
+    /// A tapped row puts its weapon, when unlocked and not yet taken, into the first open slot
+    /// that holds none.
+    /// </summary>
+    void OnArmorySelected(MapArmoryUpgradeCell cell)
+    {
+        List<ArmoryModel> selected = GameManager.Instance.gameSessionHandler.selectedArmories;
+        if (cell.armorySessionData == null || selected.Contains(cell.armorySessionData))
+        {
+            return;
+        }
+        for (int i = 0; i < slotArmories.Length; i++)
+        {
+            if (!selectedArmoryCells[i].isSlotLock() && !selected.Contains(slotArmories[i]))
+            {
+                selected.Add(cell.armorySessionData);
+                FillSlot(i, cell.armorySessionData);
+                UpdateAnalytics("add", cell.GetWeaponName());
+                return;
+            }
+        }
+    }
+
+    private void OnAmmoClick(MapArmoryUpgradeCell cell)
+    {
+        ammoPurchasePanel.SetActive(true);
+        currentArmoryAmmoPanel = cell;
+        setAmmoPanelUI();
+    }
+
+    private void setAmmoPanelUI()
+    {
+        armoryLevelNoText.text = currentArmoryAmmoPanel.levelNo.ToString();
+        if (currentArmoryAmmoPanel.getArmoryLevelData() != null)
+        {
+            ammoCountText.text = currentArmoryAmmoPanel.ammoCount.ToString() + "/" + currentArmoryAmmoPanel.getArmoryLevelData().ammoMaxStorage.ToString();
+        }
+        ammoPackBuyText.text = "BUY " + currentArmoryAmmoPanel.ammoPackCount.ToString() + " AMMO";
+        ammoPackCost.text = currentArmoryAmmoPanel.ammoPackCost.ToString();
+        ammoCostText.text = currentArmoryAmmoPanel.lastAmmoCost.ToString();
+    }
+
+    public void AmmoBuyClick()
+    {
+        currentArmoryAmmoPanel.AmmoPurchasePanelClick();
+        setAmmoPanelUI();
+    }
+
+    public void AmmoPackBuyClick()
+    {
+        currentArmoryAmmoPanel.AmmoPACKPurchasePanelClick();
+        setAmmoPanelUI();
+    }
+
+    public void AmmpPanelCloseClick()
+    {
+        ammoPurchasePanel.SetActive(false);
+        currentArmoryAmmoPanel = null;
     }
 
     /// <summary>

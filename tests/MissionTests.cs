@@ -57,46 +57,62 @@ public class MissionTests
 		return node;
 	}
 
-	// Job 42: the loadout unlocks the weapons the player's level reaches and fills as many slots with them as the security-room level
-	// opens (two, then one more at 3), shows the locked slots with the level they need, and a tapped slot gives its weapon back.
+	// Job 42: the map's difficulty button opens the level's loadout: a row per weapon, those the player's level reaches unlocked, and
+	// on the next opening the default weapons in as many slots as the security-room level opens (two, then one more at 3); the locked
+	// slots show the level they need. A tapped slot gives its weapon back and a tapped row puts it in the first free slot.
 	[Theory]
 	[InlineData(1, new[] { "o59", "o60" })]
 	[InlineData(3, new[] { "o59", "o60", "o61" })]
-	public void LoadoutFillsTheOpenSlotsAndATappedSlotGivesItsWeaponBack(int securityRoomLevel, string[] loadout)
+	public void LoadoutFillsTheOpenSlotsAndTapsMoveTheWeapons(int securityRoomLevel, string[] loadout)
 	{
 		GameManager game = TestGame.Launch();
 		TestGame.Scene("LevelMapScene");
 		game.gameSessionHandler.gameSession.missionbase.roomsList.RemoveAll(room => room.objectCode == "o1");
 		game.gameSessionHandler.gameSession.missionbase.roomsList.Add(new RoomModel { objectCode = "o1", objectLevel = securityRoomLevel });
-		GameObject screen = new GameObject("LevelSelectionScreenV2");
-		LevelScreen levelScreen = screen.AddComponent<LevelScreen>();
-		levelScreen.Init(game.skDataHolder.GetLevel("L1"));
-		Dictionary<string, MapArmoryUpgradeCell> cells = new Dictionary<string, MapArmoryUpgradeCell>();
-		foreach (ArmoryModel armory in game.skDataHolder.GetAllVisibleArmory())
-		{
-			cells[armory.objectCode] = TestGame.Built<MapArmoryUpgradeCell>(armory.objectCode, screen.transform);
-			cells[armory.objectCode].Init(armory, null);
-		}
+		Loadout();
+		new GameObject("MainCanvas", typeof(RectTransform)).AddComponent<MainCanvas>();
+		game.currentLevelCode = "L1";
+		DifficultyLevelSelectionScreen difficulty = TestGame.Built<DifficultyLevelSelectionScreen>("DifficultySelectionScreen");
+		difficulty.OnDifficultySelected(false);
+		TestGame.Frames(2);
 		Assert.Equal(game.skDataHolder.GetAllVisibleArmory().Where(a => a.unlockLevel <= securityRoomLevel).Select(a => a.objectCode),
 			game.gameSessionHandler.gameSession.armoryData.allArmories.Select(a => a.objectCode));
+		UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<LevelScreen>().gameObject);
+		TestGame.Frames(1);
 
-		game.gameSessionHandler.FillDefaultSelectedWeaponList();
+		difficulty.OnDifficultySelected(false);
+		TestGame.Frames(2);
+		LevelScreen screen = UnityEngine.Object.FindObjectOfType<LevelScreen>();
 		Assert.Equal(loadout, game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
-		Assert.Equal(loadout.Length, game.gameSessionHandler.totalEqipedEnergy());
-
-		SelectedArmoryCell first = Slot(screen, levelScreen, 1), third = Slot(screen, levelScreen, 3);
-		Assert.False(Field<GameObject>(first, "lockPanel").activeSelf);
-		Assert.Equal(securityRoomLevel < 3, Field<GameObject>(third, "lockPanel").activeSelf);
+		SelectedArmoryCell[] slots = Field<SelectedArmoryCell[]>(screen, "selectedArmoryCells");
+		Assert.Equal(loadout.Select(code => game.skDataHolder.GetArmory(code).armoryLevelData[0].energy.ToString()), slots.Take(loadout.Length).Select(slot => Field<Text>(slot, "energyText").text));
+		Assert.Equal(securityRoomLevel < 3, Field<GameObject>(slots[2], "lockPanel").activeSelf);
 		if (securityRoomLevel < 3)
-			Assert.Equal("3", Field<Text>(third, "secRoomLevelNo").text);
+			Assert.Equal("3", Field<Text>(slots[2], "secRoomLevelNo").text);
 
-		first.Init(game.gameSessionHandler.selectedArmories[0], cells["o59"]);
-		first.OnArmoryClick();
+		slots[0].OnArmoryClick();
 		Assert.Equal(loadout.Skip(1), game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
 		Assert.Equal(loadout.Length - 1, game.gameSessionHandler.totalEqipedEnergy());
+		Assert.False(Field<Image>(slots[0], "icon").transform.parent.gameObject.activeSelf);
+		MapArmoryUpgradeCell[] rows = screen.GetComponentsInChildren<MapArmoryUpgradeCell>();
+		rows.First(row => row.getArmoryData().objectCode == "o88").GetComponent<Button>().onClick.Invoke();
+		Assert.Equal(loadout.Skip(1).Append("o88"), game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
+		Assert.True(Field<Image>(slots[0], "icon").transform.parent.gameObject.activeSelf);
+		rows.First(row => row.getArmoryData().objectCode == "o90").GetComponent<Button>().onClick.Invoke();
+		Assert.Equal(loadout.Length, game.gameSessionHandler.selectedArmories.Count);
 	}
 
-	static SelectedArmoryCell Slot(GameObject screen, LevelScreen levelScreen, int number)
+	// The loadout prefab (Map/LevelSelectionScreenV2): its template weapon row and its four slots.
+	static LevelScreen Loadout()
+	{
+		LevelScreen screen = TestGame.Prefab<LevelScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Map/LevelSelectionScreenV2");
+		TestGame.Filled<MapArmoryUpgradeCell>(Field<GameObject>(screen, "armoryCell"), null, typeof(Button));
+		typeof(LevelScreen).GetField("selectedArmoryCells", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screen,
+			Enumerable.Range(1, 4).Select(number => Slot(screen, number)).ToArray());
+		return screen;
+	}
+
+	static SelectedArmoryCell Slot(LevelScreen screen, int number)
 	{
 		GameObject go = new GameObject("Slot" + number);
 		go.SetActive(false);
@@ -106,7 +122,7 @@ public class MissionTests
 		Field<Image>(cell, "icon").transform.SetParent(new GameObject("IconHolder").transform, false);
 		Field<Image>(cell, "icon").transform.parent.SetParent(cell.transform, false);
 		typeof(SelectedArmoryCell).GetField("slotNo", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(cell, number);
-		cell.levelScreen = levelScreen;
+		cell.levelScreen = screen;
 		cell.gameObject.SetActive(true);
 		go.SetActive(true);
 		return cell;
@@ -127,7 +143,7 @@ public class MissionTests
 		GameObject difficulty = PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/Map/DifficultySelectionScreen");
 		difficulty.AddComponent<RectTransform>();
 		TestGame.Built<DifficultyLevelSelectionScreen>("Alert", difficulty.transform);
-		PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/Map/LevelSelectionScreenV2").AddComponent<LevelScreen>();
+		Loadout();
 		game.gameSessionHandler.gameSession.armoryData.UnlockArmory("o59");
 		game.gameSessionHandler.gameSession.armoryData.UnlockArmory("o88");
 		MainCanvas canvas = new GameObject("MainCanvas", typeof(RectTransform)).AddComponent<MainCanvas>();
