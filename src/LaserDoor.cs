@@ -22,7 +22,7 @@ public class LaserDoor : MonoBehaviour {
 	/// </summary>
 	void Start () {
         Array.ForEach(hackTriggers, delegate (SecurityRoom trigger) {
-            trigger.OnHackCompleted += TriggerDoor;
+            trigger.OnTriggerPublished += TriggerDoor;
         });
 	}
 

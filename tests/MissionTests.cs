@@ -367,13 +367,20 @@ public class MissionTests
 	}
 
 	// Job 49: at a computer the action button walks the hero to it and starts the hack bar; when the bar has filled the computer is
-	// hacked, its linked objects switch on, the hero steps back and its intel is credited.
+	// hacked, its linked objects switch on, the laser door it is linked to opens, the hero steps back and its intel is credited.
 	[Fact]
 	public void ActionButtonHacksTheComputer()
 	{
 		PlayerControl hero = Mission("o59", "o88");
 		SecurityRoom room = Computer();
 		float depth = hero.transform.position.z;
+		GameObject lasers = new GameObject("LaserDoor");
+		LaserDoor door = lasers.AddComponent<LaserDoor>();
+		door.hackTriggers = new[] { room };
+		door.doorPanels = new[] { new GameObject("Lasers") };
+		door.closedState = new[] { Vector3.zero };
+		door.openState = new[] { new Vector3(0f, 6f, 0f) };
+		door.doorCollider = TestGame.Built<BoxCollider2D>("Collider", lasers.transform);
 
 		Enter(room.eventSource, hero);
 		LevelManager.Instance.singleActionController.performAction();
@@ -385,6 +392,9 @@ public class MissionTests
 		Assert.True(TestGame.Until(() => room.isHacked, 200));
 		TestGame.Frames(20);
 		Assert.True(room.effectedObjects[0].activeSelf);
+		Assert.True(door.isOpen);
+		Assert.False(door.doorCollider.enabled);
+		Assert.Equal(new Vector3(0f, 6f, 0f), door.doorPanels[0].transform.position);
 		Assert.False(hero.isPlayerHacking);
 		Assert.Equal(depth, hero.transform.position.z);
 		Assert.Equal(50, LevelManager.Instance.mainDriver.collectedIntel);
