@@ -168,50 +168,62 @@ public class MissionTests
 		Assert.Equal(new[] { "o59", "o88" }, game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
 	}
 
-	// Job 43: the loadout's play button starts the campaign level: its hero and level bundles load, and the Mission scene's level
-	// manager starts its drivers, resumes the clock the menus paused and keeps the player's loadout.
+	// Job 43: the loadout's play button starts the campaign level: its hero and level bundles load, and in the Mission scene the mission
+	// loader places the hero and the level's guards as the level's characters file has them, the level manager resumes the clock the
+	// menus paused and the player's loadout is kept.
 	[Fact]
-	public void PlayButtonLoadsTheLevelAndStartsItsDrivers()
+	public void PlayButtonLoadsTheLevelWithItsCharacters()
 	{
 		GameManager game = TestGame.Launch();
 		TestGame.Scene("LevelMapScene");
-		LevelScreen loadout = new GameObject("LevelSelectionScreenV2").AddComponent<LevelScreen>();
-		loadout.Init(game.skDataHolder.GetLevel("L1"));
-		game.gameSessionHandler.selectedArmories = new List<ArmoryModel> { game.skDataHolder.GetArmory("o88") };
+		PastTheTutorials(game);
+		LevelScreen loadout = UnityEngine.Object.Instantiate(Loadout());
+		loadout.Init(game.skDataHolder.GetLevel("L2"));
+		game.gameSessionHandler.selectedArmories = new List<ArmoryModel> { game.gameSessionHandler.gameSession.armoryData.UnlockArmory("o88") };
 		game.timeManager.Pause();
 		loadout.OnPlayButtonClick();
 		TestGame.Scene("Mission");
 		Assert.Equal(LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, game.levelStates.LevelType);
-		Assert.Equal("L1", game.gameSessionHandler.currentLevel);
+		Assert.Equal("L2", game.gameSessionHandler.currentLevel);
 		Assert.True(game.assetBundleManager.IsBundleLoaded("Hero"));
-		Assert.True(game.assetBundleManager.IsBundleLoaded(game.skDataHolder.GetLevel("L1").prefabName));
+		Assert.True(game.assetBundleManager.IsBundleLoaded("KM_Level2"));
 
-		LevelManager manager = new GameObject("LevelManager").AddComponent<LevelManager>();
-		TestGame.Frames(1);
-		Assert.Same(manager, LevelManager.Instance);
-		Assert.NotNull(manager.inputController);
-		Assert.NotNull(manager.objectiveController);
+		TestGame.Prefab<PlayerControl>("AssetBundles/Hero/Hero", hero => hero.effectsManager = TestGame.Built<EffectsManager>("Effects", hero.transform),
+			typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(Trajectory));
+		new GameObject("Extents", typeof(BoxCollider2D)).transform.SetParent(PlayerLoopHost.NewPrefab("AssetBundles/KM_Level2/KM_Level2").transform, false);
+		Guard(PlayerLoopHost.NewPrefab("AssetBundles/Enemy_camp/Enemy"));
+		LevelManager manager = Drivers();
+		MainDriver hud = manager.mainDriver;
+		hud.missionBottomHUD = TestGame.Built<MissionBottomHudController>("BottomHUD", hud.transform);
+		hud.HudPanel.SetActive(false);
+		hud.lives.transform.SetParent(hud.HudPanel.transform, false);
+		hud.weaponSelectionScript.transform.SetParent(hud.HudPanel.transform, false);
+		MissionBaseLoader loader = new GameObject("MissionBaseLoader").AddComponent<MissionBaseLoader>();
+		loader.levelname = string.Empty;
+		new GameObject("Characters").transform.SetParent(loader.transform, false);
+		manager.gameObject.SetActive(true);
+		Assert.True(TestGame.Until(() => manager.enemyController.enemiesList.Count == 3, 50));
 		Assert.False(game.timeManager.IsPaused);
+		Assert.Same(loader.transform.Find("Characters"), manager.playerController.transform.parent);
+		Assert.True(manager.playerController.gameObject.activeSelf);
+		Assert.Equal(new Vector3(2f, 1f, 11f), manager.playerController.transform.position);
+		Assert.Equal(new[] { 20f, 40f, 60f }, manager.enemyController.enemiesList.Select(guard => guard.transform.position.x));
 		Assert.Equal(new[] { "o88" }, game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
 	}
 
-	// The Mission scene as its level prefab holds it, for a player past the tutorials: LevelManager with the camera, tutorial and HUD
-	// drivers, and the hero carrying the given weapons.
-	static PlayerControl Mission(params string[] weapons)
+	static void PastTheTutorials(GameManager game)
 	{
-		GameManager game = TestGame.Launch();
-		TestGame.Scene("LevelMapScene");
-		game.gameSessionHandler.currentLevel = "L3";
 		game.gameSessionHandler.CampaignTutorialLevel = GameConstants.CT_COMPLETED_STAGEIV;
 		TutorialData.MoveDataToDocumentsPath("Steps");
 		TutorialData steps = TutorialData.LoadData("Steps");
 		foreach (TutorialStep step in steps.tutorialSteps)
 			step.completed = true;
 		TutorialData.SaveData(steps, "Steps");
-		game.gameSessionHandler.selectedArmories = weapons.Select(code => game.gameSessionHandler.gameSession.armoryData.UnlockArmory(code)).ToList();
-		game.LoadScene("Mission", "KM_Level3", LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, 2.5f);
-		TestGame.Scene("Mission");
+	}
 
+	// The Mission scene's level manager with the camera, tutorial and HUD drivers, not yet woken.
+	static LevelManager Drivers()
+	{
 		PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/CMP_Knife");
 		GameObject root = new GameObject("LevelManager");
 		root.SetActive(false);
@@ -233,9 +245,25 @@ public class MissionTests
 			slot.transform.SetParent(wheel.transform, false);
 			wheel.weaponsList.Add(slot);
 		}
-		manager.playerController = TestGame.Built<PlayerControl>("Hero", root.transform, null, typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(Trajectory));
+		return manager;
+	}
+
+	// The Mission scene as its level prefab holds it, for a player past the tutorials: the level manager with its drivers, and the hero
+	// carrying the given weapons.
+	static PlayerControl Mission(params string[] weapons)
+	{
+		GameManager game = TestGame.Launch();
+		TestGame.Scene("LevelMapScene");
+		game.gameSessionHandler.currentLevel = "L3";
+		PastTheTutorials(game);
+		game.gameSessionHandler.selectedArmories = weapons.Select(code => game.gameSessionHandler.gameSession.armoryData.UnlockArmory(code)).ToList();
+		game.LoadScene("Mission", "KM_Level3", LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, 2.5f);
+		TestGame.Scene("Mission");
+
+		LevelManager manager = Drivers();
+		manager.playerController = TestGame.Built<PlayerControl>("Hero", manager.transform, null, typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(Trajectory));
 		manager.playerController.effectsManager = TestGame.Built<EffectsManager>("Effects", manager.playerController.transform);
-		root.SetActive(true);
+		manager.gameObject.SetActive(true);
 		TestGame.Frames(2);
 		return manager.playerController;
 	}
@@ -424,10 +452,22 @@ public class MissionTests
 	// A guard of the level, as the enemy loader places it: his action icons, his lives from his level's upgrade row, and his room.
 	static EnemyPatrol Guard(Vector3 position, BoxCollider2D room)
 	{
-		IconPrefab("ActionIcon_Anim");
 		GameObject go = new GameObject("Guard");
 		go.SetActive(false);
 		go.transform.position = position;
+		EnemyPatrol guard = Guard(go);
+		guard.roomSizeCollider = room;
+		guard.patrolDisable = true;
+		guard.id = 1;
+		LevelManager.Instance.enemyController.enemiesList.Add(guard);
+		guard.propertiesComponent.GetEnemyInfo();
+		go.SetActive(true);
+		return guard;
+	}
+
+	static EnemyPatrol Guard(GameObject go)
+	{
+		IconPrefab("ActionIcon_Anim");
 		EnemyProperties properties = go.AddComponent<EnemyProperties>();
 		properties.objectCode = "o17";
 		properties.currentEnemyType = EnemyType.kNormal1;
@@ -439,12 +479,6 @@ public class MissionTests
 		guard.shootButton = TestGame.Built<Clickable>("Shoot", go.transform);
 		guard.knifeButton = TestGame.Built<Clickable>("Knife", go.transform);
 		guard.shoeKnifeButton = TestGame.Built<Clickable>("ShoeKnife", go.transform);
-		guard.roomSizeCollider = room;
-		guard.patrolDisable = true;
-		guard.id = 1;
-		LevelManager.Instance.enemyController.enemiesList.Add(guard);
-		properties.GetEnemyInfo();
-		go.SetActive(true);
 		return guard;
 	}
 
