@@ -317,7 +317,7 @@ public class MissionTests
 	// An icon prefab of Prefabs/DevPrefabs: the animated Clickable the game's code swaps in for a zone's or an enemy's icon.
 	static void IconPrefab(string name)
 	{
-		Clickable icon = TestGame.Built<Clickable>("AnimObject", PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/" + name).transform, null, typeof(Animator));
+		Clickable icon = TestGame.Built<Clickable>("AnimObject", PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/" + name).transform, null, typeof(Animator), typeof(BoxCollider2D));
 		icon.iconSprite.AddComponent<SpriteRenderer>();
 	}
 
@@ -447,6 +447,67 @@ public class MissionTests
 		Assert.False(room.isDoorLocked);
 		Assert.True(hero.isPlayerHacking);
 		Assert.True(room.healthBar.activeSelf);
+	}
+
+	// A camera of the level as its prefab holds it: the controller six levels down its grid item, the rotating camera on its holder
+	// (the AR-effected body the hack bar goes over), and the icon, hack image, text and health prefabs it and the AR hack load.
+	static CCCameraController SecurityCamera()
+	{
+		IconPrefab("ActionIcon_Anim");
+		PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/AR/HackImage");
+		PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/TextPopUp");
+		GameObject health = PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/HealthProgress");
+		new GameObject("Health1", typeof(SpriteRenderer)).transform.SetParent(health.transform, false);
+		new GameObject("Lives", typeof(TextMesh)).transform.SetParent(health.transform, false);
+		TestGame.Prefab<HealthBar>("Prefabs/Ingame_Prefabs/AR/TimeIndicatorBar", bar => bar.progressBar = bar.gameObject.AddComponent<SpriteRenderer>());
+		Transform item = new GameObject("CCCamera").transform;
+		for (int i = 0; i < 5; i++)
+		{
+			Transform part = new GameObject("Part" + i).transform;
+			part.SetParent(item, false);
+			item = part;
+		}
+		CCCameraController camera = TestGame.Built<CCCameraController>("CameraController", item, c => c.hackSources = new SecurityRoom[0]);
+		camera.cameraProjectorShadow = null;
+		GameObject holder = camera.rotatingCamera.transform.parent.gameObject;
+		holder.AddComponent<BoxCollider2D>();
+		holder.AddComponent<CCCameraHolder>().targetCameraController = camera;
+		TestGame.Frames(2);
+		return camera;
+	}
+
+	// Job 50: the AR button zooms the view out into AR mode, which holds the clock; the hack icon of the camera in the room takes the
+	// action button, and the hack bar over the camera fills all the same: the camera is taken over, one AR hack is spent and the AR
+	// button is back.
+	[Fact]
+	public void ArGlassesHackTheCamera()
+	{
+		PlayerControl hero = Mission("o59", "o88");
+		LevelManager level = LevelManager.Instance;
+		level.ComputerHackEffect = new GameObject("FX_Hacked");
+		level.ComputerHackEffect.SetActive(false);
+		foreach (Type effect in new[] { typeof(UnityStandardAssets.ImageEffects.Grayscale), typeof(UnityStandardAssets.ImageEffects.Fisheye), typeof(UnityStandardAssets.ImageEffects.NoiseAndScratches) })
+			level.cameraController.gameObject.AddComponent(effect);
+		CCCameraController camera = SecurityCamera();
+		// The camera finds its room by a ray, which hits nothing here: it is given the room the view follows, as the ray would find it.
+		typeof(CCCameraController).GetField("roomSizeCollider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, level.cameraController.roomFollow);
+		Button arButton = level.mainDriver.arButton.GetComponent<Button>();
+
+		// Rays hit nothing here, so the feet's linecasts never find the floor: the hero is held grounded as the floor would hold him.
+		typeof(PlayerControl).GetField("isGrounded", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(hero, true);
+		level.mainDriver.OnARClicked(true);
+		TestGame.Frames(15);
+		Assert.Equal(CameraController.CameraState.ARMode, level.cameraController.GetState());
+		Assert.True(level.timeManager.IsPaused);
+		Assert.True(arButton.interactable);
+
+		level.singleActionController.performAction();
+		Assert.True(camera.arHacked);
+		Assert.False(arButton.interactable);
+		Assert.True(TestGame.Until(() => arButton.interactable, 200));
+		Assert.True(level.timeManager.IsPaused);
+		Assert.Equal(1, level.mainDriver.ArModeHackCount);
+		Assert.True(level.ComputerHackEffect.activeSelf);
 	}
 
 	// A guard of the level, as the enemy loader places it: his action icons, his lives from his level's upgrade row, and his room.
