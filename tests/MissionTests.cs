@@ -57,46 +57,62 @@ public class MissionTests
 		return node;
 	}
 
-	// Job 42: the loadout unlocks the weapons the player's level reaches and fills as many slots with them as the security-room level
-	// opens (two, then one more at 3), shows the locked slots with the level they need, and a tapped slot gives its weapon back.
+	// Job 42: the map's difficulty button opens the level's loadout: a row per weapon, those the player's level reaches unlocked, and
+	// on the next opening the default weapons in as many slots as the security-room level opens (two, then one more at 3); the locked
+	// slots show the level they need. A tapped slot gives its weapon back and a tapped row puts it in the first free slot.
 	[Theory]
 	[InlineData(1, new[] { "o59", "o60" })]
 	[InlineData(3, new[] { "o59", "o60", "o61" })]
-	public void LoadoutFillsTheOpenSlotsAndATappedSlotGivesItsWeaponBack(int securityRoomLevel, string[] loadout)
+	public void LoadoutFillsTheOpenSlotsAndTapsMoveTheWeapons(int securityRoomLevel, string[] loadout)
 	{
 		GameManager game = TestGame.Launch();
 		TestGame.Scene("LevelMapScene");
 		game.gameSessionHandler.gameSession.missionbase.roomsList.RemoveAll(room => room.objectCode == "o1");
 		game.gameSessionHandler.gameSession.missionbase.roomsList.Add(new RoomModel { objectCode = "o1", objectLevel = securityRoomLevel });
-		GameObject screen = new GameObject("LevelSelectionScreenV2");
-		LevelScreen levelScreen = screen.AddComponent<LevelScreen>();
-		levelScreen.Init(game.skDataHolder.GetLevel("L1"));
-		Dictionary<string, MapArmoryUpgradeCell> cells = new Dictionary<string, MapArmoryUpgradeCell>();
-		foreach (ArmoryModel armory in game.skDataHolder.GetAllVisibleArmory())
-		{
-			cells[armory.objectCode] = TestGame.Built<MapArmoryUpgradeCell>(armory.objectCode, screen.transform);
-			cells[armory.objectCode].Init(armory, null);
-		}
+		Loadout();
+		new GameObject("MainCanvas", typeof(RectTransform)).AddComponent<MainCanvas>();
+		game.currentLevelCode = "L1";
+		DifficultyLevelSelectionScreen difficulty = TestGame.Built<DifficultyLevelSelectionScreen>("DifficultySelectionScreen");
+		difficulty.OnDifficultySelected(false);
+		TestGame.Frames(2);
 		Assert.Equal(game.skDataHolder.GetAllVisibleArmory().Where(a => a.unlockLevel <= securityRoomLevel).Select(a => a.objectCode),
 			game.gameSessionHandler.gameSession.armoryData.allArmories.Select(a => a.objectCode));
+		UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<LevelScreen>().gameObject);
+		TestGame.Frames(1);
 
-		game.gameSessionHandler.FillDefaultSelectedWeaponList();
+		difficulty.OnDifficultySelected(false);
+		TestGame.Frames(2);
+		LevelScreen screen = UnityEngine.Object.FindObjectOfType<LevelScreen>();
 		Assert.Equal(loadout, game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
-		Assert.Equal(loadout.Length, game.gameSessionHandler.totalEqipedEnergy());
-
-		SelectedArmoryCell first = Slot(screen, levelScreen, 1), third = Slot(screen, levelScreen, 3);
-		Assert.False(Field<GameObject>(first, "lockPanel").activeSelf);
-		Assert.Equal(securityRoomLevel < 3, Field<GameObject>(third, "lockPanel").activeSelf);
+		SelectedArmoryCell[] slots = Field<SelectedArmoryCell[]>(screen, "selectedArmoryCells");
+		Assert.Equal(loadout.Select(code => game.skDataHolder.GetArmory(code).armoryLevelData[0].energy.ToString()), slots.Take(loadout.Length).Select(slot => Field<Text>(slot, "energyText").text));
+		Assert.Equal(securityRoomLevel < 3, Field<GameObject>(slots[2], "lockPanel").activeSelf);
 		if (securityRoomLevel < 3)
-			Assert.Equal("3", Field<Text>(third, "secRoomLevelNo").text);
+			Assert.Equal("3", Field<Text>(slots[2], "secRoomLevelNo").text);
 
-		first.Init(game.gameSessionHandler.selectedArmories[0], cells["o59"]);
-		first.OnArmoryClick();
+		slots[0].OnArmoryClick();
 		Assert.Equal(loadout.Skip(1), game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
 		Assert.Equal(loadout.Length - 1, game.gameSessionHandler.totalEqipedEnergy());
+		Assert.False(Field<Image>(slots[0], "icon").transform.parent.gameObject.activeSelf);
+		MapArmoryUpgradeCell[] rows = screen.GetComponentsInChildren<MapArmoryUpgradeCell>();
+		rows.First(row => row.getArmoryData().objectCode == "o88").GetComponent<Button>().onClick.Invoke();
+		Assert.Equal(loadout.Skip(1).Append("o88"), game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
+		Assert.True(Field<Image>(slots[0], "icon").transform.parent.gameObject.activeSelf);
+		rows.First(row => row.getArmoryData().objectCode == "o90").GetComponent<Button>().onClick.Invoke();
+		Assert.Equal(loadout.Length, game.gameSessionHandler.selectedArmories.Count);
 	}
 
-	static SelectedArmoryCell Slot(GameObject screen, LevelScreen levelScreen, int number)
+	// The loadout prefab (Map/LevelSelectionScreenV2): its template weapon row and its four slots.
+	static LevelScreen Loadout()
+	{
+		LevelScreen screen = TestGame.Prefab<LevelScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Map/LevelSelectionScreenV2");
+		TestGame.Filled<MapArmoryUpgradeCell>(Field<GameObject>(screen, "armoryCell"), null, typeof(Button));
+		typeof(LevelScreen).GetField("selectedArmoryCells", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screen,
+			Enumerable.Range(1, 4).Select(number => Slot(screen, number)).ToArray());
+		return screen;
+	}
+
+	static SelectedArmoryCell Slot(LevelScreen screen, int number)
 	{
 		GameObject go = new GameObject("Slot" + number);
 		go.SetActive(false);
@@ -106,7 +122,7 @@ public class MissionTests
 		Field<Image>(cell, "icon").transform.SetParent(new GameObject("IconHolder").transform, false);
 		Field<Image>(cell, "icon").transform.parent.SetParent(cell.transform, false);
 		typeof(SelectedArmoryCell).GetField("slotNo", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(cell, number);
-		cell.levelScreen = levelScreen;
+		cell.levelScreen = screen;
 		cell.gameObject.SetActive(true);
 		go.SetActive(true);
 		return cell;
@@ -127,7 +143,7 @@ public class MissionTests
 		GameObject difficulty = PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/Map/DifficultySelectionScreen");
 		difficulty.AddComponent<RectTransform>();
 		TestGame.Built<DifficultyLevelSelectionScreen>("Alert", difficulty.transform);
-		PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/UI/Panels/Map/LevelSelectionScreenV2").AddComponent<LevelScreen>();
+		Loadout();
 		game.gameSessionHandler.gameSession.armoryData.UnlockArmory("o59");
 		game.gameSessionHandler.gameSession.armoryData.UnlockArmory("o88");
 		MainCanvas canvas = new GameObject("MainCanvas", typeof(RectTransform)).AddComponent<MainCanvas>();
@@ -152,50 +168,62 @@ public class MissionTests
 		Assert.Equal(new[] { "o59", "o88" }, game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
 	}
 
-	// Job 43: the loadout's play button starts the campaign level: its hero and level bundles load, and the Mission scene's level
-	// manager starts its drivers, resumes the clock the menus paused and keeps the player's loadout.
+	// Job 43: the loadout's play button starts the campaign level: its hero and level bundles load, and in the Mission scene the mission
+	// loader places the hero and the level's guards as the level's characters file has them, the level manager resumes the clock the
+	// menus paused and the player's loadout is kept.
 	[Fact]
-	public void PlayButtonLoadsTheLevelAndStartsItsDrivers()
+	public void PlayButtonLoadsTheLevelWithItsCharacters()
 	{
 		GameManager game = TestGame.Launch();
 		TestGame.Scene("LevelMapScene");
-		LevelScreen loadout = new GameObject("LevelSelectionScreenV2").AddComponent<LevelScreen>();
-		loadout.Init(game.skDataHolder.GetLevel("L1"));
-		game.gameSessionHandler.selectedArmories = new List<ArmoryModel> { game.skDataHolder.GetArmory("o88") };
+		PastTheTutorials(game);
+		LevelScreen loadout = UnityEngine.Object.Instantiate(Loadout());
+		loadout.Init(game.skDataHolder.GetLevel("L2"));
+		game.gameSessionHandler.selectedArmories = new List<ArmoryModel> { game.gameSessionHandler.gameSession.armoryData.UnlockArmory("o88") };
 		game.timeManager.Pause();
 		loadout.OnPlayButtonClick();
 		TestGame.Scene("Mission");
 		Assert.Equal(LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, game.levelStates.LevelType);
-		Assert.Equal("L1", game.gameSessionHandler.currentLevel);
+		Assert.Equal("L2", game.gameSessionHandler.currentLevel);
 		Assert.True(game.assetBundleManager.IsBundleLoaded("Hero"));
-		Assert.True(game.assetBundleManager.IsBundleLoaded(game.skDataHolder.GetLevel("L1").prefabName));
+		Assert.True(game.assetBundleManager.IsBundleLoaded("KM_Level2"));
 
-		LevelManager manager = new GameObject("LevelManager").AddComponent<LevelManager>();
-		TestGame.Frames(1);
-		Assert.Same(manager, LevelManager.Instance);
-		Assert.NotNull(manager.inputController);
-		Assert.NotNull(manager.objectiveController);
+		TestGame.Prefab<PlayerControl>("AssetBundles/Hero/Hero", hero => hero.effectsManager = TestGame.Built<EffectsManager>("Effects", hero.transform),
+			typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(Trajectory));
+		new GameObject("Extents", typeof(BoxCollider2D)).transform.SetParent(PlayerLoopHost.NewPrefab("AssetBundles/KM_Level2/KM_Level2").transform, false);
+		Guard(PlayerLoopHost.NewPrefab("AssetBundles/Enemy_camp/Enemy"));
+		LevelManager manager = Drivers();
+		MainDriver hud = manager.mainDriver;
+		hud.missionBottomHUD = TestGame.Built<MissionBottomHudController>("BottomHUD", hud.transform);
+		hud.HudPanel.SetActive(false);
+		hud.lives.transform.SetParent(hud.HudPanel.transform, false);
+		hud.weaponSelectionScript.transform.SetParent(hud.HudPanel.transform, false);
+		MissionBaseLoader loader = new GameObject("MissionBaseLoader").AddComponent<MissionBaseLoader>();
+		loader.levelname = string.Empty;
+		new GameObject("Characters").transform.SetParent(loader.transform, false);
+		manager.gameObject.SetActive(true);
+		Assert.True(TestGame.Until(() => manager.enemyController.enemiesList.Count == 3, 50));
 		Assert.False(game.timeManager.IsPaused);
+		Assert.Same(loader.transform.Find("Characters"), manager.playerController.transform.parent);
+		Assert.True(manager.playerController.gameObject.activeSelf);
+		Assert.Equal(new Vector3(2f, 1f, 11f), manager.playerController.transform.position);
+		Assert.Equal(new[] { 20f, 40f, 60f }, manager.enemyController.enemiesList.Select(guard => guard.transform.position.x));
 		Assert.Equal(new[] { "o88" }, game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
 	}
 
-	// The Mission scene as its level prefab holds it, for a player past the tutorials: LevelManager with the camera, tutorial and HUD
-	// drivers, and the hero carrying the given weapons.
-	static PlayerControl Mission(params string[] weapons)
+	static void PastTheTutorials(GameManager game)
 	{
-		GameManager game = TestGame.Launch();
-		TestGame.Scene("LevelMapScene");
-		game.gameSessionHandler.currentLevel = "L3";
 		game.gameSessionHandler.CampaignTutorialLevel = GameConstants.CT_COMPLETED_STAGEIV;
 		TutorialData.MoveDataToDocumentsPath("Steps");
 		TutorialData steps = TutorialData.LoadData("Steps");
 		foreach (TutorialStep step in steps.tutorialSteps)
 			step.completed = true;
 		TutorialData.SaveData(steps, "Steps");
-		game.gameSessionHandler.selectedArmories = weapons.Select(code => game.gameSessionHandler.gameSession.armoryData.UnlockArmory(code)).ToList();
-		game.LoadScene("Mission", "KM_Level3", LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, 2.5f);
-		TestGame.Scene("Mission");
+	}
 
+	// The Mission scene's level manager with the camera, tutorial and HUD drivers, not yet woken.
+	static LevelManager Drivers()
+	{
 		PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/CMP_Knife");
 		GameObject root = new GameObject("LevelManager");
 		root.SetActive(false);
@@ -217,9 +245,25 @@ public class MissionTests
 			slot.transform.SetParent(wheel.transform, false);
 			wheel.weaponsList.Add(slot);
 		}
-		manager.playerController = TestGame.Built<PlayerControl>("Hero", root.transform, null, typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(Trajectory));
+		return manager;
+	}
+
+	// The Mission scene as its level prefab holds it, for a player past the tutorials: the level manager with its drivers, and the hero
+	// carrying the given weapons.
+	static PlayerControl Mission(params string[] weapons)
+	{
+		GameManager game = TestGame.Launch();
+		TestGame.Scene("LevelMapScene");
+		game.gameSessionHandler.currentLevel = "L3";
+		PastTheTutorials(game);
+		game.gameSessionHandler.selectedArmories = weapons.Select(code => game.gameSessionHandler.gameSession.armoryData.UnlockArmory(code)).ToList();
+		game.LoadScene("Mission", "KM_Level3", LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL, 2.5f);
+		TestGame.Scene("Mission");
+
+		LevelManager manager = Drivers();
+		manager.playerController = TestGame.Built<PlayerControl>("Hero", manager.transform, null, typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(Trajectory));
 		manager.playerController.effectsManager = TestGame.Built<EffectsManager>("Effects", manager.playerController.transform);
-		root.SetActive(true);
+		manager.gameObject.SetActive(true);
 		TestGame.Frames(2);
 		return manager.playerController;
 	}
@@ -273,7 +317,7 @@ public class MissionTests
 	// An icon prefab of Prefabs/DevPrefabs: the animated Clickable the game's code swaps in for a zone's or an enemy's icon.
 	static void IconPrefab(string name)
 	{
-		Clickable icon = TestGame.Built<Clickable>("AnimObject", PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/" + name).transform, null, typeof(Animator));
+		Clickable icon = TestGame.Built<Clickable>("AnimObject", PlayerLoopHost.NewPrefab("Prefabs/DevPrefabs/" + name).transform, null, typeof(Animator), typeof(BoxCollider2D));
 		icon.iconSprite.AddComponent<SpriteRenderer>();
 	}
 
@@ -351,13 +395,20 @@ public class MissionTests
 	}
 
 	// Job 49: at a computer the action button walks the hero to it and starts the hack bar; when the bar has filled the computer is
-	// hacked, its linked objects switch on, the hero steps back and its intel is credited.
+	// hacked, its linked objects switch on, the laser door it is linked to opens, the hero steps back and its intel is credited.
 	[Fact]
 	public void ActionButtonHacksTheComputer()
 	{
 		PlayerControl hero = Mission("o59", "o88");
 		SecurityRoom room = Computer();
 		float depth = hero.transform.position.z;
+		GameObject lasers = new GameObject("LaserDoor");
+		LaserDoor door = lasers.AddComponent<LaserDoor>();
+		door.hackTriggers = new[] { room };
+		door.doorPanels = new[] { new GameObject("Lasers") };
+		door.closedState = new[] { Vector3.zero };
+		door.openState = new[] { new Vector3(0f, 6f, 0f) };
+		door.doorCollider = TestGame.Built<BoxCollider2D>("Collider", lasers.transform);
 
 		Enter(room.eventSource, hero);
 		LevelManager.Instance.singleActionController.performAction();
@@ -369,6 +420,9 @@ public class MissionTests
 		Assert.True(TestGame.Until(() => room.isHacked, 200));
 		TestGame.Frames(20);
 		Assert.True(room.effectedObjects[0].activeSelf);
+		Assert.True(door.isOpen);
+		Assert.False(door.doorCollider.enabled);
+		Assert.Equal(new Vector3(0f, 6f, 0f), door.doorPanels[0].transform.position);
 		Assert.False(hero.isPlayerHacking);
 		Assert.Equal(depth, hero.transform.position.z);
 		Assert.Equal(50, LevelManager.Instance.mainDriver.collectedIntel);
@@ -395,13 +449,86 @@ public class MissionTests
 		Assert.True(room.healthBar.activeSelf);
 	}
 
+	// A camera of the level as its prefab holds it: the controller six levels down its grid item, the rotating camera on its holder
+	// (the AR-effected body the hack bar goes over), and the icon, hack image, text and health prefabs it and the AR hack load.
+	static CCCameraController SecurityCamera()
+	{
+		IconPrefab("ActionIcon_Anim");
+		PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/AR/HackImage");
+		PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/TextPopUp");
+		GameObject health = PlayerLoopHost.NewPrefab("Prefabs/Ingame_Prefabs/HealthProgress");
+		new GameObject("Health1", typeof(SpriteRenderer)).transform.SetParent(health.transform, false);
+		new GameObject("Lives", typeof(TextMesh)).transform.SetParent(health.transform, false);
+		TestGame.Prefab<HealthBar>("Prefabs/Ingame_Prefabs/AR/TimeIndicatorBar", bar => bar.progressBar = bar.gameObject.AddComponent<SpriteRenderer>());
+		Transform item = new GameObject("CCCamera").transform;
+		for (int i = 0; i < 5; i++)
+		{
+			Transform part = new GameObject("Part" + i).transform;
+			part.SetParent(item, false);
+			item = part;
+		}
+		CCCameraController camera = TestGame.Built<CCCameraController>("CameraController", item, c => c.hackSources = new SecurityRoom[0]);
+		camera.cameraProjectorShadow = null;
+		GameObject holder = camera.rotatingCamera.transform.parent.gameObject;
+		holder.AddComponent<BoxCollider2D>();
+		holder.AddComponent<CCCameraHolder>().targetCameraController = camera;
+		TestGame.Frames(2);
+		return camera;
+	}
+
+	// Job 50: the AR button zooms the view out into AR mode, which holds the clock; the hack icon of the camera in the room takes the
+	// action button, and the hack bar over the camera fills all the same: the camera is taken over, one AR hack is spent and the AR
+	// button is back.
+	[Fact]
+	public void ArGlassesHackTheCamera()
+	{
+		PlayerControl hero = Mission("o59", "o88");
+		LevelManager level = LevelManager.Instance;
+		level.ComputerHackEffect = new GameObject("FX_Hacked");
+		level.ComputerHackEffect.SetActive(false);
+		foreach (Type effect in new[] { typeof(UnityStandardAssets.ImageEffects.Grayscale), typeof(UnityStandardAssets.ImageEffects.Fisheye), typeof(UnityStandardAssets.ImageEffects.NoiseAndScratches) })
+			level.cameraController.gameObject.AddComponent(effect);
+		CCCameraController camera = SecurityCamera();
+		// The camera finds its room by a ray, which hits nothing here: it is given the room the view follows, as the ray would find it.
+		typeof(CCCameraController).GetField("roomSizeCollider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, level.cameraController.roomFollow);
+		Button arButton = level.mainDriver.arButton.GetComponent<Button>();
+
+		// Rays hit nothing here, so the feet's linecasts never find the floor: the hero is held grounded as the floor would hold him.
+		typeof(PlayerControl).GetField("isGrounded", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(hero, true);
+		level.mainDriver.OnARClicked(true);
+		TestGame.Frames(15);
+		Assert.Equal(CameraController.CameraState.ARMode, level.cameraController.GetState());
+		Assert.True(level.timeManager.IsPaused);
+		Assert.True(arButton.interactable);
+
+		level.singleActionController.performAction();
+		Assert.True(camera.arHacked);
+		Assert.False(arButton.interactable);
+		Assert.True(TestGame.Until(() => arButton.interactable, 200));
+		Assert.True(level.timeManager.IsPaused);
+		Assert.Equal(1, level.mainDriver.ArModeHackCount);
+		Assert.True(level.ComputerHackEffect.activeSelf);
+	}
+
 	// A guard of the level, as the enemy loader places it: his action icons, his lives from his level's upgrade row, and his room.
 	static EnemyPatrol Guard(Vector3 position, BoxCollider2D room)
 	{
-		IconPrefab("ActionIcon_Anim");
 		GameObject go = new GameObject("Guard");
 		go.SetActive(false);
 		go.transform.position = position;
+		EnemyPatrol guard = Guard(go);
+		guard.roomSizeCollider = room;
+		guard.patrolDisable = true;
+		guard.id = 1;
+		LevelManager.Instance.enemyController.enemiesList.Add(guard);
+		guard.propertiesComponent.GetEnemyInfo();
+		go.SetActive(true);
+		return guard;
+	}
+
+	static EnemyPatrol Guard(GameObject go)
+	{
+		IconPrefab("ActionIcon_Anim");
 		EnemyProperties properties = go.AddComponent<EnemyProperties>();
 		properties.objectCode = "o17";
 		properties.currentEnemyType = EnemyType.kNormal1;
@@ -413,12 +540,6 @@ public class MissionTests
 		guard.shootButton = TestGame.Built<Clickable>("Shoot", go.transform);
 		guard.knifeButton = TestGame.Built<Clickable>("Knife", go.transform);
 		guard.shoeKnifeButton = TestGame.Built<Clickable>("ShoeKnife", go.transform);
-		guard.roomSizeCollider = room;
-		guard.patrolDisable = true;
-		guard.id = 1;
-		LevelManager.Instance.enemyController.enemiesList.Add(guard);
-		properties.GetEnemyInfo();
-		go.SetActive(true);
 		return guard;
 	}
 
