@@ -302,6 +302,7 @@ public class SKApiHandler : MonoBehaviour {
             }
             else
             {
+                StopCoroutine(timeOutCoroutine);
                 string errorMessage = www.error;
 
                 if (www != null)

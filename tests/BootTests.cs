@@ -237,6 +237,32 @@ public class BootTests
 		Assert.Equal(me, game.skApiHandler.Username);
 	}
 
+	// Job 3: a server that answers but fails the latest-version request gets one retry a second, no more, also past the
+	// request time-out.
+	[Fact]
+	public void FailingLatestVersionIsRetriedOnceASecond()
+	{
+		string user = TestGame.Launch().skApiHandler.Username;
+		string record = Path.Combine(server.DataDir, "users", user + ".json");
+		string saved = File.ReadAllText(record);
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		try
+		{
+			File.WriteAllText(record, "broken");
+			Console.SetOut(TextWriter.Synchronized(log));
+			StartGame(false);
+			TestGame.Frames((int)(2 * GameConstants.REQUEST_TIMEOUT / 0.05f));
+		}
+		finally
+		{
+			Console.SetOut(console);
+			File.WriteAllText(record, saved);
+		}
+		int requests = log.ToString().Split("/game-info/latest-version.json user=" + user + " -> 500").Length - 1;
+		Assert.InRange(requests, GameConstants.REQUEST_TIMEOUT, 2 * GameConstants.REQUEST_TIMEOUT + 1);
+	}
+
 	// Job 7: the save is encrypted on the device, sent plain in the zip, and read back after a download.
 	[Fact]
 	public void SessionIsEncryptedOnDeviceSentPlainAndRestoredFromTheServer()
