@@ -28,6 +28,7 @@ public class GameManager : MonoBehaviour
 	public BriefCaseController briefCaseController;
 	public OffersController offersController;
 	public NativeHandler nativeHandler;
+	public GameCenterManager gameCenterManager = new GameCenterManager();
 	public GameObject splashContainer;
 	public GameObject sceneLoadingPanel;
 
@@ -48,10 +49,11 @@ public class GameManager : MonoBehaviour
 	public bool isRestartingMission;
 	public bool isPvpTutorialShowing;
 	public bool propsRemovedOnupgrade;
+	bool launchCompleted;
 
 	/// <summary>
 	/// The objects the launch scene would hold are made here: the internet checker, the ad manager,
-	/// the native bridge, the splash and the scene loading panel.
+	/// the native bridge, the back key, the splash and the scene loading panel.
 	/// </summary>
 	void Awake()
 	{
@@ -88,6 +90,8 @@ public class GameManager : MonoBehaviour
 		offersController = gameObject.AddComponent<OffersController>();
 		gameObject.AddComponent<IAPController>();
 		gameObject.AddComponent<PushNotifications>();
+		gameObject.AddComponent<SessionSyncHandler>();
+		gameObject.AddComponent<BackButtonController>();
 
 		splashContainer = new GameObject("SplashContainer");
 		splashContainer.AddComponent<SplashLoader>();
@@ -125,6 +129,21 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Back from the background after the launch, the game asks the server whether it holds newer
+	/// game info or a newer save, and reloads if it does.
+	/// </summary>
+	void OnApplicationPause(bool isPaused)
+	{
+		if (isPaused || !launchCompleted || isOfflineMode)
+			return;
+		StartCoroutine(skApiHandler.CheckForUpdatesFromSkOnGameActive((bool reload) =>
+		{
+			if (reload)
+				ReloadGame();
+		}));
+	}
+
+	/// <summary>
 	/// The bootstrap comes first because it copies the intro video that the splash plays.
 	/// </summary>
 	void Start()
@@ -155,6 +174,18 @@ public class GameManager : MonoBehaviour
 		yield return assetBundleManager.DownloadInitialAssets(skDataHolder.assetBundles);
 		splashContainer.GetComponent<SplashLoader>().RemoveSplashImage();
 		StartUserSession();
+		launchCompleted = true;
+		gameCenterManager.AuthenticateUser(OnGameCenterAuthenticated);
+	}
+
+	/// <summary>
+	/// A signed-in player's save is linked to the Play Games id, or replaced by the save the server
+	/// holds for that id.
+	/// </summary>
+	void OnGameCenterAuthenticated(bool success)
+	{
+		if (success)
+			GetComponent<SessionSyncHandler>().CheckForSessionSyncOptions(gameCenterManager.gameCenterId, null);
 	}
 
 	/// <summary>

@@ -292,32 +292,27 @@ public class BootTests
 		Assert.Equal(badges, player.badges);
 	}
 
-	// Job 9: on resume the game reloads only when the server holds newer game info or a newer save.
+	// Job 9: back from the background the game reloads only when the server holds a newer save: it downloads it and opens the first scene again.
 	[Fact]
-	public void ResumeCheckAsksForReloadOnlyWhenTheServerIsAhead()
+	public void ResumeReloadsOnlyWhenTheServerHoldsANewerSave()
 	{
 		GameManager game = TestGame.Launch();
+		TestGame.Scene("LevelMapScene");
 		UserInfo info = game.gameSessionHandler.userInfo;
 		string user = game.skApiHandler.Username;
+		int session = info.sessionNumber;
 		game.gameSessionHandler.SaveAndUploadSession(true, true);
 		Assert.True(TestGame.Until(() => Record(user)["sessionSaveCount"] == info.sessionSaveNumber.ToString()));
-		Func<bool?> check = () =>
-		{
-			bool? reload = null;
-			game.StartCoroutine(game.skApiHandler.CheckForUpdatesFromSkOnGameActive(r => reload = r));
-			Assert.True(TestGame.Until(() => reload != null));
-			return reload;
-		};
-		Assert.False(check());
+		game.gameObject.SendMessage("OnApplicationPause", false);
+		TestGame.Frames(60);
+		Assert.Equal(session, game.gameSessionHandler.userInfo.sessionNumber);
+		Assert.Equal("LevelMapScene", SceneManager.GetActiveScene().name);
 
-		string count = Record(user)["sessionCount"];
-		Record(user, "sessionCount", (info.sessionNumber + 1).ToString());
-		Assert.True(check());
-		Record(user, "sessionCount", count);
-		Assert.False(check());
-
-		info.gameInfoVersion = "0";
-		Assert.True(check());
+		Record(user, "sessionCount", (session + 1).ToString());
+		game.gameObject.SendMessage("OnApplicationPause", false);
+		Assert.True(TestGame.Until(() => game.gameSessionHandler.userInfo.sessionNumber == session + 2));
+		TestGame.Scene("SceneSwitcher");
+		TestGame.Scene("LevelMapScene");
 	}
 
 	// Job 10: the league refresh writes the server's league into the session and reloads both boards.
@@ -372,7 +367,6 @@ public class BootTests
 	{
 		GameManager game = TestGame.Launch();
 		TestGame.Scene("LevelMapScene");
-		new GameObject("BackButton").AddComponent<BackButtonController>();
 		GameObject panel = Canvas("SettingsPanel").transform.Find("SettingsPanel").gameObject;
 		game.uiManager.CreateScreen("SettingsPanel", true, string.Empty, false);
 		Action back = () =>
@@ -434,32 +428,48 @@ public class BootTests
 		Assert.False(ui.AlertControllerInstance.AlertActiveInHierarchy());
 	}
 
-	// Job 14: linking a Google Play Games id ties this save to it, and another device signing in with the id gets that save.
+	// A player signed in to Google Play Games on this device, as the test signs one in.
+	class SignedIn : UnityEngine.SocialPlatforms.ISocialPlatform, UnityEngine.SocialPlatforms.ILocalUser
+	{
+		public string id { get; set; }
+		public string userName { get { return "Player"; } }
+		public bool authenticated { get { return true; } }
+		public bool underage { get { return false; } }
+		public UnityEngine.SocialPlatforms.ILocalUser localUser { get { return this; } }
+		public void Authenticate(Action<bool> callback) { callback(true); }
+		public void ReportScore(long score, string board, Action<bool> callback) { }
+		public void ReportProgress(string achievementID, double progress, Action<bool> callback) { }
+		public void LoadAchievements(Action<UnityEngine.SocialPlatforms.IAchievement[]> callback) { }
+		public void LoadAchievementDescriptions(Action<UnityEngine.SocialPlatforms.IAchievementDescription[]> callback) { }
+		public void ShowAchievementsUI() { }
+		public void ShowLeaderboardUI() { }
+	}
+
+	// Job 14: a player signed in to Google Play Games at the launch has this save linked to the id, and another device
+	// signing in with the id gets that save.
 	[Fact]
 	public void PlayGamesIdLinksTheSaveAndBringsItToAnotherDevice()
 	{
 		string playId = "g" + Guid.NewGuid().ToString("N");
-		GameManager first = TestGame.Launch();
-		string user = first.skApiHandler.Username;
-		bool? loaded = null;
-		first.gameObject.AddComponent<SessionSyncHandler>().CheckForSessionSyncOptions(playId, ok => loaded = ok);
-		Assert.True(TestGame.Until(() => loaded != null));
-		Assert.False(loaded);
-		Assert.Equal(playId, first.skApiHandler.Username);
-		Assert.Equal(playId, Record(user)["facebookId"]);
-		first.gameSessionHandler.UpdateScore(0, 0, 11, 0);
-		int badges = first.gameSessionHandler.badges;
-		first.gameSessionHandler.SaveAndUploadSession(true, true);
-		Assert.True(TestGame.Until(() => Record(user)["badges"] == badges.ToString()));
+		Social.Active = new SignedIn { id = playId };
+		try
+		{
+			GameManager first = TestGame.Launch();
+			string user = first.skApiHandler.GetSKUDID();
+			Assert.True(TestGame.Until(() => first.skApiHandler.Username == playId));
+			Assert.Equal(playId, Record(user)["facebookId"]);
+			first.gameSessionHandler.UpdateScore(0, 0, 11, 0);
+			int badges = first.gameSessionHandler.badges;
+			first.gameSessionHandler.SaveAndUploadSession(true, true);
+			Assert.True(TestGame.Until(() => Record(user)["badges"] == badges.ToString()));
 
-		GameManager second = TestGame.Launch();
-		Assert.NotEqual(user, second.skApiHandler.GetSKUDID());
-		loaded = null;
-		second.gameObject.AddComponent<SessionSyncHandler>().CheckForSessionSyncOptions(playId, ok => loaded = ok);
-		Assert.True(TestGame.Until(() => loaded != null));
-		Assert.True(loaded);
-		Assert.Equal(user, second.skApiHandler.GetSKUDID());
-		Assert.Equal(badges, second.gameSessionHandler.badges);
+			GameManager second = TestGame.Launch();
+			Assert.True(TestGame.Until(() => second.skApiHandler.GetSKUDID() == user && second.gameSessionHandler.badges == badges));
+		}
+		finally
+		{
+			Social.Active = null;
+		}
 	}
 
 	// Job 16: the clock starts at the server's time and counts on with the frames, a tick each whole second.

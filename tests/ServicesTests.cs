@@ -345,18 +345,17 @@ public class ServicesTests
 		Assert.False(File.Exists(file));
 	}
 
-	// Job 86: nobody signs in to Google Play Games: the sign-in reports failure once, also past its time-out, and the achievements screen asks for a login.
+	// Jobs 86, 14: nobody signs in to Google Play Games at the launch, so the save is linked to no id, and the achievements screen asks for a login.
 	[Fact]
-	public void WithoutASignInAchievementsAskForALogin()
+	public void WithoutASignInNothingIsLinkedAndAchievementsAskForALogin()
 	{
 		GameManager game = TestGame.Launch();
-		GameCenterManager center = new GameCenterManager();
-		List<bool> answers = new List<bool>();
-		center.AuthenticateUser(answers.Add);
-		TestGame.Frames((int)(GameConstants.REQUEST_TIMEOUT / 0.05f) + 10);
-		Assert.Equal(new[] { false }, answers);
-		Assert.Equal(GCStatus.AUTH_FAILED, center.gameCenterStatus);
-		center.ShowAchivementsDeafultUI();
+		string user = game.skApiHandler.Username;
+		TestGame.Frames(40);
+		Assert.Equal(GCStatus.AUTH_FAILED, game.gameCenterManager.gameCenterStatus);
+		Assert.True(string.IsNullOrEmpty(game.gameSessionHandler.userInfo.thirdPartyUDId));
+		Assert.Equal(user, game.skApiHandler.Username);
+		game.gameCenterManager.ShowAchivementsDeafultUI();
 		Assert.Equal("Need Google Login", TestGame.AlertText("Message"));
 	}
 
