@@ -5,7 +5,7 @@ using Xunit;
 
 public class LaunchTests
 {
-	// Jobs 1, 2, 3, 6, 8: splash, first-run files, login, game info refined, session uploaded, first scene asked for.
+	// Jobs 1, 2, 3, 6, 8: splash, initial asset bundles, first-run files, login, game info refined, session uploaded, first scene asked for.
 	[Fact]
 	public void NewPlayerLaunchRegistersRefinesUploadsAndOpensTheMap()
 	{
@@ -18,14 +18,16 @@ public class LaunchTests
 		Assert.True(File.Exists(Path.Combine(TestGame.Server.DataDir, "sessions", user + ".zip")));
 		Assert.Equal("LevelMapScene", game.sceneSwitcher.CurrentLoadedLevel());
 		Assert.NotNull(game.skDataHolder.GetArmory("o59"));
+		Assert.True(game.assetBundleManager.IsBundleLoaded("Hero"));
 	}
 
-	// Job 3: a second start on the same device resumes the saved user instead of registering again.
+	// Jobs 1, 3: a second start on the same device loads the initial asset bundles again and resumes the saved user instead of registering again.
 	[Fact]
 	public void SecondLaunchResumesTheSavedUser()
 	{
 		string user = TestGame.Launch().skApiHandler.Username;
 		GameManager again = TestGame.Launch(newDevice: false);
 		Assert.Equal(user, again.skApiHandler.Username);
+		Assert.True(again.assetBundleManager.IsBundleLoaded("Hero"));
 	}
 }
