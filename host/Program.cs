@@ -6,6 +6,7 @@ using System.IO;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -43,6 +44,10 @@ public static class Program
         if (scene != "Launch" && GameManager.Instance != null && GameManager.Instance.sceneSwitcher != null)
             scene += " (loading " + GameManager.Instance.sceneSwitcher.CurrentLoadedLevel() + ")";
         Console.WriteLine("Scene reached: " + scene);
+        // A launch that waits on an alert (offline, update, under attack) tells the user why.
+        GameObject alert = GameManager.Instance != null ? GameManager.Instance.uiManager.AlertControllerInstance.CurrentAlert : null;
+        if (alert != null)
+            Console.WriteLine("Alert on screen: " + alert.transform.Find("Title").GetComponent<Text>().text + ": " + alert.transform.Find("Message").GetComponent<Text>().text);
         // The player ends with the game's own threads, as on a device.
         Environment.Exit(0);
     }
