@@ -340,7 +340,7 @@ public class BaseBuilderTests
 		Assert.True(ServerTimer.Instance.ServerTimeStamp - computer.timestamp < 5);
 	}
 
-	// Job 40: the store prices each copy of a room higher, refuses a buy the intel does not cover, and locks at the level's count.
+	// Job 40: the store prices each copy of a room higher, refuses a buy the intel does not cover, and locks at the level's count; an item no level allows shows the limit reached.
 	[Fact]
 	public void StorePricesEachCopyHigherRefusesUnaffordableBuysAndLocksAtTheCount()
 	{
@@ -368,6 +368,10 @@ public class BaseBuilderTests
 		Assert.False(cell.buyButton.gameObject.activeSelf);
 		Assert.True(cell.lockPanel.activeSelf);
 		Assert.Equal(TestGame.Text("unlocksAtLevel", 2), cell.unlocksAtText.text);
+
+		StoreItem guard = StoreCell(game.skDataHolder.GetRoomDataInfoForEntity("oc9", "o99"));
+		Assert.Equal(TestGame.Text("max"), guard.unlocksAtText.text);
+		Assert.Equal("MAXIMUM LIMIT REACHED", guard.costLabel.text);
 	}
 
 	// Job 34: saving commits the edited base, recomputes intel storage from the security room and servers, and uploads the base.

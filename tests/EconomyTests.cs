@@ -132,6 +132,26 @@ public class EconomyTests
 		return item;
 	}
 
+	// Job 82: the video offers name their reward: the offer alert free intel, the store's energy list its video card free energy.
+	[Fact]
+	public void VideoOffersNameTheirReward()
+	{
+		GameManager game = Map();
+		game.ShowWatchVideoAlert();
+		Assert.Equal("FREE INTEL", TestGame.AlertText("Title"));
+		Func<CurrencyStoreScreen, string, CurrencyStoreItem> card = (screen, field) =>
+			TestGame.Filled<CurrencyStoreItem>((GameObject)typeof(CurrencyStoreScreen).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen));
+		CurrencyStoreItem video = null;
+		CurrencyStoreScreen store = TestGame.Built<CurrencyStoreScreen>("OffersPanel", MainCanvas.MainCanvasInstance.transform, screen =>
+		{
+			video = card(screen, "videoItem");
+			card(screen, "storeItem");
+		});
+		store.OfferContentSelected("Energy");
+		Assert.True(video.gameObject.activeSelf);
+		Assert.Equal("FREE ENERGY", video.transform.Find("typeTextPanel/typeText").GetComponent<Text>().text);
+	}
+
 	// Job 72: the currency store sells a shield for badges.
 	[Fact]
 	public void CurrencyStoreSellsAShieldForBadges()
