@@ -384,7 +384,7 @@ public class BaseBuilderTests
 	}
 
 	// Job 40: the store prices each copy of a room higher, refuses a buy the intel does not cover, and locks at the level's count;
-	// premium generators are priced in badges.
+	// an item no level allows shows the limit reached; premium generators are priced in badges.
 	[Fact]
 	public void StorePricesEachCopyHigherRefusesUnaffordableBuysAndLocksAtTheCount()
 	{
@@ -412,6 +412,10 @@ public class BaseBuilderTests
 		Assert.False(cell.buyButton.gameObject.activeSelf);
 		Assert.True(cell.lockPanel.activeSelf);
 		Assert.Equal(TestGame.Text("unlocksAtLevel", 2), cell.unlocksAtText.text);
+
+		StoreItem guard = StoreCell(game.skDataHolder.GetRoomDataInfoForEntity("oc9", "o99"));
+		Assert.Equal(TestGame.Text("max"), guard.unlocksAtText.text);
+		Assert.Equal("MAXIMUM LIMIT REACHED", guard.costLabel.text);
 
 		// From security room level 2 a premium computer is sold for badges, and refused without them.
 		session.gameSession.missionbase.roomsList.Find(r => r.objectCode == "o1").objectLevel = 2;
