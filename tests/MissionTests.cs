@@ -103,7 +103,7 @@ public class MissionTests
 	}
 
 	// The loadout prefab (Map/LevelSelectionScreenV2): its template weapon row and its four slots.
-	static LevelScreen Loadout()
+	internal static LevelScreen Loadout()
 	{
 		LevelScreen screen = TestGame.Prefab<LevelScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Map/LevelSelectionScreenV2");
 		TestGame.Filled<MapArmoryUpgradeCell>(Field<GameObject>(screen, "armoryCell"), null, typeof(Button));

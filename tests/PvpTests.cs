@@ -345,7 +345,7 @@ public class PvpTests
 		GameManager game = Player(0);
 		BaseBar();
 		MainCanvas.MainCanvasInstance.hudView = new GameObject("HudView");
-		TestGame.Prefab<LevelScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Map/LevelSelectionScreenV2");
+		MissionTests.Loadout();
 		// The step as the tutorial leaves it once its view is tapped away: completed, the tutorial still showing.
 		BaseBuilderTutorialController tutorial = MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController;
 		tutorial.tutorialData = TutorialData.LoadData("BaseBuilderStepsv1");
