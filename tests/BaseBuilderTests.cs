@@ -107,36 +107,24 @@ public class BaseBuilderTests
 		Assert.Null(layout.lastEditedObject);
 	}
 
-	// Job 29: with a room tapped, a computer bought from the store is placed in it, unpaid until confirmed. The security room
-	// takes no computer: bought with it tapped, the computer is left outside the rooms and can't be confirmed.
+	// Job 29: the security room takes no computer: bought with it tapped, the computer is left outside the rooms and can't be confirmed.
 	[Fact]
-	public void BoughtPropGoesIntoTheTappedRoomButNotIntoTheSecurityRoom()
+	public void BoughtComputerIsNotPlacedInTheSecurityRoom()
 	{
 		GameManager game = TestGame.Launch();
 		GameSessionHandler session = game.gameSessionHandler;
 		RoomLayoutHandler layout = EditBase(game);
-		BaseBuilderOptionsController options = layout.baseBuilder_optionController;
 		StoreItem cell = StoreCell((SKBaseModal)game.skDataHolder.GetRoomDataInfoForEntity("oc6", "o13"));
 		long intel = session.intel;
-		Tap(layout.gridSystem.items[0]);
-		cell.BuyButtonClick();
-		TestGame.Frames(2);
-		RoomPropModel computer = Assert.Single(session.gameSession.inactiveMissionBase.roomsList[0].roomPropsList);
-		Assert.Equal(("o13", false), (computer.objectCode, computer.isPurchased));
-		Assert.True(options.ObjectSave.activeSelf);
-		options.ObjectSaveClick();
-		Assert.True(computer.isPurchased);
-		Assert.Equal(intel - 300, session.intel);
-
 		Tap(layout.gridSystem.items[1]);
 		cell.BuyButtonClick();
 		TestGame.Frames(2);
 		GridItem outside = layout.transform.Find("FreeFlow").GetComponentInChildren<GridItem>();
 		Assert.Equal("o13", outside.gridItemModel.objectCode);
 		Assert.Empty(session.gameSession.inactiveMissionBase.roomsList[1].roomPropsList);
-		options.ObjectSaveClick();
+		layout.baseBuilder_optionController.ObjectSaveClick();
 		Assert.False(outside.gridItemModel.isPurchased);
-		Assert.Equal(intel - 300, session.intel);
+		Assert.Equal(intel, session.intel);
 	}
 
 	// Job 30: a room dragged to a free cell moves there in the edited base, walled again; dropped onto another room it goes back.
@@ -189,7 +177,7 @@ public class BaseBuilderTests
 		Assert.True(trayItem == null);
 	}
 
-	// Jobs 29, 30, 33, 36: a sentry gun bought with a room tapped is placed there and paid on confirmation; tapped again it turns
+	// Jobs 29, 30, 33, 36: a sentry gun bought with a room tapped is placed there, unpaid until confirmed; tapped again it turns
 	// with the rotate button, its upgrade button opens the upgrade that pays intel, and removed it goes to the inventory tray.
 	[Fact]
 	public void BoughtSentryGunTurnsUpgradesAndGoesToTheInventory()
@@ -203,10 +191,12 @@ public class BaseBuilderTests
 		Tap(layout.gridSystem.items[0]);
 		StoreCell((SKBaseModal)game.skDataHolder.GetRoomDataInfoForEntity("oc5", "o10")).BuyButtonClick();
 		TestGame.Frames(2);
-		options.ObjectSaveClick();
 		List<RoomPropModel> props = session.gameSession.inactiveMissionBase.roomsList[0].roomPropsList;
 		RoomPropModel gun = Assert.Single(props);
-		Assert.Equal(("o10", true), (gun.objectCode, gun.isPurchased));
+		Assert.Equal(("o10", false), (gun.objectCode, gun.isPurchased));
+		Assert.True(options.ObjectSave.activeSelf);
+		options.ObjectSaveClick();
+		Assert.True(gun.isPurchased);
 		Assert.Equal(1000, session.intel);
 
 		GridItem item = layout.gridSystem.items[0].GetComponent<PartitionHandler>().gridSystem_RoomBase.items[0];
