@@ -57,6 +57,28 @@ public class BaseBuilderTests
 		Assert.True(TestGame.Until(() => screen == null, 2));
 	}
 
+	// Job 36: a level-1 server upgraded from its panel in view mode finishes on its own timer.
+	[Fact]
+	public void LevelOneServerUpgradeFinishesOnItsTimer()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		RoomPropModel server = new RoomPropModel { categoryCode = "oc6", objectCode = "o14", assetName = "Server", ID = 7, isPurchased = true };
+		session.gameSession.missionbase.roomsList[0].roomPropsList.Add(server);
+		session.gameSession.missionbase.roomsList.Find(r => r.objectCode == "o1").objectLevel = 2;
+		RoomLayoutHandler layout = OpenBase(game);
+		TestGame.Prefab<UpgradeScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Upgarde/ResourceUpdateScreen");
+		ViewTap(layout.gridSystem.items[0].GetComponent<PartitionHandler>().gridSystem_RoomBase.items[0]);
+		session.intel = 1000;
+		OpenUpgrade<UpgradeScreen>().UpgradeButtonClick();
+		Assert.Equal(200, session.intel);
+		Assert.True(server.upgradeTimeStamp > 0);
+
+		ServerTimer.Instance.ServerStartupTime = ServerTimer.Instance.ServerTimeStamp + 300;
+		Assert.True(TestGame.Until(() => server.objectLevel == 2, 60));
+		Assert.Equal(0, server.upgradeTimeStamp);
+	}
+
 	// Job 27: the edit button saves the viewed base and swaps it for the edited one under the builder options and grid; again, back.
 	[Fact]
 	public void EditButtonSwapsTheSavedBaseForTheEditedOne()
@@ -671,7 +693,7 @@ public class BaseBuilderTests
 	}
 
 	// A prop prefab: a collider over four cells from its corner, its intel bubble, arrows and highlight; with the level meshes the
-	// game puts on it.
+	// game puts on it, each with its upgrade effects and timer.
 	static GameObject PropPrefab(string asset, string mesh)
 	{
 		GameObject prop = Prefab("Props/" + asset, typeof(BoxCollider2D), typeof(GridItem), typeof(CustomDragHandler));
@@ -686,7 +708,11 @@ public class BaseBuilderTests
 		Child(prop.transform, "Intel", typeof(Clickable));
 		prop.GetComponent<CustomDragHandler>().mobilityArrows = Child(prop.transform, "Arrows");
 		for (int i = 1; i <= 3; i++)
-			Prefab("Props/UpgradeMesh/" + mesh + i);
+		{
+			GameObject level = Prefab("Props/UpgradeMesh/" + mesh + i);
+			Child(level.transform, "FX_Upgrade");
+			Child(level.transform, "FX_UpgradeProcess/TimerText", typeof(TextMesh));
+		}
 		return prop;
 	}
 
