@@ -295,6 +295,7 @@ public class GameManager : MonoBehaviour
 		SKLevelsInfo levelInfo = skDataHolder.levelsInfo[level - 1];
 		if (levelInfo.income != null)
 			gameSessionHandler.UpdateScore(0, levelInfo.income.intel, levelInfo.income.badges);
+		gameSessionHandler.energyController.RefineEnergyTimers();
 		Dictionary<string, object> info = new Dictionary<string, object>();
 		info.Add("name", level.ToString());
 		info.Add("intelReward", levelInfo.income != null ? levelInfo.income.intel.ToString() : string.Empty);

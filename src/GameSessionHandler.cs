@@ -1202,8 +1202,10 @@ public class GameSessionHandler : MonoBehaviour
 
 	public void UpdateEnergy(int energyToDeduct)
 	{
-		// Callers pass the energy used as a negative change.
-		energyController.DeductEnergy(-energyToDeduct);
+		// Callers pass the energy used as a negative change. None is taken while unlimited energy
+		// lasts (energyFreeTime).
+		if (energyFreeTime <= ServerTimer.Instance.ServerTimeStamp)
+			energyController.DeductEnergy(-energyToDeduct);
 	}
 
 	public void AddPurchasedEnergy(int energyToAdd)

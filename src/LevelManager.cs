@@ -296,6 +296,7 @@ public class LevelManager : MonoBehaviour
 			battleStartAnalytics.Add ("honorPoints", string.Empty + GameManager.Instance.gameSessionHandler.honorPoints);
 			battleStartAnalytics.Add ("energyUsed", string.Empty + total_hron_points);
 			AnalyticsManager.FireAnalyticsEvent ("Campaign_Battle_Start", battleStartAnalytics);
+			GameManager.Instance.gameSessionHandler.UpdateEnergy (-total_hron_points);
 		}
 
 		// The analytics dictionary is only created when level data exists; the update, set and

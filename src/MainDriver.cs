@@ -1541,6 +1541,7 @@ public class MainDriver : MonoBehaviour
         LevelManager.Instance.cameraController.SnapZoom();
         Invoke("EnableHUD", 1f);
 		GameManager.Instance.pvpController.UpdateStartbattleStatus();
+		GameManager.Instance.gameSessionHandler.UpdateEnergy (-GameManager.Instance.gameSessionHandler.totalEqipedEnergy ());
 		// The tutorial analytics step fires only while both PvP tutorials are unfinished.
 		if (!GameManager.Instance.gameSessionHandler.PVPTutorialFinished && !GameManager.Instance.gameSessionHandler.PVPRevangeTutorialFinished)
 		{

@@ -170,7 +170,7 @@ public class MissionTests
 
 	// Job 43: the loadout's play button starts the campaign level: its hero and level bundles load, and in the Mission scene the mission
 	// loader places the hero and the level's guards as the level's characters file has them, the level manager resumes the clock the
-	// menus paused and the player's loadout is kept.
+	// menus paused and the player's loadout is kept, its energy spent.
 	[Fact]
 	public void PlayButtonLoadsTheLevelWithItsCharacters()
 	{
@@ -209,6 +209,7 @@ public class MissionTests
 		Assert.Equal(new Vector3(2f, 1f, 11f), manager.playerController.transform.position);
 		Assert.Equal(new[] { 20f, 40f, 60f }, manager.enemyController.enemiesList.Select(guard => guard.transform.position.x));
 		Assert.Equal(new[] { "o88" }, game.gameSessionHandler.selectedArmories.Select(a => a.objectCode));
+		Assert.Equal(4, game.gameSessionHandler.GetAvailableEnergy());
 	}
 
 	static void PastTheTutorials(GameManager game)

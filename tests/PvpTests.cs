@@ -361,8 +361,8 @@ public class PvpTests
 		Assert.Equal(1000, game.gameSessionHandler.intel);
 	}
 
-	// Job 74: a raid left for home spends its loadout's energy; a unit comes back per interval (600 s), the energy panel counts down to
-	// the next one, and its first button fills the bar for badges.
+	// Job 74: an engaged raid spends its loadout's energy, once however it ends; a unit comes back per interval (600 s), the energy panel
+	// counts down to the next one, and its first button fills the bar for badges.
 	[Fact]
 	public void RaidSpendsEnergyThatComesBackAndIsBought()
 	{
@@ -370,13 +370,16 @@ public class PvpTests
 		GameManager game = Player(3800);
 		GameSessionHandler session = game.gameSessionHandler;
 		session.selectedArmories = new List<ArmoryModel> { game.skDataHolder.GetArmory("o59"), game.skDataHolder.GetArmory("o88") };
-		RaidOn(defender).HomeAction();
+		MainDriver raid = RaidOn(defender);
+		raid.PvpEngageAction();
+		Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
+		Retreat(raid);
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", game.skPvPHandler.currentBattleId)?["sessionFile"] != ""));
 		Assert.Equal(3, session.GetAvailableEnergy());
 		Assert.Equal(3, session.gameSession.currentEnergy);
 
 		ServerTimer.Instance.ServerStartupTime = ServerTimer.Instance.ServerTimeStamp + 605;
 		Assert.True(TestGame.Until(() => session.GetAvailableEnergy() == 4, 40));
-		TestGame.Scene("BaseBuilder");
 		EnergyPanel panel = TestGame.Built<EnergyPanel>("EnergyPanel");
 		TestGame.Frames(1);
 		Assert.StartsWith("00:09:5", panel.energytime.text);
@@ -405,6 +408,19 @@ public class PvpTests
 		Assert.NotNull(MainCanvas.MainCanvasInstance.GetComponentInChildren<EnergyPanel>());
 		Assert.Equal(intel, session.intel);
 		Assert.Equal(LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR, game.levelStates.LevelType);
+	}
+
+	// Job 74 rules: while unlimited energy lasts (to the server time it was given), an engaged raid takes no energy.
+	[Fact]
+	public void UnlimitedEnergyLetsARaidTakeNone()
+	{
+		string defender = Defender(3860);
+		GameManager game = Player(3860);
+		GameSessionHandler session = game.gameSessionHandler;
+		session.selectedArmories = new List<ArmoryModel> { game.skDataHolder.GetArmory("o59"), game.skDataHolder.GetArmory("o88") };
+		session.AddEnergyFreeTime(ServerTimer.Instance.ServerTimeStamp + 3600);
+		RaidOn(defender).PvpEngageAction();
+		Assert.Equal(5, session.GetAvailableEnergy());
 	}
 
 	// A player whose base is built (builder stage II, base and PvP tutorials done), with these honour points and its save on the server.

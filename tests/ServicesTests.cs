@@ -165,7 +165,7 @@ public class ServicesTests
 	}
 
 	// Job 81: in a mission, xp reaching the next level's points raises the player level by one and leaves the level-up to be shown back on the map or at base,
-	// which pays the rewards of the level reached.
+	// which pays the rewards of the level reached and gives its energy slots.
 	[Fact]
 	public void XpReachingTheNextLevelsPointsRaisesTheLevel()
 	{
@@ -197,6 +197,7 @@ public class ServicesTests
 		Assert.False(session.levelValidator.canShowLevelUp);
 		Assert.Equal(intel + 2000, session.intel);
 		Assert.Equal(badges + 20, session.badges);
+		Assert.Equal(6, session.GetTotalEnergySlots());
 	}
 
 	// Job 81: on the map, xp reaching the next level's points opens the level-up screen at once with the new level's rewards, and pays them; it counts up
