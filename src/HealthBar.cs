@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Timed bar shown over an object while it is being hacked: it fills over the given time, then
-/// raises OnEventTriggered.
+/// raises OnEventTriggered. It stands still while the level is paused, but for AR mode.
 /// </summary>
 public class HealthBar : MonoBehaviour
 {
@@ -37,7 +37,7 @@ public class HealthBar : MonoBehaviour
 
     void Update()
     {
-        if (!isLoading)
+        if (!isLoading || (LevelManager.Instance.timeManager.IsPaused && LevelManager.Instance.cameraController.GetState() != CameraController.CameraState.ARMode))
         {
             return;
         }

@@ -913,6 +913,10 @@ public class LevelManager : MonoBehaviour
 				{
 					GameManager.Instance.questManager.UpdateInGameQuest(GenericQuestType.WinCampaignLevel,1,WeaponType.None,BluePrintModel.BluePrintType.None);
 				}
+				if(GameManager.Instance.gameCenterManager.IsUserAuthenticated())
+				{
+					GameManager.Instance.gameCenterManager.ReportAchievementProgress(GPGSIds.achievement_finish_level, 100);
+				}
 
 				missionCompleted.transform.SetParent(Instance.mainDriver.canvas.transform,false);
 

@@ -428,9 +428,10 @@ public class BootTests
 		Assert.False(ui.AlertControllerInstance.AlertActiveInHierarchy());
 	}
 
-	// A player signed in to Google Play Games on this device, as the test signs one in.
-	class SignedIn : UnityEngine.SocialPlatforms.ISocialPlatform, UnityEngine.SocialPlatforms.ILocalUser
+	// A player signed in to Google Play Games on this device, as the test signs one in; it keeps the achievements reported.
+	internal class SignedIn : UnityEngine.SocialPlatforms.ISocialPlatform, UnityEngine.SocialPlatforms.ILocalUser
 	{
+		public List<string> reports = new List<string>();
 		public string id { get; set; }
 		public string userName { get { return "Player"; } }
 		public bool authenticated { get { return true; } }
@@ -438,7 +439,7 @@ public class BootTests
 		public UnityEngine.SocialPlatforms.ILocalUser localUser { get { return this; } }
 		public void Authenticate(Action<bool> callback) { callback(true); }
 		public void ReportScore(long score, string board, Action<bool> callback) { }
-		public void ReportProgress(string achievementID, double progress, Action<bool> callback) { }
+		public void ReportProgress(string achievementID, double progress, Action<bool> callback) { reports.Add(achievementID + " " + progress); callback(true); }
 		public void LoadAchievements(Action<UnityEngine.SocialPlatforms.IAchievement[]> callback) { }
 		public void LoadAchievementDescriptions(Action<UnityEngine.SocialPlatforms.IAchievementDescription[]> callback) { }
 		public void ShowAchievementsUI() { }

@@ -43,7 +43,11 @@ public class MissionOutcomeTests
 		{
 			lm.cameraController = TestGame.Built<CameraController>("Main Camera", null, c => c.gameObject.AddComponent<Camera>());
 			lm.JoyStickController = TestGame.Built<Joystick>("Joystick", null, j => j.gameObject.AddComponent<CanvasGroup>());
-			lm.tutorialController = TestGame.Built<TutorialController>("Tutorial", null, t => t.joystick = lm.JoyStickController.gameObject);
+			lm.tutorialController = TestGame.Built<TutorialController>("Tutorial", null, t =>
+			{
+				t.joystick = lm.JoyStickController.gameObject;
+				t.TouchInfoScreen.SetActive(false);
+			});
 			lm.singleActionController = TestGame.Built<SingleActionController>("SingleAction");
 			lm.mainDriver = TestGame.Built<MainDriver>("MainDriver", null, d =>
 			{
@@ -411,6 +415,25 @@ public class MissionOutcomeTests
 		Assert.Equal(2, GameManager.Instance.recentCompletedLevel);
 	}
 
+	// Job 86: a player signed in to Google Play Games who wins a campaign level has the finish-level achievement reported complete.
+	[Fact]
+	public void WinSignedInReportsTheFinishLevelAchievement()
+	{
+		BootTests.SignedIn player = new BootTests.SignedIn { id = "g" + Guid.NewGuid().ToString("N") };
+		Social.Active = player;
+		try
+		{
+			LevelManager mission = Mission("L2");
+			mission.objectiveController.UpdateObjective(ObjectiveType.HackMainSystem, 1);
+			mission.CheckIfLevelFinished();
+			Assert.Equal(new[] { GPGSIds.achievement_finish_level + " 100" }, player.reports);
+		}
+		finally
+		{
+			Social.Active = null;
+		}
+	}
+
 	// Job 56: the first win of a level gives a briefcase when the result's buttons come up, and only once: a replay of the level gives none.
 	[Fact]
 	public void FirstWinOfALevelGivesABriefcaseOnce()
@@ -485,7 +508,7 @@ public class MissionOutcomeTests
 		Assert.Equal(1, mission.objectiveController.levelStars);
 	}
 
-	// Job 58: a weapon's tutorial button opens its training mission with only that weapon; the hero takes no damage, finishing shows the training result, and campaign progress is left alone.
+	// Jobs 58, 26: a weapon's tutorial button opens its training mission with only that weapon; its zone shows the weapon's tutorial step, the hero takes no damage, finishing shows the training result, and campaign progress is left alone.
 	[Fact]
 	public void WeaponTutorialPlaysWithOnlyItsWeaponAndLeavesProgressAlone()
 	{
@@ -497,9 +520,17 @@ public class MissionOutcomeTests
 		cell.TutorialButtonAction();
 		Assert.Equal("ShoeKnife_Tutorial", game.CurrentBaseName);
 		Assert.Equal(LOADED_LEVEL_TYPE.CAMPAIGN_TUTORIAL, game.levelStates.LevelType);
+		// The first mission's start step was done in the campaign tutorial.
+		TutorialData.MoveDataToDocumentsPath("Steps");
+		TutorialData steps = TutorialData.LoadData("Steps");
+		steps.tutorialSteps[0].completed = true;
+		TutorialData.SaveData(steps, "Steps");
 
 		LevelManager mission = InMission();
 		Assert.Equal(new[] { "o61" }, game.gameSessionHandler.selectedArmories.ConvertAll(a => a.objectCode));
+		Touches(TestGame.Built<TutorialTrigger>("ShoeKnife", null, null, typeof(BoxCollider2D)), mission.playerController);
+		Assert.Equal(LocalizationManager.Instance.GetText("tutShoeKnife").ToUpper(), mission.tutorialController.dailougeText.text);
+		mission.tutorialController.DismissTutorialView();
 		mission.playerController.CheckAndDie(100);
 		Assert.False(mission.playerController.isDead);
 		mission.CheckIfLevelFinished();

@@ -429,11 +429,13 @@ public class MissionTests
 	}
 
 	// Job 49: a computer locked with a flash drive offers no action to a hero without the drive; with it, the action button spends the
-	// drive, lifts the lock and starts the hack.
+	// drive, lifts the lock and starts the hack, whose bar stands still while the pause menu is open.
 	[Fact]
 	public void LockedComputerTakesTheFlashDrive()
 	{
 		PlayerControl hero = Mission("o59", "o88");
+		MainDriver hud = LevelManager.Instance.mainDriver;
+		hud.OnEngageButtonClicked();
 		SecurityRoom room = Computer();
 		room.EnableFlashKeyLock(new ECEnemyWithFlashDriveModal { roomObject = room });
 
@@ -447,6 +449,13 @@ public class MissionTests
 		Assert.False(room.isDoorLocked);
 		Assert.True(hero.isPlayerHacking);
 		Assert.True(room.healthBar.activeSelf);
+
+		TestGame.Prefab<MenuScene>("Prefabs/Ingame_Prefabs/PauseMenu");
+		hud.OnPauseButtonClicked();
+		TestGame.Frames(300);
+		Assert.False(room.isHacked);
+		hud.pauseScreen.OnClickedResumeButton();
+		Assert.True(TestGame.Until(() => room.isHacked, 200));
 	}
 
 	// A camera of the level as its prefab holds it: the controller six levels down its grid item, the rotating camera on its holder
