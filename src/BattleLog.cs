@@ -262,9 +262,10 @@ public class BattleLog : MonoBehaviour
         levelScr.transform.SetSiblingIndex(MainCanvas.MainCanvasInstance.hudView.transform.GetSiblingIndex());
         LevelScreen levelScript = levelScr.GetComponent<LevelScreen>();
         levelScript.Init();
+        levelScript.battleLog = this;
     }
 
-    private void LoadBattle()
+    public void LoadBattle()
     {
         string name = null;
         string profileName = string.Empty;
@@ -288,6 +289,7 @@ public class BattleLog : MonoBehaviour
         string challengeId = itemInfo["challengeId"] as string;
         Debug.Log("userId:" + name);
         Debug.Log("challengeId:" + challengeId);
+        GameManager.Instance.pvpController.isPvpBotGamePlay = false;
         GameManager.Instance.pvpController.CanStartPvpRevengeBattle(name, challengeId, profileName);
 
         Dictionary<string, System.Object> analyticsData = new Dictionary<string, System.Object>();

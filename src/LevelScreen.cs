@@ -19,6 +19,9 @@ public class LevelScreen : MonoBehaviour
     [HideInInspector]
     public LevelModel levelModel;
 
+    [HideInInspector]
+    public BattleLog battleLog;
+
     [SerializeField]
     private GameObject armoryCell;
 
@@ -154,9 +157,9 @@ public class LevelScreen : MonoBehaviour
 
     /// <summary>
     /// The play button, with the loadout chosen here: a campaign level loads its base; a PvP raid
-    /// pays the search cost (intel must be more than it) and searches for an opponent, or raids the
-    /// tutorial bot for free while the PvP tutorial is unfinished; a base play test loads the
-    /// player's own base.
+    /// pays the search cost (intel must be more than it) and searches for an opponent, or takes the
+    /// battle of the battle log row it was opened from, or raids the tutorial bot for free while the
+    /// PvP tutorial is unfinished; a base play test loads the player's own base.
     /// </summary>
     public void OnPlayButtonClick()
     {
@@ -167,6 +170,10 @@ public class LevelScreen : MonoBehaviour
             if (!game.gameSessionHandler.PVPTutorialFinished)
             {
                 game.pvpController.LoadPvPTutorialSession();
+            }
+            else if (battleLog != null)
+            {
+                battleLog.LoadBattle();
             }
             else if (game.gameSessionHandler.intel > searchCost)
             {

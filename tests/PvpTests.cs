@@ -175,10 +175,56 @@ public class PvpTests
 		Assert.NotNull(game.gameSessionHandler.pvpGameSession.missionbase);
 	}
 
-	// Job 65: the result screen's restart pays 3 badges for a retry on the same defender: a new battle linked to the first, which
-	// keeps its own result and replay.
+	// Job 65: a defence row's revenge button opens the loadout, whose play raids the row's attacker, free, also after a raid on a bot:
+	// a new battle linked to the row's, with its own result and replay.
 	[Fact]
-	public void RetryFromTheResultScreenIsANewBattleWithItsOwnResult()
+	public void RevengeFromTheDefenceLogIsANewBattleOnTheAttacker()
+	{
+		string defender = Defender(3650);
+		string defenderDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+		GameManager game = Player(3650);
+		string attacker = game.skApiHandler.Username;
+		MainDriver raid = RaidOn(defender);
+		raid.PvpEngageAction();
+		Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
+		string battle = game.skPvPHandler.currentBattleId;
+		raid.updateStars(1);
+		Retreat(raid);
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", battle)?["sessionFile"] != ""));
+
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", defenderDevice);
+		game = TestGame.Launch(newDevice: false);
+		TestGame.Scene(game.sceneSwitcher.CurrentLoadedLevel());
+		BaseBar().LoadPvPSession();
+		TestGame.Press("LeftButton");
+		Assert.True(TestGame.Until(() => game.pvpController.isPvpBotGamePlay && SceneManager.GetActiveScene().name == "Mission"));
+		Raid().HomeAction();
+		TestGame.Scene("BaseBuilder");
+		Assert.True(TestGame.Until(() => game.pvpController.offlineBattleLogs.ContainsKey("list")));
+		BaseBar();
+		MainCanvas.MainCanvasInstance.hudView = new GameObject("HudView");
+		MissionTests.Loadout();
+		BattleLog row = TestGame.Filled<BattleLog>(new GameObject("BattleLog"));
+		row.updateUI((Dictionary<string, object>)((List<object>)game.pvpController.offlineBattleLogs["list"])[0]);
+		row.battleButtonAction();
+		long intel = game.gameSessionHandler.intel;
+		UnityEngine.Object.FindObjectOfType<LevelScreen>().OnPlayButtonClick();
+		Assert.True(TestGame.Until(() => SceneManager.GetActiveScene().name == "Mission" && game.pvpController.isRevengeBattle));
+		Assert.Equal((attacker, intel), (game.pvpController.currentOpponentId, game.gameSessionHandler.intel));
+		string revenge = TestGame.ServerRecord("battles", battle)["revengeBattle"];
+		Dictionary<string, string> record = TestGame.ServerRecord("battles", revenge);
+		Assert.Equal((defender, attacker, battle), (record["attacker"], record["defender"], record["revengeOf"]));
+		raid = Raid();
+		raid.PvpEngageAction();
+		Retreat(raid);
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", revenge)["sessionFile"] == revenge + ".zip"));
+		Assert.Equal(("2", "1"), (TestGame.ServerRecord("battles", revenge)["status"], TestGame.ServerRecord("battles", battle)["revenge"]));
+	}
+
+	// Job 65 rules: the result screen's restart pays 3 badges for a retry on the same defender, again after a retry: each a new battle
+	// linked to the first, with its own result and replay, none counted as the defender's revenge.
+	[Fact]
+	public void EachRetryFromTheResultScreenIsANewBattleWithItsOwnResult()
 	{
 		string defender = Defender(3700);
 		GameManager game = Player(3700);
@@ -189,21 +235,26 @@ public class PvpTests
 		Retreat(raid);
 		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", battle)?["sessionFile"] != ""));
 		int badges = game.gameSessionHandler.badges;
-
-		TestGame.Built<VictoryScreen>("PvpVictory").OnClickedRestartButton();
-		Assert.Equal(badges - 3, game.gameSessionHandler.badges);
-		TestGame.Scene("SceneSwitcher");
-		TestGame.Scene("Mission");
-		raid = RaidOn(defender);
-		Assert.True(game.pvpController.isRevengeBattle);
-		string retry = TestGame.ServerRecord("battles", battle)["revengeBattle"];
-		Dictionary<string, string> record = TestGame.ServerRecord("battles", retry);
-		Assert.Equal((game.skApiHandler.Username, defender, battle), (record["attacker"], record["defender"], record["revengeOf"]));
-		raid.PvpEngageAction();
-		Retreat(raid);
-		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", retry)["sessionFile"] == retry + ".zip"));
-		Assert.Equal("2", TestGame.ServerRecord("battles", retry)["status"]);
-		Assert.Equal(battle + ".zip", TestGame.ServerRecord("battles", battle)["sessionFile"]);
+		List<string> battles = new List<string> { battle };
+		for (int paid = 3; paid <= 6; paid += 3)
+		{
+			TestGame.Built<VictoryScreen>("PvpVictory").OnClickedRestartButton();
+			Assert.Equal(badges - paid, game.gameSessionHandler.badges);
+			TestGame.Scene("SceneSwitcher");
+			TestGame.Scene("Mission");
+			raid = RaidOn(defender);
+			Assert.True(game.pvpController.isRevengeBattle);
+			string retry = TestGame.ServerRecord("battles", battle)["revengeBattle"];
+			Assert.DoesNotContain(retry, battles);
+			battles.Add(retry);
+			Dictionary<string, string> record = TestGame.ServerRecord("battles", retry);
+			Assert.Equal((game.skApiHandler.Username, defender, battle), (record["attacker"], record["defender"], record["revengeOf"]));
+			raid.PvpEngageAction();
+			Retreat(raid);
+			Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", retry)["sessionFile"] == retry + ".zip"));
+			Assert.Equal("2", TestGame.ServerRecord("battles", retry)["status"]);
+		}
+		Assert.Equal((battle + ".zip", "0"), (TestGame.ServerRecord("battles", battle)["sessionFile"], TestGame.ServerRecord("battles", battle)["revenge"]));
 	}
 
 	// Jobs 69, 70: the leaderboard lists the players by honour from the server; a row's view button opens that player's base.
@@ -338,7 +389,8 @@ public class PvpTests
 		Assert.Equal(3900, game.gameSessionHandler.pvpGameSession.honorPoints);
 	}
 
-	// Job 61: in the PvP tutorial's revenge step the battle log's button opens the raid loadout, whose play button raids the tutorial bot, free.
+	// Job 61: in the PvP tutorial's revenge step the battle log's button opens the raid loadout, whose play button raids the tutorial bot,
+	// free; the raid's replay is stored with its battle.
 	[Fact]
 	public void TutorialRaidsTheTutorialBotFromTheBattleLog()
 	{
@@ -359,6 +411,12 @@ public class PvpTests
 		TestGame.Scene("Mission");
 		Assert.Equal(LOADED_LEVEL_TYPE.PVP, game.levelStates.LevelType);
 		Assert.Equal(1000, game.gameSessionHandler.intel);
+		MainDriver raid = Raid();
+		raid.PvpEngageAction();
+		Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
+		string battle = game.skPvPHandler.currentBattleId;
+		Retreat(raid);
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", battle)["sessionFile"] == battle + ".zip"));
 	}
 
 	// Job 74: a raid left for home spends its loadout's energy; a unit comes back per interval (600 s), the energy panel counts down to

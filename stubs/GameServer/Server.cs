@@ -44,6 +44,9 @@ public sealed class Server : IDisposable
 		var s = new Server { Port = port, DataDir = Path.GetFullPath(dataDir ?? DefaultDataDir) };
 		foreach (string d in new[] { "users", "sessions", "battles", "replays", "support" })
 			Directory.CreateDirectory(Path.Combine(s.DataDir, d));
+		// The game's fixed bot players (its tutorial opponent among them) are users from the start.
+		foreach (Rec bot in JsonSerializer.Deserialize<List<Rec>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "BotUsers.json"))))
+			if (s.LoadRec("users", bot["username"]) == null) s.SaveRec("users", bot["username"], bot);
 		s.listener = new HttpListener();
 		s.listener.Prefixes.Add(s.Url + "/");
 		s.listener.Start();
@@ -295,15 +298,15 @@ public sealed class Server : IDisposable
 	}
 
 	/// <summary>username is one player of battleId, the other now raids it in a new battle: the attacked player's revenge from the
-	/// battle log (username its attacker) or the attacker's paid retry from the result screen (username its defender).</summary>
+	/// battle log (username its attacker) or the attacker's paid retry from the result screen (username its defender). Each one is
+	/// a new battle, the newest linked; only the defender's revenge marks the battle as revenged.</summary>
 	Reply Revenge(Rec user, Rec b)
 	{
 		if (b == null || user == null || b["attacker"] != user["username"] && b["defender"] != user["username"] || b["status"] == "0") return Fail("unknown battle");
-		if (Get(b, "revengeBattle") != "") return Fail("revenge already taken");
 		Rec nb = NewBattle(b["attacker"] == user["username"] ? b["defender"] : b["attacker"], user["username"], "0");
 		nb["revengeOf"] = b["challengeId"];
 		SaveRec("battles", nb["challengeId"], nb);
-		b["revenge"] = "1";
+		if (nb["attacker"] == b["defender"]) b["revenge"] = "1";
 		b["revengeBattle"] = nb["challengeId"];
 		SaveRec("battles", b["challengeId"], b);
 		return Ok(new Obj { ["battleId"] = nb["challengeId"] }, "revenge battle " + nb["challengeId"]);
@@ -369,7 +372,7 @@ public sealed class Server : IDisposable
 		return b;
 	}
 
-	/// <summary>The battle the user fights as attacker under this id, following a revenge or retry from the battle it answers.</summary>
+	/// <summary>The battle the user fights as attacker under this id, following the newest revenge or retry from the battle it answers.</summary>
 	Rec Resolve(string battleId, Rec user)
 	{
 		Rec b = LoadRec("battles", battleId);
