@@ -228,12 +228,7 @@ public class PvpTests
 	{
 		string defender = Defender(3700);
 		GameManager game = Player(3700);
-		MainDriver raid = RaidOn(defender);
-		raid.PvpEngageAction();
-		Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
-		string battle = game.skPvPHandler.currentBattleId;
-		Retreat(raid);
-		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", battle)?["sessionFile"] != ""));
+		string battle = EngageAndRetreat(game, RaidOn(defender));
 		int badges = game.gameSessionHandler.badges;
 		List<string> battles = new List<string> { battle };
 		for (int paid = 3; paid <= 6; paid += 3)
@@ -242,7 +237,7 @@ public class PvpTests
 			Assert.Equal(badges - paid, game.gameSessionHandler.badges);
 			TestGame.Scene("SceneSwitcher");
 			TestGame.Scene("Mission");
-			raid = RaidOn(defender);
+			MainDriver raid = RaidOn(defender);
 			Assert.True(game.pvpController.isRevengeBattle);
 			string retry = TestGame.ServerRecord("battles", battle)["revengeBattle"];
 			Assert.DoesNotContain(retry, battles);
@@ -348,12 +343,7 @@ public class PvpTests
 			Next(Raid());
 			Assert.Equal(("Silent_Jack", 500L, 3), (game.pvpController.currentGuestName, game.gameSessionHandler.pvpGameSession.intel, SecurityRoomLevel(game)));
 			Assert.Equal(850, game.gameSessionHandler.intel);
-			MainDriver raid = Raid();
-			raid.PvpEngageAction();
-			Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
-			string battle = game.skPvPHandler.currentBattleId;
-			Retreat(raid);
-			Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", battle)["sessionFile"] != ""));
+			string battle = EngageAndRetreat(game, Raid());
 			Assert.Equal(("1", "2"), (TestGame.ServerRecord("battles", battle)["isBot"], TestGame.ServerRecord("battles", battle)["status"]));
 
 			Raid().PvpNextAction();
@@ -411,12 +401,7 @@ public class PvpTests
 		TestGame.Scene("Mission");
 		Assert.Equal(LOADED_LEVEL_TYPE.PVP, game.levelStates.LevelType);
 		Assert.Equal(1000, game.gameSessionHandler.intel);
-		MainDriver raid = Raid();
-		raid.PvpEngageAction();
-		Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
-		string battle = game.skPvPHandler.currentBattleId;
-		Retreat(raid);
-		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", battle)["sessionFile"] == battle + ".zip"));
+		EngageAndRetreat(game, Raid());
 	}
 
 	// Job 74: an engaged raid spends its loadout's energy, once however it ends; a unit comes back per interval (600 s), the energy panel
@@ -428,11 +413,7 @@ public class PvpTests
 		GameManager game = Player(3800);
 		GameSessionHandler session = game.gameSessionHandler;
 		session.selectedArmories = new List<ArmoryModel> { game.skDataHolder.GetArmory("o59"), game.skDataHolder.GetArmory("o88") };
-		MainDriver raid = RaidOn(defender);
-		raid.PvpEngageAction();
-		Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
-		Retreat(raid);
-		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", game.skPvPHandler.currentBattleId)?["sessionFile"] != ""));
+		EngageAndRetreat(game, RaidOn(defender));
 		Assert.Equal(3, session.GetAvailableEnergy());
 		Assert.Equal(3, session.gameSession.currentEnergy);
 
@@ -564,6 +545,17 @@ public class PvpTests
 	static void Retreat(MainDriver raid)
 	{
 		raid.Invoke("PvpRetreatAction", 0f);
+	}
+
+	// The raid engaged, then left by its retreat button; its battle's id, once the server holds the battle's replay.
+	static string EngageAndRetreat(GameManager game, MainDriver raid)
+	{
+		raid.PvpEngageAction();
+		Assert.True(TestGame.Until(() => game.skPvPHandler.currentBattleId != ""));
+		string battle = game.skPvPHandler.currentBattleId;
+		Retreat(raid);
+		Assert.True(TestGame.Until(() => TestGame.ServerRecord("battles", battle)?["sessionFile"] == battle + ".zip"));
+		return battle;
 	}
 
 	// The leaderboard panel on the base's canvas, with its inactive row templates in their lists as the panel prefab holds them; started.
