@@ -89,8 +89,7 @@ public class SelectedArmoryCell: MonoBehaviour {
         
 		icon.transform.parent.gameObject.SetActive (true);
         icon.sprite = Resources.Load<Sprite>("Sprites/icons/Weapons/" + armoryData.objectCode + "_1");
-        // Energy is read from the model's own objectLevel, which is 1-based.
-        energyText.text = armoryData.armoryLevelData[armoryData.objectLevel - 1].energy.ToString();
+        energyText.text = GameManager.Instance.skDataHolder.GetArmoryLevelData(armoryData.objectCode).energy.ToString();
         // Only the most recent previous cell is tracked. Its list UI is reset so that the old
         // weapon no longer shows as selected.
         previousArmoryCell = currentArmoryCell;

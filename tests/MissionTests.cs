@@ -66,20 +66,18 @@ public class MissionTests
 	public void LoadoutFillsTheOpenSlotsAndTapsMoveTheWeapons(int securityRoomLevel, string[] loadout)
 	{
 		GameManager game = TestGame.Launch();
-		TestGame.Scene("LevelMapScene");
+		DifficultyLevelSelectionScreen difficulty = MapWithLoadout(game);
 		game.gameSessionHandler.gameSession.missionbase.roomsList.RemoveAll(room => room.objectCode == "o1");
 		game.gameSessionHandler.gameSession.missionbase.roomsList.Add(new RoomModel { objectCode = "o1", objectLevel = securityRoomLevel });
-		Loadout();
-		new GameObject("MainCanvas", typeof(RectTransform)).AddComponent<MainCanvas>();
-		game.currentLevelCode = "L1";
-		DifficultyLevelSelectionScreen difficulty = TestGame.Built<DifficultyLevelSelectionScreen>("DifficultySelectionScreen");
 		difficulty.OnDifficultySelected(false);
 		TestGame.Frames(2);
 		Assert.Equal(game.skDataHolder.GetAllVisibleArmory().Where(a => a.unlockLevel <= securityRoomLevel).Select(a => a.objectCode),
 			game.gameSessionHandler.gameSession.armoryData.allArmories.Select(a => a.objectCode));
-		UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<LevelScreen>().gameObject);
-		TestGame.Frames(1);
+		game.gameSessionHandler.SaveAndUploadSession();
 
+		// The next opening comes after a relaunch on the same device: the weapons are read back from the save.
+		game = TestGame.Launch(newDevice: false);
+		difficulty = MapWithLoadout(game);
 		difficulty.OnDifficultySelected(false);
 		TestGame.Frames(2);
 		LevelScreen screen = UnityEngine.Object.FindObjectOfType<LevelScreen>();
@@ -100,6 +98,15 @@ public class MissionTests
 		Assert.True(Field<Image>(slots[0], "icon").transform.parent.gameObject.activeSelf);
 		rows.First(row => row.getArmoryData().objectCode == "o90").GetComponent<Button>().onClick.Invoke();
 		Assert.Equal(loadout.Length, game.gameSessionHandler.selectedArmories.Count);
+	}
+
+	static DifficultyLevelSelectionScreen MapWithLoadout(GameManager game)
+	{
+		TestGame.Scene("LevelMapScene");
+		Loadout();
+		new GameObject("MainCanvas", typeof(RectTransform)).AddComponent<MainCanvas>();
+		game.currentLevelCode = "L1";
+		return TestGame.Built<DifficultyLevelSelectionScreen>("DifficultySelectionScreen");
 	}
 
 	// The loadout prefab (Map/LevelSelectionScreenV2): its template weapon row and its four slots.
