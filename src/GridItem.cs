@@ -1219,6 +1219,7 @@ public class GridItem : MonoBehaviour
         gridItemModel.upgradeTimeStamp = 0L;
         gridItemModel.objectLevel++;
         BaseBuilderLoader.Instance.roomLayoutHandler.UpgradationOfInactiveBase(this, false, true);
+        BaseBuilderLoader.Instance.roomLayoutHandler.UpgradationOfInactiveBase(this);
 
         // The old cap is read before the model refresh. For example, going from 500 to 800 adds
         // 300 to the player's intel cap.

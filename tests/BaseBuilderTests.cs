@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -77,6 +78,36 @@ public class BaseBuilderTests
 		ServerTimer.Instance.ServerStartupTime = ServerTimer.Instance.ServerTimeStamp + 300;
 		Assert.True(TestGame.Until(() => server.objectLevel == 2, 60));
 		Assert.Equal(0, server.upgradeTimeStamp);
+	}
+
+	// Jobs 36, 33: a guard trained from level 1 in view mode reaches level 2 on its timer, and keeps it when the base is edited and
+	// saved.
+	[Fact]
+	public void TrainedGuardKeepsItsLevelWhenTheBaseIsEditedAndSaved()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		GameSession saved = session.gameSession;
+		saved.missionbase.roomsList.Find(r => r.objectCode == "o1").objectLevel = 2;
+		foreach (MissionBaseModel bases in new[] { saved.missionbase, saved.inactiveMissionBase })
+			bases.enemies.Add(new EnemyModel { categoryCode = "oc9", objectCode = "o17", assetName = "Guard", ID = 8, objectLevel = 1, isPurchased = true, parentGridPosition = bases.roomsList[0].position });
+		GuardPrefab();
+		RoomLayoutHandler layout = OpenBase(game);
+		TestGame.Prefab<UpgradeScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Upgarde/ResourceUpdateScreen");
+		Assert.True(TestGame.Until(() => UnityEngine.Object.FindObjectsOfType<GridItem>().Any(item => item.gridItemModel.ID == 8), 60));
+		TestGame.Frames(2);
+		ViewTap(UnityEngine.Object.FindObjectsOfType<GridItem>().First(item => item.gridItemModel.ID == 8));
+		session.intel = 1000;
+		OpenUpgrade<UpgradeScreen>().UpgradeButtonClick();
+		Assert.Equal(700, session.intel);
+
+		ServerTimer.Instance.ServerStartupTime = ServerTimer.Instance.ServerTimeStamp + 300;
+		Assert.True(TestGame.Until(() => saved.missionbase.enemies[0].objectLevel == 2, 60));
+		MainCanvas.MainCanvasInstance.baseBuilderUiHandler.SwitchMode();
+		TestGame.Frames(60);
+		layout.baseBuilder_optionController.MoveToSpectateMode();
+		Assert.Equal(2, saved.missionbase.enemies[0].objectLevel);
+		Assert.Equal(2, MissionBaseModel.LoadFromFile(false).enemies[0].objectLevel);
 	}
 
 	// Job 27: the edit button saves the viewed base and swaps it for the edited one under the builder options and grid; again, back.
@@ -714,6 +745,21 @@ public class BaseBuilderTests
 			Child(level.transform, "FX_UpgradeProcess/TimerText", typeof(TextMesh));
 		}
 		return prop;
+	}
+
+	// The guard's editor prefab from its bundle: a grid item with its placement rules and the health bar, skeleton and repair effect
+	// they find on it; and the upgrade effects the rules put on it.
+	static void GuardPrefab()
+	{
+		GameObject guard = PlayerLoopHost.NewPrefab("AssetBundles/Guard_editor/Guard");
+		foreach (Type type in new[] { typeof(BoxCollider2D), typeof(GridItem), typeof(CustomDragHandler), typeof(MBEnemyPlacementRules) })
+			guard.AddComponent(type);
+		Child(guard.transform, "HealthBarParent/HealthBar", typeof(SpriteRenderer));
+		Child(guard.transform, "HealthBarParent/Lives", typeof(TextMesh));
+		Child(guard.transform, "Skeleton", typeof(Animator));
+		Child(guard.transform, "FX_Repairing");
+		Prefab("Props/UpgradeMesh/Enemy/FX_Upgrade");
+		Child(Prefab("Props/UpgradeMesh/Enemy/FX_UpgradeProcess").transform, "TimerText", typeof(TextMesh));
 	}
 
 	static GameObject Prefab(string name, params Type[] with)
