@@ -290,6 +290,7 @@ public class BattleLog : MonoBehaviour
         Debug.Log("userId:" + name);
         Debug.Log("challengeId:" + challengeId);
         GameManager.Instance.pvpController.isPvpBotGamePlay = false;
+        GameManager.Instance.pvpController.isBotGameplay = false;
         GameManager.Instance.pvpController.CanStartPvpRevengeBattle(name, challengeId, profileName);
 
         Dictionary<string, System.Object> analyticsData = new Dictionary<string, System.Object>();

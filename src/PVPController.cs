@@ -172,6 +172,7 @@ public class PVPController : MonoBehaviour
         public void GetPvpUserSession()
         {
             isPvpBotGamePlay = false;
+            isBotGameplay = false;
             // Scripted bot bases come first: while pvpBotIndex is at most 4 and the base builder
             // has reached StageII, each search uses the next bot session instead of a real player.
             // The counter is written back to userInfo so the progress survives the session.

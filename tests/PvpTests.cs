@@ -321,10 +321,12 @@ public class PvpTests
 	}
 
 	// Job 61: with no other player to raid, the search plays the bundled bots in turn, Next pays for each; a raid on one is kept as a bot
-	// battle with its result and replay; past the last one an alert leads home.
+	// battle with its result and replay; past the last one an alert leads home. Later searches of the session raid players as such.
 	[Fact]
 	public void SearchWithoutOpponentsRaidsTheBotsInTurn()
 	{
+		string first = Defender(3800);
+		string second = Defender(3801);
 		GameManager game = Player(3800);
 		// The server stand-in serves the whole run: the other players' records are put aside while this player searches.
 		string users = Path.Combine(TestGame.Server.DataDir, "users");
@@ -356,6 +358,11 @@ public class PvpTests
 			foreach (string file in Directory.GetFiles(aside))
 				File.Move(file, Path.Combine(users, Path.GetFileName(file)));
 		}
+
+		Next(RaidOn(first));
+		Assert.Equal(second, game.pvpController.currentOpponentId);
+		string real = EngageAndRetreat(game, Raid());
+		Assert.Equal("0", TestGame.ServerRecord("battles", real)["isBot"]);
 	}
 
 	// Job 61: past builder stage II the first searches raid the scripted bot bases, counted in the save; when they run out a player is found.
