@@ -597,13 +597,16 @@ public class CCCameraController : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// In AR mode a click hacks the camera; otherwise it shoots it. Hack and shoot actions are
-	/// recorded for replay only during live play, so replaying them does not record them again.
+	/// In AR mode a click hacks the camera while AR hacks are left; otherwise it shoots it. Hack and
+	/// shoot actions are recorded for replay only during live play, so replaying them does not
+	/// record them again.
 	/// </summary>
 	void OnClickedShootButton(GameObject obj)
 	{
 		if(LevelManager.Instance.cameraController.GetState() == CameraController.CameraState.ARMode)
 		{
+			if(!LevelManager.Instance.mainDriver.CanHackInArMode())
+				return;
 			CheckAndEnableButton(false, hackIcon);
 
             ((CameraController)LevelManager.Instance.cameraController).GetComponent<HackController>().HackCamera(rotatingCamera.transform.parent.gameObject);

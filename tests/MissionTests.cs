@@ -493,9 +493,9 @@ public class MissionTests
 		return camera;
 	}
 
-	// Job 50: the AR button zooms the view out into AR mode, which holds the clock; the hack icon of the camera in the room takes the
+	// Job 50: the AR button zooms the view out into AR mode, which holds the clock; the hack icon of a camera in the room takes the
 	// action button, and the hack bar over the camera fills all the same: the camera is taken over, one AR hack is spent and the AR
-	// button is back.
+	// button is back. Past the level's AR hacks a camera's hack icon hacks nothing.
 	[Fact]
 	public void ArGlassesHackTheCamera()
 	{
@@ -505,9 +505,12 @@ public class MissionTests
 		level.ComputerHackEffect.SetActive(false);
 		foreach (Type effect in new[] { typeof(UnityStandardAssets.ImageEffects.Grayscale), typeof(UnityStandardAssets.ImageEffects.Fisheye), typeof(UnityStandardAssets.ImageEffects.NoiseAndScratches) })
 			level.cameraController.gameObject.AddComponent(effect);
-		CCCameraController camera = SecurityCamera();
-		// The camera finds its room by a ray, which hits nothing here: it is given the room the view follows, as the ray would find it.
-		typeof(CCCameraController).GetField("roomSizeCollider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, level.cameraController.roomFollow);
+		// Three cameras in the room; each finds its room by a ray, which hits nothing here: it is given the room the view follows, as the
+		// ray would find it. The action button takes the last one's hack icon.
+		CCCameraController[] cameras = new[] { SecurityCamera(), SecurityCamera(), SecurityCamera() };
+		foreach (CCCameraController each in cameras)
+			typeof(CCCameraController).GetField("roomSizeCollider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(each, level.cameraController.roomFollow);
+		CCCameraController camera = cameras[2];
 		Button arButton = level.mainDriver.arButton.GetComponent<Button>();
 
 		// Rays hit nothing here, so the feet's linecasts never find the floor: the hero is held grounded as the floor would hold him.
@@ -525,6 +528,19 @@ public class MissionTests
 		Assert.True(level.timeManager.IsPaused);
 		Assert.Equal(1, level.mainDriver.ArModeHackCount);
 		Assert.True(level.ComputerHackEffect.activeSelf);
+
+		// The second camera's icon spends the last AR hack; the third one's is refused.
+		HackIcon(cameras[1]).PerformClickAction();
+		Assert.True(TestGame.Until(() => level.mainDriver.ArModeHackCount == 2, 200));
+		HackIcon(cameras[0]).PerformClickAction();
+		TestGame.Frames(10);
+		Assert.False(cameras[0].arHacked);
+		Assert.Equal(2, level.mainDriver.ArModeHackCount);
+	}
+
+	static Clickable HackIcon(CCCameraController camera)
+	{
+		return (Clickable)typeof(CCCameraController).GetField("hackIcon", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(camera);
 	}
 
 	// A guard of the level, as the enemy loader places it: his action icons, his lives from his level's upgrade row, and his room.
