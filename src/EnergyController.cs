@@ -166,14 +166,15 @@ public class EnergyController : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs each second: the same rule as RefineEnergyTimers, and the time left to the next unit
-    /// for the energy panel, 0 when full.
+    /// Runs each second: the same rule as RefineEnergyTimers (a full bar keeps the start time at
+    /// now), and the time left to the next unit for the energy panel, 0 when full.
     /// </summary>
     void UpdateEnergy()
     {
         if (currentEnergy >= currentEnergySlots)
         {
             nextEnergyTime = 0;
+            SetStartTime(ServerTimer.Instance.ServerTimeStamp);
             return;
         }
         int diffSeconds = (int)(ServerTimer.Instance.ServerTimeStamp - startTime);

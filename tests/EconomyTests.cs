@@ -283,7 +283,7 @@ public class EconomyTests
 	// the time over a whole interval counts toward the next unit, and a full bar restarts the timer.
 	[Theory]
 	[InlineData(1, 1300, 3, 100)]
-	[InlineData(4, 1300, 5, 100)]
+	[InlineData(4, 1300, 5, 0)]
 	[InlineData(5, 1300, 5, 0)]
 	[InlineData(2, 500, 2, 500)]
 	public void EnergyRefillsWhileAwayOneUnitPerInterval(int energy, int away, int refilled, int sinceLastUnit)

@@ -165,7 +165,7 @@ public class ServicesTests
 	}
 
 	// Job 81: in a mission, xp reaching the next level's points raises the player level by one and leaves the level-up to be shown back on the map or at base,
-	// which pays the rewards of the level reached and gives its energy slots.
+	// which pays the rewards of the level reached and gives its energy slots, the new one to fill from then.
 	[Fact]
 	public void XpReachingTheNextLevelsPointsRaisesTheLevel()
 	{
@@ -185,6 +185,10 @@ public class ServicesTests
 		Assert.Equal(3, session.level);
 		Assert.Equal(250, session.xp);
 		Assert.Equal(intel, session.intel);
+		// The bar has stayed full for an hour: none of that time is banked for the new slot.
+		Assert.Equal(5, session.GetAvailableEnergy());
+		ServerTimer.Instance.ServerStartupTime = ServerTimer.Instance.ServerTimeStamp + 3600;
+		TestGame.Frames(40);
 
 		// Back on the map the level-up left pending is shown, once.
 		TestGame.Prefab<LevelUpScreen>("Prefabs/UI/LevelUpScreen");
@@ -198,6 +202,8 @@ public class ServicesTests
 		Assert.Equal(intel + 2000, session.intel);
 		Assert.Equal(badges + 20, session.badges);
 		Assert.Equal(6, session.GetTotalEnergySlots());
+		Assert.Equal(5, session.GetAvailableEnergy());
+		Assert.InRange(session.energyController.nextEnergyTime, game.skDataHolder.levelsInfo[2].energytime - 1, game.skDataHolder.levelsInfo[2].energytime);
 	}
 
 	// Job 81: on the map, xp reaching the next level's points opens the level-up screen at once with the new level's rewards, and pays them; it counts up
