@@ -325,9 +325,9 @@ public class PvpTests
 	[Fact]
 	public void SearchWithoutOpponentsRaidsTheBotsInTurn()
 	{
-		string first = Defender(3800);
-		string second = Defender(3801);
-		GameManager game = Player(3800);
+		string first = Defender(3950);
+		string second = Defender(3951);
+		GameManager game = Player(3950);
 		// The server stand-in serves the whole run: the other players' records are put aside while this player searches.
 		string users = Path.Combine(TestGame.Server.DataDir, "users");
 		string aside = TestGame.NewFolder("users");
