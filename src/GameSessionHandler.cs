@@ -801,6 +801,7 @@ public class GameSessionHandler : MonoBehaviour
 		// The cap is recomputed from the reloaded base, because new or upgraded storage changes
 		// it.
 		UpdateIntelMaxCapOnBaseSaveSuccess ();
+		SaveAndUploadSession(false, false);
 	}
 
 	private void UpdateIntelMaxCapOnBaseSaveSuccess()

@@ -470,7 +470,8 @@ public class BaseBuilderTests
 		Assert.Equal(30, session.badges);
 	}
 
-	// Job 34: saving commits the edited base, recomputes intel storage from the security room and servers, and uploads the base.
+	// Jobs 34, 27: saving commits the edited base, recomputes intel storage from the security room and servers, keeps both and the intel
+	// spent in edit mode over a relaunch, and uploads the base.
 	[Fact]
 	public void SavingCommitsTheEditedBaseRecomputesStorageAndUploadsIt()
 	{
@@ -480,6 +481,11 @@ public class BaseBuilderTests
 		server.objectLevel = 2;
 		RoomLayoutHandler layout = EditBase(game);
 		Assert.DoesNotContain(session.gameSession.missionbase.roomsList[0].roomPropsList, p => p.ID == 77);
+		Camera.main.transform.position = new Vector3(75, -45, -300);
+		StoreCell((SKBaseModal)game.skDataHolder.GetRoomDataInfoForEntity("oc4", "o2")).BuyButtonClick();
+		TestGame.Frames(2);
+		layout.baseBuilder_optionController.ObjectSaveClick();
+		long intel = session.intel;
 
 		// The Save button's path check finds the rooms' doors by ray (none here), so it refuses; what it runs past the check commits.
 		layout.baseBuilder_optionController.SaveClick();
@@ -491,6 +497,10 @@ public class BaseBuilderTests
 		Assert.Contains(MissionBaseModel.LoadFromFile(true).roomsList[0].roomPropsList, p => p.ID == 77);
 		Assert.Equal(5000 + 10000, session.totalIntelStorage);
 
+		// Relaunched on this device, the game keeps the intel spent in edit mode and the storage worked out at the save.
+		game = TestGame.Launch(newDevice: false);
+		session = game.gameSessionHandler;
+		Assert.Equal((intel, 15000L), (session.intel, session.totalIntelStorage));
 		string zip = Path.Combine(TestGame.Server.DataDir, "sessions", game.skApiHandler.Username + ".zip");
 		DateTime uploaded = File.GetLastWriteTimeUtc(zip);
 		session.SaveAndUploadSession(true);
