@@ -393,6 +393,7 @@ public class PVPController : MonoBehaviour
         public void PerformBotGamePlay()
         {
             isBotGameplay = true;
+            currentOpponentId = string.Empty;
             string path = botList.users[botIndex].sessionPath;
             currentGuestName = botList.users[botIndex].name;
             GameManager.Instance.gameSessionHandler.pvpGameSession = LoadSessionForBotFile(path);

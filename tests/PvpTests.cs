@@ -328,12 +328,7 @@ public class PvpTests
 		string first = Defender(3950);
 		string second = Defender(3951);
 		GameManager game = Player(3950);
-		// The server stand-in serves the whole run: the other players' records are put aside while this player searches.
-		string users = Path.Combine(TestGame.Server.DataDir, "users");
-		string aside = TestGame.NewFolder("users");
-		foreach (string file in Directory.GetFiles(users))
-			if (Path.GetFileNameWithoutExtension(file) != game.skApiHandler.Username)
-				File.Move(file, Path.Combine(aside, Path.GetFileName(file)));
+		string aside = UsersAside(game.skApiHandler.Username);
 		try
 		{
 			BaseBar().LoadPvPSession();
@@ -355,14 +350,40 @@ public class PvpTests
 		}
 		finally
 		{
-			foreach (string file in Directory.GetFiles(aside))
-				File.Move(file, Path.Combine(users, Path.GetFileName(file)));
+			UsersBack(aside);
 		}
 
 		Next(RaidOn(first));
 		Assert.Equal(second, game.pvpController.currentOpponentId);
 		string real = EngageAndRetreat(game, Raid());
 		Assert.Equal("0", TestGame.ServerRecord("battles", real)["isBot"]);
+	}
+
+	// Job 61: Next past the only real opponent raids a bundled bot, which names no player: its battle has no defender, and that player's
+	// record and save on the server stay as they were.
+	[Fact]
+	public void BotAfterTheLastOpponentNamesNoPlayer()
+	{
+		string defender = Defender(3970);
+		GameManager game = Player(3970);
+		string aside = UsersAside(game.skApiHandler.Username, defender);
+		try
+		{
+			MainDriver raid = RaidOn(defender);
+			Dictionary<string, string> record = TestGame.ServerRecord("users", defender);
+			string save = Path.Combine(TestGame.Server.DataDir, "sessions", defender + ".zip");
+			byte[] zip = File.ReadAllBytes(save);
+			Next(raid);
+			Assert.Equal("Night_Owl", game.pvpController.currentGuestName);
+			Dictionary<string, string> battle = TestGame.ServerRecord("battles", EngageAndRetreat(game, Raid()));
+			Assert.Equal(("", "1"), (battle["defender"], battle["isBot"]));
+			Assert.Equal(record, TestGame.ServerRecord("users", defender));
+			Assert.Equal(zip, File.ReadAllBytes(save));
+		}
+		finally
+		{
+			UsersBack(aside);
+		}
 	}
 
 	// Job 61: past builder stage II the first searches raid the scripted bot bases, counted in the save; when they run out a player is found.
@@ -479,6 +500,22 @@ public class PvpTests
 		string user = game.skApiHandler.Username;
 		Assert.True(TestGame.Until(() => TestGame.ServerRecord("users", user)?["activeBase"] == "1"));
 		return user;
+	}
+
+	// The server stand-in serves the whole run: the other players' records are put aside while these players search; the folder they are in.
+	static string UsersAside(params string[] kept)
+	{
+		string aside = TestGame.NewFolder("users");
+		foreach (string file in Directory.GetFiles(Path.Combine(TestGame.Server.DataDir, "users")))
+			if (Array.IndexOf(kept, Path.GetFileNameWithoutExtension(file)) < 0)
+				File.Move(file, Path.Combine(aside, Path.GetFileName(file)));
+		return aside;
+	}
+
+	static void UsersBack(string aside)
+	{
+		foreach (string file in Directory.GetFiles(aside))
+			File.Move(file, Path.Combine(TestGame.Server.DataDir, "users", Path.GetFileName(file)));
 	}
 
 	static void BaseBuilt(GameManager game)
