@@ -318,7 +318,7 @@ public class ArmoryUpgradeCell : MonoBehaviour
 		if (levelData != null)
 		{
 			// Clamps only the in-memory count to the use limit; the saved count is left as it was.
-			if (ammoCount > levelData.ammoUseLimit)
+			if (levelData.ammoUseLimit > 0 && ammoCount > levelData.ammoUseLimit)
 			{
 				ammoCount = levelData.ammoUseLimit;
 			}
@@ -503,6 +503,7 @@ public class ArmoryUpgradeCell : MonoBehaviour
 			GameManager.Instance.gameSessionHandler.UpdateScore(0, -weaponData.weaponCost, 0, 0, false);
 			lockPanel.SetActive(false);
 			unLockPanel.SetActive(true);
+			upgradePanel.SetActive(true);
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary.Add("weaponName", weaponData.objectName);
 			dictionary.Add("campaignLevel", string.Empty + GameManager.Instance.recentCompletedLevel);
