@@ -40,6 +40,7 @@ public class BalconyComponent : MonoBehaviour {
 					&& (player.IsFacingRight)) {
 					isHangingAllowed = true;
 				} else if ((gameObject.transform.parent.localScale.x > 0f)
+					&& (gameObject.transform.parent.localEulerAngles.y != 180f)
 					&& (!player.IsFacingRight)) {
 					isHangingAllowed = true;
 				}
