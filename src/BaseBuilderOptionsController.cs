@@ -548,10 +548,9 @@ public class BaseBuilderOptionsController : MonoBehaviour
         {
             SoundManager.Instance.PlaySound(AudioSources.Instance.audioSources[1], "sfx_button_tap", false, false);
 
-            // A category cannot equal both "oc3" and "oc4" at once, so this condition is always
-            // true. Every placement in free-flow drag therefore exits here without being
-            // confirmed.
-            if (currentGridItemModel.categoryCode != "oc3" || currentGridItemModel.categoryCode != "oc4")
+            // Objects outside the "oc3" and "oc4" categories exit here without being confirmed
+            // while they are in free-flow drag.
+            if (currentGridItemModel.categoryCode != "oc3" && currentGridItemModel.categoryCode != "oc4")
             {
                 if (currentSelectedObject.GetComponent<CustomDragHandler>().free_flow)
                 {
