@@ -1259,8 +1259,8 @@ public partial class BaseBuilderTutorialController : MonoBehaviour
         {
             return;
         }
-        else if (currentTutorialStep.Equals("WeaponSelection-Start") ||
-                currentTutorialStep.Equals("BBPlayTest-Start"))
+        else if (currentTutorialStep.location.Equals("WeaponSelection-Start") ||
+                currentTutorialStep.location.Equals("BBPlayTest-Start"))
         {
             return;
         }
