@@ -274,14 +274,16 @@ public class BaseBuilderUIHandler : MonoBehaviour
         {
             MainCanvas.MainCanvasInstance.hudView.GetComponent<HudView>().timerRewardPanel.SetActive(true);
         }
-        // The null check guards only the grid; the next line uses roomLayoutHandlerRef without
-        // one, so a scene without "MissionBase" fails there.
+        // The null check guards both the grid and the spectate flag, so a scene without
+        // "MissionBase" skips them.
         if (roomLayoutHandlerRef != null)
+        {
             roomLayoutHandlerRef.gridSystem.gridLayout.SetActive(false);
 
-        // Setting spectate to true puts touches into view mode. The back key then returns to base
-        // mode instead of running the menu-type action.
-        roomLayoutHandlerRef.gestureRecogniser.spectate = true;
+            // Setting spectate to true puts touches into view mode. The back key then returns to base
+            // mode instead of running the menu-type action.
+            roomLayoutHandlerRef.gestureRecogniser.spectate = true;
+        }
 
         if (homeButton != null)
             homeButton.SetActive(false);
@@ -569,7 +571,7 @@ public class BaseBuilderUIHandler : MonoBehaviour
 
     /// <summary>
     /// When an ad can't be shown, the button is hidden and this method runs again in 1 second,
-    /// repeating until ads become available. When an ad can be shown, the button is left as it is.
+    /// repeating until ads become available. When an ad can be shown, the button is shown.
     /// </summary>
     public void UpdateVideoButton()
     {
@@ -579,7 +581,7 @@ public class BaseBuilderUIHandler : MonoBehaviour
         var canShowAd = GameManager.Instance.gameSessionHandler.canShowVideoAd();
         if(canShowAd == true)
         {
-
+            videoButton.gameObject.SetActive(true);
         }
         else
         {
