@@ -91,15 +91,15 @@ public class BaseDamageController
 		// If the base has no computers or servers this divides by zero, and the float result is
 		// infinity or NaN.
 		float num4 = (float)this.curResDamageCount / this.resourceDamageCount;
-		// The first star needs 40% to under 70% of resource buildings hit, and is only given while
+		// The first star needs 40% or more of resource buildings hit, and is only given while
 		// no star is held yet.
-		if (num4 >= num2 && num4 < num3 && this.starsCount == 0)
+		if (num4 >= num2 && this.starsCount == 0)
 		{
 			this.starsCount = 1;
 			LevelManager.Instance.mainDriver.ShowPvpPopUp(LocalizationManager.Instance.GetText("40baseDestroyed").ToUpper());
 		}
 		// The second star needs the first already held, so jumping straight past 70% in one hit
-		// gives only one star on that call and the second on a later hit.
+		// gives the first star and then the second on that same call.
 		if (num4 >= num3 && !this.damageStarAwarded && this.starsCount == 1)
 		{
 			this.damageStarAwarded = true;
