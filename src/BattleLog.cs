@@ -133,9 +133,8 @@ public class BattleLog : MonoBehaviour
 
             Dictionary<string, System.Object> scores = info["scores"] as Dictionary<string, System.Object>;
 
-			// Indexing scores["profileName"] throws if the key is absent, since only the null
-			// check on scores guards it.
-			if(scores != null && scores["profileName"]!=null && scores["profileName"].ToString().Length > 0)
+			// A non-empty profileName in scores overrides the account name.
+			if(scores != null && scores.ContainsKey("profileName") && scores["profileName"]!=null && scores["profileName"].ToString().Length > 0)
 			{
 				defender.text = scores["profileName"] as string;  
 			}
@@ -281,7 +280,7 @@ public class BattleLog : MonoBehaviour
           if (opponent != null)
           {
               name = opponent["username"] as string;
-              profileName = opponent["profileName"] as string;
+              profileName = opponent.ContainsKey("profileName") ? opponent["profileName"] as string : string.Empty;
               GameManager.Instance.pvpController.currentGuestName = opponent["name"] as string;
           }
            
@@ -325,7 +324,7 @@ public class BattleLog : MonoBehaviour
     }
 
     /// <summary>
-    /// On failure nothing restores the replay button or the loading animation.
+    /// On failure the loading animation is turned off and the replay button is enabled again.
     /// </summary>
     private void OnDownloadReplayFile(bool status)
     {
@@ -340,6 +339,11 @@ public class BattleLog : MonoBehaviour
             GameManager.Instance.gameSessionHandler.pvpGameSession.missionbase = MissionBaseModel.LoadFromReplayFile();
             GameManager.Instance.LoadScene("Mission", "", LOADED_LEVEL_TYPE.LEVEL_REPLAY, 1.5f);
             GameManager.Instance.replayManager.playReplay = true;
+        }
+        else
+        {
+            GameManager.Instance.EnableSceneLoadAnim(false);
+            replayButton.interactable = true;
         }
     }
 }
