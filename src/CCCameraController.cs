@@ -272,8 +272,8 @@ public class CCCameraController : MonoBehaviour
 			
 			if(hitObj.layer == groundLayer)
 			{
-				// Measured as camera x minus hit x for both rays, so the left hit gives a positive
-				// value and the right hit a negative one.
+				// The left hit is measured as camera x minus hit x and the right hit as hit x minus
+				// camera x, so both give a positive value.
 				float _dist = transform.position.x - hitObj.transform.position.x;
 				
 				if(hitObj.tag != "StairCase"){
@@ -289,7 +289,7 @@ public class CCCameraController : MonoBehaviour
 			
 			if(hitObj.layer == groundLayer)
 			{
-				float _dist = transform.position.x - hitObj.transform.position.x;
+				float _dist = hitObj.transform.position.x - transform.position.x;
 				
 				if(hitObj.tag != "StairCase"){
 					distance+= _dist;
@@ -461,7 +461,7 @@ public class CCCameraController : MonoBehaviour
 	
 	void HandleResume()
 	{
-		cameraPaused = false;
+		cameraPaused = playerDetected;
 		if(rotatingCamera){
 			if(cameraPaused){
 				rotatingCamera.GetComponent<Animator>().enabled = false;
@@ -623,15 +623,14 @@ public class CCCameraController : MonoBehaviour
         }
 		else {
 			
-			if(LevelManager.Instance.playerController.CanPlayerShootCamera(rotatingCamera.transform.parent.gameObject))
+			if(LevelManager.Instance.playerController.CanPlayerShootCamera(rotatingCamera.transform.parent.gameObject)
+				&& LevelManager.Instance.playerController.CheckForAvailableAmmo(false, LevelManager.Instance.playerController.selectedWeapon))
 			{
 				CheckAndEnableButton(false, shootIcon);
 
-                // Damage is applied before the objective update and before the shot is played out.
+                // Damage is applied, and the objective updated on a kill, before the shot is played out.
                 // ShootCamera runs after the replay record is saved.
                 HandleCameraShoot(player.GetDamageCount());
-
-                updateObjective();
 
                 if (!GameManager.Instance.replayManager.playReplay)
                 {
@@ -651,8 +650,7 @@ public class CCCameraController : MonoBehaviour
 
     /// <summary>
     /// Destruction is routed through hackCompleted, which also ends detection and the alarm.
-    /// updateObjective runs again here, so a killing shot counts the objective twice when it comes
-    /// through OnClickedShootButton.
+    /// updateObjective runs here, so only a killing shot counts the objective.
     /// </summary>
     public void HandleCameraShoot(int damage)
     {
