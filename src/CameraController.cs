@@ -1076,7 +1076,7 @@ public class CameraController : MonoBehaviour
             returnToPlayerAnimationTime = 0.2f;
         }
 
-        var returnPlayerGoTween = new GoTween(targetPosition, returnToPlayerAnimationTime, returnConfig);
+        var returnPlayerGoTween = new GoTween(thisCamera.transform, returnToPlayerAnimationTime, returnConfig);
 
         GoTweenChain tweenChain = new GoTweenChain();
         tweenChain.autoRemoveOnComplete = true;
