@@ -399,6 +399,8 @@ public class CameraFollowAndZoom : MonoBehaviour
         bound.max = new Vector3(bound.max.x - camHalfWidth, bound.max.y - camHalfHeight, bound.max.z);
         bound.min = new Vector3(bound.min.x + camHalfWidth, bound.min.y + camHalfHeight, bound.max.z);
         float min, max;
+        float minY = Mathf.Min(bound.min.y, bound.max.y);
+        float maxY = Mathf.Max(bound.min.y, bound.max.y);
         // When the view is wider than the allowed box the shrunk bounds invert; swapping them
         // keeps Mathf.Clamp given an ordered range.
         if (bound.max.x < bound.min.x)
@@ -420,7 +422,7 @@ public class CameraFollowAndZoom : MonoBehaviour
         thisCamTransform.position = new Vector3
             (
                 Mathf.Clamp(p.x, min, max),
-                Mathf.Clamp(p.y, bound.min.y, bound.max.y + maxscroll),
+                Mathf.Clamp(p.y, minY, maxY + maxscroll),
                 p.z
             );
     }
@@ -490,8 +492,8 @@ public class CameraFollowAndZoom : MonoBehaviour
         config.position(newPos, false);
         config.onBegin(tween =>
         {
-            // isRoaming is only cleared by the return tween's completion, so with RETURN_BACK
-            // false input stays disabled after this move.
+            // isRoaming is cleared when this move ends, or after the return tween when
+            // RETURN_BACK is true.
             isRoaming = true;
 
         });
@@ -503,6 +505,8 @@ public class CameraFollowAndZoom : MonoBehaviour
         config.onComplete(tween =>
         {
             // this code is executed when the tween reaches the end
+            if (!RETURN_BACK)
+                isRoaming = false;
             if (OnTargetReached != null)
                 OnTargetReached.Invoke();
         });
@@ -539,11 +543,14 @@ public class CameraFollowAndZoom : MonoBehaviour
 
             chain.play();
         }
-        // This chain appends the same tween1 that may already be in the return chain above.
-        GoTweenChain chain2 = new GoTweenChain();
-        chain2.autoRemoveOnComplete = true;
-        chain2.append(tween1);
-        chain2.play();
+        else
+        {
+            // Without a return leg, the move runs on its own chain.
+            GoTweenChain chain2 = new GoTweenChain();
+            chain2.autoRemoveOnComplete = true;
+            chain2.append(tween1);
+            chain2.play();
+        }
 
 
 
