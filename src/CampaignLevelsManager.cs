@@ -279,6 +279,7 @@ public class CampaignLevelsManager : MonoBehaviour {
         // target.y is 0, the division gives NaN, and the position becomes NaN.
         if (Mathf.Abs(target.x) > Mathf.Abs(target.y)) {
             target.y = target.y * Mathf.Abs(maxX / target.x);
+            target.x = Mathf.Sign(target.x) * maxX;
 
             // After scaling, these clamps have no effect on the major axis. They only guard its
             // sign limits.
@@ -286,6 +287,7 @@ public class CampaignLevelsManager : MonoBehaviour {
             if (target.x < -maxX) target.x = -maxX;
         } else {
             target.x = target.x * Mathf.Abs(maxY / target.y);
+            target.y = Mathf.Sign(target.y) * maxY;
 
             if (target.y > maxY) target.y = maxY;
             if (target.y < -maxY) target.y = -maxY;
