@@ -62,7 +62,7 @@ public class CircularWeaponScroll : MonoBehaviour, IBeginDragHandler, IDragHandl
 					repeateCheck++; 
 				}
 			}
-			else
+			else if (playerWeapons.Count == 1)
 			{
 				// A single weapon sits in slot 2, matching the default slot used by
 				// SelectDefaultWeapon.
@@ -135,7 +135,7 @@ public class CircularWeaponScroll : MonoBehaviour, IBeginDragHandler, IDragHandl
 				Vector3 currentRotation = CircularView.transform.localEulerAngles;
 				currentAngle = Math.Abs(currentRotation.z) - (angle * scrollSensitivity);
                 // After the main turn the wheel overshoots by 3 degrees, then settles through +1
-                // and +2, giving a bounce that ends 2 degrees off the step target.
+                // and back onto the step target.
                 jerkAngle = currentAngle + 3;
 				midAngle1 = currentAngle + 1;
 				midAngle2 = currentAngle + 2;
@@ -188,7 +188,7 @@ public class CircularWeaponScroll : MonoBehaviour, IBeginDragHandler, IDragHandl
 				tween2.easeType = GoEaseType.BounceInOut; 
                 tween2.setOnCompleteHandler((h) =>
                 {
-                    _targetRotation = Quaternion.Euler(new Vector3(CircularView.transform.localEulerAngles.x, CircularView.transform.localEulerAngles.y, midAngle2));
+                    _targetRotation = Quaternion.Euler(new Vector3(CircularView.transform.localEulerAngles.x, CircularView.transform.localEulerAngles.y, currentAngle));
                     GoTween tween3 = Go.to(CircularView.transform, duration / 6, new GoTweenConfig().localRotation(_targetRotation, false));
 					tween3.easeType = GoEaseType.BounceInOut; 
                     tween3.setOnCompleteHandler((k) =>
@@ -268,7 +268,7 @@ public class CircularWeaponScroll : MonoBehaviour, IBeginDragHandler, IDragHandl
 		// Sign of the index difference picks the turn direction; its size is ignored, so one tap
 		// moves the wheel one step.
 		float directionIndex = selectedIndex - weaponIndex;  
-		if (directionIndex != 0)
+		if (directionIndex != 0 && rotationFinished)
 		{
 			UpdateSelectedWeaponSlot(new Vector2(1, directionIndex));
 
