@@ -226,8 +226,8 @@ public class CircularWeaponSelection : MonoBehaviour, IBeginDragHandler, IEndDra
 			}
 		else
 		{
-			// Without scrollinUp, right-hand weapons that would wrap are left unmoved and keep
-			// their old entry in the reordered list.
+			// Without scrollinUp, right-hand weapons that would wrap move to the start of the
+			// angle and position lists, as above.
 			for (int k = 1; k <= rightslots; k++)
 			{
 				int slotId1 = centerIndex + k;
@@ -238,6 +238,14 @@ public class CircularWeaponSelection : MonoBehaviour, IBeginDragHandler, IEndDra
 					Weaponslist[index + k].transform.eulerAngles = tempRotation;
 					Weaponslist[index + k].GetComponent<RectTransform>().anchoredPosition = WeaponsPositionsList[slotId1];
 					tempWeaponsList[slotId1] = Weaponslist[index + k];
+				}
+				else
+				{
+					Vector3 tempRotation = Weaponslist[index + k].transform.eulerAngles;
+					tempRotation.z = Angleslist[slotId1 - totalWeaponCount];
+					Weaponslist[index + k].transform.eulerAngles = tempRotation;
+					Weaponslist[index + k].GetComponent<RectTransform>().anchoredPosition = WeaponsPositionsList[slotId1 - totalWeaponCount];
+					tempWeaponsList[slotId1 - totalWeaponCount] = Weaponslist[index + k];
 				}
 
 			}
