@@ -322,10 +322,10 @@ public class CurrencyStoreItem : MonoBehaviour
 
 		string bluePrintReward = specialPackmodel.bluePrintRewardString;
 		// A blueprint reward string is a comma-separated list of "Type-Count" entries, such as
-		// "B-5,R-2". Strings of three characters or fewer are treated as empty. Each entry must
+		// "B-5,R-2". Strings shorter than three characters are treated as empty. Each entry must
 		// contain a '-', or components[1] throws. The count must parse as an int, or int.Parse
 		// throws.
-		if(bluePrintReward.Length > 3)
+		if(bluePrintReward.Length >= 3)
 		{
 			string[] eachReward = bluePrintReward.Split(',');
 			foreach(string rewardItem in eachReward)
