@@ -152,12 +152,12 @@ public class CurrencyStoreScreen : MonoBehaviour
         int itemCount = 0;
 
         if (itemName == "Offers" && offerItem != null) {
-            // This video card uses the intel reward, but isIntelReward is left at whatever the
-            // last currency tab set.
+            // This video card uses the intel reward, so isIntelReward is set to match.
             if (GameManager.Instance.gameSessionHandler.canShowVideoAd()) {
                 videoItem.SetActive(true);
                 videoItem.GetComponent<CurrencyStoreItem>().SetVideoData("freeIntel", GameManager.Instance.skDataHolder.masterValues.videoIntelReward);
                 itemCount++;
+                isIntelReward = true;
             }
 
             int specialPackCount = GameManager.Instance.skDataHolder.specialPacks.Count;
