@@ -1084,8 +1084,8 @@ public class ElevatorStop : MonoBehaviour
         {
             if (doorLockText != null)
 			{
-				// This checks doorLockText but activates doorLockImage.
-				doorLockImage.SetActive(true);
+				// This checks doorLockText but hides doorLockImage.
+				doorLockImage.SetActive(false);
 			}
 			doorUnlockImage.SetActive(true);
 			canOpenDoor = true;
