@@ -294,9 +294,8 @@ public class EnemyController : MonoBehaviour
         if (txt != null)
         {
             GameCharacterModal assetsdata = JsonUtility.FromJson<GameCharacterModal>(txt.text);
-            // This clears the enemy list, not the sentry list, so running it after
-            // CreateEnemyCharacters removes every loaded enemy.
-            enemiesList.Clear();
+            // This clears the sentry list, so enemies loaded by CreateEnemyCharacters are kept.
+            sentryGunsList.Clear();
             int count = 1;
             foreach (GameCharacter asset in assetsdata.characters)
             {
@@ -777,9 +776,8 @@ public class EnemyController : MonoBehaviour
     {
         for (int i = 0; i < enemiesList.Count; i++)
         {
-            // This destroys the EnemyPatrol component, not its GameObject, so the enemy bodies
-            // stay in the scene.
-            Destroy(enemiesList[i]);
+            // This destroys the enemy's GameObject, so the enemy bodies are removed from the scene.
+            Destroy(enemiesList[i].gameObject);
         }
         enemiesList.Clear();
     }
@@ -874,9 +872,8 @@ public class EnemyController : MonoBehaviour
             //spawn one or two enemies at lift we have 3 lifts in main level. Have to hardcode left & right side
             if (liftPositions.Count == 1 && numberOfEnemies > 1)
             {
-                // SpawnEnemiesAtLift always passes false for the robotic dog flag, so isRoboticDog
-                // is not used on this path.
-                StartCoroutine(SpawnEnemiesAtLift(numberOfEnemies, liftPositions[0]));
+                // SpawnEnemiesAtLift passes isRoboticDog on to every enemy it creates.
+                StartCoroutine(SpawnEnemiesAtLift(numberOfEnemies, liftPositions[0], isRoboticDog));
             }
             else
             {
@@ -893,9 +890,8 @@ public class EnemyController : MonoBehaviour
         }
         else if (canSpawnAtDoors)
         {
-            // Unlike the door and lift branch, these door spawns do not pass isRoboticDog, so they
-            // always use the normal enemy prefabs.
-            SpwanEnemiesForDoor(numberOfEnemies, rightDoorPosition, leftDoorPosition);
+            // As in the door and lift branch, these door spawns pass isRoboticDog on.
+            SpwanEnemiesForDoor(numberOfEnemies, rightDoorPosition, leftDoorPosition, isRoboticDog);
         }
         else
         {
@@ -921,7 +917,7 @@ public class EnemyController : MonoBehaviour
 
             if (canSpawnAtDoors)
             {
-                SpwanEnemiesForDoor(numberOfEnemies, rightDoorPosition, leftDoorPosition);
+                SpwanEnemiesForDoor(numberOfEnemies, rightDoorPosition, leftDoorPosition, isRoboticDog);
             }
             else
             {
@@ -950,7 +946,7 @@ public class EnemyController : MonoBehaviour
                 }
                 if (canSpawnAtDoors)
                 {
-                    SpwanEnemiesForDoor(numberOfEnemies, rightDoorPosition, leftDoorPosition);
+                    SpwanEnemiesForDoor(numberOfEnemies, rightDoorPosition, leftDoorPosition, isRoboticDog);
                 }
             }
         }
@@ -979,11 +975,11 @@ public class EnemyController : MonoBehaviour
         return doorPosition;
     }
 
-    IEnumerator SpawnEnemiesAtLift(int numberOfEnemies, Vector3 liftPosition)
+    IEnumerator SpawnEnemiesAtLift(int numberOfEnemies, Vector3 liftPosition, bool isRoboticDog)
     {
         for (int i = 0; i < numberOfEnemies; i++)
         {
-            StartCoroutine(CreateEnemy(liftPosition,false,true, EnemyType.kNormal1,false));
+            StartCoroutine(CreateEnemy(liftPosition,false,true, EnemyType.kNormal1,isRoboticDog));
             yield return new WaitForSeconds(.25f);
         }
     }
@@ -1301,10 +1297,6 @@ public class EnemyController : MonoBehaviour
         obj.GetComponent<EnemyProperties>().currentEnemyType = enemyData.type;
 
         obj.GetComponent<EnemyPatrol>().CalculateBounds();
-        
-        // The same EnemyPatrol is added to enemiesList a second time here, so it appears twice in
-        // loops, counts and id lookups.
-        enemiesList.Add(obj.GetComponent<EnemyPatrol>());
     }
 
 
