@@ -147,6 +147,7 @@ public class EnemyModeIndicator : MonoBehaviour {
         blinkModeAnimator.enabled = false;
 
         //Reset Aware Timer
+        inAlertProgressMode = false;
         inAwareProgressMode = true;
         awareTime = totalTime;
     }
@@ -167,6 +168,7 @@ public class EnemyModeIndicator : MonoBehaviour {
         inAlertProgressMode = false;
         inAwareProgressMode = false;
         inSearchProgressMode = true;
+        searchTime = 0f;
 
     }
 
