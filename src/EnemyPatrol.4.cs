@@ -27,10 +27,9 @@ public partial class EnemyPatrol : MonoBehaviour
         }
 
         if (IsOnStairCases == true) {
-            // The step height comes from the sign of the enemy's world x, not from the walk
-            // direction. The same x offset therefore lifts or lowers the enemy the same way
-            // whichever way it walks, and the sign flips when x crosses zero.
-            var y = Mathf.Sign(transform.position.x) * Mathf.Sin(groundElevation * Mathf.Deg2Rad) * 0.13f;
+            // Staircase sets the step height for the walk direction on entry, so walking the other
+            // way reverses the vertical step.
+            var y = Mathf.Sign(speed) * stairEntryDirection * Mathf.Sin(groundElevation * Mathf.Deg2Rad) * 0.13f;
             // Vector3.right.x is 1, so speed carries both the direction and the magnitude of the
             // step. A negative speed walks left.
             Vector3 newPos = new Vector3((transform.position.x + Vector3.right.x * speed * Time.deltaTime), transform.position.y + y, transform.position.z);
@@ -492,10 +491,9 @@ public partial class EnemyPatrol : MonoBehaviour
         else
         {
             float value;
-            // A negative left handle is handled with absolute values. Both branches give the
-            // overrun past the handle to the left.
+            // Both branches give the overrun past the handle to the left.
             if (leftEndPoint_ScopeHandle < 0) {
-                value = Mathf.Abs(thisEnemyPosition - widthOfScopeSpriteRend) - Mathf.Abs(leftEndPoint_ScopeHandle);
+                value = leftEndPoint_ScopeHandle - (thisEnemyPosition - widthOfScopeSpriteRend);
             }
             else {
                 value = leftEndPoint_ScopeHandle - (thisEnemyPosition - widthOfScopeSpriteRend);

@@ -530,6 +530,8 @@ public partial class EnemyPatrol : MonoBehaviour
 		{
 			this.isOnStairCases = value;
 			this.UpdateTargetSpeed();
+			// Staircase sets groundElevation for the walk direction on entry, which is kept here.
+			this.stairEntryDirection = Mathf.Sign(this.speed);
 		}
 	}
 

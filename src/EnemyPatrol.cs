@@ -78,6 +78,7 @@ public partial class EnemyPatrol : MonoBehaviour
 	private Material scopeMaterial;
 	private SkeletonAnimator skeletonAnimator;
 	public float groundElevation;
+	private float stairEntryDirection = 1f;
 	[HideInInspector]
 	public bool attackedByGun;
 	private bool isPlayerVisible;
@@ -444,9 +445,9 @@ public partial class EnemyPatrol : MonoBehaviour
 		if (raycastHit && raycastHit.collider != null) {
 			currentGameObject = raycastHit.collider.gameObject;
 			if(currentGameObject.layer == groundLayerMask) {
-				// Both rays add enemy x minus hit x, which is positive on the left and negative on
-				// the right; with the enemy at 10 and walls at 0 and 30 the total is 10 + (-20) =
-				// -20. roomWidth is also added to, never reset, so a second pass adds more.
+				// Each ray adds the distance from the enemy x to the hit x; with the enemy at 10 and
+				// walls at 0 and 30 the total is 10 + 20 = 30. roomWidth is also added to, never
+				// reset, so a second pass adds more.
 				float diff = transform.position.x - currentGameObject.transform.position.x;
 				if(currentGameObject.tag != "StairCase")
 					roomWidth += diff;
@@ -456,7 +457,7 @@ public partial class EnemyPatrol : MonoBehaviour
 		if (raycastHit && raycastHit.collider != null) {
 			GameObject raycastObject = raycastHit.collider.gameObject;
 			if (raycastObject.layer == groundLayerMask) {
-				float diff = transform.position.x - raycastObject.transform.position.x;
+				float diff = raycastObject.transform.position.x - transform.position.x;
 				if(raycastObject.tag != "StairCase")
 					roomWidth += diff;
 			}
