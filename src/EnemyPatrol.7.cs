@@ -473,24 +473,26 @@ public partial class EnemyPatrol : MonoBehaviour {
         // below. No later branch matches Walk, so nothing more runs for it.
         if (data.actionType == EnemyData.ActionType.Run) {
             TimeSlot slot = GameManager.Instance.replayManager.GetNextEnemyMovementSlotData(id, 0);
-            // Unlike the Walk branch, Run, FastWalk and ForceMove use the next slot without a null
-            // check. They rely on a later movement slot always being recorded after these actions.
-            EnemyData tempData = GameManager.Instance.replayManager.timeSlotDataController.getEnemyDataForSlot(id, slot);
-            float timeDiff = 0f;
-            StopEnemyMovementInReplay();
-            transform.position = data.enemyPosition;
-            timeDiff = GameManager.Instance.replayManager.GetSpecificSlotTimeDiff(slot.slotID);
-            CheckAndFlip(tempData.enemyPosition.x - data.enemyPosition.x);
-            if (Mathf.Abs(tempData.enemyPosition.x - data.enemyPosition.x) > 0.5f) {
-                animator.SetTrigger("Run");
-                // randomType is the attackType saved in UpdateReplayData. Values 5 or less pick
-                // run variant 0 and higher values pick variant 1, matching the live choice.
-                if (data.randomType <= 5) {
-                    animator.SetFloat("RunState", 0f);
-                } else {
-                    animator.SetFloat("RunState", 1f);
+            // Like the Walk branch, Run, FastWalk and ForceMove only use the next slot when a
+            // later movement slot has been recorded.
+            if (slot != null) {
+                EnemyData tempData = GameManager.Instance.replayManager.timeSlotDataController.getEnemyDataForSlot(id, slot);
+                float timeDiff = 0f;
+                StopEnemyMovementInReplay();
+                transform.position = data.enemyPosition;
+                timeDiff = GameManager.Instance.replayManager.GetSpecificSlotTimeDiff(slot.slotID);
+                CheckAndFlip(tempData.enemyPosition.x - data.enemyPosition.x);
+                if (Mathf.Abs(tempData.enemyPosition.x - data.enemyPosition.x) > 0.5f) {
+                    animator.SetTrigger("Run");
+                    // randomType is the attackType saved in UpdateReplayData. Values 5 or less pick
+                    // run variant 0 and higher values pick variant 1, matching the live choice.
+                    if (data.randomType <= 5) {
+                        animator.SetFloat("RunState", 0f);
+                    } else {
+                        animator.SetFloat("RunState", 1f);
+                    }
+                    GoToPosition(tempData.enemyPosition, null, timeDiff);
                 }
-                GoToPosition(tempData.enemyPosition, null, timeDiff);
             }
         } else if (data.actionType == EnemyData.ActionType.Alert || data.actionType == EnemyData.ActionType.Kick) {
             TargetHeroCharcter();
@@ -531,16 +533,18 @@ public partial class EnemyPatrol : MonoBehaviour {
             MoveEnemyToPatrolIdleInSearchState();
         } else if (data.actionType == EnemyData.ActionType.FastWalk) {
             TimeSlot slot = GameManager.Instance.replayManager.GetNextEnemyMovementSlotData(id, 0);
-            EnemyData tempData = GameManager.Instance.replayManager.timeSlotDataController.getEnemyDataForSlot(id, slot);
-            float timeDiff = 0f;
-            StopEnemyMovementInReplay();
-            timeDiff = GameManager.Instance.replayManager.GetSpecificSlotTimeDiff(slot.slotID);
-            CheckAndFlip(tempData.enemyPosition.x - data.enemyPosition.x);
-            // The 1.5 and 0.5 distance thresholds skip tweening for tiny position changes between
-            // slots.
-            if (Mathf.Abs(tempData.enemyPosition.x - data.enemyPosition.x) > 1.5f) {
-                ResumeWalkFromPatrolIdleInSearchState();
-                GoToPosition(tempData.enemyPosition, null, timeDiff);
+            if (slot != null) {
+                EnemyData tempData = GameManager.Instance.replayManager.timeSlotDataController.getEnemyDataForSlot(id, slot);
+                float timeDiff = 0f;
+                StopEnemyMovementInReplay();
+                timeDiff = GameManager.Instance.replayManager.GetSpecificSlotTimeDiff(slot.slotID);
+                CheckAndFlip(tempData.enemyPosition.x - data.enemyPosition.x);
+                // The 1.5 and 0.5 distance thresholds skip tweening for tiny position changes between
+                // slots.
+                if (Mathf.Abs(tempData.enemyPosition.x - data.enemyPosition.x) > 1.5f) {
+                    ResumeWalkFromPatrolIdleInSearchState();
+                    GoToPosition(tempData.enemyPosition, null, timeDiff);
+                }
             }
         } else if (data.actionType == EnemyData.ActionType.ForceMove) {
             StopEnemyMovementInReplay();
@@ -550,14 +554,16 @@ public partial class EnemyPatrol : MonoBehaviour {
             // to that target.
             MoveEnemyPositionToTargetPlayerForValidAngle(data.enemyPosition);
             TimeSlot slot = GameManager.Instance.replayManager.GetNextEnemyMovementSlotData(id, 0);
-            EnemyData tempData = GameManager.Instance.replayManager.timeSlotDataController.getEnemyDataForSlot(id, slot);
-            float timeDiff = 0f;
-            timeDiff = GameManager.Instance.replayManager.GetSpecificSlotTimeDiff(slot.slotID);
-            if (Mathf.Abs(tempData.enemyPosition.x - data.enemyPosition.x) > 1.5f) {
-                if (tempData.actionType == EnemyData.ActionType.Alert) {
-                    GoToPosition(tempData.enemyPosition, null, timeDiff);
-                }else {
-                    GoToPosition(data.enemyPosition, null, timeDiff);
+            if (slot != null) {
+                EnemyData tempData = GameManager.Instance.replayManager.timeSlotDataController.getEnemyDataForSlot(id, slot);
+                float timeDiff = 0f;
+                timeDiff = GameManager.Instance.replayManager.GetSpecificSlotTimeDiff(slot.slotID);
+                if (Mathf.Abs(tempData.enemyPosition.x - data.enemyPosition.x) > 1.5f) {
+                    if (tempData.actionType == EnemyData.ActionType.Alert) {
+                        GoToPosition(tempData.enemyPosition, null, timeDiff);
+                    }else {
+                        GoToPosition(data.enemyPosition, null, timeDiff);
+                    }
                 }
             }
         } else if (data.actionType == EnemyData.ActionType.DeathRewardsCollected) {
