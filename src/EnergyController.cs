@@ -99,7 +99,7 @@ public class EnergyController : MonoBehaviour
                 int diffSeeconds = (int)(diff - startTime);
                 Debug.Log("Diff: " + diffSeeconds);
 
-                // Goes negative once more than one interval has passed.
+                // Recomputed from the remainder below once a full interval has passed.
                 nextEnergyTime = (energyGenTime) - diffSeeconds;
                 if(diffSeeconds >= energyGenTime && currentEnergy < currentEnergySlots)
                 {
@@ -114,6 +114,7 @@ public class EnergyController : MonoBehaviour
                     }
 
                     int remaining = diffSeeconds - (replenished * energyGenTime);
+                    nextEnergyTime = currentEnergy < currentEnergySlots ? energyGenTime - remaining : 0;
                     long timeStampToSave = ServerTimer.Instance.ServerTimeStamp;
                     if(remaining > 0)
                     {
