@@ -101,11 +101,11 @@ public class EventSource : MonoBehaviour
         }
 
         // Handle resetting the sprite
-        if (triggerIcon.iconSprite != null)
+        if (triggerIcon != null && triggerIcon.iconSprite != null)
         {
             resetSprite = triggerIcon.iconSprite.GetComponent<SpriteRenderer>().sprite;
         }
-        else if (triggerIcon.GetComponent<SpriteRenderer>() != null)
+        else if (triggerIcon != null && triggerIcon.GetComponent<SpriteRenderer>() != null)
         {
             resetSprite = triggerIcon.GetComponent<SpriteRenderer>().sprite;
         }
