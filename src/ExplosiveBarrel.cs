@@ -69,9 +69,8 @@ public class ExplosiveBarrel : MonoBehaviour
                 GameObject obj = hit.collider.gameObject;
                 if (obj.layer == groundLayerIndex)
                 {
-                    // Both casts use the barrel x minus the hit object's x, so a hit on the right
-                    // gives a negative term. Example: barrel at 10, left ground at 2, right ground
-                    // at 18 gives 8 + (-8) = 0.
+                    // Each cast adds the distance from the barrel x to the hit object's x.
+                    // Example: barrel at 10, left ground at 2, right ground at 18 gives 8 + 8 = 16.
                     float dis = gameObject.transform.position.x - obj.transform.position.x;
                     if (obj.tag != "StairCase")
                     {
@@ -90,7 +89,7 @@ public class ExplosiveBarrel : MonoBehaviour
                 GameObject obj = hit.collider.gameObject;
                 if (obj.layer == groundLayerIndex)
                 {
-                    float dis = gameObject.transform.position.x - obj.transform.position.x;
+                    float dis = obj.transform.position.x - gameObject.transform.position.x;
                     if (obj.tag != "StairCase")
                     {
                         distanceToCheck += dis;
@@ -177,9 +176,8 @@ public class ExplosiveBarrel : MonoBehaviour
                 {
                    if(!obj.GetComponent<EnemyPatrol>().isEnemyDied)
                    {
-                    // Enemies at 16 units or more get damageFactor 0, yet still count toward the
-                    // objective and still have CheckAndDie called. Example with 2 barrels: factor
-                    // 6 under 5 units, 2 under 16.
+                    // Enemies at 16 units or more get damageFactor 0 and still have CheckAndDie
+                    // called. Example with 2 barrels: factor 6 under 5 units, 2 under 16.
                     int damageFactor = 0;
                     float value = GetComponent<BoxCollider2D>().bounds.center.x - obj.transform.position.x;
                     float absValue = Mathf.Abs(value);
@@ -191,10 +189,12 @@ public class ExplosiveBarrel : MonoBehaviour
                     {
                         damageFactor = barrals.Count;
                     }
-                    // This runs once for every living enemy in range that is not targetedToBarrel,
-                    // before its death is checked.
-                    LevelManager.Instance.objectiveController.UpdateObjective(ObjectiveType.KillUsingBarrelExplosion,1);
+                    // The objective counts only enemies that this damage killed.
                     obj.GetComponent<EnemyPatrol>().CheckAndDie(null, false,damageFactor);
+                    if (obj.GetComponent<EnemyPatrol>().isEnemyDied)
+                    {
+                        LevelManager.Instance.objectiveController.UpdateObjective(ObjectiveType.KillUsingBarrelExplosion,1);
+                    }
                   }
                 }
             }
