@@ -32,11 +32,12 @@ public class GameCenterManager {
 		{
 				yield return new WaitForSeconds(GameConstants.REQUEST_TIMEOUT);
 				gameCenterStatus =  GCStatus.AUTH_FAILED;
+				timeOutCoroutine = null;
 				if(callBack != null)
 				{
 						callBack(false);
-						// Clears only this coroutine's own copy, so a late Authenticate callback
-						// still holds its own reference and can still be invoked.
+						// Clears only this coroutine's own copy; a late Authenticate callback sees
+						// timeOutCoroutine cleared and does not report again.
 						callBack = null;
 						Debug.LogError("***** GameCenterManager Time Out **** ");
 				}
@@ -100,6 +101,8 @@ public class GameCenterManager {
 				// result.
 				Social.localUser.Authenticate((bool success) =>
 			{
+				if(timeOutCoroutine == null)
+					callBack = null;
 				StopTimeOutForRequest();
 				if (success)
 				{
