@@ -179,6 +179,7 @@ public class GameSession {
 		ret["lvlTutDone"] = Rhs.lvlTutDone;
 
         ret["pvpTutDone"] = Rhs.pvpTutDone;
+        ret["pvpRevangeTutDone"] = Rhs.pvpRevangeTutDone;
 
 		ret["level"] = Rhs.level ;
 		ret["xp"] = Rhs.xp ;
@@ -292,6 +293,7 @@ public class GameSession {
 			ret.lvlTutDone = 1;
 		}
 		ret.pvpTutDone = Rhs.ToBoolean ("pvpTutDone");
+		ret.pvpRevangeTutDone = Rhs.ToBoolean ("pvpRevangeTutDone");
 		
 		ret.level = Rhs.ToInt ("level");
 		ret.xp = Rhs.ToInt ("xp");
