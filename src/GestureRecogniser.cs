@@ -566,11 +566,11 @@ public class GestureRecogniser : MonoBehaviour
             // mode, PropsCheck in every other mode, so rooms and props never compete for the same
             // touch.
             RaycastHit2D object_hit = Array.Find(hit, hi => ((layOutMode == LayoutEditMode.Rooms)) ? RoomsCheck(hi) : PropsCheck(hi));
-            // When balcony handling yields exactly one entry, that entry replaces the filtered
-            // pick. If it finds no candidate, the single slot stays a default hit with no
-            // collider, and the touch resolves to null.
+            // When balcony handling returns its own one-slot result instead of the original hits,
+            // that entry replaces the filtered pick. If it finds no candidate, the single slot
+            // stays a default hit with no collider, and the touch resolves to null.
             RaycastHit2D[] hit_objects_processed = DiffBalconyProblem(hit);
-            if (hit_objects_processed.Length == 1)
+            if (hit_objects_processed != hit && hit_objects_processed.Length == 1)
                 object_hit = hit_objects_processed[0];
             // A RaycastHit2D converts to false when nothing was hit, so both an empty search
             // result and a default slot give null here.
