@@ -645,15 +645,20 @@ public class GridItem : MonoBehaviour
                 {
                     SaveToInventry(stops[j], ElementType.None, null, false);
                     elevators.Remove(elevators[i]);
+                    i--;
+                    break;
                 }
                 else if (stops.Count == 2)
                 {
                     SaveToInventry(stops[j], ElementType.None, null, false);
                     elevators.Remove(elevators[i]);
+                    i--;
+                    break;
                 }
                 else
                 {
                     elevators[i].stops.Remove(stops[j]);
+                    j--;
                 }
             }
         }
