@@ -378,9 +378,9 @@ public class GridSystem : MonoBehaviour
     {
         foreach (GridItem item in items)
         {
-            // A null entry ends the search with no match, so items after it are not checked.
+            // Null entries are skipped so the items after them are still checked.
             if (item == null)
-                return null;
+                continue;
 
             if (item == candidate)
                 continue;
@@ -633,12 +633,15 @@ public class GridSystem : MonoBehaviour
                     otherObjs = gridItem;
             }
 
-            // When a ladder is in the list, balconyObj is assumed to be set too.
+            // When a ladder is in the list, only an overlapping balcony is removed.
             if (ladderObj != null)
             {
-                balconyObj.Delete(balconyObj.element_type);
-                GameObject remove = balconyObj.gameObject;
-                Destroy(remove);
+                if (balconyObj != null)
+                {
+                    balconyObj.Delete(balconyObj.element_type);
+                    GameObject remove = balconyObj.gameObject;
+                    Destroy(remove);
+                }
             }
             else if (otherObjs != null)
             {
