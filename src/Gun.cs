@@ -93,7 +93,7 @@ public class Gun : MonoBehaviour
 				targetPosition = playerControl.TargtedEnemy.GetComponent<NarrativeEnemyBehaviour> ().boxCollider.bounds.center;
 			}
 
-			bullet.gameObject.GetComponent<Bullet> ().target = playerControl.TargtedEnemy.gameObject;
+			bullet.gameObject.GetComponent<Bullet> ().target = playerControl.TargtedEnemy != null ? playerControl.TargtedEnemy.gameObject : null;
 			playerTargetPosition = targetPosition; 
 			bulletVelocity = playerTargetPosition - playerBulletStartPosition;
 		} 
@@ -169,6 +169,7 @@ public class Gun : MonoBehaviour
 			gunPosition = enemyGunPosition;
 			bulletDestination = enemyGunPosition;
 			playerTargetPosition = wallTurret.targetPosition;
+			isFacingRight = playerTargetPosition.x > bulletDestination.x;
 			bulletVelocity = playerTargetPosition - bulletDestination;
 		}
 
