@@ -507,9 +507,8 @@ public class HudView : MonoBehaviour
         {
             GameManager.Instance.uiManager.BackClick();
         }
-		// The handler is read before the null check on BaseBuilderLoader.Instance, so that check
-		// does not guard this line.
-		RoomLayoutHandler roomLayoutHandler = BaseBuilderLoader.Instance.roomLayoutHandler;
+		// The handler is null when no BaseBuilderLoader.Instance exists.
+		RoomLayoutHandler roomLayoutHandler = BaseBuilderLoader.Instance != null ? BaseBuilderLoader.Instance.roomLayoutHandler : null;
         if (BaseBuilderLoader.Instance != null)
         {
 			BaseBuilderOptionsController baseBuilderOptionsController = roomLayoutHandler.baseBuilder_optionController.GetComponent<BaseBuilderOptionsController>();
@@ -527,7 +526,7 @@ public class HudView : MonoBehaviour
 		data.Add("drivenType", drivenType);
         // Outside spectate mode the offer panel opens directly and no analytics event is fired.
         // Only spectate mode goes on to the store tab.
-        if (MainCanvas.MainCanvasInstance.baseBuilderUiHandler != null && roomLayoutHandler.gestureRecogniser.spectate)
+        if (MainCanvas.MainCanvasInstance.baseBuilderUiHandler != null && roomLayoutHandler != null && roomLayoutHandler.gestureRecogniser.spectate)
 		{
         }
 		else
