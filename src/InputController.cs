@@ -49,8 +49,8 @@ public class InputController : MonoBehaviour
     Vector2 moveDirection = Vector2.zero;
     Vector2 tapDirection = Vector2.zero;
 
-    private float scalingFactor = Screen.height / 1536f;
-    private float swipeDistance = Screen.width * 0.025f;
+    private float scalingFactor;
+    private float swipeDistance;
     private float touchStartTime, lastTapTime;
 
     private bool isTouchedOnPlayer, isTouchedOnEnemy, isTouchedOnLeftHalf;
@@ -71,6 +71,8 @@ public class InputController : MonoBehaviour
     #region Unity Callbacks
     private void Start()
     {
+        scalingFactor = Screen.height / 1536f;
+        swipeDistance = Screen.width * 0.025f;
         // Thresholds scale with screen height against 1536 px but never drop below 5 px dead zone
         // and 20 px radius on small screens.
         deadZone = Mathf.Max(5 * scalingFactor, 5f);
@@ -141,6 +143,11 @@ public class InputController : MonoBehaviour
                                Debug.Log("***** Call Move End ");
                                movingEnd = true;
                                OnMoving(moveDirection, TouchState.Ended, Vector2.zero, Direction(moveDirection));
+                               if (GestureState == GestureState.Moving)
+                               {
+                                   isValidGesture = false;
+                                   GestureState = GestureState.None;
+                               }
                            }
                            
                        }
