@@ -33,6 +33,11 @@ public class InternetValidator : MonoBehaviour
         Instance.RunInternetCheckingThread = true;
     }
 
+    void OnDestroy()
+    {
+        runInternetCheckingThread = false;
+    }
+
 
     private bool runInternetCheckingThread;
 
@@ -49,6 +54,7 @@ public class InternetValidator : MonoBehaviour
             if (runInternetCheckingThread)
             {
                 Thread thr = new Thread(CheckingInternet);
+                thr.IsBackground = true;
                 thr.Start();
             }
         }
