@@ -208,6 +208,10 @@ public class InventoryPopulator : MonoBehaviour
                 }
             }
             RemoveFromTheList(_inventoryModel);
+            if (storeMenuItems != null)
+            {
+                storeMenuItems.Remove(_storeItem);
+            }
             if (_storeItem.gameObject != null)
             {
                 Destroy(_storeItem.gameObject);
@@ -245,6 +249,10 @@ public class InventoryPopulator : MonoBehaviour
         else
         {
             RemoveFromTheList(inventoryModel);
+            if (storeMenuItems != null && _storeItem != null)
+            {
+                storeMenuItems.Remove(_storeItem);
+            }
             if (_storeItem != null && _storeItem.gameObject != null)
             {
                 Destroy(_storeItem.gameObject);
@@ -323,7 +331,7 @@ public class InventoryPopulator : MonoBehaviour
     /// </summary>
     public void InventoryButtonsClick(string name)
     {
-        if (MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.isTutorialShowing)
+        if (MainCanvas.MainCanvasInstance != null && MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.isTutorialShowing)
         {
             bool enableTheShit = true;
             string location = MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.currentTutorialStep.location;
