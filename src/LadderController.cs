@@ -69,7 +69,8 @@ public class LadderController : MonoBehaviour
 	    }
 	    else if(!player.IsInLadder && player != null)
 	    {
-			ladderTopboxCollider.isTrigger = true;
+			if(ladderTopboxCollider)
+				ladderTopboxCollider.isTrigger = true;
 			player.IsInLadder = true;
 		    player.GoToPosition(new Vector3(centerX,
 					boxCollider.bounds.max.y - 4f,
@@ -115,7 +116,7 @@ public class LadderController : MonoBehaviour
 	{
 		player.IsInLadder = false;
 		if(ladderTopboxCollider)
-			ladderTopboxCollider.isTrigger = true;
+			ladderTopboxCollider.isTrigger = false;
 	}
 
     void OnMoving(Vector2 moveDirection, TouchState touchState, Vector2 deltaPos, JoyStickDirection dir)
