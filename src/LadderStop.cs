@@ -362,10 +362,13 @@ public class LadderStop : MonoBehaviour
                 // At the top stop, pushing Up leaves the ladder onto the top platform over 0.75 s.
                 if (ladderStopIndex == parentLadderController.ladderStopsList.Count - 1 && !player.playerMovingInLadder && player.IsInLadder && JoyStickDir == JoyStickDirection.Up)
                 {
+                    player.playerMovingInLadder = true;
+                    UpdateReplayDataForLadderOut(new Vector3(this.gameObject.transform.position.x, this.gameObject.transform.position.y, player.playerZvalue), player.transform.position);
                     player.GoToPosition(new Vector3(this.gameObject.transform.position.x, this.gameObject.transform.position.y , player.transform.position.z), () =>
                     {
                         player.IsInLadder = false;
                         player.currentLadderStop = null;
+                        player.playerMovingInLadder = false;
                         if (topBaseCollider)
                         {
                             topBaseCollider.gameObject.SetActive(true);
@@ -385,12 +388,15 @@ public class LadderStop : MonoBehaviour
             {
                 // Either the joystick direction or the ladder controller's isjoyStickDown flag is
                 // enough to step off at the bottom. The player lands 1 unit below the stop.
-                if (JoyStickDir == JoyStickDirection.Down || parentLadderController.isjoyStickDown)
+                if ((JoyStickDir == JoyStickDirection.Down || parentLadderController.isjoyStickDown) && !player.playerMovingInLadder)
                 {
+                    player.playerMovingInLadder = true;
+                    UpdateReplayDataForLadderOut(new Vector3(this.gameObject.transform.position.x, this.gameObject.transform.position.y - 1f, player.transform.position.z), player.transform.position);
                     player.GoToPosition(new Vector3(this.gameObject.transform.position.x, this.gameObject.transform.position.y - 1f, player.transform.position.z), () =>
                     {
                         player.IsInLadder = false;
                         player.currentLadderStop = null;
+                        player.playerMovingInLadder = false;
                         if (parentLadderController.ladderStopsList.Count > ladderStopIndex + 1)
                     {
                         LadderStop topbase = parentLadderController.ladderStopsList[ladderStopIndex + 1];
@@ -615,11 +621,13 @@ public class LadderStop : MonoBehaviour
                 if (joyStickdCheck || parentLadderController.isjoyStickDown)
                 {
                     Vector3 playerPos = new Vector3(this.gameObject.transform.position.x, this.gameObject.transform.position.y - downloction, player.transform.position.z);
+                    player.playerMovingInLadder = true;
                     UpdateReplayDataForLadderOut(playerPos, player.transform.position);
                     player.GoToPosition(playerPos, () =>
                     {
                         player.IsInLadder = false;
                         player.currentLadderStop = null;
+                        player.playerMovingInLadder = false;
                         if (parentLadderController.ladderStopsList.Count > ladderStopIndex + 1)
                         {
                             LadderStop topbase = parentLadderController.ladderStopsList[ladderStopIndex + 1];
