@@ -126,18 +126,6 @@ public class LeaderBoardHandler : MonoBehaviour {
             }
     }
     
-	/// <summary>
-	/// Resets paging and row counts so the next time this object is enabled, scrolling starts
-	/// requesting from page 2 again. Rows already instantiated stay in the content lists.
-	/// </summary>
-	void OnDisable() {
-        currentLeaguePage = 1;
-        currentGlobalPage = 1;
-        leaguePlayersCount = 0;
-        topPlayersCount = 0;
-        localTopPlayersCount = 0;
-    }
-
     /// <summary>
     /// Shows the player's own league band. It returns early when there is no GameManager, because
     /// the honor points and league data come from it.
@@ -287,9 +275,8 @@ public class LeaderBoardHandler : MonoBehaviour {
         // Position is 1-based and the array index is 0-based: position 1 reads leagueRewards[0].
         int index = position - 1;
         Sprite spr = null;
-        // The bound is checked on position, not index, so the last reward is never reached. With
-        // 11 rewards, position 11 fails the check and gets no sprite.
-        if (position >= 0 && position < leagueRewards.Length)
+        // The bound is checked on the index, so with 11 rewards position 11 reads the last reward.
+        if (index >= 0 && index < leagueRewards.Length)
         {
             LeagueRewardModal model = leagueRewards[index];
             if (model.reward.badges > 0)
@@ -312,7 +299,7 @@ public class LeaderBoardHandler : MonoBehaviour {
     {
         long reward = 0;
         int index = position - 1;
-        if (position >= 0 && position < leagueRewards.Length)
+        if (index >= 0 && index < leagueRewards.Length)
         {
             LeagueRewardModal model = leagueRewards[index];
             reward = model.reward.intel;
@@ -480,10 +467,10 @@ public class LeaderBoardHandler : MonoBehaviour {
                     }
                 }
             }
-            else
+            else if (this.currentLeaguePage == 1)
             {
-                // An empty user list on any page, including a later page, hides the league table
-                // and marks the player as not in a league.
+                // An empty user list on the first page hides the league table and marks the
+                // player as not in a league.
                 this.myLeagueTable.gameObject.SetActive(false);
                 this.noLeaguePanel.SetActive(true);
                 this.isInLeague = false;
