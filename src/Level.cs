@@ -130,6 +130,10 @@ public class Level : MonoBehaviour
             List<EpisodeModel> episodeData = GameManager.Instance.gameSessionHandler.gameSession.episodeData;
             episodeModel = episodeData.Find(delegate (EpisodeModel e) { return e.objectCode == GameManager.Instance.gameSessionHandler.currentEpisode; });
             
+            // levelNo is parsed before SetLevelInfo in this branch, so SetLevelInfo sees the real
+            // level number when it runs here.
+            levelNo = int.Parse(levelCode.TrimStart('L'));
+
             if (episodeModel != null)
             {
                 levelModel = episodeModel.AllLevels.Find(delegate (LevelModel e) { return e.objectCode == levelCode; });
@@ -139,10 +143,6 @@ public class Level : MonoBehaviour
                     SetLevelInfo();
                 }
             }
-
-            // levelNo is parsed after SetLevelInfo in this branch, so SetLevelInfo sees levelNo as
-            // 0 when it runs here.
-            levelNo = int.Parse(levelCode.TrimStart('L'));
 
             //for showing zero in level number
             if (levelNo < 10)
@@ -221,7 +221,7 @@ public class Level : MonoBehaviour
                 var nextLevelModel = episodeModel.AllLevels.Find(delegate (LevelModel e) { return e.objectCode == nextCode; });
                 // Once the next level's unlock has run, only the stars are replayed, without
                 // another unlock or chapter sequence.
-                if (nextLevelModel.isRecentlyunlocked)
+                if (nextLevelModel == null || nextLevelModel.isRecentlyunlocked)
                 {
                     lockedLevel.SetActive(false);
                     currentLevel.SetActive(true);
