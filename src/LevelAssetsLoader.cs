@@ -102,8 +102,7 @@ public class LevelAssetsLoader : MonoBehaviour
 
         if (parentObj == null)
         {
-            levelName = string.Concat(levelName, "(Clone)");
-            parentObj = GameObject.Find(levelName);
+            parentObj = GameObject.Find(string.Concat(levelName, "(Clone)"));
         }
 
         var LevelAssetsObj = parentObj.transform.Find("LevelAssets").gameObject;
