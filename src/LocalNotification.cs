@@ -96,6 +96,8 @@ public class LocalNotification : MonoBehaviour {
 
 	void RegisterNotification()
 	{
+		if (!IsLocalNotificationEnabled)
+			return;
 		setDailyRewardsNotification ();
 		setTwodaysNotification ();
 		setFullEnergyNotification ();
