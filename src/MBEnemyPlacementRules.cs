@@ -124,7 +124,7 @@ public class MBEnemyPlacementRules : MonoBehaviour {
 
             // During the tutorial the grid position is forced, so the scripted steps find the
             // guard where they expect it.
-            if (tutorial_controller.isTutorialShowing)
+            if (tutorial_controller != null && tutorial_controller.isTutorialShowing)
             {
                 string _location = tutorial_controller.currentTutorialStep.location;
 
@@ -175,7 +175,7 @@ public class MBEnemyPlacementRules : MonoBehaviour {
             gridItemRef.UpdateSavedModel(null);
         }
 
-        if (tutorial_controller.isTutorialShowing)
+        if (tutorial_controller != null && tutorial_controller.isTutorialShowing)
         {
             health_bar_parent.SetActive(true);
             health_bar.localScale = new Vector3(2.4f, 1f, 1f);
@@ -196,7 +196,7 @@ public class MBEnemyPlacementRules : MonoBehaviour {
         StartCoroutine("CreateArrows", 0.05f);
 
 
-        if (!tutorial_controller.isTutorialShowing)
+        if (tutorial_controller == null || !tutorial_controller.isTutorialShowing)
         {
             // The guard only patrols while spectating, on the ground row (y == 1), and with no
             // upgrade pending. Otherwise it stays idle.
@@ -515,7 +515,7 @@ public class MBEnemyPlacementRules : MonoBehaviour {
                     if (topRight.x - widthOfBigFloor + 4f < x_pos && x_pos < topRight.x - x_offset)
                     {
                         current_floor_number = indexOfBalconyScript;
-                        last_Y_pos = y_pos + 1;
+                        last_Y_pos = indexOfBalconyScript * valueOfSnapPos + 1;
                         last_X_pos = topRight.x - gridItemRef.numCellsX;
                         return new Vector2(last_X_pos, last_Y_pos);
                     }
@@ -576,9 +576,9 @@ public class MBEnemyPlacementRules : MonoBehaviour {
             if (minVal_LF_IN_width < xVal && xVal < maxVal_LF_IN_width)
             {
                 last_Y_pos = yVal;
-                // The stored X is half the floor span, not an offset from bottomLeft.
-                last_X_pos = (maxVal_LF_IN_width - minVal_LF_IN_width) / 2;
-                return new Vector2((maxVal_LF_IN_width - minVal_LF_IN_width) / 2, yVal);
+                // The stored X is the middle of the floor span.
+                last_X_pos = minVal_LF_IN_width + (maxVal_LF_IN_width - minVal_LF_IN_width) / 2;
+                return new Vector2(last_X_pos, yVal);
             }
             else if ((bottomLeft.x < xVal) && (xVal < bottomLeft.x + remainingFloor))
             {
