@@ -133,7 +133,7 @@ public class MBUIMenuItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 
         if (mbItemModel.type == ElementType.Room)
         {
-            Vector2 localSpawnPoint = (Vector2)missionbaseTransRef.InverseTransformVector(spawnPoint);
+            Vector2 localSpawnPoint = (Vector2)missionbaseTransRef.InverseTransformPoint(spawnPoint);
             localSpawnPoint = new Vector2(localSpawnPoint.x, localSpawnPoint.y + Y_offsetChamberSpawn);
         }
         else
@@ -141,7 +141,7 @@ public class MBUIMenuItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
             // Non-room objects need a selected room; without one the placement is dropped.
             if (BaseBuilderLoader.Instance.roomLayoutHandler.selectedRoomBase == null)
                 return;
-            Vector2 localSpawnPoint = (Vector2)BaseBuilderLoader.Instance.roomLayoutHandler.selectedRoomBase.transform.InverseTransformVector(spawnPoint);
+            Vector2 localSpawnPoint = (Vector2)BaseBuilderLoader.Instance.roomLayoutHandler.selectedRoomBase.transform.InverseTransformPoint(spawnPoint);
             if (!aligned)
                 localSpawnPoint = new Vector2(localSpawnPoint.x, 0);
         }
