@@ -248,12 +248,11 @@ public class MainDriver : MonoBehaviour
 
 				Objective[] AllObjectives = currentLevel.AllObjectives;
                 
-				// Only checks for a non-empty array but then reads three entries, so the level
-				// data must hold at least three objectives.
+				// Shows up to three objectives; lines for missing objectives are left empty.
 				if (AllObjectives.Length > 0) {
 					obj1.text = "1. " + AllObjectives [0].description.ToUpper ();
-					obj2.text = "2. " + AllObjectives [1].description.ToUpper ();
-					obj3.text = "3. " + AllObjectives [2].description.ToUpper ();
+					obj2.text = AllObjectives.Length > 1 ? "2. " + AllObjectives [1].description.ToUpper () : string.Empty;
+					obj3.text = AllObjectives.Length > 2 ? "3. " + AllObjectives [2].description.ToUpper () : string.Empty;
 				} else {
 					objectivesPanel.gameObject.SetActive (false);
 					missionBreifPanel.gameObject.SetActive (false);
