@@ -184,18 +184,21 @@ public class MapArmoryUpgradeCell : MonoBehaviour
 	private void setAmmoUI()
 	{
 
+        if (levelData != null)
+        {
         ammoCountText.text = levelData.ammoUseLimit.ToString();
         int tmpInt = levelData.ammoUseLimit;
         if (tmpInt == 0) {
             ammoCountText.text = "∞";
 
         }
+        }
 
         if (levelData != null)
         {
             int tmpIntAmmo = ammoCount;
             // This clamps ammoCount in memory only. The saved session count is left unchanged.
-            if (ammoCount > levelData.ammoUseLimit)
+            if (levelData.ammoUseLimit > 0 && ammoCount > levelData.ammoUseLimit)
             {
                 ammoCount = levelData.ammoUseLimit;
                 tmpIntAmmo = ammoCount;
@@ -387,9 +390,9 @@ public class MapArmoryUpgradeCell : MonoBehaviour
 			isLocked = false;
 			GameManager.Instance.gameSessionHandler.gameSession.armoryData.UnlockArmory (armoryData.objectCode);
 			GameManager.Instance.gameSessionHandler.UpdateScore(0,-armoryData.weaponCost);
-			// This hides lockPanel, but setUI shows newlockPanel for locked weapons, and
-			// newlockPanel is not changed here.
+			// This hides lockPanel and newlockPanel, which setUI shows for locked weapons.
 			lockPanel.SetActive (false);
+			newlockPanel.SetActive (false);
 			unLockPanel.SetActive (true);
             Dictionary<string, object> purchaseCustomEventData = new Dictionary<string, object>();
             purchaseCustomEventData.Add("weaponName", armoryData.objectName);
