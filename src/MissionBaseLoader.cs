@@ -260,7 +260,7 @@ public class MissionBaseLoader : MonoBehaviour {
         LevelManager.Instance.enemyController.LoadEnemies();
 
         // Desable the Level Scene drivers
-        if (GameManager.Instance.levelStates.LevelType != LOADED_LEVEL_TYPE.BASE_BUILDER_PLAY_TEST)
+        if (GameManager.Instance.levelStates == null || GameManager.Instance.levelStates.LevelType != LOADED_LEVEL_TYPE.BASE_BUILDER_PLAY_TEST)
         {
             GameManager.Instance.sceneLoadingPanel.GetComponent<SceneLoadingAnim>().OnSceneLoadDidFinishedTemp("Mission");
         }
@@ -375,7 +375,7 @@ public class MissionBaseLoader : MonoBehaviour {
 
                     // The hero stays hidden until the level drivers turn it on, except in
                     // base-builder play tests.
-                    if (GameManager.Instance.levelStates.LevelType != LOADED_LEVEL_TYPE.BASE_BUILDER_PLAY_TEST)
+                    if (GameManager.Instance.levelStates == null || GameManager.Instance.levelStates.LevelType != LOADED_LEVEL_TYPE.BASE_BUILDER_PLAY_TEST)
                     {
                         characterObj.SetActive(false);
                     }
