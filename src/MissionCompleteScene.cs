@@ -77,6 +77,8 @@ public class MissionCompleteScene : UIBase
 
 			private bool hasReward;
 
+			private bool failureRewardsAwarded;
+
         public override void BackButtonPress()
         {
             base.BackButtonPress();
@@ -216,8 +218,9 @@ public class MissionCompleteScene : UIBase
 					OBJ3.SetActive(false);
 				}
 
-				// Stars equal the number of met objectives, and each objective is tested with the
-				// same kill-enemy override as the rows above so the stars match the ticks.
+				// Stars equal the number of met objectives, or three when all are met, and each
+				// objective is tested with the same kill-enemy override as the rows above so the
+				// stars match the ticks.
 				if (levelObjectives.Length > 0) {
 					int totCount = levelObjectives.Length;
 					int count = 0;
@@ -271,7 +274,7 @@ public class MissionCompleteScene : UIBase
 					}
 					// starsCount is set before the reward calls, because updatebriefCase and the
 					// analytics events read it.
-					starsCount = count;
+					starsCount = (count >= totCount) ? 3 : count;
 
 					// isMissionfailed only becomes true inside UpdateScreenForFailure, so this
 					// branch runs only if that method ran before this one.
@@ -350,7 +353,7 @@ public class MissionCompleteScene : UIBase
 		}
 
 			LevelModel level = GameManager.Instance.skDataHolder.GetLevel (GameManager.Instance.gameSessionHandler.currentLevel);
-			if (level.starRewards.Length > 0) {
+			if (level.starRewards.Length > 0 && !failureRewardsAwarded) {
 				CampaignLevelReward starReward = level.starRewards [0];
 				string intelDef = starReward.intelReward;
 				string badgesDef = starReward.badgesReward;
@@ -363,8 +366,9 @@ public class MissionCompleteScene : UIBase
 			if (gen_weapon_count > 0) {
 						// Intel is divided by the total of rooms and safes with integer division.
 						// Example: 19 intel over 4 rooms and 2 safes gives 3. With no rooms and no
-						// safes this divides by zero.
-						gen_weapon_count = gen_weapon_count/(roomCount+safeCount);
+						// safes the value is not divided.
+						if (roomCount + safeCount > 0)
+							gen_weapon_count = gen_weapon_count/(roomCount+safeCount);
 						intelReward.transform.parent.gameObject.SetActive(true);
 						intelReward.text = "+" + gen_weapon_count.ToString().ToUpper();
 					}
@@ -379,6 +383,7 @@ public class MissionCompleteScene : UIBase
 					// The intel amount passed here is the divided value when positive, or the raw
 					// range value otherwise.
 					GameManager.Instance.gameSessionHandler.UpdateScore(5, gen_weapon_count,0,0, false);
+					failureRewardsAwarded = true;
 			}
 
 			// The video offer is shown on every failure, and it reads its amount from the master
@@ -442,13 +447,13 @@ public class MissionCompleteScene : UIBase
             }
         }
 
-        // badgesRewarded lets each level show the briefcase reward once. The else branch also runs
-        // when currentLevel is null and then dereferences it.
+        // badgesRewarded lets each level show the briefcase reward once. A level that is not
+        // found shows no briefcase.
         if (currentLevel != null && currentLevel.badgesRewarded)
         {
 			briefCaseImage.transform.parent.gameObject.SetActive(false);
         }
-        else
+        else if (currentLevel != null)
         {
             hasReward = true;
             currentLevel.badgesRewarded = true;
@@ -801,8 +806,8 @@ public class MissionCompleteScene : UIBase
 			}
 
 				// The failure rewards are awarded here as well. If UpdateScreenForSuccess later
-				// sees isMissionfailed, it calls this method and AwardRewardsForFailure again, so
-				// they are granted twice.
+				// sees isMissionfailed, it calls this method and AwardRewardsForFailure again, but
+				// the rewards are granted only once.
 				AwardRewardsForFailure ();
 
 		}
