@@ -20,9 +20,9 @@ public class TutorialData {
 	/// </summary>
 	public static TutorialData LoadData(string fileName) {
 		string path = Utility.DataPathWithDirectory("Tutorial") + "/" + fileName + ".json";
-		string json = System.IO.File.ReadAllText(path);
+		string json = System.IO.File.Exists(path) ? System.IO.File.ReadAllText(path) : null;
 		if (json == null) {
-			TextAsset asset = (TextAsset)Resources.Load("DataFiles/Tutorial/" + fileName + ".json", typeof(TextAsset));
+			TextAsset asset = (TextAsset)Resources.Load("DataFiles/Tutorial/" + fileName, typeof(TextAsset));
 			json = asset.text;
 		}
 		TutorialData tutData = JsonUtility.FromJson<TutorialData>(json);
