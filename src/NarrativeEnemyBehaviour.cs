@@ -302,9 +302,9 @@ public class NarrativeEnemyBehaviour : MonoBehaviour
 
 			if (hittedTransform.layer == groundLayer)
 			{
-				// The right-side distance is taken as self minus hit. A hit on the right is
-				// therefore negative and subtracts from the width found on the left.
-				float distance = transform.position.x - hittedTransform.transform.position.x;
+				// The right-side distance is taken as hit minus self, so it adds to the width
+				// found on the left.
+				float distance = hittedTransform.transform.position.x - transform.position.x;
 
 				if (hittedTransform.tag != "StairCase")
 				{
@@ -497,8 +497,8 @@ public class NarrativeEnemyBehaviour : MonoBehaviour
 
 		if (IsOnStairCases)
 		{
-			// The y step uses the sign of the world x position, not the direction of movement.
-			float yPosDifference = Mathf.Sign(transform.position.x) * Mathf.Sin(groundElevation * Mathf.Deg2Rad)*0.13f;
+			// The y step follows the x step of this frame along the stair slope.
+			float yPosDifference = speed * Time.deltaTime * Mathf.Tan(groundElevation * Mathf.Deg2Rad);
 
 			transform.position = new Vector3(transform.position.x + Vector3.right.x * speed * Time.deltaTime, transform.position.y + yPosDifference, transform.position.z);
 		}
@@ -672,9 +672,9 @@ public class NarrativeEnemyBehaviour : MonoBehaviour
 		{
 			SetEnemyAnimationState(AnimationState.Talk);
 
-			// The animator is switched off until the depth tween finishes. Only scientist and
-			// Valentine run that tween, so for other types it stays off until Die enables it.
-			animator.enabled = false;
+			// The animator is switched off until the depth tween finishes. Only the scientist
+			// reaches this branch and runs that tween, so other types keep it on.
+			if (currentEnemyType == EnemyType.kSceintist) animator.enabled = false;
 		}
 
 		if (currentEnemyType == EnemyType.kSceintist || currentEnemyType == EnemyType.kValentine)
