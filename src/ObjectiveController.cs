@@ -45,7 +45,7 @@ public class ObjectiveController {
 
         if (GameManager.Instance.levelStates != null && GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.PVP)
         {
-            LevelName = "PVP";
+            LevelName = "BaseBuilder";
         }
         else if(LevelName == "Combat_Level1" || LevelName == "Combat_Level2" || LevelName == "Combat_Level3" ||
            LevelName == "Combat_Level4" || LevelName == "Combat_Level5" || LevelName == "Stealth_Level1")
