@@ -202,7 +202,7 @@ public class PVPController : MonoBehaviour
             var scores =  userInfo["scores"] as Dictionary<string, object>;
             // A non-empty profileName replaces the account name for display. oppName keeps the
             // original account name.
-            if(scores != null && scores["profileName"] != null && scores["profileName"].ToString().Length > 0)
+            if(scores != null && scores.ContainsKey("profileName") && scores["profileName"] != null && scores["profileName"].ToString().Length > 0)
             {
                     currentGuestName  = scores["profileName"] as string;
             }
@@ -685,9 +685,8 @@ public class PVPController : MonoBehaviour
                         string challengeId = item["challengeId"].ToString();
                         if(challengeId == defenceId)
                         {
-                            // defenseIndex is the position of the last defence already seen. Every
-                            // entry up to and including it is summed, and only the entries after
-                            // it are counted for the badge.
+                            // defenseIndex is the position of the last defence already seen. Only
+                            // the entries after it are summed and counted for the badge.
                             defenseIndex = userList.IndexOf(obj) ;
                             break;
                         }
@@ -699,7 +698,7 @@ public class PVPController : MonoBehaviour
                             Dictionary<string, object> item = obj as Dictionary<string, object>;
                             string challengeId = item["challengeId"].ToString();
                             int index = userList.IndexOf(obj);
-                            if(index <= defenseIndex)
+                            if(index > defenseIndex)
                             {
                                 int status = int.Parse(item["status"].ToString());
                                 int intel = int.Parse(item["intel"].ToString());
