@@ -180,7 +180,8 @@ public class PanelSwitcher
 	}
 
 	/// <summary>
-	/// Destroys the current screen and forgets all history; CurrentScreenInfo is left as it was.
+	/// Destroys the current screen (scene-resident ones are only hidden) and forgets all history;
+	/// CurrentScreenInfo is left as it was.
 	/// </summary>
 	public void GoToHomeScreen()
 	{
@@ -190,7 +191,15 @@ public class PanelSwitcher
 		}
 		if (CurrentScreenObject != null)
 		{
-			DestroyScreen(ref CurrentScreenObject);
+			if (CurrentScreenInfo != null && !CurrentScreenInfo.IsLoadFromResources)
+			{
+				CurrentScreenObject.SetActive(false);
+				CurrentScreenObject = null;
+			}
+			else
+			{
+				DestroyScreen(ref CurrentScreenObject);
+			}
 		}
 		ScreenTraceStack.Clear();
 	}
