@@ -325,7 +325,7 @@ public class PartitionHandler : MonoBehaviour
     /// </summary>
     private void WallThemeSetter(Transform wall_transform, int my_theme_Index, int adjacent_theme_Index, Direction my_direction)
     {
-        if (wallChildrenName == null)
+        if (wall_transform == null)
             return;
         
         for (int i = 1; i <= 8; i++)
@@ -1039,9 +1039,9 @@ public class PartitionHandler : MonoBehaviour
         pauseIntelCheck = false;
         for (int i = 0; i < gridSystem_RoomBase.items.Count; i++)
         {
-            // This reads currentObjectUpgradeModal without a null check, unlike
+            // Items without a currentObjectUpgradeModal are skipped, as in
             // ChildrenIconsStatus.
-            if (gridSystem_RoomBase.items[i].currentObjectUpgradeModal.recurringIncom.intel > 0)
+            if (gridSystem_RoomBase.items[i].currentObjectUpgradeModal != null && gridSystem_RoomBase.items[i].currentObjectUpgradeModal.recurringIncom.intel > 0)
             {                
                 gridSystem_RoomBase.items[i].CollectIntelClick(null);
             }
