@@ -163,7 +163,8 @@ public class PathValidatorAI : MonoBehaviour
     /// </summary>
     private bool IndividualRoomTest(List<PartitionHandler> _bifurcatorParentList, PartitionHandler chamber, PartitionHandler _previous_Chamber)
     {
-        if (!this.connectedList.Contains(chamber))
+        bool wasConnected = this.connectedList.Contains(chamber);
+        if (!wasConnected)
         {
             this.connectedList.Add(chamber);
         }
@@ -253,10 +254,10 @@ public class PathValidatorAI : MonoBehaviour
         {
             return this.IndividualRoomTest(_bifurcatorParentList, list2[0], chamber);
         }
-        // A chamber is dropped from connectedList only when it was judged impassable and offered
-        // no lift, stair or door exit. It is then reported as disconnected unless another route
-        // reaches it.
-        if (flag)
+        // A chamber is dropped from connectedList only when it was judged impassable, offered
+        // no lift, stair or door exit, and had not been reached earlier. It is then reported as
+        // disconnected unless another route reaches it.
+        if (flag && !wasConnected)
         {
             this.connectedList.Remove(chamber);
             return false;
@@ -415,6 +416,8 @@ public class PathValidatorAI : MonoBehaviour
         int num = 0;
         bool flag = false;
         bool flag2 = false;
+        this.leftDoor = new bool[numberOfYCells];
+        this.rightDoor = new bool[numberOfYCells];
         List<PartitionHandler> list = new List<PartitionHandler>();
         for (int i = 0; i < numberOfYCells; i++)
         {
@@ -459,7 +462,8 @@ public class PathValidatorAI : MonoBehaviour
         {
             list2.Remove(parent);
         }
-        // leftDoor and rightDoor hold the flags from the most recent SourceDestinationPair call.
+        // leftDoor and rightDoor hold the flags from the most recent SourceDestinationPair call in
+        // this check, or all false when no such call ran.
         // The three-floor chamber is rejected when only one side has a top-floor door, there are
         // no doors on lower floors, and no balcony offers a way down.
         if (this.leftDoor.Length == 3 && this.leftDoor[2] != this.rightDoor[2] && !this.leftDoor[1] && !this.rightDoor[1] && !this.leftDoor[0] && !this.rightDoor[0] && !this.BalconyWithLadderOnSecondFloor(chamber) && !this.BalconyPairWithAccesibility(chamber))
