@@ -138,6 +138,10 @@ public partial class PlayerControl : MonoBehaviour
                     {
                         // Damage is applied to the camera before the shot animation starts. The
                         // replay record is written only in live play, so replays do not re-record.
+                        if (!CanPlayerShootCamera(hitInfo.collider.gameObject) || !CheckForAvailableAmmo(false, selectedWeapon))
+                        {
+                            return;
+                        }
                         camera.HandleCameraShoot(GetDamageCount(null));
                         ShootCamera(cameraHolder, hitInfo.collider.gameObject);
 
