@@ -738,6 +738,7 @@ public partial class PlayerControl : MonoBehaviour {
 		enemyHitAnimationOnlyOnce = true;
 		if(weaponType == WeaponType.ShoeKnife){
 			animator.SetTrigger("JumpAttackWithShoeKnife");
+			canDoJumpAttack = false;
 			jumpEndAnimationOnlyOnce = true;
 			UpdatePlayerReplayData(TouchState.None,transform.position,PlayerData.ActionType.Movement,PlayerData.MovementType.JumpAttack,Vector2.zero,0,1);
 		}
