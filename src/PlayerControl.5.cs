@@ -292,7 +292,7 @@ public partial class PlayerControl : MonoBehaviour
             RaycastHit2D hitay = Physics2D.Linecast(startRay, endRay, (1 << LayerMask.NameToLayer("Ground")));
             // The probe starts one collider height to the side away from the kicked enemy and runs
             // 0.5 down, so the player gets up only where there is ground on that side.
-            if ((bool?)hitay != null || hitay.collider != null)
+            if ((bool?)hitay != null && hitay.collider != null)
             {
                 if(PlayerCollider.enabled)
                 {
