@@ -171,6 +171,10 @@ public partial class PlayerControl : MonoBehaviour
 
 	void Start() {
 		timeManager = LevelManager.Instance.timeManager;
+		if(timeManager != null && !GameManager.Instance.replayManager.playReplay) {
+			timeManager.OnPause += HandlePause;
+			timeManager.OnResume += HandleResume;
+		}
 		// Only the first PlayerControl to start registers itself with the level manager; a later
 		// instance leaves the existing reference in place.
 		if(LevelManager.Instance.playerController == null) {
@@ -253,8 +257,8 @@ public partial class PlayerControl : MonoBehaviour
 	}
 
 	/// <summary>
-	/// OnEnable runs before Start, so on first enable timeManager is still null and pause and
-	/// resume are not hooked until the object is enabled again.
+	/// OnEnable runs before Start, so on first enable timeManager is still null and Start hooks
+	/// pause and resume instead.
 	/// </summary>
 	private void OnEnable() {
 		//deactivate input actions while a replay is playing
@@ -296,7 +300,7 @@ public partial class PlayerControl : MonoBehaviour
 
 	private void HandlePause()
     {
-		if(LevelManager.Instance.ComputerHackEffect.activeInHierarchy) {
+		if(LevelManager.Instance.ComputerHackEffect != null && LevelManager.Instance.ComputerHackEffect.activeInHierarchy) {
 			LevelManager.Instance.DisableComputerHackEffect();
 		}
 	}
