@@ -226,10 +226,7 @@ public class PlayerHider : MonoBehaviour
             data.actionType = PlayerData.ActionType.Movement;
             data.touchState = state;
 
-            if (state == TouchState.Began)
-            {
-                data.movementType = type;
-            }
+            data.movementType = type;
             GameManager.Instance.replayManager.saveSlots(data);
         }
     }
