@@ -49,11 +49,23 @@ public class PlayerObsrtacleCollider : MonoBehaviour {
 	}
 
 	public void reEnableTrajectoryEndCollider(Vector2 finalPosition){
+		if (allTriggeredCol != null) {
+			for (int iCount = 0; iCount < allTriggeredCol.Count; iCount++) {
+				allTriggeredCol [iCount].enabled = true;
+			}
+		}
 		RaycastHit2D[] hits = Physics2D.LinecastAll (new Vector2 (finalPosition.x, finalPosition.y - 1),new Vector2 (finalPosition.x,finalPosition.y));
 		if (hits != null && hits.Count () > 0) {
 			allTrajectoryEndPointColliders = hits.Where (entity => entity.collider.tag.Equals ("Obstacles")).Select (entity => entity.collider).ToList ();
 			for (int iCount = 0; iCount < allTrajectoryEndPointColliders.Count; iCount++) {
 				allTrajectoryEndPointColliders[iCount].enabled = true;
+			}
+		}
+		if (allTriggeredCol != null && allTrajectoryEndPointColliders != null) {
+			for (int iCount = 0; iCount < allTriggeredCol.Count; iCount++) {
+				if (!allTrajectoryEndPointColliders.Contains (allTriggeredCol [iCount])) {
+					allTriggeredCol [iCount].enabled = false;
+				}
 			}
 		}
 	}
