@@ -159,6 +159,7 @@ public class ProgressBar : MonoBehaviour
         {
             progressBar.sprite = FillBar;
         }
+        inAlertProgressMode = false;
         inAwareProgressMode = true;
         awareTime = totalTime;
     }
@@ -178,6 +179,7 @@ public class ProgressBar : MonoBehaviour
         inAlertProgressMode = false;
         inAwareProgressMode = false;
         inSearchProgressMode = true;
+        searchTime = 0f;
     }
 
 
