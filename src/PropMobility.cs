@@ -250,9 +250,9 @@ public class PropMobility : MonoBehaviour
                     // cleared, instead of being snapped to the cursor.
                     if (previous_roomBase_GridSystem != roomBase_GridSystem || customDrag.highlightMesh.material.color == redColor)
                     {
-                        // The x cell is half the grid width minus 12, so a grid 40 cells wide
-                        // gives (8, 1). Integer division drops the remainder for odd widths.
-                        thisPropGridItem.UpdateGridPosition(new Vector2((thisPropGridItem.gridSystem.numCellsX / 2) - 12, 1f));
+                        // The x cell is half the grid width minus 12, never below 0, so a grid 40 cells
+                        // wide gives (8, 1). Integer division drops the remainder for odd widths.
+                        thisPropGridItem.UpdateGridPosition(new Vector2(Mathf.Max(0, (thisPropGridItem.gridSystem.numCellsX / 2) - 12), 1f));
                         thisPropGridItem.UpdateSavedModel(null);
                         
                     }
