@@ -465,11 +465,11 @@ public class PropRules : MonoBehaviour
         else if (ClampFloor && ClampRoof && ClampLeftWall)
             SetPosition(new Vector2(offsetFromEdge, gridSys_numYcell / 2 + offsetFromEdge));
         else if (ClampFloor && ClampRoof && ClampRightWall)
-            SetPosition(new Vector2(gridSys_numXcell + offsetFromEdge, gridSys_numYcell / 2 + offsetFromEdge));
+            SetPosition(new Vector2(gridSys_numXcell - offsetFromEdge, gridSys_numYcell / 2 + offsetFromEdge));
         else if (ClampFloor && ClampLeftWall && ClampRightWall)
             SetPosition(new Vector2(gridSys_numXcell / 2 + offsetFromEdge, offsetFromEdge));
         else if (ClampRoof && ClampLeftWall && ClampRightWall)
-            SetPosition(new Vector2(gridSys_numXcell / 2 + offsetFromEdge, gridSys_numYcell + offsetFromEdge));
+            SetPosition(new Vector2(gridSys_numXcell / 2 + offsetFromEdge, gridSys_numYcell - offsetFromEdge));
         else if (ClampFloor && ClampRoof)
             SetPosition(new Vector2(gridSys_numXcell / 2 + offsetFromEdge, offsetFromEdge));
         else if (ClampLeftWall && ClampRightWall)
@@ -479,17 +479,17 @@ public class PropRules : MonoBehaviour
         else if (ClampFloor && ClampRightWall)
             SetPosition(new Vector2(gridSys_numXcell / 2 + offsetFromEdge, offsetFromEdge));
         else if (ClampRightWall && ClampRoof)
-            SetPosition(new Vector2(gridSys_numXcell / 2 + offsetFromEdge, gridSys_numYcell + offsetFromEdge));
+            SetPosition(new Vector2(gridSys_numXcell / 2 + offsetFromEdge, gridSys_numYcell - offsetFromEdge));
         else if (ClampRoof && ClampLeftWall)
-            SetPosition(new Vector2(gridSys_numXcell / 2 + offsetFromEdge, gridSys_numYcell + offsetFromEdge));
+            SetPosition(new Vector2(gridSys_numXcell / 2 + offsetFromEdge, gridSys_numYcell - offsetFromEdge));
         else if (ClampFloor)
             SetPosition(new Vector2(gridSys_numXcell / 2 + offsetFromEdge, offsetFromEdge));
         else if (ClampRoof)
-            SetPosition(new Vector2(gridSys_numXcell / 2 + offsetFromEdge, gridSys_numYcell + offsetFromEdge));
+            SetPosition(new Vector2(gridSys_numXcell / 2 + offsetFromEdge, gridSys_numYcell - offsetFromEdge));
         else if (ClampLeftWall)
             SetPosition(new Vector2(offsetFromEdge, gridSys_numYcell / 2 + offsetFromEdge));
         else if (ClampRightWall)
-            SetPosition(new Vector2(gridSys_numXcell + offsetFromEdge, gridSys_numYcell / 2 + offsetFromEdge));
+            SetPosition(new Vector2(gridSys_numXcell - offsetFromEdge, gridSys_numYcell / 2 + offsetFromEdge));
     }
 
     private void SetPosition(Vector2 propPos)
