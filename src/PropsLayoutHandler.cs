@@ -147,36 +147,36 @@ public class PropsLayoutHandler : MonoBehaviour
 		component.SetItemPosition();
 		if (component.gridItemModel.objectCode == "o9")
 		{
-			// Cameras, sentries and wall turrets are found with GetComponentInChildren on this
-			// handler. The first matching child under the grid is the one that gets the ID and is
+			// Cameras, sentries and wall turrets are found with GetComponentInChildren on the
+			// spawned item. That item's own component is the one that gets the ID and is
 			// registered.
-			base.GetComponentInChildren<CCCameraController>().cameraId = component.gridItemModel.ID;
+			gameObject.GetComponentInChildren<CCCameraController>().cameraId = component.gridItemModel.ID;
 			// The camera controller stays disabled in the editor and only runs in played levels.
 			if (GameManager.Instance.levelStates.LevelType != LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR)
 			{
-				base.GetComponentInChildren<CCCameraController>().enabled = true;
+				gameObject.GetComponentInChildren<CCCameraController>().enabled = true;
 			}
 			// Registration with LevelManager happens only when a level is running. In the base
 			// builder alone the item is just placed.
 			if (LevelManager.Instance != null)
 			{
-				LevelManager.Instance.cameraObjectsController.camerasList.Add(base.GetComponentInChildren<CCCameraController>());
+				LevelManager.Instance.cameraObjectsController.camerasList.Add(gameObject.GetComponentInChildren<CCCameraController>());
 			}
 		}
 		if (component.gridItemModel.objectCode == "o10")
 		{
-			base.GetComponentInChildren<SentryGun>().sentryId = component.gridItemModel.ID;
+			gameObject.GetComponentInChildren<SentryGun>().sentryId = component.gridItemModel.ID;
 			if (LevelManager.Instance != null)
 			{
-				LevelManager.Instance.sentryGunObjectsController.sentryGunsList.Add(base.GetComponentInChildren<SentryGun>());
+				LevelManager.Instance.sentryGunObjectsController.sentryGunsList.Add(gameObject.GetComponentInChildren<SentryGun>());
 			}
 		}
 		if (component.gridItemModel.objectCode == "o199")
 		{
-			base.GetComponentInChildren<WallTurret>().turretId = component.gridItemModel.ID;
+			gameObject.GetComponentInChildren<WallTurret>().turretId = component.gridItemModel.ID;
 			if (LevelManager.Instance != null)
 			{
-				LevelManager.Instance.sentryGunObjectsController.wallTurretsList.Add(base.GetComponentInChildren<WallTurret>());
+				LevelManager.Instance.sentryGunObjectsController.wallTurretsList.Add(gameObject.GetComponentInChildren<WallTurret>());
 			}
 		}
 	}
@@ -689,6 +689,10 @@ public class PropsLayoutHandler : MonoBehaviour
 				yield break;
 			}
 			string path = this.GetEnemyPathForEnemyType(enemyModel.objectCode);
+			if (path == null)
+			{
+				yield break;
+			}
 			// The asset name comes from the Resources path with its folder prefix removed, e.g.
 			// "Prefabs/Lvl_Prefabs/BBEnemies/Dog" gives "Dog" and bundle "Dog_base".
 			string assetName = path.Replace("Prefabs/Lvl_Prefabs/BBEnemies/", string.Empty);
