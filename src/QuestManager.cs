@@ -39,7 +39,7 @@ public class QuestManager : MonoBehaviour {
 		if (briefCaseIndex > 60)
 		{
 			briefCaseIndex = 0;
-			GameManager.Instance.gameSessionHandler.gameSession.currentChestCycleIndex = 0;
+			GameManager.Instance.gameSessionHandler.gameSession.questBriefCaseIndex = 0;
 		}
 
 		string cycleValue = GameManager.Instance.skDataHolder.masterValues.questChestCycle[briefCaseIndex];
@@ -212,7 +212,7 @@ public class QuestManager : MonoBehaviour {
 						latestOrderKey = questModal.orderKey;
 					}
 				}
-				QuestModal nextQuests = AllQuests.Where(temp => temp.orderKey == latestOrderKey + 1 && modal.isCompleted == false && activeQuests.Contains(modal) == false).FirstOrDefault();
+				QuestModal nextQuests = AllQuests.Where(temp => temp.orderKey == latestOrderKey + 1 && temp.isCompleted == false && activeQuests.Contains(temp) == false).FirstOrDefault();
 				if (nextQuests != null && activeQuests.Contains(nextQuests) == false)
 				{
 					activeQuests.Add(nextQuests);
@@ -452,8 +452,11 @@ public class QuestManager : MonoBehaviour {
 		// are kept.
 		if (questRewardPoints >= targetQuestPoint)
 		{
-			MainCanvas.MainCanvasInstance.baseBuilderUiHandler.questCollectButton.gameObject.SetActive(true);
-			MainCanvas.MainCanvasInstance.baseBuilderUiHandler.questProgressbar.fillAmount = 1;
+			if (MainCanvas.MainCanvasInstance != null && MainCanvas.MainCanvasInstance.baseBuilderUiHandler != null)
+			{
+				MainCanvas.MainCanvasInstance.baseBuilderUiHandler.questCollectButton.gameObject.SetActive(true);
+				MainCanvas.MainCanvasInstance.baseBuilderUiHandler.questProgressbar.fillAmount = 1;
+			}
 			GameManager.Instance.gameSessionHandler.gameSession.questRewardsPoints = questRewardPoints;
 			return true;
 		}
@@ -515,7 +518,7 @@ public class QuestManager : MonoBehaviour {
 		if (briefCaseIndex > 60)
 		{
 			briefCaseIndex = 0;
-			GameManager.Instance.gameSessionHandler.gameSession.currentChestCycleIndex = 0;
+			GameManager.Instance.gameSessionHandler.gameSession.questBriefCaseIndex = 0;
 		}
 		string cycleValue = GameManager.Instance.skDataHolder.masterValues.questChestCycle[briefCaseIndex];
 		int questIndex = int.Parse(cycleValue);
