@@ -808,7 +808,7 @@ public class RoomLayoutHandler : MonoBehaviour {
     /// </summary>
     /// <param name="roomId">Room identifier.</param>
     public void CreateRoom(string roomId) {
-        CreateRoom(roomId, null);
+        CreateRoom(roomId, new RoomModel());
     }
 
     /// <summary>
