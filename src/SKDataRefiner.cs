@@ -969,7 +969,8 @@ public class SKDataRefiner : MonoBehaviour
 	
 	/// <summary>
 	/// Returns the row whose level_id equals requiredLevel. Otherwise it returns the row just
-	/// before the first larger level_id, or the last row when requiredLevel is past them all. It
+	/// before the first larger level_id (a copy of the first row with count 0 when no row is
+	/// before it), or the last row when requiredLevel is past them all. It
 	/// returns null only for an empty list. Rows must be sorted by level_id for this to hold.
 	/// </summary>
 	Dictionary<string, object> GetCostInfoForRequiredLevel (List<object> levelsCost, int requiredLevel)
@@ -982,6 +983,11 @@ public class SKDataRefiner : MonoBehaviour
 			} else if (requiredLevel < levelCount) {
 				//use previous element...
 				int index=i-1;
+				if (index < 0) {
+					Dictionary<string, object> noneCost = new Dictionary<string, object>(cost);
+					noneCost["count"] = 0;
+					return noneCost;
+				}
 				Dictionary<string, object> rCost = levelsCost [index] as Dictionary<string, object>;
 				return rCost;
 			}
