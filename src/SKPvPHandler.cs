@@ -56,8 +56,11 @@ public class SKPvPHandler : MonoBehaviour
 				url = GameConstants.URL_PREFIX + "/battle/validBaseUsers.json?username=" + Username +
 						"&limit=" + userLimit + "&trophies=" + honorPoints + "&baseLevel=" + securityRoomLevel;
 				using (WWW www = new WWW(url)) {
-						timeOutCoroutine = StartCoroutine (SetTimeOutForRequest (www, PVPAPIStatus.GET_PVP_USERS_FAILED));
+						bool timedOut = false;
+						timeOutCoroutine = StartCoroutine (SetTimeOutForRequest (www, PVPAPIStatus.GET_PVP_USERS_FAILED, (ok) => timedOut = true));
 						yield return www;
+						if (timedOut)
+								yield break;
 						if (www != null) {
 								if (timeOutCoroutine != null) {
 										StopCoroutine (timeOutCoroutine);
@@ -115,6 +118,9 @@ public class SKPvPHandler : MonoBehaviour
 				switch (status) {
 				case PVPAPIStatus.GET_PVP_USERS_FAILED:
 						{
+								if (callback != null) {
+										callback (false);
+								}
 								SKStatusCallback (PVPAPIStatus.GET_PVP_USERS_FAILED);
 								yield break;
 						}
@@ -157,6 +163,9 @@ public class SKPvPHandler : MonoBehaviour
 				switch (status) {
 				case PVPAPIStatus.GET_PVP_USER_SESSION_FAILED:
 						{
+								if (callback != null) {
+										callback (false);
+								}
 								SKStatusCallback (PVPAPIStatus.GET_PVP_USER_SESSION_FAILED);
 								yield break;
 						}
@@ -174,14 +183,19 @@ public class SKPvPHandler : MonoBehaviour
 		{
 				string url = GameConstants.URL_PREFIX + "/users/getPvPSession.json?username=" + username;
 				using (WWW www = new WWW(url)) {
-						pvpTimeOut = StartCoroutine (TimedOutAtRequest (www, PVPAPIStatus.GET_PVP_USER_SESSION_FAILED));
+						bool timedOut = false;
+						pvpTimeOut = StartCoroutine (TimedOutAtRequest (www, PVPAPIStatus.GET_PVP_USER_SESSION_FAILED, (ok) => timedOut = true));
 						yield return www;
+						if (timedOut)
+								yield break;
 						if (www != null) {
 								if (string.IsNullOrEmpty (www.error)) {
 										if (SKApiHandler.IsAPISuccess (www.text)) {
 												File.WriteAllBytes (Utility.DataPathWithDirectory ("Zip") + "/Session.zip", www.bytes);
 												if (File.Exists (Utility.DataPathWithDirectory ("Zip") + "/Session.zip")) {
 														yield return StartCoroutine (UnzipFile (Utility.DataPathWithDirectory ("Zip") + "/Session.zip", Utility.DataPathWithDirectory ("LocalDB/PvpUsers")));
+														if (timedOut)
+																yield break;
                        
 														if (pvpTimeOut != null) {
 																StopCoroutine (pvpTimeOut);
