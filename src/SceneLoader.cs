@@ -148,10 +148,9 @@ public class SceneLoader : MonoBehaviour
                 yield return StartCoroutine(GameManager.Instance.assetBundleManager.LoadBundleOnRunTIme("Hero", false));
             }
 
-            // Reads LevelType without the null check above, so levelStates must be set whenever
-            // "Mission" loads.
-            if (GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL 
-                || GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.CAMPAIGN_TUTORIAL)
+            // Reads LevelType only when levelStates is set, as the check above does.
+            if (GameManager.Instance.levelStates != null && (GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL 
+                || GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.CAMPAIGN_TUTORIAL))
             {
                 yield return StartCoroutine(GameManager.Instance.assetBundleManager.LoadBundleOnRunTIme(GameManager.Instance.CurrentBaseName, false));
             }
