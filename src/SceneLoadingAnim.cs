@@ -28,6 +28,7 @@ public class SceneLoadingAnim : MonoBehaviour
 	private List<string> hintTexts;
 	private bool canUpdateHint;
 	private int selectedHintIndex;
+	private bool canvasSwitchedToCamera;
 
 	// Use this for initialization
 	void Start ()
@@ -119,8 +120,11 @@ public class SceneLoadingAnim : MonoBehaviour
 		// It goes back to overlay after the logo opens.
 		if (GameManager.Instance.sceneSwitcher.PreviousLoadedLevel () == "BaseBuilder" || curSceneName == "BaseBuilder") {
 			MainCanvas.MainCanvasInstance.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
+			canvasSwitchedToCamera = true;
 		}
-		hintObjects [selectedHintIndex].SetActive (false);
+		if (hintObjects.Length > 0) {
+			hintObjects [selectedHintIndex].SetActive (false);
+		}
 		animRunning = true;
 		canPlayDoorOpenAnim = false;
 		anim.Play ("KM_Logo_Close_Anim");
@@ -136,7 +140,7 @@ public class SceneLoadingAnim : MonoBehaviour
 			return;
 		}
 		// A manual campaign mission counts as loaded even if another scene name was awaited.
-		if (sceneName == "Mission" && GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL) {
+		if (sceneName == "Mission" && GameManager.Instance.levelStates != null && GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL) {
 			animRunning = false;
 			canPlayDoorOpenAnim = true;
 			return;
@@ -163,7 +167,9 @@ public class SceneLoadingAnim : MonoBehaviour
 
 		anim.Play ("KM_Logo_Open_Anim");
 		hintText.text = string.Empty;
-		hintObjects [selectedHintIndex].SetActive (false);
+		if (hintObjects.Length > 0) {
+			hintObjects [selectedHintIndex].SetActive (false);
+		}
 		selectedHintIndex = 0;
 		canUpdateHint = false;
 		StopCoroutine ("updatePictorialHint");
@@ -190,8 +196,9 @@ public class SceneLoadingAnim : MonoBehaviour
 			return;
 		}
 		
-		if (currentlyLoadingScene == "BaseBuilder" || curSceneName == "BaseBuilder") {
+		if (canvasSwitchedToCamera || currentlyLoadingScene == "BaseBuilder" || curSceneName == "BaseBuilder") {
 			MainCanvas.MainCanvasInstance.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
+			canvasSwitchedToCamera = false;
 		}
 		GameManager.Instance.EnableSceneLoadAnim (false);
 	}
