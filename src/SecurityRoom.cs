@@ -550,7 +550,7 @@ public class SecurityRoom : MonoBehaviour
             LevelManager.Instance.objectiveController.UpdateObjective(ObjectiveType.HackMainSystem, 1);
         }
 
-        if (isMainSystem || isLevelFinishedTrigger)
+        else if (isMainSystem || isLevelFinishedTrigger)
         {
             LevelManager.Instance.objectiveController.UpdateObjective(ObjectiveType.HackMainSystem, 1);
         }
