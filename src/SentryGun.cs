@@ -391,9 +391,8 @@ public class SentryGun : MonoBehaviour {
         if (hitLeftGround != null && hitLeftGround.collider != null) {
             GameObject objHit = hitLeftGround.collider.gameObject;
             if (objHit.layer == groundLayer) {
-                // Measured from object pivots rather than hit points. A left hit gives a positive
-                // value and a right hit a negative one, so the sum is a signed difference, not a
-                // width.
+                // Measured from object pivots rather than hit points. Both sides give a positive
+                // distance, so the sum approximates the width between the two grounds.
                 float distanceToGround = this.transform.position.x - objHit.transform.position.x ;
                 // Staircase ground does not add to the distance.
                 if(objHit.tag != "StairCase")
@@ -405,7 +404,7 @@ public class SentryGun : MonoBehaviour {
         if (hitRightGround != null && hitRightGround.collider != null) {
             GameObject objHit = hitRightGround.collider.gameObject;
             if (objHit.layer == groundLayer) {
-                float distanceToGround = this.transform.position.x - objHit.transform.position.x;
+                float distanceToGround = objHit.transform.position.x - this.transform.position.x;
                 if(objHit.tag != "StairCase")
                 maxDist += distanceToGround;
             }
@@ -561,7 +560,7 @@ public class SentryGun : MonoBehaviour {
                     if (LevelManager.Instance.damageController != null) {
                         LevelManager.Instance.damageController.performDamage("o10", "oc5");
                     }
-                    GridItem gridItem = this.transform.parent.GetComponent<GridItem>();
+                    GridItem gridItem = this.transform.parent.parent.GetComponent<GridItem>();
                     if (gridItem != null) {
                         gridItem.gridItemModel.isDamaged = true;
                     }
@@ -954,7 +953,7 @@ public class SentryGun : MonoBehaviour {
                 if(gameManager.levelStates.LevelType == LOADED_LEVEL_TYPE.PVP || gameManager.levelStates.LevelType == LOADED_LEVEL_TYPE.PVP){
                     if (LevelManager.Instance.damageController != null)
                         LevelManager.Instance.damageController.performDamage("o10", "oc5");
-                    GridItem gridItem = this.transform.parent.GetComponent<GridItem>();
+                    GridItem gridItem = this.transform.parent.parent.GetComponent<GridItem>();
                     if(gridItem!=null){
                         gridItem.gridItemModel.isDamaged = true;
                     }
@@ -995,7 +994,7 @@ public class SentryGun : MonoBehaviour {
             if(gameManager.levelStates.LevelType == LOADED_LEVEL_TYPE.PVP || gameManager.levelStates.LevelType == LOADED_LEVEL_TYPE.PVP){
                 if (LevelManager.Instance.damageController != null)
                     LevelManager.Instance.damageController.performDamage("o10", "oc5");
-                GridItem gridItem = this.transform.parent.GetComponent<GridItem>();
+                GridItem gridItem = this.transform.parent.parent.GetComponent<GridItem>();
                 if(gridItem!=null){
                     gridItem.gridItemModel.isDamaged = true;
                 }
