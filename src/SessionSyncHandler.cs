@@ -286,8 +286,8 @@ public class SessionSyncHandler : MonoBehaviour
 				
 				this.isSessionExists = Convert.ToBoolean (dict ["isUserSessionExists"]);
 
-				// Count, level and name are kept only for lookups by GC ID, not by the backup ID.
-				if(userId != GameManager.Instance.gameSessionHandler.userInfo.skUDIDBackUP){
+				// Count, level and name are kept for lookups by GC ID, and for the backup ID only when its user and session exist.
+				if(userId != GameManager.Instance.gameSessionHandler.userInfo.skUDIDBackUP || (this.isUserExists && this.isSessionExists)){
 
 										if (dict.ContainsKey ("sessionCount"))
 												this.userSessionsCount = Convert.ToInt32 (dict ["sessionCount"]);
