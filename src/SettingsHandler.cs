@@ -423,7 +423,7 @@ public class SettingsHandler : MonoBehaviour
 		if (parts != null && parts.Length == 2 && parts[0].Length >= 2 && parts[1].Length > 2)
 		{
 			string[] domainParts = parts[1].Split(new char[] { char.Parse(".") });
-			if (domainParts.Length >= 2 && domainParts != null && domainParts[0].Length >= 2 && domainParts[1].Length >= 3)
+			if (domainParts.Length >= 2 && domainParts != null && domainParts[0].Length >= 2 && domainParts[1].Length >= 2)
 			{
 				isValid = true;
 			}
