@@ -28,9 +28,8 @@ public class SingleActionController : MonoBehaviour {
 		set{
 			// Add currenst clickable object to list only when a new clickable object is set (as Push operation) to handle overlapping clickables
 			if(value != null){
-				// The first push can add null, because the current object starts out null; that
-				// entry stays in the list.
-				if(!clickablesList.Contains(currClickableObject)){
+				// The current object starts out null; a null current object is not pushed.
+				if(currClickableObject != null && !clickablesList.Contains(currClickableObject)){
 					clickablesList.Add(currClickableObject);
 				}
 
