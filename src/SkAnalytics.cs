@@ -83,8 +83,8 @@ public class SKAnalytics
         //To Save country information at the time of session start
         string countryName = "India";
         string advertisingId=string.Empty;
-        CultureInfo ci  = new CultureInfo("en-US", true);
-        RegionInfo ri = new RegionInfo(ci.Name);
+        CultureInfo ci  = CultureInfo.CurrentCulture;
+        RegionInfo ri = RegionInfo.CurrentRegion;
         countryName = ri.DisplayName;
         ci = null;
         ri = null;
@@ -144,8 +144,8 @@ public class SKAnalytics
 
         //to save country name for the event.
         string countryName = "India";
-        System.Globalization.CultureInfo ci  = new System.Globalization.CultureInfo("en-US", true);
-        System.Globalization.RegionInfo ri = new System.Globalization.RegionInfo(ci.Name);
+        System.Globalization.CultureInfo ci  = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.RegionInfo ri = System.Globalization.RegionInfo.CurrentRegion;
         countryName = ri.DisplayName;
         ci = null;
         ri = null;
@@ -195,8 +195,8 @@ public class SKAnalytics
 
         ////to save country name for the event.
         string countryName = "India";
-        System.Globalization.CultureInfo ci  = new System.Globalization.CultureInfo("en-US", true);
-        System.Globalization.RegionInfo ri = new System.Globalization.RegionInfo(ci.Name);
+        System.Globalization.CultureInfo ci  = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.RegionInfo ri = System.Globalization.RegionInfo.CurrentRegion;
         countryName = ri.DisplayName;
         ci = null;
         ri = null;
@@ -290,11 +290,13 @@ public class SKAnalytics
                 www.Dispose();
                 www = null;
 
-                AnalyticsDataUploadStatusCallBack(SERVER_REQUEST_RESPONSE.Success);
+                AnalyticsDataUploadStatusCallBack(SERVER_REQUEST_RESPONSE.Failed);
 
             }
         }));
         yield return www;
+        if (www == null)
+            yield break;
         if (timeOutCoroutine != null)
         {
             GameManager.Instance.StopCoroutine(timeOutCoroutine);
