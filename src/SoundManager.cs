@@ -26,6 +26,7 @@ public class SoundManager
     List<AudioSource>   LoopedSoundSource;
     List<AudioSource>   LoopedMusicSource;
     List<AudioSource>   AggrigatedAudioSource;
+    List<AudioSource>   PausedSources;
 
     SoundManager()
     {
@@ -33,6 +34,7 @@ public class SoundManager
         LoopedSoundSource       = new List<AudioSource>();
         LoopedMusicSource       = new List<AudioSource>();
         AggrigatedAudioSource   = new List<AudioSource>();
+        PausedSources           = new List<AudioSource>();
     }
 
     public static SoundManager Instance
@@ -133,7 +135,7 @@ public class SoundManager
 
                 if(cacheClip)
                 {
-                    LoadAudioClipToList(key);
+                    LoadAudioClipToListNow(key);
                     Data = SoundList.Find(pData => pData.Key == key);
                     LoadedClip = Data.Value;
                 }
@@ -161,7 +163,7 @@ public class SoundManager
 
             if (cacheClip)
             {
-                LoadAudioClipToList(key);
+                LoadAudioClipToListNow(key);
                 Data = SoundList.Find(pData => pData.Key == key);
                 LoadedClip = Data.Value;
             }
@@ -191,7 +193,7 @@ public class SoundManager
 
                 if (cacheClip)
                 {
-                    LoadAudioClipToList(key);
+                    LoadAudioClipToListNow(key);
                     Data = SoundList.Find(pData => pData.Key == key);
                     LoadedClip = Data.Value;
                 }
@@ -238,7 +240,7 @@ public class SoundManager
         {
             if (Data.Equals(default(KeyValuePair<string, AudioClip>)))
             {
-                LoadAudioClipToList(key);
+                LoadAudioClipToListNow(key);
                 Data = SoundList.Find(pData => pData.Key == key);
             }
 
@@ -308,7 +310,7 @@ public class SoundManager
         {
             if (Data.Equals(default(KeyValuePair<string, AudioClip>)))
             {
-                LoadAudioClipToList(key);
+                LoadAudioClipToListNow(key);
                 Data = SoundList.Find(pData => pData.Key == key);
             }
 
@@ -378,7 +380,10 @@ public class SoundManager
 
     public void Pause(AudioSource source)
     {
-        source.Pause();
+        if(source)
+        {
+            source.Pause();
+        }
     }
 
     public void PauseAllSound()
@@ -388,6 +393,10 @@ public class SoundManager
         AudioSource[] sources = GameObject.FindObjectsOfType<AudioSource>();
         foreach(AudioSource source in sources.ToList<AudioSource>())
         {
+            if (source.isPlaying)
+            {
+                PausedSources.Add(source);
+            }
             Pause(source);
         }
     }
@@ -435,7 +444,10 @@ public class SoundManager
 
     public void Resume(AudioSource source)
     {
-        source.Play();
+        if(source)
+        {
+            source.Play();
+        }
     }
 
     public void ResumeAllSound()
@@ -443,8 +455,12 @@ public class SoundManager
         AudioSource[] sources = GameObject.FindObjectsOfType<AudioSource>();
         foreach (AudioSource source in sources.ToList<AudioSource>())
         {
-            Resume(source);
+            if (PausedSources.Contains(source))
+            {
+                Resume(source);
+            }
         }
+        PausedSources.Clear();
     }
 
     public void LoadAudioClipToList(string key)
@@ -455,6 +471,26 @@ public class SoundManager
             // after the request completes, not when this method returns. Nothing is loaded when
             // GameManager.Instance is null.
             GameManager.Instance.StartCoroutine(LoadAudioClipToListInCoroutine(key));
+        }
+    }
+
+    private void LoadAudioClipToListNow(string key)
+    {
+        if (!string.IsNullOrEmpty(key) && SoundList.FindIndex(pdata => pdata.Key == key) == -1)
+        {
+            AudioClip Clip = Resources.Load<AudioClip>(Path + key);
+            if (Clip != null)
+            {
+                if (Clip.preloadAudioData == false)
+                {
+                    Clip.LoadAudioData();
+                }
+                SoundList.Add(new KeyValuePair<string, AudioClip>(key, Clip));
+            }
+            else
+            {
+                Debug.LogErrorFormat("File {0} not found in the resources.", key);
+            }
         }
     }
 
@@ -479,7 +515,10 @@ public class SoundManager
                     Clip.LoadAudioData();
                 }
 					
-				SoundList.Add (new KeyValuePair<string, AudioClip> (key, Clip));
+				if (SoundList.FindIndex (pdata => pdata.Key == key) == -1)
+				{
+					SoundList.Add (new KeyValuePair<string, AudioClip> (key, Clip));
+				}
 			}
 			else
             {
@@ -603,9 +642,8 @@ public class SoundManager
             yield return null;
         }
 
-        // The new clip starts at volume 0 on the first source in AudioSources, while both fades
-        // act on the given source.
-        PlayMusic(AudioSources.Instance.audioSources[0],clip, false, 0f);
+        // The new clip starts at volume 0 on the given source, which both fades act on.
+        PlayMusic(source,clip, false, 0f);
 
         timeDelta = 0;
         yield return null;
