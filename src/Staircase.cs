@@ -19,9 +19,9 @@ public class Staircase : MonoBehaviour {
 			}
 
 			Vector3 enemyPos = other.gameObject.transform.position;
-			// When the enemy is at or above the stair center (by absolute y), the sign of the
+			// When the enemy is at or above the stair center (by y), the sign of the
 			// slope follows facing: e.g. z = 20 gives -340 facing right and -20 facing left.
-			if (Mathf.Abs(enemyPos.y)>=Mathf.Abs(gameObject.GetComponent<BoxCollider2D> ().bounds.center.y)) {
+			if (enemyPos.y>=gameObject.GetComponent<BoxCollider2D> ().bounds.center.y) {
 				//Enemy is down
 				groundElevation = enemyController.IsFacingRight ? transform.eulerAngles.z - 360 : -transform.eulerAngles.z;
 			}
