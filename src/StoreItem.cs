@@ -885,7 +885,7 @@ public class StoreItem : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDra
         {
             // The spawn point is turned into MissionBase local space so the room is created at
             // that spot on the base grid.
-            Vector2 room_pos = missionBaseTransform.InverseTransformVector(spawnPoint);
+            Vector2 room_pos = missionBaseTransform.InverseTransformPoint(spawnPoint);
             roomLayoutHandler.gridSystem.camFollowZoom.ChangeLayoutMode(LayoutEditMode.Rooms);
             roomLayoutHandler.CreateRoom(skModel, room_pos, is_inventory_item || isInventoryItemInStore);
         }
@@ -951,7 +951,7 @@ public class StoreItem : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDra
         
         Transform freeFlow = missionBaseTransform.Find("FreeFlow");
         selected_chamber_PropLayouthandler = freeFlow.GetComponent<PropsLayoutHandler>();
-        var x = (Vector2)freeFlow.InverseTransformVector(spawnPoint);
+        var x = (Vector2)freeFlow.InverseTransformPoint(spawnPoint);
 
         if (is_inventory_item == true)
         {
