@@ -158,16 +158,14 @@ public class StoreItemsScreen : MonoBehaviour
 			list2 = ((!MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.isTutorialShowing) ? GameManager.Instance.skDataHolder.sortedResourceObjects() : GameManager.Instance.skDataHolder.resourceObjects);
 			for (int j = 0; j < list2.Count; j++)
 			{
-				// This reads resourceObjects[j] even when the loop runs over the sorted list, so
-				// the cells follow the unsorted order. The two lists must have the same count, or
-				// this indexing will go wrong.
-				if (GameManager.Instance.skDataHolder.resourceObjects[j].storeVisibility == 1)
+				// This reads list2[j], so the cells follow the order of the chosen list.
+				if (list2[j].storeVisibility == 1)
 				{
 					GameObject gameObject2 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StoreDefence")) as GameObject;
 					gameObject2.transform.SetParent(itemCell.transform.parent.transform);
 					gameObject2.GetComponent<RectTransform>().localPosition = new Vector3(gameObject2.GetComponent<RectTransform>().localPosition.x, gameObject2.GetComponent<RectTransform>().localPosition.y, 0f);
 					gameObject2.GetComponent<RectTransform>().localScale = Vector3.one;
-					gameObject2.GetComponent<StoreItem>().Init(GameManager.Instance.skDataHolder.resourceObjects[j]);
+					gameObject2.GetComponent<StoreItem>().Init(list2[j]);
 				}
 			}
 			if (list2.Count > 0)
