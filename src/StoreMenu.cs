@@ -222,6 +222,7 @@ public class StoreMenu : MonoBehaviour
                     string location = MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.currentTutorialStep.location;
                     if (!location.Equals("StoreTurrent-Click"))
                     {
+                        selectedStore = string.Empty;
                         return;
                     }
                     if (arrow != null)
@@ -268,6 +269,7 @@ public class StoreMenu : MonoBehaviour
                     string location3 = MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.currentTutorialStep.location;
                     if (!location3.Equals("StoreComputer-Click"))
                     {
+                        selectedStore = string.Empty;
                         return;
                     }
                     if (arrow != null)
