@@ -331,31 +331,31 @@ public class TimeBasedRewardItem : MonoBehaviour
         int secondsSpend = GameManager.Instance.gameSessionHandler.gameSession.currentDayActiveTime;
         int collectedIndex = (int)GameManager.Instance.gameSessionHandler.gameSession.currentDayCollectedIndex;
 
-        if (secondsSpend >= rewardTimes[0] && currentRewardDayIndex == dayIndex && canUpdate)
+        if (secondsSpend >= rewardTimes[0] && canUpdate)
         {
             collectButton1.interactable = true;
             collectButton1.transform.GetChild(0).GetComponent<Text>().text = "COLLECT";
         }
 
-        if (secondsSpend >= rewardTimes[1] && currentRewardDayIndex == dayIndex && canUpdate)
+        if (secondsSpend >= rewardTimes[1] && canUpdate)
         {
             collectButton2.interactable = true;
             collectButton2.transform.GetChild(0).GetComponent<Text>().text = "COLLECT";
         }
 
-        if (secondsSpend >= rewardTimes[2] && currentRewardDayIndex == dayIndex && canUpdate)
+        if (secondsSpend >= rewardTimes[2] && canUpdate)
         {
             collectButton3.interactable = true;
             collectButton3.transform.GetChild(0).GetComponent<Text>().text = "COLLECT";
         }
 
-        if (secondsSpend >= rewardTimes[3] && currentRewardDayIndex == dayIndex)
+        if (secondsSpend >= rewardTimes[3] && canUpdate)
         {
             collectButton4.interactable = true;
             collectButton4.transform.GetChild(0).GetComponent<Text>().text = "COLLECT";
         }
 
-        if (currentRewardDayIndex == dayIndex)
+        if (canUpdate)
         {
             // Each bar measures only its own segment between two thresholds. With thresholds 600,
             // 1200, 1800 and 3600 and 900 seconds played, bar 1 gets 1.5 and bar 2 gets
