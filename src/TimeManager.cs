@@ -153,15 +153,15 @@ public class TimeManager : MonoBehaviour
     public void PauseTimerForIndex(OnCompletion callback)
     {
         // Pauses the first timer whose callback matches. Find returns null when there is no match,
-        // and setting the flag then throws.
+        // and nothing is paused then.
         Timer time = timerList.Find(delegate (Timer item) { return item.callBack == callback; });
-        time.IsPaused = true;
+        if (time != null) time.IsPaused = true;
     }
 
     public void ResumeTimerForIndex(OnCompletion callback)
     {
         Timer time = timerList.Find(delegate (Timer item) { return item.callBack == callback; });
-        time.IsPaused = false;
+        if (time != null) time.IsPaused = false;
     }
 
     void Update()
