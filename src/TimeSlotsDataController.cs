@@ -358,7 +358,7 @@ public class TimeSlotsDataController
             TimeSlot timeSlot = allTimeSlots[i];
 
             // Slots with no enemy data have a null list unless they were loaded from JSON.
-            for(int j = 0; j < timeSlot.slotEnemiesData.Count; j++)
+            for(int j = 0; timeSlot.slotEnemiesData != null && j < timeSlot.slotEnemiesData.Count; j++)
             {
                 EnemyData enemyData = timeSlot.slotEnemiesData[j];
                 if(enemyData != null && enemyData.enemyIndex == enemyId && enemyData.actionType == EnemyData.ActionType.Death)
@@ -374,7 +374,7 @@ public class TimeSlotsDataController
     public EnemyData getEnemyDataForSlot(long enemyId, TimeSlot timeSlot)
     {
         EnemyData result = null;
-        for (int j = 0; j < timeSlot.slotEnemiesData.Count; j++)
+        for (int j = 0; timeSlot.slotEnemiesData != null && j < timeSlot.slotEnemiesData.Count; j++)
         {
             EnemyData enemyData = timeSlot.slotEnemiesData[j];
             if (enemyData != null && enemyData.enemyIndex == enemyId && enemyData.actionType != EnemyData.ActionType.None)
