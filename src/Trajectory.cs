@@ -356,6 +356,12 @@ public class Trajectory : MonoBehaviour
 
         else if (isTrajectoryOnScreen)
         {
+            if (beganCalled)
+            {
+                trajectoryVector = Vector2.zero;
+                isDash = false;
+                OnTouchEnd(touchPos);
+            }
             trajectroyComplete();
         }
 
@@ -828,7 +834,7 @@ public class Trajectory : MonoBehaviour
             if (sceneLoopCount > 100)
             {
                 bool hit = Physics2D.Linecast(base.transform.position, posformove, 1 << LayerMask.NameToLayer("Ground"));
-                if (hit)
+                if (hit && iterate.Count > 1)
                 {
                     break;
                 }
