@@ -240,6 +240,7 @@ public class UpgradeScreen : MonoBehaviour
 		// clock, so a resumed upgrade keeps its real progress. Example: started at 1000, server
 		// now 1090, upgradeTime 300 gives 90 elapsed and 210 left.
 		int serverTimeStamp = (int)(ServerTimer.Instance.ServerTimeStamp - gridModel.upgradeTimeStamp);
+		instantBadgesCount = Utility.GetSpeedUpCostForRemainingTime(nextLevelUpgardeModal.upgradeTime - serverTimeStamp);
 		// The bar starts at totalTime minus timeLeft, which is the elapsed time, so reopening the
 		// panel mid-upgrade shows the fill already partway instead of restarting from empty.
 		StartCoroutine(UpgradeProgressAnim(nextLevelUpgardeModal.upgradeTime - serverTimeStamp, nextLevelUpgardeModal.upgradeTime));
