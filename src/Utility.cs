@@ -6,6 +6,7 @@ using System.IO;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System;
+using System.Globalization;
 
 public class Utility
 {
@@ -87,11 +88,11 @@ public class Utility
     public static string SerializeVector3(Vector3 aVector)
     {
         var sb = new System.Text.StringBuilder();
-        sb.Append(aVector.x)
+        sb.Append(aVector.x.ToString(CultureInfo.InvariantCulture))
           .Append(",")
-          .Append(aVector.y)
+          .Append(aVector.y.ToString(CultureInfo.InvariantCulture))
           .Append(",")
-          .Append(aVector.z);
+          .Append(aVector.z.ToString(CultureInfo.InvariantCulture));
         return sb.ToString();
     }
 
@@ -110,7 +111,7 @@ public class Utility
             Debug.LogError("component count mismatch. Expected 3 components but got " + nums.Length);
             return Vector3.zero;
         }
-        return new Vector3(float.Parse(nums[0]), float.Parse(nums[1]), float.Parse(nums[2]));
+        return new Vector3(float.Parse(nums[0], CultureInfo.InvariantCulture), float.Parse(nums[1], CultureInfo.InvariantCulture), float.Parse(nums[2], CultureInfo.InvariantCulture));
     }
 
 
@@ -317,8 +318,8 @@ public class Utility
 			startPos = 0;
 		}
 
-		// Above 604800 seconds the ratio stays 0, so the cost is a flat 1000.
-		if(remainingTime > speedUpTimeArray[speedUpTimeArray.Length - 1])
+		// From 604800 seconds on the ratio stays 0, so the cost is a flat 1000.
+		if(remainingTime >= speedUpTimeArray[speedUpTimeArray.Length - 1])
 		{
 			startPos = speedUpTimeArray.Length - 1;
 		}
