@@ -37,7 +37,7 @@ public class WeaponScroll : MonoBehaviour, IBeginDragHandler, IDragHandler
         }
 
         var selectedArmories = GameManager.Instance.gameSessionHandler.selectedArmories;
-        if (selectedArmories != null && selectedArmories.Count > 0)
+        if (selectedArmories != null)
         {
             // The "o94" and "o242" armories are taken out of the session's own list, not a copy,
             // so later readers of selectedArmories (such as the count check in OnDrag) see it
@@ -52,6 +52,9 @@ public class WeaponScroll : MonoBehaviour, IBeginDragHandler, IDragHandler
             {
                 selectedArmories.Remove(item);
             }
+        }
+        if (selectedArmories != null && selectedArmories.Count > 0)
+        {
             // When recording, the weapon codes are stored so a replay can re-enable the same
             // weapons through AddWeaponsInReplay.
             if (!GameManager.Instance.replayManager.playReplay)
@@ -519,7 +522,7 @@ public class WeaponScroll : MonoBehaviour, IBeginDragHandler, IDragHandler
         {
             for (int i = 0; i < weaponsList.Count; i++)
             {
-                if (weaponsList[i].GetComponentInChildren<WeaponItem>().GetAvailableAmmo() == 0)
+                if (weaponsList[i].activeInHierarchy && weaponsList[i].GetComponentInChildren<WeaponItem>().GetAvailableAmmo() == 0)
                 {
                     weaponsList[i].GetComponent<Image>().sprite = outOfAmmoImage;
                 }
@@ -554,7 +557,7 @@ public class WeaponScroll : MonoBehaviour, IBeginDragHandler, IDragHandler
         {
             for (int i = 0; i < weaponsList.Count; i++)
             {
-                if (weaponsList[i].GetComponentInChildren<WeaponItem>().GetAvailableAmmo() > 0)
+                if (weaponsList[i].activeInHierarchy && weaponsList[i].GetComponentInChildren<WeaponItem>().GetAvailableAmmo() > 0)
                 {
                     weaponsList[i].GetComponent<Image>().sprite = normalImage;
                 }
