@@ -178,9 +178,8 @@ public class LevelMapTutorialController : MonoBehaviour
 	
 	public void DismissTutorialView()
 	{
-		// This compares the step object with a string, so the test never matches and never returns
-		// early.
-		if (currentTutorialStep.Equals ("WeaponSelection-Start") || currentTutorialStep.Equals ("BBPlayTest-Start")) {
+		// These steps ignore taps.
+		if (currentTutorialStep.location.Equals ("WeaponSelection-Start") || currentTutorialStep.location.Equals ("BBPlayTest-Start")) {
 			return;
 		}
 		if(this.isTutorialShowing)
