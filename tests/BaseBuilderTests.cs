@@ -58,6 +58,28 @@ public class BaseBuilderTests
 		Assert.True(TestGame.Until(() => screen == null, 2));
 	}
 
+	// Job 36 rules: an upgrade finished with badges at once, before its timer's first tick, still costs the badges for the time left.
+	[Fact]
+	public void InstantFinishBeforeTheFirstTickStillCostsBadges()
+	{
+		GameManager game = TestGame.Launch();
+		GameSessionHandler session = game.gameSessionHandler;
+		RoomPropModel server = AddProp(session, "oc6", "o14", "Server", 7);
+		RoomLayoutHandler layout = EditBase(game);
+		TestGame.Prefab<UpgradeScreen>("Prefabs/Ingame_Prefabs/UI/Panels/Upgarde/ResourceUpdateScreen");
+		session.gameSession.missionbase.roomsList.Find(r => r.objectCode == "o1").objectLevel = 2;
+		Tap(layout.gridSystem.items[0].GetComponent<PartitionHandler>().gridSystem_RoomBase.items[0]);
+		UpgradeScreen screen = ObjectUpgrade(layout);
+		session.intel = 1000;
+		int badges = session.badges;
+
+		screen.UpgradeButtonClick();
+		screen.OnInstantUpgrade();
+
+		Assert.Equal(2, server.objectLevel);
+		Assert.InRange(session.badges, 0, badges - 1);
+	}
+
 	// Job 36: a level-1 server upgraded from its panel in view mode finishes on its own timer.
 	[Fact]
 	public void LevelOneServerUpgradeFinishesOnItsTimer()
@@ -199,6 +221,26 @@ public class BaseBuilderTests
 		Assert.Equal(new Vector3(1, -3, 0), room.gridPosition);
 	}
 
+	// Jobs 30, 31: a room removed in edit mode takes with it every two-stop elevator saved with a stop in it.
+	[Fact]
+	public void RemovedRoomTakesEveryElevatorThatStoppedInIt()
+	{
+		GameManager game = TestGame.Launch();
+		MissionBaseModel edited = game.gameSessionHandler.gameSession.inactiveMissionBase;
+		RoomModel room = new RoomModel { categoryCode = "oc4", objectCode = "o2", assetName = "Room_1x1", ID = 5, gridPosition = new Vector3(2, -2, 0), isPurchased = true };
+		edited.roomsList.Add(room);
+		RoomLayoutHandler layout = EditBase(game);
+		for (int i = 0; i < 2; i++)
+		{
+			List<StopModel> stops = new List<StopModel> { new StopModel { objectCode = "o15", parentGridPosition = room.gridPosition }, new StopModel { objectCode = "o15", parentGridPosition = edited.roomsList[0].gridPosition } };
+			edited.elevators.Add(new ElevatorModel { elevatorID = i + 1, stops = stops });
+		}
+		Tap(layout.gridSystem.items[2]);
+		layout.baseBuilder_optionController.ObjectRemoveClick();
+		Assert.DoesNotContain(room, edited.roomsList);
+		Assert.Empty(edited.elevators);
+	}
+
 	// Jobs 30, 33: a computer removed from its room goes to the inventory tray; dragged from the tray with a room tapped, it is
 	// placed there again with its ID and level, free, and leaves the inventory.
 	[Fact]
@@ -265,6 +307,19 @@ public class BaseBuilderTests
 		options.ObjectRemoveClick();
 		Assert.Empty(props);
 		Assert.Equal("o10", Assert.Single(session.gameSession.inventory).objectCode);
+	}
+
+	// Job 29: each sentry gun of a room loaded with two takes its own ID.
+	[Fact]
+	public void EachLoadedSentryGunTakesItsOwnId()
+	{
+		GameManager game = TestGame.Launch();
+		List<RoomPropModel> props = game.gameSessionHandler.gameSession.inactiveMissionBase.roomsList[0].roomPropsList;
+		for (int i = 0; i < 2; i++)
+			props.Add(new RoomPropModel { categoryCode = "oc5", objectCode = "o10", assetName = "SentryGun", ID = 7 + i, objectLevel = 1, isPurchased = true, gridPosition = new Vector3(2 + 10 * i, 0, 0) });
+		RoomLayoutHandler layout = EditBase(game);
+		SentryGun[] guns = layout.gridSystem.items[0].GetComponentsInChildren<SentryGun>();
+		Assert.Equal(new long[] { 7, 8 }, Array.ConvertAll(guns, gun => gun.sentryId));
 	}
 
 	// Job 31: a balcony bought for a tapped two-floor room goes on a free side of its upper floor and is saved with the room; the

@@ -344,6 +344,21 @@ public class MissionOutcomeTests
 		Assert.True(objectives.CheckIfObjectivesDone());
 	}
 
+	// Job 54: the HUD of a level whose data holds a single objective names it, leaves the other objective lines empty and finishes its setup.
+	[Fact]
+	public void HudNamesTheOnlyObjectiveOfALevelAndFinishesItsSetup()
+	{
+		LevelManager mission = Mission("L2");
+		LevelModel level = GameManager.Instance.skDataHolder.GetLevel("L2");
+		level.AllObjectives = new[] { level.AllObjectives[0] };
+		mission.mainDriver.missionBottomHUD = TestGame.Built<MissionBottomHudController>("BottomHUD", mission.mainDriver.transform);
+		Assert.True(mission.mainDriver.arButton.activeSelf);
+		mission.mainDriver.InitMainDriver(); // as the mission's loader does once the level is built
+		Assert.Equal("1. HACK THE MAIN SYSTEM.", mission.mainDriver.obj1.text);
+		Assert.Equal(string.Empty, mission.mainDriver.obj3.text);
+		Assert.False(mission.mainDriver.arButton.activeSelf);
+	}
+
 	// Job 55: the pause button stops time and opens the menu with the equipped weapons and the objectives' state; resume closes it and lets time run again.
 	[Fact]
 	public void PauseMenuShowsWeaponsAndObjectivesAndResumes()
@@ -489,6 +504,39 @@ public class MissionOutcomeTests
 		Assert.Equal("+" + (session.intel - intel), screen.intelReward.text);
 		Assert.True(screen.FreevideosPanel.activeSelf);
 		Assert.Equal("+ " + GameManager.Instance.skDataHolder.masterValues.videoIntelReward, screen.intelVideoRewardTxt.text);
+	}
+
+	// Job 57: a level with no security rooms and no safes still gives the failed result's 5 XP, the first star's whole intel and the video offer.
+	[Fact]
+	public void FailedLevelWithoutRoomsOrSafesGivesTheWholeIntel()
+	{
+		LevelManager mission = Mission("L2");
+		GameSessionHandler session = GameManager.Instance.gameSessionHandler;
+		int xp = session.xp;
+		long intel = session.intel;
+		mission.LevelFailed();
+
+		MissionCompleteScene screen = Shown<MissionCompleteScene>();
+		Assert.Equal(xp + 5, session.xp);
+		Assert.InRange(session.intel - intel, 200, 399);
+		Assert.True(screen.FreevideosPanel.activeSelf);
+	}
+
+	// Job 57: the failed result's rewards are given once, even when the success update runs on the failed screen.
+	[Fact]
+	public void FailedResultGivesItsRewardsOnceWhenTheSuccessUpdateRunsAfterIt()
+	{
+		LevelManager mission = Mission("L2", 2, () => Safe());
+		GameSessionHandler session = GameManager.Instance.gameSessionHandler;
+		mission.LevelFailed();
+		int xp = session.xp;
+		long intel = session.intel;
+
+		MissionCompleteScene screen = Shown<MissionCompleteScene>();
+		screen.UpdateScreenForSuccess();
+		Assert.Equal("FAILURE", screen.MissionTitle.text);
+		Assert.Equal(xp, session.xp);
+		Assert.Equal(intel, session.intel);
 	}
 
 	// Job 57: retry from the failed result reloads the same mission, which starts with none of its objectives met.
@@ -696,6 +744,24 @@ public class MissionOutcomeTests
 		Assert.Equal(0, held());
 	}
 
+	// Job 51: a zone the hero steps into takes the action button from a camera's shoot icon; when he steps out, the button goes back to
+	// the shoot icon, still in range.
+	[Fact]
+	public void ActionButtonGoesBackToTheClickableStillInRange()
+	{
+		LevelManager mission = Mission("L2");
+		CollectibleSafe safe = Safe();
+		Clickable shoot = TestGame.Built<Clickable>("ShootIcon", new GameObject("Camera").transform, c => c.clickType = ClickableType.kActionCameraShoot);
+		TestGame.Frames(2);
+		mission.singleActionController.CurrentClickableObject = shoot; // as a camera does when it sees the hero in its room
+
+		Touches(safe.eventSource, mission.playerController);
+		Assert.Same(safe.eventSource.triggerIcon, mission.singleActionController.CurrentClickableObject);
+		Touches(safe.eventSource, mission.playerController, "OnTriggerExit2D");
+		Assert.Same(shoot, mission.singleActionController.CurrentClickableObject);
+		Assert.True(mission.mainDriver.allInOneButton.interactable);
+	}
+
 	// Job 52: a living hero falling into acid fails the mission with the failure's reward; the body of a hero already dead changes nothing.
 	[Theory]
 	[InlineData(false)]
@@ -805,5 +871,32 @@ public class MissionOutcomeTests
 		Assert.False(barrels.barrals[1].actualObj.activeSelf);
 		Assert.True(barrels.barrals[1].effectedObj.activeSelf);
 		Assert.True(next.barrals[1].effectedObj.activeSelf);
+	}
+
+	// Jobs 52, 54: a guard a barrel blast only hurts is no kill by barrel; the blast of a second group that takes his last lives is.
+	[Fact]
+	public void OnlyAGuardTheBlastKillsCountsAsKilledByABarrel()
+	{
+		ExplosiveBarrel barrels = null, next = null;
+		EnemyPatrol guard = null;
+		LevelManager mission = Mission("L2", 4, () =>
+		{
+			guard = Guard(new Vector3(13f, 0f, 0f), Room());
+			barrels = Barrels(3f);
+			next = Barrels(25f);
+		});
+		mission.tutorialController.DismissTutorialView(); // the player closes the mission's opening dialogue
+		mission.objectiveController.levelObjectives = new[] { new Objective { name = "Barrels", objectiveType = ObjectiveType.KillUsingBarrelExplosion, totalCount = 1 } };
+		Touches(barrels, guard.boxCollider);
+		Touches(next, guard.boxCollider);
+
+		barrels.StartExplosion();
+		Assert.False(guard.isEnemyDied);
+		Assert.Equal(0, ObjectiveOf(mission, ObjectiveType.KillUsingBarrelExplosion).completedCount);
+
+		guard.propertiesComponent.lives = 2;
+		next.StartExplosion();
+		Assert.True(guard.isEnemyDied);
+		Assert.Equal(1, ObjectiveOf(mission, ObjectiveType.KillUsingBarrelExplosion).completedCount);
 	}
 }

@@ -322,6 +322,25 @@ public class MissionTests
 		Assert.Equal("o88", wheel.weaponsList[2].name);
 	}
 
+	// Job 47 rules: a lone weapon sits in the wheel's centre, the other slots hidden; its slot shows its ammo running out and coming back.
+	[Fact]
+	public void LoneWeaponsSlotShowsItsAmmoRunningOutAndComingBack()
+	{
+		PlayerControl hero = Mission("o88");
+		WeaponScroll wheel = LevelManager.Instance.mainDriver.weaponSelectionScript;
+		wheel.outOfAmmoImage = new Sprite { name = "empty" };
+		wheel.normalImage = new Sprite { name = "loaded" };
+		Image slot = wheel.weaponsList[2].GetComponent<Image>();
+
+		GameManager.Instance.skDataHolder.GetArmory("o88").ammoCount = hero.availableAmmoCount = 0;
+		LevelManager.Instance.mainDriver.UpdateAmmoInHud();
+		Assert.Same(wheel.outOfAmmoImage, slot.sprite);
+
+		GameManager.Instance.skDataHolder.GetArmory("o88").ammoCount = hero.availableAmmoCount = 5;
+		LevelManager.Instance.mainDriver.UpdateAmmoInHud();
+		Assert.Same(wheel.normalImage, slot.sprite);
+	}
+
 	// An icon prefab of Prefabs/DevPrefabs: the animated Clickable the game's code swaps in for a zone's or an enemy's icon.
 	static void IconPrefab(string name)
 	{

@@ -76,6 +76,19 @@ public class PvpTests
 		Assert.True(File.Exists(Path.Combine(TestGame.Server.DataDir, "replays", battle + ".zip")));
 	}
 
+	// Jobs 54, 62: a raid takes the base's objectives (hack the security room, steal the intel, leave), not those of the campaign level last played.
+	[Fact]
+	public void RaidTakesTheObjectivesOfABase()
+	{
+		string defender = Defender(3750);
+		GameManager game = Player(3750);
+		game.gameSessionHandler.currentLevel = "L3";
+		RaidOn(defender);
+		LevelManager.Instance.objectiveController.Init(game.CurrentBaseName);
+		Assert.Equal(new[] { ObjectiveType.HackMainSystem, ObjectiveType.IntelReceived, ObjectiveType.ExitBase },
+			Array.ConvertAll(LevelManager.Instance.objectiveController.levelObjectives, o => o.objectiveType));
+	}
+
 	// Job 60: the search costs the security room level's price (50, 100) and needs more intel than that, else an alert and no search.
 	[Theory]
 	[InlineData(1, 50, false)]
@@ -121,6 +134,22 @@ public class PvpTests
 		Assert.Equal(0, game.gameSessionHandler.gameSession.shieldEndTime);
 		Assert.Equal(950, game.gameSessionHandler.intel);
 		Assert.True(TestGame.Until(() => game.pvpController.currentOpponentId == defender && SceneManager.GetActiveScene().name == "Mission"));
+	}
+
+	// Job 62: hacked computers and servers give the damage stars, at 40% of them one and at 70% two; the only computer of a base gives both.
+	[Fact]
+	public void HackingTheOnlyComputerGivesBothDamageStars()
+	{
+		string defender = Defender(3550);
+		GameManager game = Player(3550);
+		MainDriver raid = RaidOn(defender);
+		game.gameSessionHandler.pvpGameSession.missionbase.roomsList[0].roomPropsList.Add(new RoomPropModel { objectCode = "o13", categoryCode = "oc6" });
+		LevelManager.Instance.enemyController = raid.gameObject.AddComponent<EnemyController>();
+		LevelManager.Instance.enemyController.enemiesList = new List<EnemyPatrol>();
+		TestGame.Prefab<PVPStarPopUp>("Prefabs/DevPrefabs/PvpStarPopUp");
+		LevelManager.Instance.InitializeDamageController();
+		LevelManager.Instance.damageController.performDamage("o13", "oc6");
+		Assert.Equal(2, LevelManager.Instance.objectiveController.levelStars);
 	}
 
 	// Job 62: the security room's loot is the opponent's stored intel, cut by the level gap when the raider's room is higher (two levels: 60%).
@@ -173,6 +202,24 @@ public class PvpTests
 		Assert.Equal(PlayerData.MovementType.HideIn, slots[1].slotsPlayerData[0].movementType);
 		Assert.True(slots[1].time > slots[0].time);
 		Assert.NotNull(game.gameSessionHandler.pvpGameSession.missionbase);
+	}
+
+	// Job 65: on the first launch after offline play, only the defences after the last one seen add their intel and honour (won) or take them (lost).
+	[Fact]
+	public void OfflineSyncCountsOnlyTheDefencesAfterTheLastSeenOne()
+	{
+		GameManager game = Player(3660);
+		BaseBar();
+		MainCanvas.MainCanvasInstance.hudView = TestGame.Built<HudView>("HudView").gameObject;
+		game.gameSessionHandler.gameSession.recentBattleDefenceId = "seen";
+		game.pvpController.offlineBattleLogs = new Dictionary<string, object> { ["list"] = new List<object> {
+			new Dictionary<string, object> { ["challengeId"] = "seen", ["status"] = "2", ["intel"] = "500", ["honorPoints"] = "50" },
+			new Dictionary<string, object> { ["challengeId"] = "won", ["status"] = "2", ["intel"] = "30", ["honorPoints"] = "15" },
+			new Dictionary<string, object> { ["challengeId"] = "lost", ["status"] = "1", ["intel"] = "20", ["honorPoints"] = "10" } } };
+		game.isOfflineSessionSync = true;
+		long intel = game.gameSessionHandler.intel;
+		game.pvpController.refreshAttackLogBadges();
+		Assert.Equal((intel + 10, 3665), (game.gameSessionHandler.intel, game.gameSessionHandler.honorPoints));
 	}
 
 	// Job 65: a defence row's revenge button opens the loadout, whose play raids the row's attacker, free, also after a raid on a bot:
