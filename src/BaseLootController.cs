@@ -13,98 +13,93 @@ public class BaseLootController
 
 	public void InitializeBaseValues()
 	{
-		long num = 0L;
-		long num2 = GameManager.Instance.gameSessionHandler.pvpGameSession.intel;
+		long availableLoot = 0L;
+		long defenderIntel = GameManager.Instance.gameSessionHandler.pvpGameSession.intel;
 		if (GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.LEVEL_REPLAY)
 		{
-			num2 = GameManager.Instance.replayManager.userIntel;
+			defenderIntel = GameManager.Instance.replayManager.userIntel;
 		}
 		int num3 = 0;
-		string text = "BOT";
+		string opponentName = "BOT";
 		// Defaults to "BOT" unless a fetched opponent exists and this is not a revenge battle.
 		if (GameManager.Instance.skPvPHandler.pvpUserList.Count > 0 && !GameManager.Instance.pvpController.isRevengeBattle)
 		{
-			Dictionary<string, object> dictionary = GameManager.Instance.skPvPHandler.pvpUserList[0];
-			text = (dictionary["name"] as string);
+			Dictionary<string, object> opponent = GameManager.Instance.skPvPHandler.pvpUserList[0];
+			opponentName = (opponent["name"] as string);
 		}
 		Debug.Log("pvpHonorPints" + GameManager.Instance.gameSessionHandler.pvpGameSession.honorPoints);
-		Debug.Log("pvpUserIntel" + num2);
-		List<GridItemModel> list = GameManager.Instance.gameSessionHandler.ObjectOccurence("o13", "oc6", true);
-		this.computersCount = (float)list.Count;
-		List<GridItemModel> list2 = GameManager.Instance.gameSessionHandler.ObjectOccurence("o14", "oc6", true);
-		this.serversCount = (float)list2.Count;
-		List<GridItemModel> list3 = GameManager.Instance.gameSessionHandler.ObjectOccurence("o1", "oc3", true);
+		Debug.Log("pvpUserIntel" + defenderIntel);
+		List<GridItemModel> computers = GameManager.Instance.gameSessionHandler.ObjectOccurence("o13", "oc6", true);
+		this.computersCount = computers.Count;
+		List<GridItemModel> servers = GameManager.Instance.gameSessionHandler.ObjectOccurence("o14", "oc6", true);
+		this.serversCount = servers.Count;
+		List<GridItemModel> securityRooms = GameManager.Instance.gameSessionHandler.ObjectOccurence("o1", "oc3", true);
 		// Assumes the base always has a security room; an empty list throws here.
-		GridItemModel gridItemModel = list3[0];
+		GridItemModel securityRoom = securityRooms[0];
 		for (int i = 0; i < (int)this.computersCount; i++)
 		{
-			GridItemModel gridItemModel2 = list[i];
-			gridItemModel2.collectiblePvpReward = 0L;
-			gridItemModel2.noncollectiblePvpReward = 0L;
-			UpgradeInfoModal upgradeInfoForEntity = GameManager.Instance.skDataHolder.GetUpgradeInfoForEntity(gridItemModel2.categoryCode, gridItemModel2.objectCode, gridItemModel2.objectLevel);
-			long num4 = this.calculateGeneratedIntel(upgradeInfoForEntity, gridItemModel2);
+			GridItemModel computer = computers[i];
+			computer.collectiblePvpReward = 0L;
+			computer.noncollectiblePvpReward = 0L;
+			UpgradeInfoModal computerUpgradeInfo = GameManager.Instance.skDataHolder.GetUpgradeInfoForEntity(computer.categoryCode, computer.objectCode, computer.objectLevel);
+			long generatedIntel = this.calculateGeneratedIntel(computerUpgradeInfo, computer);
 			// Loot tables are indexed from zero while object levels start at 1, hence level - 1.
-			long num5 = (long)this.lootIntelForComputers(num4, gridItemModel2.objectLevel - 1);
-			gridItemModel2.noncollectiblePvpReward = num5;
-			gridItemModel2.collectiblePvpReward = 0L;
-			Debug.Log("CC_Loot" + gridItemModel2.noncollectiblePvpReward);
-			num += gridItemModel2.noncollectiblePvpReward;
+			computer.noncollectiblePvpReward = this.lootIntelForComputers(generatedIntel, computer.objectLevel - 1);
+			computer.collectiblePvpReward = 0L;
+			Debug.Log("CC_Loot" + computer.noncollectiblePvpReward);
+			availableLoot += computer.noncollectiblePvpReward;
 		}
-		long num6 = 0L;
+		long storageCapacity = 0L;
 		for (int j = 0; j < (int)this.serversCount; j++)
 		{
-			GridItemModel gridItemModel3 = list2[j];
-			UpgradeInfoModal upgradeInfoForEntity2 = GameManager.Instance.skDataHolder.GetUpgradeInfoForEntity(gridItemModel3.categoryCode, gridItemModel3.objectCode, gridItemModel3.objectLevel);
-			long intel = upgradeInfoForEntity2.maxStorage.intel;
-			num6 += intel;
+			GridItemModel server = servers[j];
+			UpgradeInfoModal serverUpgradeInfo = GameManager.Instance.skDataHolder.GetUpgradeInfoForEntity(server.categoryCode, server.objectCode, server.objectLevel);
+			storageCapacity += serverUpgradeInfo.maxStorage.intel;
 		}
-		UpgradeInfoModal upgradeInfoForEntity3 = GameManager.Instance.skDataHolder.GetUpgradeInfoForEntity(gridItemModel.categoryCode, gridItemModel.objectCode, gridItemModel.objectLevel);
+		UpgradeInfoModal securityRoomCapacityInfo = GameManager.Instance.skDataHolder.GetUpgradeInfoForEntity(securityRoom.categoryCode, securityRoom.objectCode, securityRoom.objectLevel);
 		// The capacity is the sum of every server plus the security room, so the defender's stored
 		// intel is spread across them in proportion to storage.
-		num6 += upgradeInfoForEntity3.maxStorage.intel;
+		storageCapacity += securityRoomCapacityInfo.maxStorage.intel;
 		// Share of each storage that is filled. Example: 3000 intel over 10000 capacity gives 0.3,
 		// so a 2000-storage server holds 600.
-		float num7 = (float)num2 / (float)num6;
+		float fillRatio = (float)defenderIntel / (float)storageCapacity;
 		for (int k = 0; k < (int)this.serversCount; k++)
 		{
-			GridItemModel gridItemModel4 = list2[k];
-			gridItemModel4.collectiblePvpReward = 0L;
-			gridItemModel4.noncollectiblePvpReward = 0L;
-			UpgradeInfoModal upgradeInfoForEntity4 = GameManager.Instance.skDataHolder.GetUpgradeInfoForEntity(gridItemModel4.categoryCode, gridItemModel4.objectCode, gridItemModel4.objectLevel);
-			int num8 = (int)((float)upgradeInfoForEntity4.maxStorage.intel * num7);
-			int num9 = this.lootIntelForServers(num8, gridItemModel4.objectLevel - 1);
-			gridItemModel4.collectiblePvpReward = (long)num9;
-			gridItemModel4.noncollectiblePvpReward = 0L;
-			Debug.Log("Server_Loot" + gridItemModel4.collectiblePvpReward);
-			num += gridItemModel4.collectiblePvpReward;
+			GridItemModel server = servers[k];
+			server.collectiblePvpReward = 0L;
+			server.noncollectiblePvpReward = 0L;
+			UpgradeInfoModal serverUpgradeInfo = GameManager.Instance.skDataHolder.GetUpgradeInfoForEntity(server.categoryCode, server.objectCode, server.objectLevel);
+			int storedIntel = (int)(serverUpgradeInfo.maxStorage.intel * fillRatio);
+			server.collectiblePvpReward = this.lootIntelForServers(storedIntel, server.objectLevel - 1);
+			server.noncollectiblePvpReward = 0L;
+			Debug.Log("Server_Loot" + server.collectiblePvpReward);
+			availableLoot += server.collectiblePvpReward;
 		}
-		gridItemModel.collectiblePvpReward = 0L;
-		gridItemModel.noncollectiblePvpReward = 0L;
-		UpgradeInfoModal upgradeInfoForEntity5 = GameManager.Instance.skDataHolder.GetUpgradeInfoForEntity(gridItemModel.categoryCode, gridItemModel.objectCode, gridItemModel.objectLevel);
-		long num10 = (long)((int)((float)upgradeInfoForEntity5.maxStorage.intel * num7));
-		long num11 = 0L;
+		securityRoom.collectiblePvpReward = 0L;
+		securityRoom.noncollectiblePvpReward = 0L;
+		UpgradeInfoModal securityRoomUpgradeInfo = GameManager.Instance.skDataHolder.GetUpgradeInfoForEntity(securityRoom.categoryCode, securityRoom.objectCode, securityRoom.objectLevel);
+		long storedSecurityRoomIntel = (int)(securityRoomUpgradeInfo.maxStorage.intel * fillRatio);
+		long securityRoomLoot = 0L;
 		int level = GameManager.Instance.gameSessionHandler.FetchLevel();
 		// Only the security room's stored share is scaled by the level gap between attacker and
 		// defender; the servers are not.
-		long num12 = this.PenaltyLootIntel(num10, level, gridItemModel.objectLevel);
-		num11 = num12;
-		gridItemModel.collectiblePvpReward = num11;
-		Debug.Log("sr1:" + num11);
-		long num13 = this.calculateGeneratedIntel(upgradeInfoForEntity5, gridItemModel);
+		securityRoomLoot = this.PenaltyLootIntel(storedSecurityRoomIntel, level, securityRoom.objectLevel);
+		securityRoom.collectiblePvpReward = securityRoomLoot;
+		Debug.Log("sr1:" + securityRoomLoot);
+		long securityRoomIntel = this.calculateGeneratedIntel(securityRoomUpgradeInfo, securityRoom);
 		// calculateGeneratedIntel already clamps to storage, so this repeats the same cap.
-		if (num13 > upgradeInfoForEntity5.maxStorage.intel)
+		if (securityRoomIntel > securityRoomUpgradeInfo.maxStorage.intel)
 		{
-			num13 = upgradeInfoForEntity5.maxStorage.intel;
+			securityRoomIntel = securityRoomUpgradeInfo.maxStorage.intel;
 		}
-		long num14 = this.lootIntelForSecurityRoom(num13, gridItemModel.objectLevel - 1);
-		gridItemModel.noncollectiblePvpReward += num14;
-		Debug.Log("sr2:" + gridItemModel.noncollectiblePvpReward);
-		num += gridItemModel.collectiblePvpReward;
-		num += gridItemModel.noncollectiblePvpReward;
-		Debug.Log("availableLoot" + num);
-		this.totalIntel = num;
-		LevelManager.Instance.mainDriver.pvpuserIntel.text = num.ToString();
-		LevelManager.Instance.mainDriver.pvpIntelAvailableText.text = "0/" + num.ToString();
+		securityRoom.noncollectiblePvpReward += this.lootIntelForSecurityRoom(securityRoomIntel, securityRoom.objectLevel - 1);
+		Debug.Log("sr2:" + securityRoom.noncollectiblePvpReward);
+		availableLoot += securityRoom.collectiblePvpReward;
+		availableLoot += securityRoom.noncollectiblePvpReward;
+		Debug.Log("availableLoot" + availableLoot);
+		this.totalIntel = availableLoot;
+		LevelManager.Instance.mainDriver.pvpuserIntel.text = availableLoot.ToString();
+		LevelManager.Instance.mainDriver.pvpIntelAvailableText.text = "0/" + availableLoot.ToString();
 	}
 
 	private long PenaltyLootIntel(long intel, int secLevel, int oppSecLevel)
@@ -115,11 +110,11 @@ public class BaseLootController
 		if (oppSecLevel >= secLevel)
 		{
 			float lootPercentage = GameManager.Instance.skDataHolder.lootInfo.penaltyLoot[0].lootPercentage;
-			return (long)((float)intel * (lootPercentage / 100f));
+			return (long)(intel * (lootPercentage / 100f));
 		}
-		int num2 = secLevel - oppSecLevel;
-		float lootPercentage2 = GameManager.Instance.skDataHolder.lootInfo.penaltyLoot[num2].lootPercentage;
-		return (long)((float)intel * (lootPercentage2 / 100f));
+		int levelGap = secLevel - oppSecLevel;
+		float lootPercentage2 = GameManager.Instance.skDataHolder.lootInfo.penaltyLoot[levelGap].lootPercentage;
+		return (long)(intel * (lootPercentage2 / 100f));
 	}
 
 	private int lootIntelForComputers(long intel, int level)
@@ -128,36 +123,33 @@ public class BaseLootController
 		float lootPercentage = GameManager.Instance.skDataHolder.lootInfo.computersLootInfo[level].lootPercentage;
 		// The stored amount is capped first and the percentage is applied to the capped value.
 		// Example: cap 500 at 20% yields at most 100.
-		if ((long)intel > (long)intelCap)
+		if (intel > intelCap)
 		{
 			intel = intelCap;
 		}
-		float num = lootPercentage / 100f;
-		return (int)((float)intel * num);
+		return (int)(intel * (lootPercentage / 100f));
 	}
 
 	private int lootIntelForServers(int intel, int level)
 	{
 		int intelCap = GameManager.Instance.skDataHolder.lootInfo.serversLootinfo[level].intelCap;
 		float lootPercentage = GameManager.Instance.skDataHolder.lootInfo.serversLootinfo[level].lootPercentage;
-		if ((long)intel > (long)intelCap)
+		if (intel > intelCap)
 		{
 			intel = intelCap;
 		}
-		float num = lootPercentage / 100f;
-		return (int)((float)intel * num);
+		return (int)(intel * (lootPercentage / 100f));
 	}
 
 	private long lootIntelForSecurityRoom(long intel, int level)
 	{
-		long intelCap = (long)GameManager.Instance.skDataHolder.lootInfo.securityRoomLootInfo[level].intelCap;
+		long intelCap = GameManager.Instance.skDataHolder.lootInfo.securityRoomLootInfo[level].intelCap;
 		float lootPercentage = GameManager.Instance.skDataHolder.lootInfo.securityRoomLootInfo[level].lootPercentage;
 		if (intel > intelCap)
 		{
 			intel = intelCap;
 		}
-		float num = lootPercentage / 100f;
-		return (long)((float)intel * num);
+		return (long)(intel * (lootPercentage / 100f));
 	}
 
 	private void Start()
@@ -174,25 +166,25 @@ public class BaseLootController
 	/// </summary>
 	public long calculateGeneratedIntel(UpgradeInfoModal upgradelModel, GridItemModel gridItemModel)
 	{
-		long num = 0L;
+		long generatedIntel = 0L;
 		LevelManager instance = LevelManager.Instance;
 		if (upgradelModel != null)
 		{
-			int num2 = 0;
+			int elapsedSeconds = 0;
 			// Elapsed seconds are truncated to int, which wraps on very large gaps; a negative gap
 			// is caught by the clamp to 0 below.
-			num2 = (int)(ServerTimer.Instance.ServerTimeStamp - gridItemModel.timestamp);
-			num = (long)num2 * upgradelModel.recurringIncom.intel / (long)GameManager.Instance.skDataHolder.masterValues.intelRate + gridItemModel.previouslyRemainedIntel;
-			if (num > upgradelModel.maxStorage.intel)
+			elapsedSeconds = (int)(ServerTimer.Instance.ServerTimeStamp - gridItemModel.timestamp);
+			generatedIntel = (long)elapsedSeconds * upgradelModel.recurringIncom.intel / (long)GameManager.Instance.skDataHolder.masterValues.intelRate + gridItemModel.previouslyRemainedIntel;
+			if (generatedIntel > upgradelModel.maxStorage.intel)
 			{
-				num = upgradelModel.maxStorage.intel;
+				generatedIntel = upgradelModel.maxStorage.intel;
 			}
-			else if (num < 0L)
+			else if (generatedIntel < 0L)
 			{
-				num = 0L;
+				generatedIntel = 0L;
 			}
 		}
-		return num;
+		return generatedIntel;
 	}
 
 	private int currentDamage;
