@@ -24,22 +24,21 @@ public class BriefCaseController : MonoBehaviour
 		for (int i = 0; i < this.briefCaseSlots.Count; i++)
 		{
 			BriefCaseModal briefCaseModal = this.briefCaseSlots[i];
-			BriefCaseModal briefCaseModalforType = this.GetBriefCaseModalforType((int)briefCaseModal.type);
-			briefCaseModal.name = briefCaseModalforType.name;
-			briefCaseModal.unlockTime = briefCaseModalforType.unlockTime;
-			briefCaseModal.speedUpBadges = briefCaseModalforType.speedUpBadges;
-			briefCaseModal.rewardsModal = briefCaseModalforType.rewardsModal;
-			long serverTimeStamp = ServerTimer.Instance.ServerTimeStamp;
-			int num = (int)(serverTimeStamp - briefCaseModal.openTimeStamp);
+			BriefCaseModal template = this.GetBriefCaseModalforType((int)briefCaseModal.type);
+			briefCaseModal.name = template.name;
+			briefCaseModal.unlockTime = template.unlockTime;
+			briefCaseModal.speedUpBadges = template.speedUpBadges;
+			briefCaseModal.rewardsModal = template.rewardsModal;
+			int elapsedSeconds = (int)(ServerTimer.Instance.ServerTimeStamp - briefCaseModal.openTimeStamp);
 			// -1 marks a case whose timer has not started, so it shows zero elapsed time.
 			if (briefCaseModal.openTimeStamp == -1L)
 			{
-				num = 0;
+				elapsedSeconds = 0;
 			}
-			briefCaseModal.currentTime = num;
+			briefCaseModal.currentTime = elapsedSeconds;
 			// A strict greater-than here, while the live timer opens at >=, so a case loaded
 			// exactly on its unlock second opens one tick later.
-			if (num > briefCaseModal.unlockTime)
+			if (elapsedSeconds > briefCaseModal.unlockTime)
 			{
 				briefCaseModal.isOpen = 1;
 			}
@@ -68,16 +67,16 @@ public class BriefCaseController : MonoBehaviour
 			MainCanvas.MainCanvasInstance.baseBuilderUiHandler.breifCaseMenu.UpdateUI();
 		}
 		BriefCaseModal woodenBriefCase = GameManager.Instance.skDataHolder.breifCaseInfo.woodenBriefCase;
-		BriefCaseModal briefCaseModal = new BriefCaseModal();
-		BriefCaseModal briefCaseModal2 = woodenBriefCase;
-		briefCaseModal.type = briefCaseModal2.type;
-		briefCaseModal.name = briefCaseModal2.name;
-		briefCaseModal.unlockTime = briefCaseModal2.unlockTime;
-		briefCaseModal.speedUpBadges = briefCaseModal2.speedUpBadges;
-		briefCaseModal.currentTime = briefCaseModal2.currentTime;
-		briefCaseModal.isOpen = briefCaseModal2.isOpen;
-		briefCaseModal.starRating = briefCaseModal2.starRating;
-		briefCaseModal.rewardsModal = briefCaseModal2.rewardsModal;
+		BriefCaseModal woodenCopy = new BriefCaseModal();
+		BriefCaseModal template = woodenBriefCase;
+		woodenCopy.type = template.type;
+		woodenCopy.name = template.name;
+		woodenCopy.unlockTime = template.unlockTime;
+		woodenCopy.speedUpBadges = template.speedUpBadges;
+		woodenCopy.currentTime = template.currentTime;
+		woodenCopy.isOpen = template.isOpen;
+		woodenCopy.starRating = template.starRating;
+		woodenCopy.rewardsModal = template.rewardsModal;
 	}
 
 	public void AddBriefCase(BriefCaseModal briefCase)
@@ -107,7 +106,7 @@ public class BriefCaseController : MonoBehaviour
 		{
 			// Aligns the next tick to the next whole second, so timers update at most once per
 			// second however fast frames run.
-			this.secondPulse = (float)Mathf.FloorToInt(Time.time) + 1f;
+			this.secondPulse = Mathf.FloorToInt(Time.time) + 1f;
 			if (this.isTimerRunning)
 			{
 				this.updateBriefCaseTimers();
@@ -121,7 +120,7 @@ public class BriefCaseController : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = false;
+		bool isAnyCaseCounting = false;
 		for (int i = 0; i < this.briefCaseSlots.Count; i++)
 		{
 			BriefCaseModal briefCaseModal = this.briefCaseSlots[i];
@@ -129,9 +128,7 @@ public class BriefCaseController : MonoBehaviour
 			// the timer running.
 			if (briefCaseModal != null && briefCaseModal.isOpen == 0 && briefCaseModal.isUnlocked == 1)
 			{
-				long serverTimeStamp = ServerTimer.Instance.ServerTimeStamp;
-				int num = (int)(serverTimeStamp - briefCaseModal.openTimeStamp);
-				briefCaseModal.currentTime = num;
+				briefCaseModal.currentTime = (int)(ServerTimer.Instance.ServerTimeStamp - briefCaseModal.openTimeStamp);
 				if (briefCaseModal.currentTime >= briefCaseModal.unlockTime)
 				{
 					briefCaseModal.isOpen = 1;
@@ -142,7 +139,7 @@ public class BriefCaseController : MonoBehaviour
 				}
 				else
 				{
-					flag = true;
+					isAnyCaseCounting = true;
 				}
 			}
 		}
@@ -151,7 +148,7 @@ public class BriefCaseController : MonoBehaviour
 			MainCanvas.MainCanvasInstance.baseBuilderUiHandler.breifCaseMenu.UpdateUI();
 		}
 		// Stops ticking once no started case is still counting down.
-		if (!flag)
+		if (!isAnyCaseCounting)
 		{
 			this.isTimerRunning = false;
 		}
@@ -184,53 +181,52 @@ public class BriefCaseController : MonoBehaviour
 	public BriefCaseModal GetRewardBriefCase()
 	{
 		GameManager.Instance.gameSessionHandler.gameSession.currentChestCycleIndex++;
-		int num = GameManager.Instance.gameSessionHandler.gameSession.currentChestCycleIndex;
+		int cycleIndex = GameManager.Instance.gameSessionHandler.gameSession.currentChestCycleIndex;
 		// The cycle index runs over 0..240 and wraps to 0, so chestCycleArray needs at least 241
 		// entries.
-		if (num > 240)
+		if (cycleIndex > 240)
 		{
-			num = 0;
+			cycleIndex = 0;
 			GameManager.Instance.gameSessionHandler.gameSession.currentChestCycleIndex = 0;
 		}
-		string value = GameManager.Instance.skDataHolder.masterValues.chestCycleArray[num];
-		int num2 = int.Parse(value);
-		BriefCaseModal briefCaseModal;
-		switch (num2)
+		int briefCaseType = int.Parse(GameManager.Instance.skDataHolder.masterValues.chestCycleArray[cycleIndex]);
+		BriefCaseModal rewardBriefCase;
+		switch (briefCaseType)
 		{
 		case 1:
-			briefCaseModal = GameManager.Instance.skDataHolder.breifCaseInfo.woodenBriefCase;
+			rewardBriefCase = GameManager.Instance.skDataHolder.breifCaseInfo.woodenBriefCase;
 			break;
 		case 2:
-			briefCaseModal = GameManager.Instance.skDataHolder.breifCaseInfo.silverBriefCase;
+			rewardBriefCase = GameManager.Instance.skDataHolder.breifCaseInfo.silverBriefCase;
 			break;
 		case 3:
-			briefCaseModal = GameManager.Instance.skDataHolder.breifCaseInfo.leatherBriefCase;
+			rewardBriefCase = GameManager.Instance.skDataHolder.breifCaseInfo.leatherBriefCase;
 			break;
 		case 4:
-			briefCaseModal = GameManager.Instance.skDataHolder.breifCaseInfo.goldBriefCase;
+			rewardBriefCase = GameManager.Instance.skDataHolder.breifCaseInfo.goldBriefCase;
 			break;
 		case 5:
-			briefCaseModal = GameManager.Instance.skDataHolder.breifCaseInfo.epicBriefCase;
+			rewardBriefCase = GameManager.Instance.skDataHolder.breifCaseInfo.epicBriefCase;
 			break;
 		default:
-			briefCaseModal = GameManager.Instance.skDataHolder.breifCaseInfo.woodenBriefCase;
+			rewardBriefCase = GameManager.Instance.skDataHolder.breifCaseInfo.woodenBriefCase;
 			break;
 		}
 		// A fresh copy is stored so that per-slot timer state never changes the shared template,
 		// but the template itself is what gets returned.
-		BriefCaseModal briefCaseModal2 = new BriefCaseModal();
-		BriefCaseModal briefCaseModal3 = briefCaseModal;
-		briefCaseModal2.type = briefCaseModal3.type;
-		briefCaseModal2.name = briefCaseModal3.name;
-		briefCaseModal2.unlockTime = briefCaseModal3.unlockTime;
-		briefCaseModal2.speedUpBadges = briefCaseModal3.speedUpBadges;
-		briefCaseModal2.currentTime = 0;
-		briefCaseModal2.isOpen = 0;
-		briefCaseModal2.isUnlocked = 0;
-		briefCaseModal2.starRating = briefCaseModal3.starRating;
-		briefCaseModal2.rewardsModal = briefCaseModal3.rewardsModal;
-		this.AddBriefCase(briefCaseModal2);
-		return briefCaseModal;
+		BriefCaseModal slotCopy = new BriefCaseModal();
+		BriefCaseModal template = rewardBriefCase;
+		slotCopy.type = template.type;
+		slotCopy.name = template.name;
+		slotCopy.unlockTime = template.unlockTime;
+		slotCopy.speedUpBadges = template.speedUpBadges;
+		slotCopy.currentTime = 0;
+		slotCopy.isOpen = 0;
+		slotCopy.isUnlocked = 0;
+		slotCopy.starRating = template.starRating;
+		slotCopy.rewardsModal = template.rewardsModal;
+		this.AddBriefCase(slotCopy);
+		return rewardBriefCase;
 	}
 
 	/// <summary>
