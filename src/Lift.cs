@@ -155,22 +155,21 @@ public class Lift : MonoBehaviour
         // is no room above.
         if (above_chamber != null)
         {
-            int num = AdjacentChamberBlockNumber(above_chamber);
+            int adjacentBlockNumber = AdjacentChamberBlockNumber(above_chamber);
             Lift liftComp = null;
-            if (num >= 0)
-                liftComp = above_chamber.lift_Script[num];
+            if (adjacentBlockNumber >= 0)
+                liftComp = above_chamber.lift_Script[adjacentBlockNumber];
             if (liftComp != null && liftComp.elevator_ID != -1 && liftComp.elevator_ID != elevator_ID)
             {
-                Vector3 _pos = liftComp.transform.position;
-                return _pos.x;
+                return liftComp.transform.position.x;
             }
         }
         else if (below_chamber != null)
         {
-            int num = AdjacentChamberBlockNumber(below_chamber);
+            int adjacentBlockNumber = AdjacentChamberBlockNumber(below_chamber);
             Lift liftComp = null;
-            if (num >= 0)
-                liftComp = below_chamber.lift_Script[num];
+            if (adjacentBlockNumber >= 0)
+                liftComp = below_chamber.lift_Script[adjacentBlockNumber];
             if (liftComp != null && liftComp.elevator_ID != -1 && liftComp.elevator_ID != elevator_ID)
             {
                 return liftComp.transform.position.x;
@@ -205,13 +204,13 @@ public class Lift : MonoBehaviour
         int xCell = parentChamber_X_CELL_SIZE;
         // Room height in world units; for example, cell size 10 times 2 rows gives rays starting
         // 20.1 above the room's origin.
-        int numberOfChamber = parentChamber_Y_CELL_SIZE * parentChamber_numberOf_Y_cell;
+        int chamberHeight = parentChamber_Y_CELL_SIZE * parentChamber_numberOf_Y_cell;
         for (int i = 0; i < parentChamber_numberOf_X_cell; i++)
         {
             // xCell / 2 is integer division, so an odd cell width puts the ray half a unit left of
             // centre.
             float x = parent_chamber.thisChamberTransform.position.x + xCell / 2 + xCell * i;
-            AboveBelowRaycaster(new Vector2(x, parent_chamber.thisChamberTransform.position.y + numberOfChamber + 0.1f), Vector2.up, AboveBelow.Above, i, false);
+            AboveBelowRaycaster(new Vector2(x, parent_chamber.thisChamberTransform.position.y + chamberHeight + 0.1f), Vector2.up, AboveBelow.Above, i, false);
             AboveBelowRaycaster(new Vector2(x, parent_chamber.thisChamberTransform.position.y - 0.1f), Vector2.down, AboveBelow.Below, i, false);
         }
     }
@@ -219,9 +218,9 @@ public class Lift : MonoBehaviour
     public void CheckChambers(int blockNumber)
     {
         int xCell = parentChamber_X_CELL_SIZE;
-        int numberOfChamber = parentChamber_Y_CELL_SIZE * parentChamber_numberOf_Y_cell;
+        int chamberHeight = parentChamber_Y_CELL_SIZE * parentChamber_numberOf_Y_cell;
         float x = parent_chamber.thisChamberTransform.position.x + xCell / 2 + xCell * blockNumber;
-        AboveBelowRaycaster(new Vector2(x, parent_chamber.thisChamberTransform.position.y + numberOfChamber + 0.1f), Vector2.up, AboveBelow.Above, blockNumber, true);
+        AboveBelowRaycaster(new Vector2(x, parent_chamber.thisChamberTransform.position.y + chamberHeight + 0.1f), Vector2.up, AboveBelow.Above, blockNumber, true);
         AboveBelowRaycaster(new Vector2(x, parent_chamber.thisChamberTransform.position.y - 0.1f), Vector2.down, AboveBelow.Below, blockNumber, true);
     }
 
@@ -530,28 +529,28 @@ public class Lift : MonoBehaviour
     /// </summary>
     private bool AboveBelowElevatorSystemGrabber()
     {
-        List<Lift> temp_holder = new List<Lift>();
+        List<Lift> mergedStops = new List<Lift>();
         if (above_chamber != null)
         {
-            int num = AdjacentChamberBlockNumber(above_chamber);
+            int adjacentBlockNumber = AdjacentChamberBlockNumber(above_chamber);
             Lift liftComp = null;
-            if (num >= 0)
-                liftComp = above_chamber.lift_Script[num];
+            if (adjacentBlockNumber >= 0)
+                liftComp = above_chamber.lift_Script[adjacentBlockNumber];
             if (liftComp != null && liftComp.elevator_ID != -1 && liftComp.elevator_ID != elevator_ID)
             {
-                temp_holder.AddRange(liftComp.editable_Elevator.stopsList_Lift);
+                mergedStops.AddRange(liftComp.editable_Elevator.stopsList_Lift);
                 if (elevatorStaircaseControllerRef.underConstruction_Lift != null)
                 {
-                    temp_holder.AddRange(elevatorStaircaseControllerRef.underConstruction_Lift.stopsList_Lift);
+                    mergedStops.AddRange(elevatorStaircaseControllerRef.underConstruction_Lift.stopsList_Lift);
                     elevatorStaircaseControllerRef.ClearUnderConstrutcionElevator();
                 }
                 else
                 {
                     // This stop is added by hand only when no under-construction list brought it
                     // in, and Contains prevents adding it twice.
-                    if (!temp_holder.Contains(thisLiftScriptRef))
+                    if (!mergedStops.Contains(thisLiftScriptRef))
                     {
-                        temp_holder.Add(thisLiftScriptRef);
+                        mergedStops.Add(thisLiftScriptRef);
                     }
                 }
                 elevatorStaircaseControllerRef.ElevatorSystemDataRemover(liftComp.editable_Elevator);
@@ -559,23 +558,23 @@ public class Lift : MonoBehaviour
         }
         if (below_chamber != null)
         {
-            int num = AdjacentChamberBlockNumber(below_chamber);
+            int adjacentBlockNumber = AdjacentChamberBlockNumber(below_chamber);
             Lift liftComp = null;
-            if (num >= 0)
-                liftComp = below_chamber.lift_Script[num];
+            if (adjacentBlockNumber >= 0)
+                liftComp = below_chamber.lift_Script[adjacentBlockNumber];
             if (liftComp != null && liftComp.elevator_ID != -1 && liftComp.elevator_ID != elevator_ID)
             {
-                temp_holder.AddRange(liftComp.editable_Elevator.stopsList_Lift);
+                mergedStops.AddRange(liftComp.editable_Elevator.stopsList_Lift);
                 if (elevatorStaircaseControllerRef.underConstruction_Lift != null)
                 {
-                    temp_holder.InsertRange(0, elevatorStaircaseControllerRef.underConstruction_Lift.stopsList_Lift);
+                    mergedStops.InsertRange(0, elevatorStaircaseControllerRef.underConstruction_Lift.stopsList_Lift);
                     elevatorStaircaseControllerRef.ClearUnderConstrutcionElevator();
                 }
                 else
                 {
-                    if (!temp_holder.Contains(thisLiftScriptRef))
+                    if (!mergedStops.Contains(thisLiftScriptRef))
                     {
-                        temp_holder.Add(thisLiftScriptRef);
+                        mergedStops.Add(thisLiftScriptRef);
                     }
                 }
                 elevatorStaircaseControllerRef.ElevatorSystemDataRemover(liftComp.editable_Elevator);
@@ -583,10 +582,10 @@ public class Lift : MonoBehaviour
         }
         // Returns false when neither neighbour belongs to another elevator; the caller then adds
         // the stop on its own.
-        if (temp_holder.Count > 0)
+        if (mergedStops.Count > 0)
         {
             EditableElevator newElevator = new EditableElevator();
-            newElevator.stopsList_Lift = temp_holder;
+            newElevator.stopsList_Lift = mergedStops;
             newElevator.elevatorSystem_UniqueId = elevatorStaircaseControllerRef.HighestElevatorID() + 1;
             newElevator.elevatorAndStairCaseRef = elevatorStaircaseControllerRef;
             elevatorStaircaseControllerRef.underConstruction_Lift = newElevator;
@@ -651,8 +650,8 @@ public class Lift : MonoBehaviour
                     return;
                 if (above_chamber != null)
                 {
-                    int num = AdjacentChamberBlockNumber(above_chamber);
-                    if (above_chamber.lift_Script[num] == null)
+                    int adjacentBlockNumber = AdjacentChamberBlockNumber(above_chamber);
+                    if (above_chamber.lift_Script[adjacentBlockNumber] == null)
                     {
                         if (status)
                         {
@@ -666,8 +665,8 @@ public class Lift : MonoBehaviour
                 }
                 if (below_chamber != null)
                 {
-                    int num = AdjacentChamberBlockNumber(below_chamber);
-                    if (below_chamber.lift_Script[num] == null)
+                    int adjacentBlockNumber = AdjacentChamberBlockNumber(below_chamber);
+                    if (below_chamber.lift_Script[adjacentBlockNumber] == null)
                     {
                         if (status)
                         {
@@ -690,8 +689,7 @@ public class Lift : MonoBehaviour
     private void HighLight(PartitionHandler pHandler, Color _color, bool liftAddingProcedure)
     {
         pHandler.PulseHighlightColor(_color);
-        CustomDragHandler cus_Drag_Handler = pHandler.GetComponent<CustomDragHandler>();
-        cus_Drag_Handler.ADDING_PROCEDURE = liftAddingProcedure;
+        pHandler.GetComponent<CustomDragHandler>().ADDING_PROCEDURE = liftAddingProcedure;
         elevatorStaircaseControllerRef.HighlightedChambers(pHandler, liftAddingProcedure);
     }
 
@@ -729,22 +727,22 @@ public class Lift : MonoBehaviour
     {
         if (!confirmedPlace || (firstLiftAdded && intra_chamber_mobility))
             return;
-        List<Lift> _tempLiftList;
+        List<Lift> systemStops;
         if (elevator_ID == -1)
         {
-            _tempLiftList = elevatorStaircaseControllerRef.underConstruction_Lift.stopsList_Lift;
+            systemStops = elevatorStaircaseControllerRef.underConstruction_Lift.stopsList_Lift;
         }
         else
         {
-            _tempLiftList = editable_Elevator.stopsList_Lift;
+            systemStops = editable_Elevator.stopsList_Lift;
         }
 
         // One overlapping stop of the same system, other than this one, snaps this stop back once.
-        foreach (Lift _tempLift_Script in _tempLiftList)
+        foreach (Lift stop in systemStops)
         {
-            if (_tempLift_Script.thisLiftGridItem.gridSystem.objOverlap)
+            if (stop.thisLiftGridItem.gridSystem.objOverlap)
             {
-                if (_tempLift_Script == null || _tempLift_Script == thisLiftScriptRef)
+                if (stop == null || stop == thisLiftScriptRef)
                     continue;
                 customDrag.SnapBack();
                 break;
@@ -762,10 +760,9 @@ public class Lift : MonoBehaviour
     {
         if (confirmedPlace)
         {
-            int num = final_block_number;
             // The stop releases its own slot before rechecking, so the empty-room test can pass.
             // The slot is claimed again only if nothing else took it meanwhile.
-            parent_chamber.lift_Script[num] = null;
+            parent_chamber.lift_Script[final_block_number] = null;
 
             if (!customDrag.mobilityArrows.activeSelf)
                 elevatorStaircaseControllerRef.RemoveChambersHighLights();
@@ -788,9 +785,9 @@ public class Lift : MonoBehaviour
         // Maps this room's block index into the neighbour's block index by the difference in grid
         // xCell. For example, parent xCell 5, neighbour xCell 4 and final_block_number 1 give
         // block 2. With final_block_number still -1 the result can be negative, so callers check
-        // num >= 0.
-        int temp_num = parent_chamber.gridItem_Chamber.xCell - _adjacentChamber.gridItem_Chamber.xCell;
-        return final_block_number + temp_num;
+        // adjacentBlockNumber >= 0.
+        int xCellOffset = parent_chamber.gridItem_Chamber.xCell - _adjacentChamber.gridItem_Chamber.xCell;
+        return final_block_number + xCellOffset;
     }
 
     /// <summary>
@@ -799,8 +796,8 @@ public class Lift : MonoBehaviour
     /// </summary>
     public int AdjacentChamberBlockNumber(PartitionHandler _adjacentChamber, int blockNum)
     {
-        int temp_num = parent_chamber.gridItem_Chamber.xCell - _adjacentChamber.gridItem_Chamber.xCell;
-        return blockNum + temp_num;
+        int xCellOffset = parent_chamber.gridItem_Chamber.xCell - _adjacentChamber.gridItem_Chamber.xCell;
+        return blockNum + xCellOffset;
     }
 
     public void ClearReferenceFromChamber()
@@ -881,9 +878,9 @@ public class Lift : MonoBehaviour
             // A room one cell high gets none.
             for (int i = 1; i < parentChamber_numberOf_Y_cell; i++)
             {
-                GameObject tempPillar = Instantiate(emptyPillar, extraPillarParent_Transform);
-                tempPillar.transform.localPosition = new Vector2(0, thisLiftGridItem.numCellsY * i);
-                ExtraPillarThemeSetting(tempPillar.transform);
+                GameObject pillar = Instantiate(emptyPillar, extraPillarParent_Transform);
+                pillar.transform.localPosition = new Vector2(0, thisLiftGridItem.numCellsY * i);
+                ExtraPillarThemeSetting(pillar.transform);
             }
         }
         LiftThemeSetting();
@@ -893,13 +890,13 @@ public class Lift : MonoBehaviour
     {
         if (parent_chamber == null)
             return;
-        int x = parent_chamber.chamber_theme_number;
+        int themeNumber = parent_chamber.chamber_theme_number;
         // Theme meshes carry the suffixes 1 to 8; exactly the one matching the room theme is
         // shown, and a theme outside 1..8 hides them all. A missing child makes Find return null
         // and the call throws.
         for (int i = 1; i <= 8; i++)
         {
-            if (i == x)
+            if (i == themeNumber)
             {
                 thisLiftTransform.Find(lift_theme_Mesh_Name + i).gameObject.SetActive(true);
             }
@@ -925,10 +922,10 @@ public class Lift : MonoBehaviour
 
     void ExtraPillarThemeSetting(Transform extra_pillar)
     {
-        int x = parent_chamber.chamber_theme_number;
+        int themeNumber = parent_chamber.chamber_theme_number;
         for (int i = 1; i <= 8; i++)
         {
-            if (i == x)
+            if (i == themeNumber)
             {
                 extra_pillar.Find(extraPillar_theme_Mesh_Name + i).gameObject.SetActive(true);
             }
