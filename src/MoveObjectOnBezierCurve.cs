@@ -39,7 +39,7 @@ public class MoveObjectOnBezierCurve : MonoBehaviour
 
         objStartPos = sourceObject.transform.position;
         objEndPos = destObject.transform.position;
-        Vector3[] array = new Vector3[2];
+        Vector3[] pathPoints = new Vector3[2];
 
         BezierCurve bezierCurve = this.GetComponent<BezierCurve>();
         if (bezierCurve != null)
@@ -78,20 +78,20 @@ public class MoveObjectOnBezierCurve : MonoBehaviour
                 p1.y = objStartPos.y + yRange / 2;
             }
             p1.z = objStartPos.z;
-            array[0] = p1;
+            pathPoints[0] = p1;
         }
-        // Without a BezierCurve component array[0] stays at the origin, so the path runs through
-        // (0,0,0).
-        array[1] = destObject.transform.position;
-        array[1].z = destObject.transform.position.z;
+        // Without a BezierCurve component pathPoints[0] stays at the origin, so the path runs
+        // through (0,0,0).
+        pathPoints[1] = destObject.transform.position;
+        pathPoints[1].z = destObject.transform.position.z;
 
-        Vector3 heading = array[1] - sourceObject.transform.position;
+        Vector3 heading = pathPoints[1] - sourceObject.transform.position;
         float newAngle = Mathf.Atan2(heading.y, heading.x) * Mathf.Rad2Deg;
 
         float time_perCurve1 = 1f;
 
         TweenParms parms_curve1 = new TweenParms()
-            .Prop("position", new PlugVector3Path(array, PathType.Curve))
+            .Prop("position", new PlugVector3Path(pathPoints, PathType.Curve))
             .Ease(EaseType.Linear)
             .AutoKill(true)
             .OnComplete(destroyAfterAnimation)
