@@ -177,10 +177,9 @@ public class LevelManager : MonoBehaviour
         if (GameManager.Instance.gameSessionHandler.CampaignTutorialLevel == GameConstants.CT_COMPLETED_STAGEI
             && GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL)
         {
-			string weaponsList = "o59,o88";
 			// AddDefaultWeapons only fills the list when selectedArmories is null, so weapons the
 			// player already selected are kept in this branch.
-			AddDefaultWeapons(weaponsList);
+			AddDefaultWeapons("o59,o88");
 		
 
 			Dictionary<string,object> weaponsAnalytics = new Dictionary<string,object> ();
@@ -260,8 +259,7 @@ public class LevelManager : MonoBehaviour
         }
 		else if (GameConstants.LEVEL_EDITOR) {
 			ClearSelectedArmories();
-			string weaponsList = "o59,o88,o61";
-			AddDefaultWeapons (weaponsList);
+			AddDefaultWeapons ("o59,o88,o61");
 		}
 
 		LevelModel levelData = null;
@@ -279,12 +277,12 @@ public class LevelManager : MonoBehaviour
 
 		// Sums the energy of every selected weapon for the battle start event; this stays 0 when
 		// nothing is selected.
-		int total_hron_points = 0;
+		int totalEnergy = 0;
 		if (GameManager.Instance.gameSessionHandler.selectedArmories != null) {
 			for (int i = 0; i < GameManager.Instance.gameSessionHandler.selectedArmories.Count; i++) {
 				ArmoryModel aData = GameManager.Instance.skDataHolder.GetArmory (GameManager.Instance.gameSessionHandler.selectedArmories [i].objectCode);
 				ArmoryLevelData aLData = GameManager.Instance.skDataHolder.GetArmoryLevelData (GameManager.Instance.gameSessionHandler.selectedArmories [i].objectCode);
-				total_hron_points += aLData.energy;
+				totalEnergy += aLData.energy;
 			}
 		}
 		if (GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL) {
@@ -294,9 +292,9 @@ public class LevelManager : MonoBehaviour
 			battleStartAnalytics.Add ("intelCount", string.Empty + GameManager.Instance.gameSessionHandler.intel);
 			battleStartAnalytics.Add ("badgeCount", string.Empty + GameManager.Instance.gameSessionHandler.badges);
 			battleStartAnalytics.Add ("honorPoints", string.Empty + GameManager.Instance.gameSessionHandler.honorPoints);
-			battleStartAnalytics.Add ("energyUsed", string.Empty + total_hron_points);
+			battleStartAnalytics.Add ("energyUsed", string.Empty + totalEnergy);
 			AnalyticsManager.FireAnalyticsEvent ("Campaign_Battle_Start", battleStartAnalytics);
-			GameManager.Instance.gameSessionHandler.UpdateEnergy (-total_hron_points);
+			GameManager.Instance.gameSessionHandler.UpdateEnergy (-totalEnergy);
 		}
 
 		// The analytics dictionary is only created when level data exists; the update, set and
@@ -365,14 +363,14 @@ public class LevelManager : MonoBehaviour
 	/// </summary>
 	private void addDefaultArmoriesInSelected(string objectCode)
 	{
-		ArmoryModel am = GameManager.Instance.gameSessionHandler.gameSession.armoryData.GetArmory(objectCode);
-		if(am == null)
+		ArmoryModel armory = GameManager.Instance.gameSessionHandler.gameSession.armoryData.GetArmory(objectCode);
+		if(armory == null)
 		{
 			GameManager.Instance.gameSessionHandler.gameSession.armoryData.UnlockArmory(objectCode);
-			am = GameManager.Instance.skDataHolder.GetArmory(objectCode);
+			armory = GameManager.Instance.skDataHolder.GetArmory(objectCode);
 		}
 
-		GameManager.Instance.gameSessionHandler.selectedArmories.Add(am);
+		GameManager.Instance.gameSessionHandler.selectedArmories.Add(armory);
 	}
 
 
@@ -467,20 +465,18 @@ public class LevelManager : MonoBehaviour
             prefabName = "Hero_Replay";
 		}
 
-		GameObject g = null;
-		GameObject var = GameManager.Instance.assetBundleManager.GetAssetFromBundle(prefabName, prefabName) as GameObject;
-		if(var != null)
+		GameObject hero = null;
+		GameObject heroPrefab = GameManager.Instance.assetBundleManager.GetAssetFromBundle(prefabName, prefabName) as GameObject;
+		if(heroPrefab != null)
 		{
-			g = (GameObject)Instantiate(var);
+			hero = Instantiate(heroPrefab);
 		}
 		GameManager.Instance.assetBundleManager.UnloadBundle(prefabName);
 
         
         // The hero's x and y are placed at a fixed spawn point while its prefab z depth is kept.
-        Vector3 pos = new Vector3 (3, 110, g.transform.position.z);
-
-        g.transform.position = pos;
-        instance.playerController = g.GetComponent<PlayerControl>();
+        hero.transform.position = new Vector3 (3, 110, hero.transform.position.z);
+        instance.playerController = hero.GetComponent<PlayerControl>();
 
         if (GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.PVP ||
             GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.VIEW_PROFILE ||
@@ -488,7 +484,7 @@ public class LevelManager : MonoBehaviour
         {
             // In player-versus-player, profile view and replay modes the hero object is created
             // but kept inactive.
-            g.SetActive(false);
+            hero.SetActive(false);
         }
 
         // Component wiring is deferred to a coroutine on the loader so it runs after the hero
@@ -1045,10 +1041,10 @@ public class LevelManager : MonoBehaviour
 	{
 		if(analyticsData != null && analyticsData.ContainsKey(key))
 		{
-			string temp = analyticsData[key].ToString();
-			if(temp.Length > 0)
+			string storedValue = analyticsData[key].ToString();
+			if(storedValue.Length > 0)
 			{
-				int finalValue = int.Parse(temp) + value;
+				int finalValue = int.Parse(storedValue) + value;
 				analyticsData[key] = string.Empty+finalValue;
 			}
 			else
@@ -1096,46 +1092,46 @@ public class LevelManager : MonoBehaviour
 			levelData = GameManager.Instance.skDataHolder.GetLevel(GameManager.Instance.gameSessionHandler.currentLevel);
 		}
 
-		Dictionary<string,object> dict = new Dictionary<string, object>();
-		dict.Add("currenPlayerLevel",GameManager.Instance.gameSessionHandler.level.ToString());
-		dict.Add("securitylevelnumber", GameManager.Instance.gameSessionHandler.gameSession.level.ToString());
+		Dictionary<string,object> bluePrintAnalytics = new Dictionary<string, object>();
+		bluePrintAnalytics.Add("currenPlayerLevel",GameManager.Instance.gameSessionHandler.level.ToString());
+		bluePrintAnalytics.Add("securitylevelnumber", GameManager.Instance.gameSessionHandler.gameSession.level.ToString());
 
-		dict.Add("sourceType",source);
+		bluePrintAnalytics.Add("sourceType",source);
 
 		switch (type)
 		{
 		case BluePrintModel.BluePrintType.Blue:
 
-			dict.Add("blue", string.Empty + count);
-			dict.Add("orange","0");
-			dict.Add("red","0");
-			dict.Add("yellow","0");
+			bluePrintAnalytics.Add("blue", string.Empty + count);
+			bluePrintAnalytics.Add("orange","0");
+			bluePrintAnalytics.Add("red","0");
+			bluePrintAnalytics.Add("yellow","0");
 			break;
 
 		case BluePrintModel.BluePrintType.Yellow:
 			
-			dict.Add("blue","0");
-			dict.Add("orange","0");
-			dict.Add("red","0");
-			dict.Add("yellow",string.Empty + count);
+			bluePrintAnalytics.Add("blue","0");
+			bluePrintAnalytics.Add("orange","0");
+			bluePrintAnalytics.Add("red","0");
+			bluePrintAnalytics.Add("yellow",string.Empty + count);
 			
 			break;
 
 		case BluePrintModel.BluePrintType.Red:
 
-			dict.Add("blue","0");
-			dict.Add("orange","0");
-			dict.Add("red", string.Empty + count);
-			dict.Add("yellow","0");
+			bluePrintAnalytics.Add("blue","0");
+			bluePrintAnalytics.Add("orange","0");
+			bluePrintAnalytics.Add("red", string.Empty + count);
+			bluePrintAnalytics.Add("yellow","0");
 			
 			break;
 
 		case BluePrintModel.BluePrintType.Orange:
 			
-			dict.Add("blue","0");
-			dict.Add("orange",string.Empty + count);
-			dict.Add("red","0");
-			dict.Add("yellow","0");
+			bluePrintAnalytics.Add("blue","0");
+			bluePrintAnalytics.Add("orange",string.Empty + count);
+			bluePrintAnalytics.Add("red","0");
+			bluePrintAnalytics.Add("yellow","0");
 			
 			break;
 		}
@@ -1190,13 +1186,13 @@ public class LevelManager : MonoBehaviour
 	/// </summary>
 	public void CreateTutorialEffect(Vector3 position, Vector2 offset, Vector2 size, string name)
 	{
-		GameObject g = Instantiate (Resources.Load ("Prefabs/Effects/FX_LevelEnd")) as GameObject;
-		g.transform.position = position;
-		g.AddComponent<BoxCollider2D> ();
-		g.GetComponent<BoxCollider2D>().isTrigger = true;
-		g.GetComponent<BoxCollider2D>().size = size;
-		g.GetComponent<BoxCollider2D>().offset = offset;
-		g.AddComponent<TutorialTrigger> ();
-		g.name = name;
+		GameObject effect = Instantiate (Resources.Load ("Prefabs/Effects/FX_LevelEnd")) as GameObject;
+		effect.transform.position = position;
+		effect.AddComponent<BoxCollider2D> ();
+		effect.GetComponent<BoxCollider2D>().isTrigger = true;
+		effect.GetComponent<BoxCollider2D>().size = size;
+		effect.GetComponent<BoxCollider2D>().offset = offset;
+		effect.AddComponent<TutorialTrigger> ();
+		effect.name = name;
 	}
 }
