@@ -351,9 +351,9 @@ public class SKApiHandler : MonoBehaviour {
         if (www != null)
         {
             Dictionary<string, object> root   = Json.Deserialize(www.text) as Dictionary<string, object>;
-            Dictionary<string, object> dictionary = root["userDet"] as Dictionary<string, object>;
-            info.profileName = dictionary["name"] as string;
-            info.skUDID = dictionary["username"] as string;
+            Dictionary<string, object> userDetails = root["userDet"] as Dictionary<string, object>;
+            info.profileName = userDetails["name"] as string;
+            info.skUDID = userDetails["username"] as string;
             PlayerPrefs.SetString("Username", info.skUDID);
 
             root = null;
@@ -1202,8 +1202,7 @@ public class SKApiHandler : MonoBehaviour {
     #region Helpers
     public bool IsSuccess(string status)
     {
-        bool retVal = status.Contains(s_RequestSuccessString);
-        return retVal;
+        return status.Contains(s_RequestSuccessString);
     }
 
     public static bool IsAPISuccess(string status)
@@ -1304,31 +1303,31 @@ public class SKApiHandler : MonoBehaviour {
         {
             if (string.IsNullOrEmpty(www.error) && IsSuccess(www.text))
             {
-                Dictionary<string, object> dictionary = Json.Deserialize(www.text) as Dictionary<string, object>;
-                string tempGameInfoVersion = Convert.ToString(dictionary["version"]);
+                Dictionary<string, object> response = Json.Deserialize(www.text) as Dictionary<string, object>;
+                string gameInfoVersion = Convert.ToString(response["version"]);
 
-                int manuallyModified = int.Parse(dictionary["manuallyModified"].ToString());
-                int serverLevel = int.Parse(dictionary["level"].ToString());
+                int manuallyModified = int.Parse(response["manuallyModified"].ToString());
+                int serverLevel = int.Parse(response["level"].ToString());
 
                 int serverSessionCount = 0;
                 int sessionSaveCountFromServer = 0;
                 
-                if (dictionary.ContainsKey("sessionCount"))
+                if (response.ContainsKey("sessionCount"))
                 {
-                    serverSessionCount = int.Parse(dictionary["sessionCount"].ToString());
+                    serverSessionCount = int.Parse(response["sessionCount"].ToString());
                 }
-                if (dictionary.ContainsKey("sessionSaveCount"))
+                if (response.ContainsKey("sessionSaveCount"))
                 {
-                    sessionSaveCountFromServer = int.Parse(dictionary["sessionSaveCount"].ToString());
+                    sessionSaveCountFromServer = int.Parse(response["sessionSaveCount"].ToString());
                 }
-                bool isUserSessionExists = Convert.ToBoolean(dictionary["isUserSessionExists"]);
+                bool isUserSessionExists = Convert.ToBoolean(response["isUserSessionExists"]);
 
-                if (dictionary.ContainsKey("ts"))
+                if (response.ContainsKey("ts"))
                 {
-                    ServerTimer.Instance.ServerStartupTime = Convert.ToInt32(dictionary["ts"]);
+                    ServerTimer.Instance.ServerStartupTime = Convert.ToInt32(response["ts"]);
                 }
 
-                if (!tempGameInfoVersion.Equals(info.gameInfoVersion))
+                if (!gameInfoVersion.Equals(info.gameInfoVersion))
                 {
                     if(callBack != null)
                     {
@@ -1605,8 +1604,8 @@ public class SKApiHandler : MonoBehaviour {
 
         if (www != null && string.IsNullOrEmpty(www.error) && www.text != null)
         {
-            Dictionary<string, object> final = Json.Deserialize(www.text) as Dictionary<string, object>;
-            string result = final["result"] as string;
+            Dictionary<string, object> response = Json.Deserialize(www.text) as Dictionary<string, object>;
+            string result = response["result"] as string;
             bool foundCurseWord = false;
 
             if (result.Contains("*")) foundCurseWord = true;
@@ -1642,12 +1641,12 @@ public class SKApiHandler : MonoBehaviour {
         yield return www;
         if (www != null && string.IsNullOrEmpty(www.error) && www.text != null )
         {
-            Dictionary<string, object> final = Json.Deserialize(www.text) as Dictionary<string, object>;
+            Dictionary<string, object> response = Json.Deserialize(www.text) as Dictionary<string, object>;
             if (www != null)
                 www.Dispose();
             www = null;
             leaderBoardInfo = new Dictionary<string, object>();
-            leaderBoardInfo = final;
+            leaderBoardInfo = response;
             if (callBack != null)
             {
                 callBack(true);
@@ -1796,7 +1795,7 @@ public class SKApiHandler : MonoBehaviour {
             {
                 if (string.IsNullOrEmpty(www.error) && IsSuccess(www.text))
                 {
-                    Dictionary<string, object> final = Json.Deserialize(www.text) as Dictionary<string, object>;
+                    Dictionary<string, object> response = Json.Deserialize(www.text) as Dictionary<string, object>;
                     Debug.Log("upload opponent replay success");
 
                     if (www != null)
@@ -1967,7 +1966,7 @@ public class SKApiHandler : MonoBehaviour {
 
         if (www != null && string.IsNullOrEmpty(www.error) && www.text != null)
         {
-            Dictionary<string, object> final = Json.Deserialize(www.text) as Dictionary<string, object>;
+            Dictionary<string, object> response = Json.Deserialize(www.text) as Dictionary<string, object>;
             if (www != null)
                 www.Dispose();
             www = null;
@@ -2001,12 +2000,12 @@ public class SKApiHandler : MonoBehaviour {
         yield return www;
         if (www != null && string.IsNullOrEmpty(www.error) && www.text != null)
         {
-            Dictionary<string, object> final = Json.Deserialize(www.text) as Dictionary<string, object>;
+            Dictionary<string, object> response = Json.Deserialize(www.text) as Dictionary<string, object>;
             if (www != null)
                 www.Dispose();
             www = null;
             leagueLeaderBoardInfo = new Dictionary<string, object>();
-            leagueLeaderBoardInfo = final;
+            leagueLeaderBoardInfo = response;
             if (callBack != null)
             {
                 callBack(true);
@@ -2035,12 +2034,12 @@ public class SKApiHandler : MonoBehaviour {
         yield return www;
         if (www != null && string.IsNullOrEmpty(www.error) && www.text != null)
         {
-            Dictionary<string, object> final = Json.Deserialize(www.text) as Dictionary<string, object>;
+            Dictionary<string, object> response = Json.Deserialize(www.text) as Dictionary<string, object>;
             if (www != null)
                 www.Dispose();
             www = null;
             globalLeaderBoardInfo = new Dictionary<string, object>();
-            globalLeaderBoardInfo = final;
+            globalLeaderBoardInfo = response;
             if (callBack != null)
             {
                 callBack(true);
