@@ -52,12 +52,12 @@ public class Dragable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         // Angle from the right, 0 to 180; for a vertical list a start at 90 plus or minus 22.5
         // scrolls, anything else picks the item up.
         float angle = Vector2.Angle(Vector2.right, eventData.delta);
-        bool flag = false;
+        bool pickUp = false;
         if (!horizontalScroll)
         {
             if (angle < 90 - threshold / 2 || angle > 90 + threshold / 2)
             {
-                flag = true;
+                pickUp = true;
             }
         }
         if (horizontalScroll)
@@ -66,10 +66,10 @@ public class Dragable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
             // 157.5 picks the item up.
             if (angle > threshold / 2 && angle < 180 - threshold / 2)
             {
-                flag = true;
+                pickUp = true;
             }
         }
-        if (flag)
+        if (pickUp)
         {
             alloScroll = false;
             // A copy already alive from an unfinished drag is reused rather than spawned twice.
