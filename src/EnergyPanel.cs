@@ -19,17 +19,17 @@ public class EnergyPanel : MonoBehaviour {
     void Start () {
 
         // Values are sent as strings, built by prefixing an empty string.
-        Dictionary<string, object> dictionary = new Dictionary<string, object>();
+        Dictionary<string, object> eventParameters = new Dictionary<string, object>();
 
-        dictionary.Add("playerLevel", string.Empty + GameManager.Instance.gameSessionHandler.level);
+        eventParameters.Add("playerLevel", string.Empty + GameManager.Instance.gameSessionHandler.level);
 
-        dictionary.Add("campaignLevel", string.Empty + GameManager.Instance.gameSessionHandler.CurrentCampaignLevel);
+        eventParameters.Add("campaignLevel", string.Empty + GameManager.Instance.gameSessionHandler.CurrentCampaignLevel);
 
-        dictionary.Add("honorPoints", string.Empty + GameManager.Instance.gameSessionHandler.honorPoints);
+        eventParameters.Add("honorPoints", string.Empty + GameManager.Instance.gameSessionHandler.honorPoints);
 
-        dictionary.Add("badgeCount", string.Empty + GameManager.Instance.gameSessionHandler.badges);
+        eventParameters.Add("badgeCount", string.Empty + GameManager.Instance.gameSessionHandler.badges);
 
-        AnalyticsManager.FireAnalyticsEvent("Out_Of_Energy", dictionary);
+        AnalyticsManager.FireAnalyticsEvent("Out_Of_Energy", eventParameters);
 
 
         iapController = GameManager.Instance.GetComponent<IAPController>();
