@@ -38,14 +38,13 @@ public class TriggersController : MonoBehaviour
             OnTriggerRecieved(sender);
         }
 
-        foreach (var obj in eventTriggers)
+        foreach (var entry in eventTriggers)
 		{
 			// Every entry whose publisher matches is processed. Since AddEventTrigger never
 			// creates two entries for one source, this runs at most once.
-			if(obj["triggerPublisher"].Contains(sender))
+			if(entry["triggerPublisher"].Contains(sender))
 			{
-                List<GameObject> gameObjects = obj["triggerReceivers"];
-                PerformCameraMovementAndUnlockObjects(gameObjects);
+                PerformCameraMovementAndUnlockObjects(entry["triggerReceivers"]);
 			}
 		}
 	}
@@ -78,9 +77,9 @@ public class TriggersController : MonoBehaviour
 		// A source seen before only gets a new receiver appended. This keeps it from being
 		// subscribed to the same SecurityRoom event twice.
 		bool isEventTriggerNew = true;
-		foreach (var obj in eventTriggers)
+		foreach (var entry in eventTriggers)
 		{
-            if (obj["triggerPublisher"].Contains(sourceObject))
+            if (entry["triggerPublisher"].Contains(sourceObject))
 			{
                 isEventTriggerNew = false;
 			}
@@ -88,7 +87,7 @@ public class TriggersController : MonoBehaviour
 
 		if(isEventTriggerNew)
 		{
-			var dictionary = new Dictionary<string, List<GameObject>>();
+			var entry = new Dictionary<string, List<GameObject>>();
             var publishers = new List<GameObject>();
             publishers.Add(sourceObject);
             var receivers = new List<GameObject>();
@@ -97,9 +96,9 @@ public class TriggersController : MonoBehaviour
             //First lock the the object for the event
             LockLeveObject(unlockObject);
 
-			dictionary.Add("triggerPublisher", publishers);
-            dictionary.Add("triggerReceivers", receivers);
-            eventTriggers.Add(dictionary);
+			entry.Add("triggerPublisher", publishers);
+            entry.Add("triggerReceivers", receivers);
+            eventTriggers.Add(entry);
 
             //Check if source object for Event is a security room then subscribe to its event with OnTriggerPublished
             if (sourceObject.GetComponent<SecurityRoom>() != null)
@@ -109,12 +108,12 @@ public class TriggersController : MonoBehaviour
 		}
         else
         {
-            foreach (var obj in eventTriggers)
+            foreach (var entry in eventTriggers)
             {
                 // Duplicate receivers are skipped, so each object is locked once per source.
-                if (obj["triggerPublisher"].Contains(sourceObject) && !obj["triggerReceivers"].Contains(unlockObject))
+                if (entry["triggerPublisher"].Contains(sourceObject) && !entry["triggerReceivers"].Contains(unlockObject))
                 {
-                    obj["triggerReceivers"].Add(unlockObject);
+                    entry["triggerReceivers"].Add(unlockObject);
                     LockLeveObject(unlockObject);
                 }
             }
@@ -148,11 +147,11 @@ public class TriggersController : MonoBehaviour
 	{
 		Dictionary<String, List<GameObject>> removeThis = null;
 
-		foreach (var obj in eventTriggers)
+		foreach (var entry in eventTriggers)
 		{
-			if (obj["triggerPublisher"].Contains(sourceObject))
+			if (entry["triggerPublisher"].Contains(sourceObject))
 			{
-                removeThis = obj;
+                removeThis = entry;
 			}
 		}
 
@@ -212,21 +211,19 @@ public class TriggersController : MonoBehaviour
     /// </summary>
     public GameObject GetTriggerPublisherForReceiver(GameObject reciever)
     {
-        Dictionary<String, List<GameObject>> removeThis = null;
+        Dictionary<String, List<GameObject>> matchedEntry = null;
 
-        foreach (var obj in eventTriggers)
+        foreach (var entry in eventTriggers)
         {
-            if (obj["triggerReceivers"].Contains(reciever))
+            if (entry["triggerReceivers"].Contains(reciever))
             {
-                removeThis = obj;
+                matchedEntry = entry;
             }
         }
 
-        if (removeThis != null)
+        if (matchedEntry != null)
         {
-            var objList = removeThis["triggerPublisher"];
-            var obj = objList[0];
-            return obj;
+            return matchedEntry["triggerPublisher"][0];
         }
 
         return null;
