@@ -67,10 +67,10 @@ public class LevelScreen : MonoBehaviour
         List<ArmoryModel> allVisibleArmory = GameManager.Instance.skDataHolder.GetAllVisibleArmory();
         for (int i = 0; i < allVisibleArmory.Count; i++)
         {
-            MapArmoryUpgradeCell component = Instantiate(armoryCell, armoryCell.transform.parent, false).GetComponent<MapArmoryUpgradeCell>();
-            component.Init(allVisibleArmory[i], new OnAmmoButtonClick(OnAmmoClick));
-            component.GetComponent<Button>().onClick.AddListener(() => OnArmorySelected(component));
-            armoryCells.Add(component);
+            MapArmoryUpgradeCell cell = Instantiate(armoryCell, armoryCell.transform.parent, false).GetComponent<MapArmoryUpgradeCell>();
+            cell.Init(allVisibleArmory[i], new OnAmmoButtonClick(OnAmmoClick));
+            cell.GetComponent<Button>().onClick.AddListener(() => OnArmorySelected(cell));
+            armoryCells.Add(cell);
         }
         armoryCell.SetActive(false);
         slotArmories = new ArmoryModel[selectedArmoryCells.Length];
@@ -199,12 +199,12 @@ public class LevelScreen : MonoBehaviour
 
     public void UpdateAnalytics(string action, string weaponName)
     {
-        Dictionary<string, object> dict = new Dictionary<string, object>();
-        dict.Add("action", action);
-        dict.Add("weaponName", weaponName);
-        dict.Add("campaignLevel", string.Empty + GameManager.Instance.gameSessionHandler.CurrentCampaignLevel);
-        dict.Add("playerLevel", string.Empty + GameManager.Instance.gameSessionHandler.level);
-        AnalyticsManager.FireAnalyticsEvent("weapon_loadout", dict);
+        Dictionary<string, object> eventParameters = new Dictionary<string, object>();
+        eventParameters.Add("action", action);
+        eventParameters.Add("weaponName", weaponName);
+        eventParameters.Add("campaignLevel", string.Empty + GameManager.Instance.gameSessionHandler.CurrentCampaignLevel);
+        eventParameters.Add("playerLevel", string.Empty + GameManager.Instance.gameSessionHandler.level);
+        AnalyticsManager.FireAnalyticsEvent("weapon_loadout", eventParameters);
     }
 
     void OnDestroy()
