@@ -53,21 +53,20 @@ public class LevelComponentsLoader : MonoBehaviour
             var ladderObject = LaddersList[a];
             var ladderControler = Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/LadderStopController")) as GameObject;
 
-            var ladderPos = ladderObject.ladderPosition;
-            ladderControler.transform.position = ladderPos;
+            ladderControler.transform.position = ladderObject.ladderPosition;
             ladderControler.name = "LadderStopController" + a;
 
 
             for (int b = 0; b < ladderObject.LadderStopList.Length; b++)
             {
-                var posObj = ladderObject.LadderStopList[b];
+                var stopPos = ladderObject.LadderStopList[b];
                 var ladderStop = Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/LadderStop")) as GameObject;
 
                 ladderStop.GetComponent<LadderStop>().parentLadderController = ladderControler.GetComponent<LadderController>();
                 ladderStop.transform.SetParent(ladderControler.transform);
                 // Stop positions are local, so a stop at (0, 3, 0) sits 3 units above the ladder
                 // position.
-                ladderStop.transform.localPosition = posObj;
+                ladderStop.transform.localPosition = stopPos;
                 ladderControler.GetComponent<LadderController>().ladderStopsList.Add(ladderStop.transform.GetComponent<LadderStop>());
 
                 ladderStop.name = "LadderStop" + b;
@@ -93,11 +92,9 @@ public class LevelComponentsLoader : MonoBehaviour
             var hiderObject = HidersList[a];
             var hider = Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/Hider")) as GameObject;
 
-            var hiderPos = hiderObject.hiderPosition;
-            hider.transform.position = hiderPos;
+            hider.transform.position = hiderObject.hiderPosition;
             hider.name = "Hider" + a;
-            var posObjScale = hiderObject.hiderScaleVector;
-            hider.transform.GetComponent<PlayerHider>().eventSource.GetComponent<Transform>().transform.localScale = posObjScale;
+            hider.transform.GetComponent<PlayerHider>().eventSource.GetComponent<Transform>().transform.localScale = hiderObject.hiderScaleVector;
         }
     }
     /// <summary>
@@ -111,8 +108,7 @@ public class LevelComponentsLoader : MonoBehaviour
             ECElevatorObject elevatorObject = ElivatorsList[a];
             var elevator = Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/Elevator")) as GameObject;
 
-            var elevatorPos = elevatorObject.ElevatorPosition;
-            elevator.transform.position = elevatorPos;
+            elevator.transform.position = elevatorObject.ElevatorPosition;
             elevator.name = "Elevator" + a;
             // The stops array is sized to the stop list up front and filled by index, so every
             // slot is set once the loop ends.
@@ -124,8 +120,8 @@ public class LevelComponentsLoader : MonoBehaviour
             }
             for (int b = 0; b < elevatorObject.elevatorStopList.Length; b++)
             {
-                var posObj = elevatorObject.elevatorStopList[b];
-                var posOfLevel = posObj.stopPosition;
+                var stopObject = elevatorObject.elevatorStopList[b];
+                var posOfLevel = stopObject.stopPosition;
 
                 var elevatorStop = Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/ElevatorStop")) as GameObject;
                 elevatorStop.transform.SetParent(elevator.transform);
@@ -134,9 +130,9 @@ public class LevelComponentsLoader : MonoBehaviour
 
                 elevator.GetComponent<Elevator>().stops[b] = elevatorStop.transform.GetComponentInChildren<ElevatorStop>();
 
-                if (posObj.effectedObj)
+                if (stopObject.effectedObj)
                 {
-                    elevatorStop.transform.Find("Door").transform.GetComponent<TwoPanelDoor>().effectedObject = posObj.effectedObj.GetComponent<ComponentUnhider>();
+                    elevatorStop.transform.Find("Door").transform.GetComponent<TwoPanelDoor>().effectedObject = stopObject.effectedObj.GetComponent<ComponentUnhider>();
                 }
 
                 if (elevatorObject.isStairCase)
@@ -170,15 +166,15 @@ public class LevelComponentsLoader : MonoBehaviour
 
                 // The stop's door object is only shown and linked when panels are listed, so stops
                 // without panels stay doorless.
-                if (posObj.doorsList.Length > 0)
+                if (stopObject.doorsList.Length > 0)
                 {
 
                     elevatorStop.transform.Find("Door").gameObject.SetActive(true);
                     elevatorStop.transform.Find("FloorStop").GetComponent<ElevatorStop>().door = elevatorStop.transform.Find("Door").transform.GetComponent<TwoPanelDoor>();
-                    elevatorStop.transform.Find("Door").GetComponent<TwoPanelDoor>().doorPanels = new GameObject[posObj.doorsList.Length];
-                    for (int c = 0; c < posObj.doorsList.Length; c++)
+                    elevatorStop.transform.Find("Door").GetComponent<TwoPanelDoor>().doorPanels = new GameObject[stopObject.doorsList.Length];
+                    for (int c = 0; c < stopObject.doorsList.Length; c++)
                     {
-                        elevatorStop.transform.Find("Door").GetComponent<TwoPanelDoor>().doorPanels[c] = posObj.doorsList[c];
+                        elevatorStop.transform.Find("Door").GetComponent<TwoPanelDoor>().doorPanels[c] = stopObject.doorsList[c];
 
                     }
 
@@ -186,12 +182,12 @@ public class LevelComponentsLoader : MonoBehaviour
                 }
 
                 // With no lock triggers the stop's triggersList keeps its prefab value.
-                if (posObj.lockTriggerList.Length > 0)
+                if (stopObject.lockTriggerList.Length > 0)
                 {
-                    elevatorStop.transform.GetComponentInChildren<ElevatorStop>().triggersList = new string[posObj.lockTriggerList.Length];
-                    for (int c = 0; c < posObj.lockTriggerList.Length; c++)
+                    elevatorStop.transform.GetComponentInChildren<ElevatorStop>().triggersList = new string[stopObject.lockTriggerList.Length];
+                    for (int c = 0; c < stopObject.lockTriggerList.Length; c++)
                     {
-                        elevatorStop.transform.GetComponentInChildren<ElevatorStop>().triggersList[c] = posObj.lockTriggerList[c];
+                        elevatorStop.transform.GetComponentInChildren<ElevatorStop>().triggersList[c] = stopObject.lockTriggerList[c];
                     }
                 }
 
@@ -209,8 +205,7 @@ public class LevelComponentsLoader : MonoBehaviour
             var doorObject = DoorsList[a];
             var door = Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/Door")) as GameObject;
 
-            var doorPos = doorObject.DoorPosition;
-            door.transform.position = doorPos;
+            door.transform.position = doorObject.DoorPosition;
             door.name = "Door" + a;
 
             if (doorObject.doorCollider)
@@ -273,8 +268,7 @@ public class LevelComponentsLoader : MonoBehaviour
             var cameraObject = SecurityCamerasList[a];
             var ccCamera = Instantiate(Resources.Load("Prefabs/CCCamera")) as GameObject;
 
-            var camPos = cameraObject.cameraPosition;
-            ccCamera.transform.position = camPos;
+            ccCamera.transform.position = cameraObject.cameraPosition;
             ccCamera.name = "CCCamera" + a;
 
             var cameraObj = ccCamera.GetComponent<CCCameraHolder>().targetCameraController.gameObject;
@@ -318,8 +312,7 @@ public class LevelComponentsLoader : MonoBehaviour
             var securityHackObject = SecurityHackRooms[a];
             var securityRoomObj = Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/SecurityRoom")) as GameObject;
 
-            var securityPos = securityHackObject.position;
-            securityRoomObj.transform.position = securityPos;
+            securityRoomObj.transform.position = securityHackObject.position;
             securityRoomObj.name = "SecurityRoom" + a;
 
             if (levelController)
@@ -337,16 +330,13 @@ public class LevelComponentsLoader : MonoBehaviour
                 securityRoomObj.GetComponent<SecurityRoom>().isLevelFinishedTrigger = true;
             securityRoomObj.transform.Find("SecurityRoomEventSource").GetComponent<EventSource>().triggerName = securityHackObject.triggerName;
             securityRooms[a] = securityRoomObj.GetComponent<SecurityRoom>();
-            var hackIndicationPos = securityHackObject.hackImagePosition;
-            var hackIndicationScale = securityHackObject.hackImageScale;
-            securityRoomObj.GetComponent<SecurityRoom>().HackIndicator.transform.localPosition = hackIndicationPos;
-            securityRoomObj.GetComponent<SecurityRoom>().HackIndicator.transform.localScale = hackIndicationScale;
+            securityRoomObj.GetComponent<SecurityRoom>().HackIndicator.transform.localPosition = securityHackObject.hackImagePosition;
+            securityRoomObj.GetComponent<SecurityRoom>().HackIndicator.transform.localScale = securityHackObject.hackImageScale;
             // The room's own index is stored so it matches its slot in securityRooms and in
             // triggerPublishers.
             securityRoomObj.GetComponent<SecurityRoom>().hackSourceIndex = a;
-            var healthBarPos = securityHackObject.progressBarPosition;
 
-            securityRoomObj.GetComponent<SecurityRoom>().healthBar.transform.localPosition = healthBarPos;
+            securityRoomObj.GetComponent<SecurityRoom>().healthBar.transform.localPosition = securityHackObject.progressBarPosition;
             if (securityHackObject.mainSystemAnimation)
             {
                 securityRoomObj.GetComponent<SecurityRoom>().MainSystemAnimation = securityHackObject.mainSystemAnimation;
