@@ -81,10 +81,10 @@ public class TwoPanelDoor : MonoBehaviour {
 		for(int i = 0; i< doorPanels.Length; i++) {
 			Vector3 closePos = doorPanels[i].transform.position;  
 			if(isOlderLevel){
-				float temp = 6.0f;
+				float xShift = 6.0f;
 				if(distance[i].x < 0.0f)
-					temp = -6.0f; 
-				openState[i] = new Vector3(closePos.x + temp, closePos.y+distance[i].y, closePos.z+distance[i].z);
+					xShift = -6.0f; 
+				openState[i] = new Vector3(closePos.x + xShift, closePos.y+distance[i].y, closePos.z+distance[i].z);
 			}
 			else{
 				openState[i] = new Vector3(closePos.x + distance[i].x  * 0.8f, closePos.y+distance[i].y, closePos.z+distance[i].z);
@@ -213,13 +213,13 @@ public class TwoPanelDoor : MonoBehaviour {
 						angle = 0.0f;
 						// On newer levels the close tween gets its own completion handler and is
 						// added to the list here, because tween stays null for this branch.
-						GoTween goTweenObject = Go.to(doorPanels[i].transform, duration, new GoTweenConfig().rotation(Quaternion.Euler(new Vector3(0.0f, 0.0f, 0.0f))));
-						goTweenObject.setOnCompleteHandler((AbstractGoTween abstractGoTween) => {
+						GoTween closeTween = Go.to(doorPanels[i].transform, duration, new GoTweenConfig().rotation(Quaternion.Euler(new Vector3(0.0f, 0.0f, 0.0f))));
+						closeTween.setOnCompleteHandler((AbstractGoTween abstractGoTween) => {
 							Debug.Log("tween finished");
 							UpdateState(newIsOpen, angle);
 							DoorCloseComplete();
 						});
-						tweens.Add(goTweenObject);
+						tweens.Add(closeTween);
 					}
 				}
 			} else {
@@ -366,10 +366,10 @@ public class TwoPanelDoor : MonoBehaviour {
 		if(isDoorLocked)
 			return;
 
-		float verticalMoveval = 0.0f;
+		float openerX = 0.0f;
 		// Enemies open sliding doors faster (0.2) and never trigger the enemy-hit check.
 		if (sender.layer == LayerMask.NameToLayer ("Enemy")) {
-			verticalMoveval = sender.transform.position.x;
+			openerX = sender.transform.position.x;
 			if (!isSingleDoor) {
 				duration = 0.2f;
 			}
@@ -378,14 +378,14 @@ public class TwoPanelDoor : MonoBehaviour {
 			isPlayerOpenedDoor = true;
 			duration = 0.3f;
 			if (LevelManager.Instance != null) {
-				verticalMoveval = LevelManager.Instance.playerController.transform.position.x;	// Called for player controller hide unhide check against door angle.
+				openerX = LevelManager.Instance.playerController.transform.position.x;	// Called for player controller hide unhide check against door angle.
 			}
 		}
 
 		if (sender.GetComponent<ElevatorStop>() != null) {
-			TransitionState (!isOpen, verticalMoveval, true);
+			TransitionState (!isOpen, openerX, true);
 		} else {
-			TransitionState (!isOpen, verticalMoveval, false);
+			TransitionState (!isOpen, openerX, false);
 		}
 	}
 
@@ -407,12 +407,12 @@ public class TwoPanelDoor : MonoBehaviour {
 	}
 
 	private void Close(){
-		float verticalMoveval = 0.0f;
+		float openerX = 0.0f;
 		if (LevelManager.Instance != null) {
-			verticalMoveval = LevelManager.Instance.playerController.transform.position.x;	// Called for player controller hide unhide check against door angle.
+			openerX = LevelManager.Instance.playerController.transform.position.x;	// Called for player controller hide unhide check against door angle.
 		}
 
-		TransitionState (false, verticalMoveval);
+		TransitionState (false, openerX);
 	}
 
 	public void DoorEnter(GameObject obj){
@@ -436,8 +436,7 @@ public class TwoPanelDoor : MonoBehaviour {
 		// Get the direction of players pos and triggered door whether IN or OUT
 		float xPos = 0f;
 		if (LevelManager.Instance != null) {
-			Vector3 doorPos = LevelManager.Instance.playerController.transform.position;
-			xPos = doorPos.x - doorPanels [0].transform.position.x;
+			xPos = LevelManager.Instance.playerController.transform.position.x - doorPanels [0].transform.position.x;
 		}
 
 		// The door opens only when the joystick points toward the door from the player's side,
@@ -465,15 +464,15 @@ public class TwoPanelDoor : MonoBehaviour {
 			}
 		}
 
-		float verticalMoveval = 0.0f;
+		float openerX = 0.0f;
 		if (LevelManager.Instance != null) {
-			verticalMoveval = LevelManager.Instance.playerController.transform.position.x;	// Called for player controller hide unhide check against door angle.
+			openerX = LevelManager.Instance.playerController.transform.position.x;	// Called for player controller hide unhide check against door angle.
 		}
 		isPlayerOpenedDoor = true;
 		playerEnteredByJoystick = true;
 		UpdateAnalytics ("Joystick");
 
-		TransitionState (!isOpen, verticalMoveval, false);
+		TransitionState (!isOpen, openerX, false);
 		// Duration is raised to 0.75 only after the transition starts, so later opens use it until
 		// TriggerDoor resets it.
 		duration = 0.75f;
