@@ -167,8 +167,7 @@ public class TutorialController : MonoBehaviour
         else if (location == "ArTutorial")
         {
             // This progress event is sent when the hint opens, not on dismiss.
-            string triggerPoint = "tutorial_v2Step_30";
-            AnalyticsManager.FireAnalyticsEvent(triggerPoint, null);
+            AnalyticsManager.FireAnalyticsEvent("tutorial_v2Step_30", null);
         }
         else if (location == "ArGlassUse")
         {
@@ -402,8 +401,8 @@ public class TutorialController : MonoBehaviour
         // The step description is a localization key, and the text is shown in upper case. The
         // alpha tween fades the text to fully opaque.
         panelText.text = LocalizationManager.Instance.GetText(currentTutorialStep.description).ToUpper();
-        Color temp = panelText.color;
-        GoTween tweenAlpha = Go.to(panelText, 0.8f, new GoTweenConfig().colorProp("color", new Color(temp.r, temp.g, temp.b, 1.0f), false));
+        Color textColor = panelText.color;
+        GoTween tweenAlpha = Go.to(panelText, 0.8f, new GoTweenConfig().colorProp("color", new Color(textColor.r, textColor.g, textColor.b, 1.0f), false));
         tweenAlpha.autoRemoveOnComplete = true;
     }
 
@@ -423,8 +422,8 @@ public class TutorialController : MonoBehaviour
         }
         dailougeText.text = LocalizationManager.Instance.GetText(currentTutorialStep.description).ToUpper();
         dailougeTapText.GetComponent<Animator>().enabled = true;
-        Color temp = dailougeText.color;
-        GoTween tweenAlpha = Go.to(dailougeText, 0.8f, new GoTweenConfig().colorProp("color", new Color(temp.r, temp.g, temp.b, 1.0f), false));
+        Color textColor = dailougeText.color;
+        GoTween tweenAlpha = Go.to(dailougeText, 0.8f, new GoTweenConfig().colorProp("color", new Color(textColor.r, textColor.g, textColor.b, 1.0f), false));
         tweenAlpha.autoRemoveOnComplete = true;
     }
 
@@ -733,10 +732,10 @@ public class TutorialController : MonoBehaviour
 
     }
 
-    IEnumerator OnLeftControlPanelDismiss(string name, ViewType type)
+    IEnumerator OnLeftControlPanelDismiss(string location, ViewType type)
     {
         yield return new WaitForSeconds(1f);
-        ShowTutorialStep(name, type);
+        ShowTutorialStep(location, type);
     }
 
     
@@ -762,14 +761,12 @@ public class TutorialController : MonoBehaviour
                             "RightJoystick");
             StartCoroutine(ShowTutorialWithDelay("RightJoyStick", ViewType.Dailouge));
             leftJoystickMovement.SetActive(false);
-            string triggerPoint = "tutorial_v2Step_02";
-            AnalyticsManager.FireAnalyticsEvent(triggerPoint, null);
+            AnalyticsManager.FireAnalyticsEvent("tutorial_v2Step_02", null);
         }
     
         if (rightControlsPanel.activeInHierarchy&&(!leftControlsPanel.activeInHierarchy)&& (!IsTutorialStepCompleted("AllAction")))
         {
-            string triggerPoint = "tutorial_v2Step_06";
-            AnalyticsManager.FireAnalyticsEvent(triggerPoint, null);
+            AnalyticsManager.FireAnalyticsEvent("tutorial_v2Step_06", null);
         }
         TouchInfoScreen.SetActive(false);
         // Restores the raycast targets that the show calls turned off, so the next display starts
