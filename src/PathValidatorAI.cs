@@ -41,12 +41,12 @@ public class PathValidatorAI : MonoBehaviour
     {
         for (int i = 0; i < this.missionBaseGridSystem.Items.Count; i++)
         {
-            PartitionHandler component = this.missionBaseGridSystem.Items[i].GetComponent<PartitionHandler>();
-            component.DoorChecker();
+            PartitionHandler chamber = this.missionBaseGridSystem.Items[i].GetComponent<PartitionHandler>();
+            chamber.DoorChecker();
             // Above and below neighbours are rebuilt on every check, because ClearHighlightedRooms
             // drops these references.
-            component.FindAboveBelowChambers();
-            this.chambersFromGridSystem.Add(component);
+            chamber.FindAboveBelowChambers();
+            this.chambersFromGridSystem.Add(chamber);
         }
     }
 
@@ -58,19 +58,19 @@ public class PathValidatorAI : MonoBehaviour
         // Every chamber the walk did not add to connectedList counts as disconnected. A chamber
         // that appears twice in the grid is removed only once here.
         this.disconnected = new List<PartitionHandler>(this.chambersFromGridSystem);
-        foreach (PartitionHandler item in this.chambersFromGridSystem)
+        foreach (PartitionHandler chamber in this.chambersFromGridSystem)
         {
-            foreach (PartitionHandler item2 in this.connectedList)
+            foreach (PartitionHandler connectedChamber in this.connectedList)
             {
-                if (item == item2)
+                if (chamber == connectedChamber)
                 {
-                    this.disconnected.Remove(item);
+                    this.disconnected.Remove(chamber);
                 }
             }
         }
-        foreach (PartitionHandler item3 in this.disconnected)
+        foreach (PartitionHandler disconnectedChamber in this.disconnected)
         {
-            item3.PulseHighlightColor(this._lormerenRedColor);
+            disconnectedChamber.PulseHighlightColor(this._lormerenRedColor);
         }
         // Both conditions must hold: every room was visited, and the branch from the entry
         // actually reached the security room.
@@ -104,56 +104,56 @@ public class PathValidatorAI : MonoBehaviour
     /// </summary>
     private void SecurityRoomFound(PartitionHandler securityRoom, PartitionHandler previousChamber)
     {
-        List<PartitionHandler> list = new List<PartitionHandler>();
+        List<PartitionHandler> exits = new List<PartitionHandler>();
         if (securityRoom.DoorCheckOnFloor(0, Direction.Left) && securityRoom.leftChamber_PartitionHandler[0] != null && securityRoom.leftChamber_PartitionHandler[0] != previousChamber)
         {
-            list.Add(securityRoom.leftChamber_PartitionHandler[0]);
+            exits.Add(securityRoom.leftChamber_PartitionHandler[0]);
         }
         if (securityRoom.DoorCheckOnFloor(0, Direction.Right) && securityRoom.rightChamber_PartitionHandler[0] != null && securityRoom.rightChamber_PartitionHandler[0] != previousChamber)
         {
-            list.Add(securityRoom.rightChamber_PartitionHandler[0]);
+            exits.Add(securityRoom.rightChamber_PartitionHandler[0]);
         }
         int numberOfXCells = securityRoom.numberOfXCells;
-        PartitionHandler[] array = new PartitionHandler[numberOfXCells];
-        PartitionHandler[] array2 = new PartitionHandler[numberOfXCells];
+        PartitionHandler[] aboveChambers = new PartitionHandler[numberOfXCells];
+        PartitionHandler[] belowChambers = new PartitionHandler[numberOfXCells];
         for (int i = 0; i < numberOfXCells; i++)
         {
-            array[i] = securityRoom.aboveChamber_PartitionHandler[i];
-            array2[i] = securityRoom.belowChamber_PartitionHandler[i];
+            aboveChambers[i] = securityRoom.aboveChamber_PartitionHandler[i];
+            belowChambers[i] = securityRoom.belowChamber_PartitionHandler[i];
         }
         for (int j = 0; j < numberOfXCells; j++)
         {
-            if (array[j] != null && this.CheckLiftConnectivity(securityRoom, j, array[j], this.connectedList))
+            if (aboveChambers[j] != null && this.CheckLiftConnectivity(securityRoom, j, aboveChambers[j], this.connectedList))
             {
-                list.Add(array[j]);
+                exits.Add(aboveChambers[j]);
             }
-            if (array2[j] != null && this.CheckLiftConnectivity(securityRoom, j, array2[j], this.connectedList))
+            if (belowChambers[j] != null && this.CheckLiftConnectivity(securityRoom, j, belowChambers[j], this.connectedList))
             {
-                list.Add(array2[j]);
+                exits.Add(belowChambers[j]);
             }
         }
         for (int k = 0; k < securityRoom.staircaseDoor_Script.Length; k++)
         {
             if (securityRoom.staircaseDoor_Script[k] != null)
             {
-                PartitionHandler partitionHandler = this.CheckStaircaseConnection(securityRoom.staircaseDoor_Script[k], securityRoom, this.connectedList);
-                if (partitionHandler != null)
+                PartitionHandler stairDestination = this.CheckStaircaseConnection(securityRoom.staircaseDoor_Script[k], securityRoom, this.connectedList);
+                if (stairDestination != null)
                 {
-                    list.Add(partitionHandler);
+                    exits.Add(stairDestination);
                 }
             }
         }
-        List<PartitionHandler> list2 = list.Distinct<PartitionHandler>().ToList<PartitionHandler>();
+        List<PartitionHandler> distinctExits = exits.Distinct<PartitionHandler>().ToList<PartitionHandler>();
         // If no exits are found, the walk ends here. The result of the onward walk is not passed
         // back, because reaching security already makes the branch succeed.
-        if (list2.Count == 1)
+        if (distinctExits.Count == 1)
         {
-            this.IndividualRoomTest(this.connectedList, list2[0], securityRoom);
+            this.IndividualRoomTest(this.connectedList, distinctExits[0], securityRoom);
             return;
         }
-        if (list2.Count > 1)
+        if (distinctExits.Count > 1)
         {
-            this.Bifurcation(this.connectedList, list2.ToArray(), securityRoom);
+            this.Bifurcation(this.connectedList, distinctExits.ToArray(), securityRoom);
         }
     }
 
@@ -178,24 +178,24 @@ public class PathValidatorAI : MonoBehaviour
         }
         int numberOfXCells = chamber.numberOfXCells;
         int numberOfYCells = chamber.numberOfYCells;
-        bool flag = false;
-        PartitionHandler[] array = new PartitionHandler[numberOfXCells];
-        PartitionHandler[] array2 = new PartitionHandler[numberOfXCells];
-        List<PartitionHandler> list = new List<PartitionHandler>();
+        bool impassable = false;
+        PartitionHandler[] aboveChambers = new PartitionHandler[numberOfXCells];
+        PartitionHandler[] belowChambers = new PartitionHandler[numberOfXCells];
+        List<PartitionHandler> exits = new List<PartitionHandler>();
         for (int i = 0; i < numberOfXCells; i++)
         {
-            array[i] = chamber.aboveChamber_PartitionHandler[i];
-            array2[i] = chamber.belowChamber_PartitionHandler[i];
+            aboveChambers[i] = chamber.aboveChamber_PartitionHandler[i];
+            belowChambers[i] = chamber.belowChamber_PartitionHandler[i];
         }
         for (int i = 0; i < numberOfXCells; i++)
         {
-            if (array[i] != null && this.CheckLiftConnectivity(chamber, i, array[i], _bifurcatorParentList))
+            if (aboveChambers[i] != null && this.CheckLiftConnectivity(chamber, i, aboveChambers[i], _bifurcatorParentList))
             {
-                list.Add(array[i]);
+                exits.Add(aboveChambers[i]);
             }
-            if (array2[i] != null && this.CheckLiftConnectivity(chamber, i, array2[i], _bifurcatorParentList))
+            if (belowChambers[i] != null && this.CheckLiftConnectivity(chamber, i, belowChambers[i], _bifurcatorParentList))
             {
-                list.Add(array2[i]);
+                exits.Add(belowChambers[i]);
             }
         }
         // Single-storey chambers only need their floor-0 side doors. Taller chambers go through
@@ -204,28 +204,28 @@ public class PathValidatorAI : MonoBehaviour
         {
             if (this.LeftAndRightDoorCheck(_bifurcatorParentList, Direction.Left, chamber, 0))
             {
-                list.Add(chamber.leftChamber_PartitionHandler[0]);
+                exits.Add(chamber.leftChamber_PartitionHandler[0]);
             }
             if (this.LeftAndRightDoorCheck(_bifurcatorParentList, Direction.Right, chamber, 0))
             {
-                list.Add(chamber.rightChamber_PartitionHandler[0]);
+                exits.Add(chamber.rightChamber_PartitionHandler[0]);
             }
         }
         else
         {
             // A null result means the chamber cannot be crossed from the way it was entered.
-            PartitionHandler[] array3 = this.ChamberNxNcheck(chamber, this.previousChamber, array, array2);
-            if (array3 == null)
+            PartitionHandler[] crossingExits = this.ChamberNxNcheck(chamber, this.previousChamber, aboveChambers, belowChambers);
+            if (crossingExits == null)
             {
-                flag = true;
+                impassable = true;
             }
             else
             {
-                for (int j = 0; j < array3.Length; j++)
+                for (int j = 0; j < crossingExits.Length; j++)
                 {
-                    if (!this.CheckPreviousBifurcators(array3[j], _bifurcatorParentList))
+                    if (!this.CheckPreviousBifurcators(crossingExits[j], _bifurcatorParentList))
                     {
-                        list.Add(array3[j]);
+                        exits.Add(crossingExits[j]);
                     }
                 }
             }
@@ -234,30 +234,30 @@ public class PathValidatorAI : MonoBehaviour
         {
             if (chamber.staircaseDoor_Script[i] != null)
             {
-                PartitionHandler partitionHandler = this.CheckStaircaseConnection(chamber.staircaseDoor_Script[i], chamber, _bifurcatorParentList);
-                if (partitionHandler != null)
+                PartitionHandler stairDestination = this.CheckStaircaseConnection(chamber.staircaseDoor_Script[i], chamber, _bifurcatorParentList);
+                if (stairDestination != null)
                 {
-                    list.Add(partitionHandler);
+                    exits.Add(stairDestination);
                 }
             }
         }
-        List<PartitionHandler> list2 = list.Distinct<PartitionHandler>().ToList<PartitionHandler>();
-        if (list2.Count > 1)
+        List<PartitionHandler> distinctExits = exits.Distinct<PartitionHandler>().ToList<PartitionHandler>();
+        if (distinctExits.Count > 1)
         {
             // A chamber with several exits joins the shared exclusion list before branching, so no
             // branch re-enters it. The list instance is shared, so chambers added in one branch
             // are also excluded in its sibling branches.
             _bifurcatorParentList.Add(chamber);
-            return this.Bifurcation(_bifurcatorParentList, list2.ToArray(), chamber);
+            return this.Bifurcation(_bifurcatorParentList, distinctExits.ToArray(), chamber);
         }
-        if (list2.Count == 1)
+        if (distinctExits.Count == 1)
         {
-            return this.IndividualRoomTest(_bifurcatorParentList, list2[0], chamber);
+            return this.IndividualRoomTest(_bifurcatorParentList, distinctExits[0], chamber);
         }
         // A chamber is dropped from connectedList only when it was judged impassable, offered
         // no lift, stair or door exit, and had not been reached earlier. It is then reported as
         // disconnected unless another route reaches it.
-        if (flag && !wasConnected)
+        if (impassable && !wasConnected)
         {
             this.connectedList.Remove(chamber);
             return false;
@@ -292,8 +292,8 @@ public class PathValidatorAI : MonoBehaviour
         {
             if (chamber.leftChamber_PartitionHandler[floorNumber] != null)
             {
-                PartitionHandler partitionHandler = chamber.leftChamber_PartitionHandler[floorNumber];
-                if (!this.CheckPreviousBifurcators(partitionHandler, previousBifurcatorsList) && !this.CheckForParticularRoom(partitionHandler, PathValidatorAI.RoomType.Previous) && !this.CheckForParticularRoom(partitionHandler, PathValidatorAI.RoomType.Entry) && chamber.DoorCheckOnFloor(floorNumber, Direction.Left))
+                PartitionHandler leftChamber = chamber.leftChamber_PartitionHandler[floorNumber];
+                if (!this.CheckPreviousBifurcators(leftChamber, previousBifurcatorsList) && !this.CheckForParticularRoom(leftChamber, PathValidatorAI.RoomType.Previous) && !this.CheckForParticularRoom(leftChamber, PathValidatorAI.RoomType.Entry) && chamber.DoorCheckOnFloor(floorNumber, Direction.Left))
                 {
                     return true;
                 }
@@ -302,8 +302,8 @@ public class PathValidatorAI : MonoBehaviour
         }
         if (chamber.rightChamber_PartitionHandler[floorNumber] != null)
         {
-            PartitionHandler partitionHandler2 = chamber.rightChamber_PartitionHandler[floorNumber];
-            if (!this.CheckPreviousBifurcators(partitionHandler2, previousBifurcatorsList) && !this.CheckForParticularRoom(partitionHandler2, PathValidatorAI.RoomType.Previous) && !this.CheckForParticularRoom(partitionHandler2, PathValidatorAI.RoomType.Entry) && chamber.DoorCheckOnFloor(floorNumber, Direction.Right))
+            PartitionHandler rightChamber = chamber.rightChamber_PartitionHandler[floorNumber];
+            if (!this.CheckPreviousBifurcators(rightChamber, previousBifurcatorsList) && !this.CheckForParticularRoom(rightChamber, PathValidatorAI.RoomType.Previous) && !this.CheckForParticularRoom(rightChamber, PathValidatorAI.RoomType.Entry) && chamber.DoorCheckOnFloor(floorNumber, Direction.Right))
             {
                 return true;
             }
@@ -322,8 +322,8 @@ public class PathValidatorAI : MonoBehaviour
             return false;
         }
         // The target column is shifted by the difference in grid x positions.
-        int num = this.adjacentChamberBlockNumber(fromChamber, fromBlockNum, toChamber);
-        return fromChamber.lift_Script[fromBlockNum] != null && toChamber.lift_Script[num] != null && fromChamber.lift_Script[fromBlockNum].elevator_ID == toChamber.lift_Script[num].elevator_ID;
+        int toBlockNum = this.adjacentChamberBlockNumber(fromChamber, fromBlockNum, toChamber);
+        return fromChamber.lift_Script[fromBlockNum] != null && toChamber.lift_Script[toBlockNum] != null && fromChamber.lift_Script[fromBlockNum].elevator_ID == toChamber.lift_Script[toBlockNum].elevator_ID;
     }
 
     /// <summary>
@@ -332,19 +332,19 @@ public class PathValidatorAI : MonoBehaviour
     /// </summary>
     private PartitionHandler CheckStaircaseConnection(StaircaseDoor stair_door, PartitionHandler fromChamber, List<PartitionHandler> previousBifurcatorsList)
     {
-        PartitionHandler partitionHandler = null;
+        PartitionHandler destinationChamber = null;
         List<StaircaseDoor> stopsList_Staircase = stair_door.editable_Elevator.stopsList_Staircase;
         if (stopsList_Staircase[0] == stair_door)
         {
-            partitionHandler = stopsList_Staircase[1].parentChamber;
+            destinationChamber = stopsList_Staircase[1].parentChamber;
         }
         else
         {
-            partitionHandler = stopsList_Staircase[0].parentChamber;
+            destinationChamber = stopsList_Staircase[0].parentChamber;
         }
         // Returns null when the stair leads back into the same chamber or to an excluded, previous
         // or entry chamber.
-        return (fromChamber == partitionHandler || this.CheckPreviousBifurcators(partitionHandler, previousBifurcatorsList) || this.CheckForParticularRoom(partitionHandler, PathValidatorAI.RoomType.Previous) || this.CheckForParticularRoom(partitionHandler, PathValidatorAI.RoomType.Entry)) ? null : partitionHandler;
+        return (fromChamber == destinationChamber || this.CheckPreviousBifurcators(destinationChamber, previousBifurcatorsList) || this.CheckForParticularRoom(destinationChamber, PathValidatorAI.RoomType.Previous) || this.CheckForParticularRoom(destinationChamber, PathValidatorAI.RoomType.Entry)) ? null : destinationChamber;
     }
 
     /// <summary>
@@ -394,9 +394,9 @@ public class PathValidatorAI : MonoBehaviour
         }
         if (previousBifurcators.Count > 0)
         {
-            foreach (PartitionHandler x in previousBifurcators)
+            foreach (PartitionHandler bifurcator in previousBifurcators)
             {
-                if (x == foundChamber)
+                if (bifurcator == foundChamber)
                 {
                     return true;
                 }
@@ -413,24 +413,24 @@ public class PathValidatorAI : MonoBehaviour
     {
         int numberOfYCells = chamber.numberOfYCells;
         int numberOfXCells = chamber.numberOfXCells;
-        int num = 0;
-        bool flag = false;
-        bool flag2 = false;
+        int parentDoorCount = 0;
+        bool hasStaircase = false;
+        bool hasOtherDestination = false;
         this.leftDoor = new bool[numberOfYCells];
         this.rightDoor = new bool[numberOfYCells];
-        List<PartitionHandler> list = new List<PartitionHandler>();
+        List<PartitionHandler> destinations = new List<PartitionHandler>();
         for (int i = 0; i < numberOfYCells; i++)
         {
             if (chamber.leftChamber_PartitionHandler[i] == parent && chamber.DoorCheckOnFloor(i, Direction.Left))
             {
-                list.AddRange(this.SourceDestinationPair(chamber, Direction.Left, i));
-                // num counts how many doors connect this chamber to the parent.
-                num++;
+                destinations.AddRange(this.SourceDestinationPair(chamber, Direction.Left, i));
+                // parentDoorCount counts how many doors connect this chamber to the parent.
+                parentDoorCount++;
             }
             if (chamber.rightChamber_PartitionHandler[i] == parent && chamber.DoorCheckOnFloor(i, Direction.Right))
             {
-                list.AddRange(this.SourceDestinationPair(chamber, Direction.Right, i));
-                num++;
+                destinations.AddRange(this.SourceDestinationPair(chamber, Direction.Right, i));
+                parentDoorCount++;
             }
         }
         for (int j = 0; j < numberOfXCells; j++)
@@ -439,28 +439,28 @@ public class PathValidatorAI : MonoBehaviour
             {
                 if (chamber.staircaseDoor_Script[j] != null)
                 {
-                    flag = true;
+                    hasStaircase = true;
                 }
-                list.AddRange(this.SourceDestinationPair(chamber, Direction.None, 0));
+                destinations.AddRange(this.SourceDestinationPair(chamber, Direction.None, 0));
             }
         }
-        List<PartitionHandler> list2 = list.Distinct<PartitionHandler>().ToList<PartitionHandler>();
-        if (list2.Count > 0)
+        List<PartitionHandler> distinctDestinations = destinations.Distinct<PartitionHandler>().ToList<PartitionHandler>();
+        if (distinctDestinations.Count > 0)
         {
-            for (int k = 0; k < list2.Count; k++)
+            for (int k = 0; k < distinctDestinations.Count; k++)
             {
-                if (list2[k] != parent)
+                if (distinctDestinations[k] != parent)
                 {
-                    flag2 = true;
+                    hasOtherDestination = true;
                     break;
                 }
             }
         }
         // The parent is kept as a destination only when it was entered through two or more doors,
         // there is no staircase, and the parent is the only destination found.
-        if (num <= 1 || flag || flag2)
+        if (parentDoorCount <= 1 || hasStaircase || hasOtherDestination)
         {
-            list2.Remove(parent);
+            distinctDestinations.Remove(parent);
         }
         // leftDoor and rightDoor hold the flags from the most recent SourceDestinationPair call in
         // this check, or all false when no such call ran.
@@ -470,7 +470,7 @@ public class PathValidatorAI : MonoBehaviour
         {
             return null;
         }
-        return list2.ToArray();
+        return distinctDestinations.ToArray();
     }
 
     /// <summary>
@@ -523,7 +523,7 @@ public class PathValidatorAI : MonoBehaviour
     private List<PartitionHandler> SourceDestinationPair(PartitionHandler chamber, Direction sourceDirection, int sourceFloorNumber)
     {
         int numberOfYCells = chamber.numberOfYCells;
-        List<PartitionHandler> list = new List<PartitionHandler>();
+        List<PartitionHandler> destinations = new List<PartitionHandler>();
         this.leftDoor = new bool[numberOfYCells];
         this.rightDoor = new bool[numberOfYCells];
         for (int i = 0; i < numberOfYCells; i++)
@@ -556,22 +556,22 @@ public class PathValidatorAI : MonoBehaviour
                 {
                     if (this.SourceDestinationCheck(chamber, Direction.Left, sourceFloorNumber, Direction.Right, j, Direction.None))
                     {
-                        list.Add(chamber.rightChamber_PartitionHandler[j]);
+                        destinations.Add(chamber.rightChamber_PartitionHandler[j]);
                     }
                     if (this.SourceDestinationCheck(chamber, Direction.Right, sourceFloorNumber, Direction.Right, j, Direction.None))
                     {
-                        list.Add(chamber.rightChamber_PartitionHandler[j]);
+                        destinations.Add(chamber.rightChamber_PartitionHandler[j]);
                     }
                 }
                 if (this.leftDoor[j])
                 {
                     if (this.SourceDestinationCheck(chamber, Direction.Right, sourceFloorNumber, Direction.Left, j, Direction.None))
                     {
-                        list.Add(chamber.leftChamber_PartitionHandler[j]);
+                        destinations.Add(chamber.leftChamber_PartitionHandler[j]);
                     }
                     if (this.SourceDestinationCheck(chamber, Direction.Left, sourceFloorNumber, Direction.Left, j, Direction.None))
                     {
-                        list.Add(chamber.leftChamber_PartitionHandler[j]);
+                        destinations.Add(chamber.leftChamber_PartitionHandler[j]);
                     }
                 }
             }
@@ -582,12 +582,12 @@ public class PathValidatorAI : MonoBehaviour
             {
                 if (this.rightDoor[k] && this.SourceDestinationCheck(chamber, Direction.Left, sourceFloorNumber, Direction.Right, k, Direction.None))
                 {
-                    list.Add(chamber.rightChamber_PartitionHandler[k]);
+                    destinations.Add(chamber.rightChamber_PartitionHandler[k]);
                 }
                 // The door the walk came in through is skipped as a destination on its own side.
                 if (this.leftDoor[k] && k != sourceFloorNumber && this.SourceDestinationCheck(chamber, Direction.Left, sourceFloorNumber, Direction.Left, k, Direction.None))
                 {
-                    list.Add(chamber.leftChamber_PartitionHandler[k]);
+                    destinations.Add(chamber.leftChamber_PartitionHandler[k]);
                 }
             }
         }
@@ -597,15 +597,15 @@ public class PathValidatorAI : MonoBehaviour
             {
                 if (this.leftDoor[k] && this.SourceDestinationCheck(chamber, Direction.Right, sourceFloorNumber, Direction.Left, k, Direction.None))
                 {
-                    list.Add(chamber.leftChamber_PartitionHandler[k]);
+                    destinations.Add(chamber.leftChamber_PartitionHandler[k]);
                 }
                 if (this.rightDoor[k] && k != sourceFloorNumber && this.SourceDestinationCheck(chamber, Direction.Right, sourceFloorNumber, Direction.Right, k, Direction.None))
                 {
-                    list.Add(chamber.rightChamber_PartitionHandler[k]);
+                    destinations.Add(chamber.rightChamber_PartitionHandler[k]);
                 }
             }
         }
-        return list.Distinct<PartitionHandler>().ToList<PartitionHandler>();
+        return destinations.Distinct<PartitionHandler>().ToList<PartitionHandler>();
     }
 
     /// <summary>
@@ -618,70 +618,70 @@ public class PathValidatorAI : MonoBehaviour
         {
             return true;
         }
-        int num;
-        int num2;
-        Direction dir;
+        int upperFloor;
+        int lowerFloor;
+        Direction upperDir;
         if (sourceFloorNum > destinationFloorNum)
         {
-            num = sourceFloorNum;
-            num2 = destinationFloorNum;
-            dir = sourceDir;
+            upperFloor = sourceFloorNum;
+            lowerFloor = destinationFloorNum;
+            upperDir = sourceDir;
         }
         else
         {
-            num = destinationFloorNum;
-            num2 = sourceFloorNum;
-            dir = destinationDir;
+            upperFloor = destinationFloorNum;
+            lowerFloor = sourceFloorNum;
+            upperDir = destinationDir;
         }
-        if (dir == Direction.Left)
+        if (upperDir == Direction.Left)
         {
             // A ladder drops the walk by the number of floors it spans.
-            int num3 = this.BalconyWithLadderTest(num, Direction.Left, chamber);
-            if (num3 > 0)
+            int ladderDrop = this.BalconyWithLadderTest(upperFloor, Direction.Left, chamber);
+            if (ladderDrop > 0)
             {
-                return num - num3 == num2 || this.SourceDestinationCheck(chamber, Direction.Left, num - num3, destinationDir, num2, Direction.Left);
+                return upperFloor - ladderDrop == lowerFloor || this.SourceDestinationCheck(chamber, Direction.Left, upperFloor - ladderDrop, destinationDir, lowerFloor, Direction.Left);
             }
             // Reaching floor 1 counts as success.
-            if (num - 1 == 0)
+            if (upperFloor - 1 == 0)
             {
                 return true;
             }
             // Otherwise the walk tries the opposite-side balcony one floor down, then the one on
             // the same floor.
-            if (this.IndividualBalconyFloorTest(Direction.Right, num - 1, chamber))
+            if (this.IndividualBalconyFloorTest(Direction.Right, upperFloor - 1, chamber))
             {
-                int num4 = this.BalconyWithLadderTest(num - 1, Direction.Right, chamber);
-                return num - 1 - num4 == num2 || this.SourceDestinationCheck(chamber, Direction.Right, num - 1 - num4, destinationDir, num2, Direction.Left);
+                int oppositeLadderDrop = this.BalconyWithLadderTest(upperFloor - 1, Direction.Right, chamber);
+                return upperFloor - 1 - oppositeLadderDrop == lowerFloor || this.SourceDestinationCheck(chamber, Direction.Right, upperFloor - 1 - oppositeLadderDrop, destinationDir, lowerFloor, Direction.Left);
             }
-            if (this.IndividualBalconyFloorTest(Direction.Right, num, chamber))
+            if (this.IndividualBalconyFloorTest(Direction.Right, upperFloor, chamber))
             {
-                int num5 = this.BalconyWithLadderTest(num, Direction.Right, chamber);
+                int oppositeLadderDrop = this.BalconyWithLadderTest(upperFloor, Direction.Right, chamber);
                 // previousDir stops the walk from switching sides back and forth on the same floor
                 // forever.
-                return num - num5 == num2 || (previousDir != Direction.Right && this.SourceDestinationCheck(chamber, Direction.Right, num - num5, destinationDir, num2, Direction.Left));
+                return upperFloor - oppositeLadderDrop == lowerFloor || (previousDir != Direction.Right && this.SourceDestinationCheck(chamber, Direction.Right, upperFloor - oppositeLadderDrop, destinationDir, lowerFloor, Direction.Left));
             }
             return false;
         }
         else
         {
-            int num6 = this.BalconyWithLadderTest(num, Direction.Right, chamber);
-            if (num6 > 0)
+            int ladderDrop = this.BalconyWithLadderTest(upperFloor, Direction.Right, chamber);
+            if (ladderDrop > 0)
             {
-                return num - num6 == num2 || this.SourceDestinationCheck(chamber, Direction.Right, num - num6, destinationDir, num2, Direction.Right);
+                return upperFloor - ladderDrop == lowerFloor || this.SourceDestinationCheck(chamber, Direction.Right, upperFloor - ladderDrop, destinationDir, lowerFloor, Direction.Right);
             }
-            if (num - 1 == 0)
+            if (upperFloor - 1 == 0)
             {
                 return true;
             }
-            if (this.IndividualBalconyFloorTest(Direction.Left, num - 1, chamber))
+            if (this.IndividualBalconyFloorTest(Direction.Left, upperFloor - 1, chamber))
             {
-                int num7 = this.BalconyWithLadderTest(num - 1, Direction.Left, chamber);
-                return num - 1 - num7 == num2 || this.SourceDestinationCheck(chamber, Direction.Left, num - 1 - num7, destinationDir, num2, Direction.Right);
+                int oppositeLadderDrop = this.BalconyWithLadderTest(upperFloor - 1, Direction.Left, chamber);
+                return upperFloor - 1 - oppositeLadderDrop == lowerFloor || this.SourceDestinationCheck(chamber, Direction.Left, upperFloor - 1 - oppositeLadderDrop, destinationDir, lowerFloor, Direction.Right);
             }
-            if (this.IndividualBalconyFloorTest(Direction.Left, num, chamber))
+            if (this.IndividualBalconyFloorTest(Direction.Left, upperFloor, chamber))
             {
-                int num8 = this.BalconyWithLadderTest(num, Direction.Left, chamber);
-                return num - num8 == num2 || (previousDir != Direction.Left && this.SourceDestinationCheck(chamber, Direction.Left, num - num8, destinationDir, num2, Direction.Right));
+                int oppositeLadderDrop = this.BalconyWithLadderTest(upperFloor, Direction.Left, chamber);
+                return upperFloor - oppositeLadderDrop == lowerFloor || (previousDir != Direction.Left && this.SourceDestinationCheck(chamber, Direction.Left, upperFloor - oppositeLadderDrop, destinationDir, lowerFloor, Direction.Right));
             }
             return false;
         }
