@@ -94,17 +94,16 @@ public class PropsLayoutHandler : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = null;
+		GameObject prop = null;
 		// Category oc9 items come from asset bundles named "<id>_editor". Everything else loads
 		// from Resources under the props folder.
 		if (savedModel.categoryCode == "oc9")
 		{
 			string bundleName = propId + "_editor";
-			string assetName = propId;
-			GameObject gameObject2 = GameManager.Instance.assetBundleManager.GetAssetFromBundle(bundleName, assetName) as GameObject;
-			if (gameObject2 != null)
+			GameObject bundleAsset = GameManager.Instance.assetBundleManager.GetAssetFromBundle(bundleName, propId) as GameObject;
+			if (bundleAsset != null)
 			{
-				gameObject = UnityEngine.Object.Instantiate<GameObject>(gameObject2, this.gridSystem.transform);
+				prop = UnityEngine.Object.Instantiate<GameObject>(bundleAsset, this.gridSystem.transform);
 			}
 		}
 		else
@@ -116,67 +115,67 @@ public class PropsLayoutHandler : MonoBehaviour
 			{
 				return;
 			}
-			gameObject = (UnityEngine.Object.Instantiate(original, this.gridSystem.transform) as GameObject);
+			prop = (UnityEngine.Object.Instantiate(original, this.gridSystem.transform) as GameObject);
 		}
-		gameObject.name = propId;
-		GridItem component = gameObject.transform.GetComponent<GridItem>();
+		prop.name = propId;
+		GridItem gridItem = prop.transform.GetComponent<GridItem>();
 		if (savedModel.objectCode == "o24" || savedModel.objectCode == "o26" || savedModel.objectCode == "o25")
 		{
-			Balcony component2 = gameObject.GetComponent<Balcony>();
-			component2.RELOAD = true;
-			base.StartCoroutine(this.BalconySetter((BalconyModel)savedModel, component2));
+			Balcony balcony = prop.GetComponent<Balcony>();
+			balcony.RELOAD = true;
+			base.StartCoroutine(this.BalconySetter((BalconyModel)savedModel, balcony));
 		}
 		else if (savedModel.objectCode == "o13" && savedModel.ID == -1L && savedModel.timestamp == 0L)
 		{
 			savedModel.timestamp = ServerTimer.Instance.ServerTimeStamp;
 		}
-		component.xCell = (int)savedModel.gridPosition.x;
-		component.yCell = (int)savedModel.gridPosition.y;
-		component.element_type = this.GetType(savedModel.objectCode, savedModel.categoryCode);
+		gridItem.xCell = (int)savedModel.gridPosition.x;
+		gridItem.yCell = (int)savedModel.gridPosition.y;
+		gridItem.element_type = this.GetType(savedModel.objectCode, savedModel.categoryCode);
 		// Anything restored from saved data counts as purchased. Upgradation then keeps the saved
 		// ID instead of replacing it with a timestamp.
 		savedModel.isPurchased = true;
 		// The upgrade mesh is attached before the model is stored and positioned, so the saved
 		// level is shown from the first frame.
-		this.Upgradation(gameObject.transform, savedModel);
-		component.UpdateSavedModel(savedModel);
+		this.Upgradation(prop.transform, savedModel);
+		gridItem.UpdateSavedModel(savedModel);
 		// Bounds are refreshed before AddGridItem so the new item is checked against the current
 		// grid size.
 		this.gridSystem.SetGridSystemBounds();
-		this.gridSystem.AddGridItem(component);
-		component.SetItemPosition();
-		if (component.gridItemModel.objectCode == "o9")
+		this.gridSystem.AddGridItem(gridItem);
+		gridItem.SetItemPosition();
+		if (gridItem.gridItemModel.objectCode == "o9")
 		{
 			// Cameras, sentries and wall turrets are found with GetComponentInChildren on the
 			// spawned item. That item's own component is the one that gets the ID and is
 			// registered.
-			gameObject.GetComponentInChildren<CCCameraController>().cameraId = component.gridItemModel.ID;
+			prop.GetComponentInChildren<CCCameraController>().cameraId = gridItem.gridItemModel.ID;
 			// The camera controller stays disabled in the editor and only runs in played levels.
 			if (GameManager.Instance.levelStates.LevelType != LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR)
 			{
-				gameObject.GetComponentInChildren<CCCameraController>().enabled = true;
+				prop.GetComponentInChildren<CCCameraController>().enabled = true;
 			}
 			// Registration with LevelManager happens only when a level is running. In the base
 			// builder alone the item is just placed.
 			if (LevelManager.Instance != null)
 			{
-				LevelManager.Instance.cameraObjectsController.camerasList.Add(gameObject.GetComponentInChildren<CCCameraController>());
+				LevelManager.Instance.cameraObjectsController.camerasList.Add(prop.GetComponentInChildren<CCCameraController>());
 			}
 		}
-		if (component.gridItemModel.objectCode == "o10")
+		if (gridItem.gridItemModel.objectCode == "o10")
 		{
-			gameObject.GetComponentInChildren<SentryGun>().sentryId = component.gridItemModel.ID;
+			prop.GetComponentInChildren<SentryGun>().sentryId = gridItem.gridItemModel.ID;
 			if (LevelManager.Instance != null)
 			{
-				LevelManager.Instance.sentryGunObjectsController.sentryGunsList.Add(gameObject.GetComponentInChildren<SentryGun>());
+				LevelManager.Instance.sentryGunObjectsController.sentryGunsList.Add(prop.GetComponentInChildren<SentryGun>());
 			}
 		}
-		if (component.gridItemModel.objectCode == "o199")
+		if (gridItem.gridItemModel.objectCode == "o199")
 		{
-			gameObject.GetComponentInChildren<WallTurret>().turretId = component.gridItemModel.ID;
+			prop.GetComponentInChildren<WallTurret>().turretId = gridItem.gridItemModel.ID;
 			if (LevelManager.Instance != null)
 			{
-				LevelManager.Instance.sentryGunObjectsController.wallTurretsList.Add(gameObject.GetComponentInChildren<WallTurret>());
+				LevelManager.Instance.sentryGunObjectsController.wallTurretsList.Add(prop.GetComponentInChildren<WallTurret>());
 			}
 		}
 	}
@@ -345,10 +344,10 @@ public class PropsLayoutHandler : MonoBehaviour
 			this.Upgradation(gridObj.transform, gridItemModel);
 			// The spawn point is snapped to a grid cell, and the cell coordinates become both the
 			// item's cell and its saved position with z set to 0.
-			Vector2 vector = gridItem.SnapToGridPoint(spawnPoint);
-			gridItem.xCell = (int)vector.x;
-			gridItem.yCell = (int)vector.y;
-			gridItemModel.gridPosition = new Vector3((float)gridItem.xCell, (float)gridItem.yCell, 0f);
+			Vector2 snappedCell = gridItem.SnapToGridPoint(spawnPoint);
+			gridItem.xCell = (int)snappedCell.x;
+			gridItem.yCell = (int)snappedCell.y;
+			gridItemModel.gridPosition = new Vector3(gridItem.xCell, gridItem.yCell, 0f);
 			gridItem.UpdateSavedModel(gridItemModel);
 			if (!this.freeFlow)
 			{
@@ -385,7 +384,7 @@ public class PropsLayoutHandler : MonoBehaviour
 	public void Upgradation(Transform upgrade_object, GridItemModel gridItemModel)
 	{
 		string objectCode = gridItemModel.objectCode;
-		int num = gridItemModel.objectLevel;
+		int level = gridItemModel.objectLevel;
 		if (objectCode != null)
 		{
 			switch (objectCode)
@@ -394,17 +393,17 @@ public class PropsLayoutHandler : MonoBehaviour
 			case "o143":
 			{
 				// Level 1 has no earlier mesh to remove.
-				if (num >= 2)
+				if (level >= 2)
 				{
-					Transform transform = upgrade_object.Find("SM_Computer_LVL" + (num - 1));
-					if (transform != null)
+					Transform previousMesh = upgrade_object.Find("SM_Computer_LVL" + (level - 1));
+					if (previousMesh != null)
 					{
-						UnityEngine.Object.Destroy(transform.gameObject);
+						UnityEngine.Object.Destroy(previousMesh.gameObject);
 					}
 				}
-				string str = "Prefabs/BaseBuilder/Props/UpgradeMesh/Computer/Normal/SM_Computer_LVL";
-				GameObject gameObject = (UnityEngine.Object.Instantiate(Resources.Load(str + num), upgrade_object) as GameObject);
-				gameObject.name = "SM_Computer_LVL" + num;
+				string meshPath = "Prefabs/BaseBuilder/Props/UpgradeMesh/Computer/Normal/SM_Computer_LVL";
+				GameObject mesh = (UnityEngine.Object.Instantiate(Resources.Load(meshPath + level), upgrade_object) as GameObject);
+				mesh.name = "SM_Computer_LVL" + level;
 				// Unpurchased upgradable items get a new ID from the server time. Purchased items
 				// keep the ID they already have.
 				if (!gridItemModel.isPurchased)
@@ -416,17 +415,17 @@ public class PropsLayoutHandler : MonoBehaviour
 			case "o14":
 			case "o144":
 			{
-				if (num >= 2)
+				if (level >= 2)
 				{
-					Transform transform2 = upgrade_object.Find("SM_Server_LVL" + (num - 1));
-					if (transform2 != null)
+					Transform previousMesh = upgrade_object.Find("SM_Server_LVL" + (level - 1));
+					if (previousMesh != null)
 					{
-						UnityEngine.Object.Destroy(transform2.gameObject);
+						UnityEngine.Object.Destroy(previousMesh.gameObject);
 					}
 				}
-				string str2 = "Prefabs/BaseBuilder/Props/UpgradeMesh/Servers/Normal/SM_Server_LVL";
-				GameObject gameObject2 = (UnityEngine.Object.Instantiate(Resources.Load(str2 + num), upgrade_object) as GameObject);
-				gameObject2.name = "SM_Server_LVL" + num;
+				string meshPath = "Prefabs/BaseBuilder/Props/UpgradeMesh/Servers/Normal/SM_Server_LVL";
+				GameObject mesh = (UnityEngine.Object.Instantiate(Resources.Load(meshPath + level), upgrade_object) as GameObject);
+				mesh.name = "SM_Server_LVL" + level;
 				if (!gridItemModel.isPurchased)
 				{
 					gridItemModel.ID = ServerTimer.Instance.ServerTimeStamp;
@@ -437,24 +436,24 @@ public class PropsLayoutHandler : MonoBehaviour
 			{
 				// Camera levels are capped at 8, and sentry and wall turret levels at 10, matching
 				// the highest mesh levels loaded.
-				if (num > 8)
+				if (level > 8)
 				{
-					num = 8;
+					level = 8;
 				}
 				// Camera, sentry and turret meshes go under the "Rotatable" child so they turn
 				// with it. The prefab must contain that child.
-				Transform transform3 = upgrade_object.Find("Rotatable");
-				if (num >= 2)
+				Transform rotatable = upgrade_object.Find("Rotatable");
+				if (level >= 2)
 				{
-					Transform transform4 = transform3.Find("SM_Camera_LVL" + (num - 1));
-					if (transform4 != null)
+					Transform previousMesh = rotatable.Find("SM_Camera_LVL" + (level - 1));
+					if (previousMesh != null)
 					{
-						UnityEngine.Object.Destroy(transform4.gameObject);
+						UnityEngine.Object.Destroy(previousMesh.gameObject);
 					}
 				}
-				string str3 = "Prefabs/BaseBuilder/Props/UpgradeMesh/Camera/Normal/SM_Camera_LVL";
-				GameObject gameObject3 = (UnityEngine.Object.Instantiate(Resources.Load(str3 + num), transform3) as GameObject);
-				gameObject3.name = "SM_Camera_LVL" + num;
+				string meshPath = "Prefabs/BaseBuilder/Props/UpgradeMesh/Camera/Normal/SM_Camera_LVL";
+				GameObject mesh = (UnityEngine.Object.Instantiate(Resources.Load(meshPath + level), rotatable) as GameObject);
+				mesh.name = "SM_Camera_LVL" + level;
 				if (!gridItemModel.isPurchased)
 				{
 					gridItemModel.ID = ServerTimer.Instance.ServerTimeStamp;
@@ -463,50 +462,50 @@ public class PropsLayoutHandler : MonoBehaviour
 			}
 			case "o10":
 			{
-				if (num > 10)
+				if (level > 10)
 				{
-					num = 10;
+					level = 10;
 				}
-				Transform transform5 = upgrade_object.Find("Rotatable");
-				if (num >= 2)
+				Transform rotatable = upgrade_object.Find("Rotatable");
+				if (level >= 2)
 				{
 					// Damaged and normal meshes have different names, so only the variant matching
 					// the current isDamaged state is removed.
 					if (gridItemModel.isDamaged)
 					{
 						// Names use a fixed "LVL0" prefix, so level 10 becomes "LVL010".
-						Transform transform6 = transform5.Find("SM_SentryGun_D_LVL0" + (num - 1));
-						if (transform6 != null)
+						Transform previousMesh = rotatable.Find("SM_SentryGun_D_LVL0" + (level - 1));
+						if (previousMesh != null)
 						{
-							UnityEngine.Object.Destroy(transform6.gameObject);
+							UnityEngine.Object.Destroy(previousMesh.gameObject);
 						}
 					}
 					else
 					{
-						Transform transform7 = transform5.Find("SM_SentryGun_LVL0" + (num - 1));
-						if (transform7 != null)
+						Transform previousMesh = rotatable.Find("SM_SentryGun_LVL0" + (level - 1));
+						if (previousMesh != null)
 						{
-							UnityEngine.Object.Destroy(transform7.gameObject);
+							UnityEngine.Object.Destroy(previousMesh.gameObject);
 						}
 					}
 				}
-				string text = string.Empty;
+				string meshPath = string.Empty;
 				if (gridItemModel.isDamaged)
 				{
-					text = "Prefabs/BaseBuilder/Props/UpgradeMesh/SentryGun/Destroyed/SM_SentryGun_D_LVL0";
+					meshPath = "Prefabs/BaseBuilder/Props/UpgradeMesh/SentryGun/Destroyed/SM_SentryGun_D_LVL0";
 				}
 				else
 				{
-					text = "Prefabs/BaseBuilder/Props/UpgradeMesh/SentryGun/Normal/SM_SentryGun_LVL0";
+					meshPath = "Prefabs/BaseBuilder/Props/UpgradeMesh/SentryGun/Normal/SM_SentryGun_LVL0";
 				}
-				GameObject gameObject4 = (UnityEngine.Object.Instantiate(Resources.Load(text + num), transform5) as GameObject);
+				GameObject mesh = (UnityEngine.Object.Instantiate(Resources.Load(meshPath + level), rotatable) as GameObject);
 				if (gridItemModel.isDamaged)
 				{
-					gameObject4.name = "SM_SentryGun_D_LVL0" + num;
+					mesh.name = "SM_SentryGun_D_LVL0" + level;
 				}
 				else
 				{
-					gameObject4.name = "SM_SentryGun_LVL0" + num;
+					mesh.name = "SM_SentryGun_LVL0" + level;
 				}
 				if (!gridItemModel.isPurchased)
 				{
@@ -516,47 +515,47 @@ public class PropsLayoutHandler : MonoBehaviour
 			}
 			case "o199":
 			{
-				if (num > 10)
+				if (level > 10)
 				{
-					num = 10;
+					level = 10;
 				}
-				Transform transform8 = upgrade_object.Find("Rotatable");
-				if (num >= 2)
+				Transform rotatable = upgrade_object.Find("Rotatable");
+				if (level >= 2)
 				{
 					if (gridItemModel.isDamaged)
 					{
-						Transform transform9 = transform8.Find("SM_WallTurret_D_LVL0" + (num - 1));
-						if (transform9 != null)
+						Transform previousMesh = rotatable.Find("SM_WallTurret_D_LVL0" + (level - 1));
+						if (previousMesh != null)
 						{
-							UnityEngine.Object.Destroy(transform9.gameObject);
+							UnityEngine.Object.Destroy(previousMesh.gameObject);
 						}
 					}
 					else
 					{
-						Transform transform10 = transform8.Find("SM_WallTurret_LVL0" + (num - 1));
-						if (transform10 != null)
+						Transform previousMesh = rotatable.Find("SM_WallTurret_LVL0" + (level - 1));
+						if (previousMesh != null)
 						{
-							UnityEngine.Object.Destroy(transform10.gameObject);
+							UnityEngine.Object.Destroy(previousMesh.gameObject);
 						}
 					}
 				}
-				string text2 = string.Empty;
+				string meshPath = string.Empty;
 				if (gridItemModel.isDamaged)
 				{
-					text2 = "Prefabs/BaseBuilder/Props/UpgradeMesh/WallTurrets/Destroyed/SM_WallTurret_D_LVL0";
+					meshPath = "Prefabs/BaseBuilder/Props/UpgradeMesh/WallTurrets/Destroyed/SM_WallTurret_D_LVL0";
 				}
 				else
 				{
-					text2 = "Prefabs/BaseBuilder/Props/UpgradeMesh/WallTurrets/Normal/SM_WallTurret_LVL0";
+					meshPath = "Prefabs/BaseBuilder/Props/UpgradeMesh/WallTurrets/Normal/SM_WallTurret_LVL0";
 				}
-				GameObject gameObject5 = (UnityEngine.Object.Instantiate(Resources.Load(text2 + num), transform8) as GameObject);
+				GameObject mesh = (UnityEngine.Object.Instantiate(Resources.Load(meshPath + level), rotatable) as GameObject);
 				if (gridItemModel.isDamaged)
 				{
-					gameObject5.name = "SM_WallTurret_D_LVL0" + num;
+					mesh.name = "SM_WallTurret_D_LVL0" + level;
 				}
 				else
 				{
-					gameObject5.name = "SM_WallTurret_LVL0" + num;
+					mesh.name = "SM_WallTurret_LVL0" + level;
 				}
 				if (!gridItemModel.isPurchased)
 				{
@@ -647,34 +646,34 @@ public class PropsLayoutHandler : MonoBehaviour
 
 	public Lift CreateLift(StopModel stopModel)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.liftPrefab, this.thisObjectTransform);
-		gameObject.name = stopModel.assetName;
-		this.SetGridPositon(gameObject, stopModel, ElementType.Lift);
-		Lift component = gameObject.GetComponent<Lift>();
-		component.parent_chamber = this.parentChamberPartitionHandler;
+		GameObject liftObject = UnityEngine.Object.Instantiate<GameObject>(this.liftPrefab, this.thisObjectTransform);
+		liftObject.name = stopModel.assetName;
+		this.SetGridPositon(liftObject, stopModel, ElementType.Lift);
+		Lift lift = liftObject.GetComponent<Lift>();
+		lift.parent_chamber = this.parentChamberPartitionHandler;
 		// blockNumber must be a valid index into lift_Script. The lift takes that slot, and
 		// AdditionConstraints then treats it as occupied.
-		this.parentChamberPartitionHandler.lift_Script[stopModel.blockNumber] = component;
-		component.isReload = true;
-		component.final_block_number = stopModel.blockNumber;
-		component.confirmedPlace = true;
-		component.elevator_ID = stopModel.elevatorNumber;
-		component.Lift_Unique_ID = stopModel.ID;
-		return component;
+		this.parentChamberPartitionHandler.lift_Script[stopModel.blockNumber] = lift;
+		lift.isReload = true;
+		lift.final_block_number = stopModel.blockNumber;
+		lift.confirmedPlace = true;
+		lift.elevator_ID = stopModel.elevatorNumber;
+		lift.Lift_Unique_ID = stopModel.ID;
+		return lift;
 	}
 
 	public StaircaseDoor CreateStaircase(StopModel stopMod)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.staircasePrefab, this.thisObjectTransform);
-		this.SetGridPositon(gameObject, stopMod, ElementType.Staircase);
-		StaircaseDoor component = gameObject.GetComponent<StaircaseDoor>();
-		component.parentChamber = this.parentChamberPartitionHandler;
-		component.RELOAD = true;
-		component.stairFinalBlockNumber = stopMod.blockNumber;
-		component.CONFIRMED_PLACE = true;
-		component.elevatorNumber_Staircase = stopMod.elevatorNumber;
-		component.staircase_Unique_ID = stopMod.ID;
-		return component;
+		GameObject staircaseObject = UnityEngine.Object.Instantiate<GameObject>(this.staircasePrefab, this.thisObjectTransform);
+		this.SetGridPositon(staircaseObject, stopMod, ElementType.Staircase);
+		StaircaseDoor staircase = staircaseObject.GetComponent<StaircaseDoor>();
+		staircase.parentChamber = this.parentChamberPartitionHandler;
+		staircase.RELOAD = true;
+		staircase.stairFinalBlockNumber = stopMod.blockNumber;
+		staircase.CONFIRMED_PLACE = true;
+		staircase.elevatorNumber_Staircase = stopMod.elevatorNumber;
+		staircase.staircase_Unique_ID = stopMod.ID;
+		return staircase;
 	}
 
 	public IEnumerator ResumeEnemies(EnemyModel enemyModel)
@@ -702,10 +701,10 @@ public class PropsLayoutHandler : MonoBehaviour
 			{
 				yield return base.StartCoroutine(GameManager.Instance.assetBundleManager.LoadBundleOnRunTIme(bundleName, false));
 			}
-			GameObject obj = GameManager.Instance.assetBundleManager.GetAssetFromBundle(bundleName, assetName) as GameObject;
-			if (obj != null)
+			GameObject enemyAsset = GameManager.Instance.assetBundleManager.GetAssetFromBundle(bundleName, assetName) as GameObject;
+			if (enemyAsset != null)
 			{
-				enemy = UnityEngine.Object.Instantiate<GameObject>(obj, this.gridSystem.transform);
+				enemy = UnityEngine.Object.Instantiate<GameObject>(enemyAsset, this.gridSystem.transform);
 			}
 			// The 14 offset is added only to x when turning the saved grid position into a local
 			// position. y is used as stored, and z keeps the prefab's world z.
@@ -747,15 +746,15 @@ public class PropsLayoutHandler : MonoBehaviour
 		// The transform uses the saved world-space position, and SetItemPosition below then snaps
 		// the item to its cell.
 		go.transform.localPosition = stopModel.position;
-		GridItem component = go.GetComponent<GridItem>();
-		component.element_type = eType;
-		component.gridItemModel = stopModel;
-		component.gridItemModel.isPurchased = true;
-		component.xCell = (int)stopModel.gridPosition.x;
-		component.yCell = (int)stopModel.gridPosition.y;
+		GridItem gridItem = go.GetComponent<GridItem>();
+		gridItem.element_type = eType;
+		gridItem.gridItemModel = stopModel;
+		gridItem.gridItemModel.isPurchased = true;
+		gridItem.xCell = (int)stopModel.gridPosition.x;
+		gridItem.yCell = (int)stopModel.gridPosition.y;
 		this.gridSystem.SetGridSystemBounds();
-		this.gridSystem.AddGridItem(component);
-		component.SetItemPosition();
+		this.gridSystem.AddGridItem(gridItem);
+		gridItem.SetItemPosition();
 	}
 
 	private IEnumerator BalconySetter(BalconyModel _balconyModel, Balcony _balconyScriptRef)
@@ -791,9 +790,9 @@ public class PropsLayoutHandler : MonoBehaviour
 		{
 			return;
 		}
-		foreach (KeyValuePair<Balcony, BalconyModel> keyValuePair in this._balconyWithladderList)
+		foreach (KeyValuePair<Balcony, BalconyModel> balconyWithLadder in this._balconyWithladderList)
 		{
-			keyValuePair.Key.AddExtraLadderBelowCheck(keyValuePair.Value.direction, keyValuePair.Value.ladderAvailable, keyValuePair.Value.floorNumber);
+			balconyWithLadder.Key.AddExtraLadderBelowCheck(balconyWithLadder.Value.direction, balconyWithLadder.Value.ladderAvailable, balconyWithLadder.Value.floorNumber);
 		}
 	}
 
