@@ -54,8 +54,8 @@ public class EnemyController : MonoBehaviour
                 GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.PVP ||
                 GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.LEVEL_REPLAY)
             {
-                MissionBaseLoader laoder = FindObjectOfType<MissionBaseLoader>();
-                levelAssets = laoder.gameObject.transform.Find("Characters").gameObject;
+                MissionBaseLoader loader = FindObjectOfType<MissionBaseLoader>();
+                levelAssets = loader.gameObject.transform.Find("Characters").gameObject;
             }
         }
 
@@ -116,29 +116,29 @@ public class EnemyController : MonoBehaviour
     {
         yield return new WaitForEndOfFrame();
         string selectedLevelName = string.Empty;
-        MissionBaseLoader laoder = FindObjectOfType<MissionBaseLoader>();
+        MissionBaseLoader loader = FindObjectOfType<MissionBaseLoader>();
         // The first load records the level name in GameManager, so later loads and
         // CreateSentryGuns use the same characters file.
         if (GameManager.Instance.CurrentBaseName.Length <= 0)
         {
-            selectedLevelName = laoder.levelname;
-            GameManager.Instance.CurrentBaseName = laoder.levelname;
+            selectedLevelName = loader.levelname;
+            GameManager.Instance.CurrentBaseName = loader.levelname;
         }
         else
         {
             selectedLevelName = GameManager.Instance.CurrentBaseName;
         }
 
-        levelAssets = laoder.gameObject.transform.Find("Characters").gameObject;
+        levelAssets = loader.gameObject.transform.Find("Characters").gameObject;
 
         // The file is expected under Resources as "<level>_Characters"; if it is missing no
         // enemies are created and the list keeps its old contents.
         string assetPath = "DataFiles/LevelCharacters/" + selectedLevelName + "_Characters";
-        TextAsset txt = Resources.Load<TextAsset>(assetPath);
+        TextAsset charactersFile = Resources.Load<TextAsset>(assetPath);
 
-        if (txt != null)
+        if (charactersFile != null)
         {
-            GameCharacterModal assetsdata = JsonUtility.FromJson<GameCharacterModal>(txt.text);
+            GameCharacterModal assetsdata = JsonUtility.FromJson<GameCharacterModal>(charactersFile.text);
             enemiesList.Clear();
             int count = 1;
             foreach (GameCharacter asset in assetsdata.characters)
@@ -146,7 +146,7 @@ public class EnemyController : MonoBehaviour
                 if (asset.objectType == CharacterType.kEnemy)
                 {
                     string path = asset.path;
-                    GameObject obj = null;
+                    GameObject enemyObject = null;
                     if (GameConstants.LEVEL_EDITOR)
                     {
                         ResourceRequest request = Resources.LoadAsync(path);
@@ -157,7 +157,7 @@ public class EnemyController : MonoBehaviour
                         {
                             yield return null;
                         }
-                        obj = Instantiate(request.asset as GameObject);
+                        enemyObject = Instantiate(request.asset as GameObject);
                     }
                     else
                     {
@@ -176,43 +176,43 @@ public class EnemyController : MonoBehaviour
                               GameObject;
                         if (assetObj != null)
                         {
-                            obj = Instantiate(assetObj);
+                            enemyObject = Instantiate(assetObj);
                         }
                     }
-                    if (obj != null)
+                    if (enemyObject != null)
                     {
                         if (levelFinishedWithPlayerDeath)
                         {
-                            obj.GetComponent<EnemyPatrol>().canLevelFinish = true;
+                            enemyObject.GetComponent<EnemyPatrol>().canLevelFinish = true;
                         }
                         // Loaded enemies are placed on z 11.5 whatever z the data holds, and only
                         // the sign of the saved x scale is used, so the prefab's scale size is
                         // kept.
-                        obj.transform.position = new Vector3(asset.position.x,
+                        enemyObject.transform.position = new Vector3(asset.position.x,
                             asset.position.y, 11.5f);
-                        obj.transform.localScale = new Vector3(
-                            Mathf.Sign(asset.scale.x) * Mathf.Abs(obj.transform.localScale.x),
-                            obj.transform.localScale.y, obj.transform.localScale.z);
-                        obj.transform.eulerAngles = asset.rotation;
-                        obj.transform.SetParent(levelAssets.transform);
-                        if (obj.GetComponent<EnemyPatrol>() != null)
+                        enemyObject.transform.localScale = new Vector3(
+                            Mathf.Sign(asset.scale.x) * Mathf.Abs(enemyObject.transform.localScale.x),
+                            enemyObject.transform.localScale.y, enemyObject.transform.localScale.z);
+                        enemyObject.transform.eulerAngles = asset.rotation;
+                        enemyObject.transform.SetParent(levelAssets.transform);
+                        if (enemyObject.GetComponent<EnemyPatrol>() != null)
                         {
-                            obj.GetComponent<EnemyPatrol>().CalculateBounds();
-                            obj.GetComponent<EnemyPatrol>().patrolDisable = asset.patrolDisabled;
-                            obj.GetComponent<EnemyProperties>().hasKeyCard = asset.hasKeyCard;
-                            obj.GetComponent<EnemyProperties>().hasFlashDrive = asset.hasFlashDrive;
-                            obj.GetComponent<EnemyProperties>().hasRetinaKey = asset.hasRetinaKey;
+                            enemyObject.GetComponent<EnemyPatrol>().CalculateBounds();
+                            enemyObject.GetComponent<EnemyPatrol>().patrolDisable = asset.patrolDisabled;
+                            enemyObject.GetComponent<EnemyProperties>().hasKeyCard = asset.hasKeyCard;
+                            enemyObject.GetComponent<EnemyProperties>().hasFlashDrive = asset.hasFlashDrive;
+                            enemyObject.GetComponent<EnemyProperties>().hasRetinaKey = asset.hasRetinaKey;
                             //Set enemyid for leap frog mission type to enemy
-                            obj.GetComponent<EnemyPatrol>().id = count;
+                            enemyObject.GetComponent<EnemyPatrol>().id = count;
                             // A saved enemyLevel of 0 means level 1, or level 2 on hard when no
                             // hard level is given.
                             if (asset.enemyLevel == 0)
                             {
-                                obj.GetComponent<EnemyProperties>().enemyLevel = 1;
+                                enemyObject.GetComponent<EnemyProperties>().enemyLevel = 1;
                                 if (GameManager.Instance.hardLevelSelected && asset.enemyHardLevel==0)
                                 {
-                                    obj.GetComponent<EnemyProperties>().enemyLevel =
-                                        obj.GetComponent<EnemyProperties>().enemyLevel + 1;
+                                    enemyObject.GetComponent<EnemyProperties>().enemyLevel =
+                                        enemyObject.GetComponent<EnemyProperties>().enemyLevel + 1;
                                 }
                             }
                             else
@@ -225,46 +225,46 @@ public class EnemyController : MonoBehaviour
                                     // not applied on this path.
                                     if (asset.enemyHardLevel == 0)
                                     {
-                                        obj.GetComponent<EnemyProperties>().enemyLevel =
-                                            obj.GetComponent<EnemyProperties>().enemyLevel + 1;
-                                        if (obj.GetComponent<EnemyProperties>().enemyLevel >
+                                        enemyObject.GetComponent<EnemyProperties>().enemyLevel =
+                                            enemyObject.GetComponent<EnemyProperties>().enemyLevel + 1;
+                                        if (enemyObject.GetComponent<EnemyProperties>().enemyLevel >
                                             ENEMEY_MAX_UPGRADE_LEVEL)
                                         {
-                                            obj.GetComponent<EnemyProperties>().enemyLevel =
+                                            enemyObject.GetComponent<EnemyProperties>().enemyLevel =
                                                 ENEMEY_MAX_UPGRADE_LEVEL;
                                         }
                                     }
                                     else
                                     {
-                                        obj.GetComponent<EnemyProperties>().enemyLevel = asset.enemyHardLevel;
+                                        enemyObject.GetComponent<EnemyProperties>().enemyLevel = asset.enemyHardLevel;
                                     }
                                 }
                                 else
                                 {
-                                    obj.GetComponent<EnemyProperties>().enemyLevel = asset.enemyLevel;
+                                    enemyObject.GetComponent<EnemyProperties>().enemyLevel = asset.enemyLevel;
                                 }
                             }
-                            enemiesList.Add(obj.GetComponent<EnemyPatrol>());
-                            obj.GetComponent<EnemyProperties>().GetEnemyInfo();
+                            enemiesList.Add(enemyObject.GetComponent<EnemyPatrol>());
+                            enemyObject.GetComponent<EnemyProperties>().GetEnemyInfo();
                         }
-                        else if (obj.GetComponent<NarrativeEnemyBehaviour>() != null)
+                        else if (enemyObject.GetComponent<NarrativeEnemyBehaviour>() != null)
                         {
-                            obj.GetComponent<NarrativeEnemyBehaviour>().CalculateBounds();
+                            enemyObject.GetComponent<NarrativeEnemyBehaviour>().CalculateBounds();
                             // A narrative enemy with no action defaults to the death action.
                             if (asset.actionType == ActionType.None)
                             {
-                                obj.GetComponent<NarrativeEnemyBehaviour>().CurrentType = ActionType.Death;
+                                enemyObject.GetComponent<NarrativeEnemyBehaviour>().CurrentType = ActionType.Death;
                             }
                             else
                             {
-                                obj.GetComponent<NarrativeEnemyBehaviour>().CurrentType = asset.actionType;
+                                enemyObject.GetComponent<NarrativeEnemyBehaviour>().CurrentType = asset.actionType;
                             }
                         }
 
                         // Disabling is done after the components are set up, so inactive enemies
                         // are still counted and named.
-                        obj.gameObject.SetActive(asset.activeStatus);
-                        obj.name = string.Empty + count;
+                        enemyObject.gameObject.SetActive(asset.activeStatus);
+                        enemyObject.name = string.Empty + count;
                         count++;
                     }
                 }
@@ -281,19 +281,19 @@ public class EnemyController : MonoBehaviour
     {
         yield return new WaitForEndOfFrame();
         string selectedLevelName = GameManager.Instance.CurrentBaseName;
-        MissionBaseLoader laoder = FindObjectOfType<MissionBaseLoader>();
+        MissionBaseLoader loader = FindObjectOfType<MissionBaseLoader>();
         if (selectedLevelName.Length == 0)
         {
-            selectedLevelName = laoder.levelname;
+            selectedLevelName = loader.levelname;
         }
-        GameObject levelAssets = laoder.transform.Find("Characters").gameObject;
+        GameObject levelAssets = loader.transform.Find("Characters").gameObject;
 
         string assetPath = "DataFiles/LevelCharacters/" + selectedLevelName + "_Characters";
-        TextAsset txt = Resources.Load<TextAsset>(assetPath);
+        TextAsset charactersFile = Resources.Load<TextAsset>(assetPath);
 
-        if (txt != null)
+        if (charactersFile != null)
         {
-            GameCharacterModal assetsdata = JsonUtility.FromJson<GameCharacterModal>(txt.text);
+            GameCharacterModal assetsdata = JsonUtility.FromJson<GameCharacterModal>(charactersFile.text);
             // This clears the sentry list, so enemies loaded by CreateEnemyCharacters are kept.
             sentryGunsList.Clear();
             int count = 1;
@@ -302,29 +302,29 @@ public class EnemyController : MonoBehaviour
                 if (asset.objectType == CharacterType.kSentryGun)
                 {
                     string path = asset.path;
-                    GameObject obj = null;
+                    GameObject sentryObject = null;
                     if (Resources.Load(path))
                     {
-                        obj = Instantiate(Resources.Load(path)) as GameObject;
+                        sentryObject = Instantiate(Resources.Load(path)) as GameObject;
                     }
                     else
                     {
                         path = asset.path;
                         if (Resources.Load(path))
                         {
-                            obj = Instantiate(Resources.Load(path)) as GameObject;
+                            sentryObject = Instantiate(Resources.Load(path)) as GameObject;
                         }
                     }
                     // The component is added before the null check, so a path that fails to load
                     // throws here instead of being skipped.
-                    sentryGunsList.Add(obj.GetComponent<SentryGun>());
-                    if (obj != null)
+                    sentryGunsList.Add(sentryObject.GetComponent<SentryGun>());
+                    if (sentryObject != null)
                     {
-                        obj.transform.position = asset.position;
-                        obj.transform.localScale = asset.scale;
-                        obj.transform.eulerAngles = asset.rotation;
-                        obj.transform.SetParent(levelAssets.transform);
-                        obj.name = "sentry" + count;
+                        sentryObject.transform.position = asset.position;
+                        sentryObject.transform.localScale = asset.scale;
+                        sentryObject.transform.eulerAngles = asset.rotation;
+                        sentryObject.transform.SetParent(levelAssets.transform);
+                        sentryObject.name = "sentry" + count;
                         count++;
                     }
                 }
@@ -628,7 +628,7 @@ public class EnemyController : MonoBehaviour
         for (int i = 0; i < sentryGunsList.Count; i++)
         {
 
-            SentryGun sentryGun = sentryGunsList[i] as SentryGun;
+            SentryGun sentryGun = sentryGunsList[i];
             if (!sentryGun.isSentryGunDied && sentryGun.playerDetected)
             {
                 LevelManager.Instance.playerController.IsPlayerInCombatMode = true;
@@ -638,7 +638,7 @@ public class EnemyController : MonoBehaviour
         }
         for (int i = 0; i < wallTurretsList.Count; i++)
         {
-            WallTurret wallTurret = wallTurretsList[i] as WallTurret;
+            WallTurret wallTurret = wallTurretsList[i];
             if (!wallTurret.isTurretDead && wallTurret.playerDetected)
             {
                 LevelManager.Instance.playerController.IsPlayerInCombatMode = true;
@@ -1100,7 +1100,7 @@ public class EnemyController : MonoBehaviour
             GameManager.Instance.replayManager.saveSlots(data);
         }
        
-        GameObject obj = null;
+        GameObject enemyObject = null;
 
 
         // Loading the bundle yields for at least one frame, so several CreateEnemy coroutines
@@ -1116,34 +1116,34 @@ public class EnemyController : MonoBehaviour
             GameManager.Instance.assetBundleManager.GetAssetFromBundle(bundleName, assetName) as GameObject;
         if (assetObj != null)
         {
-            obj = Instantiate(assetObj);
+            enemyObject = Instantiate(assetObj);
         }
 
         // The component is added before any transform or flag is set, so id below equals the list
         // count including this enemy, e.g. the fourth enemy gets id 4.
-        enemiesList.Add(obj.GetComponent<EnemyPatrol>());
-        obj.transform.position = position;
-        obj.transform.SetParent(levelAssets.transform);
-        obj.GetComponent<EnemyPatrol>().patrolDisable = patrolDisable;
-        obj.GetComponent<EnemyPatrol>().IsFacingRight = facing;
-        obj.GetComponent<EnemyPatrol>().isEnemySpawned = true;
+        enemiesList.Add(enemyObject.GetComponent<EnemyPatrol>());
+        enemyObject.transform.position = position;
+        enemyObject.transform.SetParent(levelAssets.transform);
+        enemyObject.GetComponent<EnemyPatrol>().patrolDisable = patrolDisable;
+        enemyObject.GetComponent<EnemyPatrol>().IsFacingRight = facing;
+        enemyObject.GetComponent<EnemyPatrol>().isEnemySpawned = true;
         // Only lift spawns pass patrolDisable true, so this flag doubles as the marker for an
         // enemy that came from a lift.
         if (patrolDisable)
         {
-            obj.GetComponent<EnemyPatrol>().isEnemySpawnedAtLift = true;
+            enemyObject.GetComponent<EnemyPatrol>().isEnemySpawnedAtLift = true;
         }
         else
         {
-            obj.GetComponent<EnemyPatrol>().isEnemySpawnedAtLift = false;
+            enemyObject.GetComponent<EnemyPatrol>().isEnemySpawnedAtLift = false;
         }
         // In CAMPAIGN_MANUAL_LEVEL spawned enemies keep the prefab's id, so GetEnemyInReplay and
         // IsEnemyDead can match the wrong enemy or several enemies there.
         if (GameManager.Instance.levelStates.LevelType != LOADED_LEVEL_TYPE.CAMPAIGN_MANUAL_LEVEL)
         {
-            obj.GetComponent<EnemyPatrol>().id = enemiesList.Count;
+            enemyObject.GetComponent<EnemyPatrol>().id = enemiesList.Count;
         }
-        obj.GetComponent<EnemyProperties>().GetEnemyInfo();
+        enemyObject.GetComponent<EnemyProperties>().GetEnemyInfo();
     }
 
     public void CreateSpawnEnemInReplay(Vector3 position,bool facing,bool patrolDisable,EnemyType type)
@@ -1275,7 +1275,7 @@ public class EnemyController : MonoBehaviour
         string assetName = path.Replace("Prefabs/Lvl_Prefabs/BBEnemies/", string.Empty);
         string bundleName = assetName + "_base";
 
-        GameObject obj = null;
+        GameObject enemyObject = null;
         if (!GameManager.Instance.assetBundleManager.IsBundleLoaded(bundleName))
         {
             yield return StartCoroutine(GameManager.Instance.assetBundleManager.LoadBundleOnRunTIme(
@@ -1287,16 +1287,16 @@ public class EnemyController : MonoBehaviour
                 GameObject;
         if (assetObj != null)
         {
-            obj = Instantiate(assetObj);
+            enemyObject = Instantiate(assetObj);
         }
 
 
-        enemiesList.Add(obj.GetComponent<EnemyPatrol>());
-        obj.transform.position = position;
-        obj.GetComponent<EnemyPatrol>().patrolDisable = true;
-        obj.GetComponent<EnemyProperties>().currentEnemyType = enemyData.type;
+        enemiesList.Add(enemyObject.GetComponent<EnemyPatrol>());
+        enemyObject.transform.position = position;
+        enemyObject.GetComponent<EnemyPatrol>().patrolDisable = true;
+        enemyObject.GetComponent<EnemyProperties>().currentEnemyType = enemyData.type;
 
-        obj.GetComponent<EnemyPatrol>().CalculateBounds();
+        enemyObject.GetComponent<EnemyPatrol>().CalculateBounds();
     }
 
 
