@@ -332,9 +332,9 @@ public class MainDriver : MonoBehaviour
                 {
                     // Random.Range with ints excludes the maximum, so the suffix runs from 100 to
                     // 399.
-                    int name = Random.Range(100, 400);
+                    int guestSuffix = Random.Range(100, 400);
                     engageCost.text = GameManager.Instance.pvpController.pvpSearchCost().ToString();
-                    pvpuserName.text = "GUEST" + name;
+                    pvpuserName.text = "GUEST" + guestSuffix;
                     if (GameManager.Instance.pvpController.currentGuestName.Length > 0)
                     {
                         pvpuserName.text = GameManager.Instance.pvpController.currentGuestName.ToUpper();
@@ -355,10 +355,10 @@ public class MainDriver : MonoBehaviour
                 }
                 else
                 {
-                    int name = Random.Range(100, 400);
+                    int guestSuffix = Random.Range(100, 400);
                     engageCost.text = GameManager.Instance.pvpController.pvpSearchCost().ToString();
                     nextButton.SetActive(false);
-                    pvpuserName.text = "GUEST" + name;
+                    pvpuserName.text = "GUEST" + guestSuffix;
                     if (GameManager.Instance.pvpController.currentGuestName.Length > 0)
                     {
                         pvpuserName.text = GameManager.Instance.pvpController.currentGuestName.ToUpper();
@@ -734,21 +734,21 @@ public class MainDriver : MonoBehaviour
         // NO PAUSE for AR mode
 		if (LevelManager.Instance.cameraController.GetState () == CameraController.CameraState.ARMode)
 			return;
-        LevelModel name = null;
+        LevelModel currentLevel = null;
         if (GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.BASE_BUILDER_PLAY_TEST || GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.PVP)
         {
-            name = GameManager.Instance.skDataHolder.GetLevel("BaseBuilder");
+            currentLevel = GameManager.Instance.skDataHolder.GetLevel("BaseBuilder");
         }
         else
         {
-             name = GameManager.Instance.skDataHolder.GetLevel(GameManager.Instance.gameSessionHandler.currentLevel);
+             currentLevel = GameManager.Instance.skDataHolder.GetLevel(GameManager.Instance.gameSessionHandler.currentLevel);
         }
-        if (name != null)
+        if (currentLevel != null)
         {
             var selectParameters = new Dictionary<string, object>();
-            selectParameters.Add("ChapterCode", name.objectName);
-            selectParameters.Add("episodeNode", name.episodeName);
-            selectParameters.Add("Region", name.region);            
+            selectParameters.Add("ChapterCode", currentLevel.objectName);
+            selectParameters.Add("episodeNode", currentLevel.episodeName);
+            selectParameters.Add("Region", currentLevel.region);            
 
             selectParameters.Add("currentPlayerLevel", GameManager.Instance.gameSessionHandler.level.ToString());
 			selectParameters.Add("securitylevelnumber", GameManager.Instance.gameSessionHandler.FetchLevel().ToString());
@@ -810,10 +810,10 @@ public class MainDriver : MonoBehaviour
         // get extents base 
         string baseMapName = GameManager.Instance.CurrentBaseName;
         // An empty base name falls back to the level name of a MissionBaseLoader in the scene. If
-        // none exists, bb is null and this throws.
+        // none exists, missionBaseLoader is null and this throws.
         if (baseMapName.Length == 0) {
-            MissionBaseLoader bb = FindObjectOfType<MissionBaseLoader>();
-            baseMapName = bb.levelname;
+            MissionBaseLoader missionBaseLoader = FindObjectOfType<MissionBaseLoader>();
+            baseMapName = missionBaseLoader.levelname;
         }
         LevelManager.Instance.objectiveController.Init(baseMapName);
         // The HUD appears one second later, giving the camera zoom time to finish.
@@ -1154,9 +1154,9 @@ public class MainDriver : MonoBehaviour
 				battleEndTime--;
 
 				// We need to show 2 min as 1.59 sec 
-				int mintue = battleEndTime / 60;
-				string minString = mintue.ToString ();
-				int seconds = (battleEndTime - (mintue * 60));
+				int minutes = battleEndTime / 60;
+				string minString = minutes.ToString ();
+				int seconds = (battleEndTime - (minutes * 60));
 				string secString = seconds.ToString ();
 				// Pads single-digit seconds, so 65 shows as "1:05" and not "1:5".
 				if (seconds < 10) {
@@ -1215,7 +1215,7 @@ public class MainDriver : MonoBehaviour
 		if (livesFillerImg != null) {
 			// totalLives of 0 gives a float division by zero, which yields infinity or NaN rather
 			// than an exception.
-			livesFillerImg.fillAmount = (float)livesLeft / (float)totalLives;
+			livesFillerImg.fillAmount = (float)livesLeft / totalLives;
 		}
 	}
 
@@ -1259,10 +1259,9 @@ public class MainDriver : MonoBehaviour
 		if (GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.PVP || GameManager.Instance.levelStates.LevelType == LOADED_LEVEL_TYPE.LEVEL_REPLAY) {
 			
 				
-			BaseLootController lootCotroller = LevelManager.Instance.lootController;
-			long intelAvialable = lootCotroller.totalIntel;
+			long intelAvailable = LevelManager.Instance.lootController.totalIntel;
 
-			pvpIntelAvailableText.text = collectedIntel.ToString () + "/" + intelAvialable;
+			pvpIntelAvailableText.text = collectedIntel.ToString () + "/" + intelAvailable;
 		}
     }
 
@@ -1591,8 +1590,8 @@ public class MainDriver : MonoBehaviour
 			selectParameters.Add("honorPoints",string.Empty + GameManager.Instance.gameSessionHandler.honorPoints);
 			AnalyticsManager.FireAnalyticsEvent ("PvP_Search_Quit", selectParameters);
 			// remove the energy from pvp
-			int equippedE = GameManager.Instance.gameSessionHandler.totalEqipedEnergy ();
-			GameManager.Instance.gameSessionHandler.UpdateEnergy (-equippedE);
+			int equippedEnergy = GameManager.Instance.gameSessionHandler.totalEqipedEnergy ();
+			GameManager.Instance.gameSessionHandler.UpdateEnergy (-equippedEnergy);
 		}
 
         GameManager.Instance.LoadScene("BaseBuilder", "", LOADED_LEVEL_TYPE.BASEB_UILDER_EDITOR);
@@ -1660,17 +1659,17 @@ public class MainDriver : MonoBehaviour
 		}
 
 		if (visibleItemsCount == 4) {
-			RectTransform tr = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
-			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (600, tr.sizeDelta.y);
+			RectTransform bgPanelRect = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
+			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (600, bgPanelRect.sizeDelta.y);
 		} else if (visibleItemsCount == 3) {
-			RectTransform tr = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
-			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (500, tr.sizeDelta.y);
+			RectTransform bgPanelRect = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
+			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (500, bgPanelRect.sizeDelta.y);
 		} else if (visibleItemsCount == 2) {
-			RectTransform tr = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
-			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (400, tr.sizeDelta.y);
+			RectTransform bgPanelRect = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
+			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (400, bgPanelRect.sizeDelta.y);
 		} else if (visibleItemsCount <= 1) {
-			RectTransform tr = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
-			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (300, tr.sizeDelta.y);
+			RectTransform bgPanelRect = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
+			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (300, bgPanelRect.sizeDelta.y);
 		}
 
         if(withAnim) {
@@ -1698,15 +1697,15 @@ public class MainDriver : MonoBehaviour
         }
 	}
 
-    void AnimateText(Transform tt) {
+    void AnimateText(Transform panel) {
         // Pulses the panel to 0.8 scale after a 0.3 s delay and then back to full size. Each tween
         // destroys itself when it completes.
         GoTweenConfig scaleTo2 = new GoTweenConfig().scale(new Vector3(0.8f, 0.8f, 0.8f), false);
         scaleTo2.setDelay(0.3f);
-        GoTween tween = Go.to(tt, 0.4f, scaleTo2);
+        GoTween tween = Go.to(panel, 0.4f, scaleTo2);
         tween.setOnCompleteHandler((c) => {
             tween.destroy();
-            GoTween scaleTween = Go.to(tt, 0.4f, new GoTweenConfig().scale(new Vector3(1.0f, 1.0f, 1.0f), false));
+            GoTween scaleTween = Go.to(panel, 0.4f, new GoTweenConfig().scale(new Vector3(1.0f, 1.0f, 1.0f), false));
             scaleTween.setOnCompleteHandler((e) => { scaleTween.destroy(); });
         });
     }
@@ -2129,14 +2128,14 @@ public class MainDriver : MonoBehaviour
 		}
 
 		if (visibleItemsCount == 4) {
-			RectTransform tr = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
-			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (800, tr.sizeDelta.y);
+			RectTransform bgPanelRect = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
+			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (800, bgPanelRect.sizeDelta.y);
 		} else if (visibleItemsCount == 3) {
-			RectTransform tr = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
-			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (700, tr.sizeDelta.y);
+			RectTransform bgPanelRect = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
+			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (700, bgPanelRect.sizeDelta.y);
 		} else if (visibleItemsCount <= 2) {
-			RectTransform tr = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
-			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (600, tr.sizeDelta.y);
+			RectTransform bgPanelRect = missionBottomHUD.bgPanel.GetComponent<RectTransform> ();
+			missionBottomHUD.bgPanel.GetComponent<RectTransform> ().sizeDelta = new Vector2 (600, bgPanelRect.sizeDelta.y);
 		}
 			
 
