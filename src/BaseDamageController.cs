@@ -18,24 +18,21 @@ public class BaseDamageController
 		this.damageStarAwarded = false;
 		this.starsCount = 0;
 		this.curResDamageCount = 0;
-		List<GridItemModel> list = GameManager.Instance.gameSessionHandler.ObjectOccurence("o13", "oc6", true);
-		this.computersCount = (float)list.Count;
-		Debug.Log("computeritems: " + list.Count);
-		List<GridItemModel> list2 = GameManager.Instance.gameSessionHandler.ObjectOccurence("o14", "oc6", true);
-		this.serversCount = (float)list2.Count;
-		Debug.Log("serveritems: " + list2.Count);
-		List<GridItemModel> list3 = GameManager.Instance.gameSessionHandler.ObjectOccurence("o9", "oc5", true);
-		this.camerasCount = (float)list3.Count;
-		List<GridItemModel> list4 = GameManager.Instance.gameSessionHandler.ObjectOccurence("o10", "oc5", true);
-		this.sentryGunsCount = (float)list4.Count;
-		List<EnemyPatrol> list5 = LevelManager.Instance.enemyController.enemiesList;
-		this.enemiesCount = (float)list5.Count;
+		List<GridItemModel> computers = GameManager.Instance.gameSessionHandler.ObjectOccurence("o13", "oc6", true);
+		this.computersCount = computers.Count;
+		Debug.Log("computeritems: " + computers.Count);
+		List<GridItemModel> servers = GameManager.Instance.gameSessionHandler.ObjectOccurence("o14", "oc6", true);
+		this.serversCount = servers.Count;
+		Debug.Log("serveritems: " + servers.Count);
+		this.camerasCount = GameManager.Instance.gameSessionHandler.ObjectOccurence("o9", "oc5", true).Count;
+		this.sentryGunsCount = GameManager.Instance.gameSessionHandler.ObjectOccurence("o10", "oc5", true).Count;
+		this.enemiesCount = LevelManager.Instance.enemyController.enemiesList.Count;
 		this.resourceDamageCount = this.computersCount + this.serversCount;
 		this.defenceDamageCount = this.camerasCount + this.sentryGunsCount + this.enemiesCount;
 		// Each damageable item is worth an equal share of 100, rounded up. Example: 4 resource
 		// items, 5 defences and 1 security room give ceil(100/10) = 10 per item. With many items
 		// the rounding up means the total can reach 100 before every item is destroyed.
-		this.damageValue = (float)Mathf.CeilToInt(100f / (this.resourceDamageCount + this.defenceDamageCount + (float)this.securityRoomsCount));
+		this.damageValue = Mathf.CeilToInt(100f / (this.resourceDamageCount + this.defenceDamageCount + this.securityRoomsCount));
 		Debug.Log(string.Concat(new object[]
 		{
 			"DamagableItems: ",
@@ -58,10 +55,9 @@ public class BaseDamageController
 		}
 		// Enemies can die during the raid, so the per-item value is recomputed from the live enemy
 		// list on every hit.
-		List<EnemyPatrol> list = LevelManager.Instance.enemyController.enemiesList;
-		this.enemiesCount = (float)list.Count;
+		this.enemiesCount = LevelManager.Instance.enemyController.enemiesList.Count;
 		this.defenceDamageCount = this.camerasCount + this.sentryGunsCount + this.enemiesCount;
-		this.damageValue = (float)Mathf.CeilToInt(100f / (this.resourceDamageCount + this.defenceDamageCount + (float)this.securityRoomsCount));
+		this.damageValue = Mathf.CeilToInt(100f / (this.resourceDamageCount + this.defenceDamageCount + this.securityRoomsCount));
 		Debug.Log(string.Concat(new object[]
 		{
 			"DamagableItems: ",
@@ -78,29 +74,28 @@ public class BaseDamageController
 		{
 			this.curResDamageCount++;
 		}
-		int num = 0;
-		num = (int)this.damageValue;
+		int hitDamage = (int)this.damageValue;
 		// Clamp so the running total cannot pass 100. Example: at 95 with a 10-point hit, only 5
 		// is added.
-		if (this.currentDamage + num > 100)
+		if (this.currentDamage + hitDamage > 100)
 		{
-			num = 100 - this.currentDamage;
+			hitDamage = 100 - this.currentDamage;
 		}
-		float num2 = 0.4f;
-		float num3 = 0.7f;
+		float firstStarShare = 0.4f;
+		float secondStarShare = 0.7f;
 		// If the base has no computers or servers this divides by zero, and the float result is
 		// infinity or NaN.
-		float num4 = (float)this.curResDamageCount / this.resourceDamageCount;
+		float resourceDamageShare = (float)this.curResDamageCount / this.resourceDamageCount;
 		// The first star needs 40% or more of resource buildings hit, and is only given while
 		// no star is held yet.
-		if (num4 >= num2 && this.starsCount == 0)
+		if (resourceDamageShare >= firstStarShare && this.starsCount == 0)
 		{
 			this.starsCount = 1;
 			LevelManager.Instance.mainDriver.ShowPvpPopUp(LocalizationManager.Instance.GetText("40baseDestroyed").ToUpper());
 		}
 		// The second star needs the first already held, so jumping straight past 70% in one hit
 		// gives the first star and then the second on that same call.
-		if (num4 >= num3 && !this.damageStarAwarded && this.starsCount == 1)
+		if (resourceDamageShare >= secondStarShare && !this.damageStarAwarded && this.starsCount == 1)
 		{
 			this.damageStarAwarded = true;
 			LevelManager.Instance.mainDriver.ShowPvpPopUp(LocalizationManager.Instance.GetText("70baseDestroyed").ToUpper());
@@ -114,7 +109,7 @@ public class BaseDamageController
 			LevelManager.Instance.mainDriver.ShowPvpPopUp(LocalizationManager.Instance.GetText("securityRoomBreached").ToUpper());
 			this.PerformLevelCompletionAnimations();
 		}
-		this.currentDamage += num;
+		this.currentDamage += hitDamage;
 		// Reaching 100 damage also forces three stars, but unlike the security room it does not
 		// start the end sequence.
 		if (this.currentDamage >= 100)
@@ -142,27 +137,27 @@ public class BaseDamageController
 	/// </summary>
 	private void PerformLevelCompletionAnimations()
 	{
-		List<GameObject> list = new List<GameObject>();
+		List<GameObject> sweepObjects = new List<GameObject>();
 		SecurityRoom[] rooms = LevelManager.Instance.rooms;
 		CCCameraController[] cameras = LevelManager.Instance.cameras;
 		SentryGun[] sentryGuns = LevelManager.Instance.sentryGuns;
-		List<EnemyPatrol> list2 = LevelManager.Instance.enemyController.enemiesList;
-		int num = 2;
-		int num2 = 3;
-		int num3 = 1;
-		int num4 = 1;
-		int num5 = 0;
-		int num6 = 0;
-		int num7 = 0;
-		int num8 = 0;
+		List<EnemyPatrol> enemies = LevelManager.Instance.enemyController.enemiesList;
+		int maxEnemies = 2;
+		int maxRooms = 3;
+		int maxCameras = 1;
+		int maxSentryGuns = 1;
+		int enemiesPicked = 0;
+		int roomsPicked = 0;
+		int camerasPicked = 0;
+		int sentryGunsPicked = 0;
 		foreach (SecurityRoom securityRoom in rooms)
 		{
 			if (!securityRoom.isMainSystem && !securityRoom.isHacked)
 			{
-				if (num6 < num2)
+				if (roomsPicked < maxRooms)
 				{
-					list.Add(securityRoom.gameObject);
-					num6++;
+					sweepObjects.Add(securityRoom.gameObject);
+					roomsPicked++;
 				}
 				else
 				{
@@ -170,14 +165,14 @@ public class BaseDamageController
 				}
 			}
 		}
-		foreach (EnemyPatrol enemyPatrol in list2)
+		foreach (EnemyPatrol enemyPatrol in enemies)
 		{
 			if (!enemyPatrol.isEnemyDied)
 			{
-				if (num5 < num)
+				if (enemiesPicked < maxEnemies)
 				{
-					list.Add(enemyPatrol.gameObject);
-					num5++;
+					sweepObjects.Add(enemyPatrol.gameObject);
+					enemiesPicked++;
 				}
 				else
 				{
@@ -190,10 +185,10 @@ public class BaseDamageController
 		{
 			if (!cccameraController.arHacked)
 			{
-				if (num7 < num3)
+				if (camerasPicked < maxCameras)
 				{
-					list.Add(cccameraController.gameObject);
-					num7++;
+					sweepObjects.Add(cccameraController.gameObject);
+					camerasPicked++;
 				}
 				else
 				{
@@ -205,10 +200,10 @@ public class BaseDamageController
 		{
 			if (!sentryGun.isSentryGunDied && !sentryGun.isSentryGunHacked)
 			{
-				if (num8 < num4)
+				if (sentryGunsPicked < maxSentryGuns)
 				{
-					list.Add(sentryGun.gameObject);
-					num8++;
+					sweepObjects.Add(sentryGun.gameObject);
+					sentryGunsPicked++;
 				}
 				else
 				{
@@ -217,7 +212,7 @@ public class BaseDamageController
 				}
 			}
 		}
-		this.PerformCameraMovementAndUnlockObjects(list);
+		this.PerformCameraMovementAndUnlockObjects(sweepObjects);
 	}
 
 	/// <summary>
@@ -277,8 +272,7 @@ public class BaseDamageController
 			this.camToMoveIndex++;
 			return;
 		}
-		CameraController cameraController2 = LevelManager.Instance.cameraController;
-		cameraController2.resetCameraToDefaultPosition(this.camDefaultPos, null, true);
+		LevelManager.Instance.cameraController.resetCameraToDefaultPosition(this.camDefaultPos, null, true);
 		this.EndLevel();
 	}
 
