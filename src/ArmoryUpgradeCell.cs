@@ -289,9 +289,9 @@ public class ArmoryUpgradeCell : MonoBehaviour
 			}
 			// Fill is the fraction of blueprints held; it can exceed 1, and a bluePrints value of
 			// 0 yields infinity or NaN.
-			float num = (float)bluePrintCount / (float)levelData.bluePrints;
-			bluePrintBgIcon.fillAmount = num;
-			bluePrintFillerIcon.fillAmount = num;
+			float bluePrintFill = (float)bluePrintCount / (float)levelData.bluePrints;
+			bluePrintBgIcon.fillAmount = bluePrintFill;
+			bluePrintFillerIcon.fillAmount = bluePrintFill;
 		}
 		// The upgrade area's parent is hidden when there is no level data or only a single level
 		// exists.
@@ -310,8 +310,7 @@ public class ArmoryUpgradeCell : MonoBehaviour
 		}
 		ammoCountText.text = levelData.ammoUseLimit.ToString();
 		// An ammo use limit of 0 means unlimited and is shown as the infinity sign.
-		int num = levelData.ammoUseLimit;
-		if (num == 0)
+		if (levelData.ammoUseLimit == 0)
 		{
 			ammoCountText.text = "∞";
 		}
@@ -353,10 +352,10 @@ public class ArmoryUpgradeCell : MonoBehaviour
 			}
 			else if (GameManager.Instance.gameSessionHandler.intel <= (float)lastAmmoCost)
 			{
-				int num = lastAmmoCost - (int)GameManager.Instance.gameSessionHandler.intel;
-				string text = LocalizationManager.Instance.GetText("moreIntel").ToUpper();
-				text = text.Replace("#", num.ToString());
-				GameManager.Instance.uiManager.AlertControllerInstance.ShowCommonAlert(LocalizationManager.Instance.GetText("alert").ToUpper(), text, string.Empty, string.Empty, AlertType.NormalOkAlert, null);
+				int intelNeeded = lastAmmoCost - (int)GameManager.Instance.gameSessionHandler.intel;
+				string message = LocalizationManager.Instance.GetText("moreIntel").ToUpper();
+				message = message.Replace("#", intelNeeded.ToString());
+				GameManager.Instance.uiManager.AlertControllerInstance.ShowCommonAlert(LocalizationManager.Instance.GetText("alert").ToUpper(), message, string.Empty, string.Empty, AlertType.NormalOkAlert, null);
 			}
 		}
 		else
@@ -383,10 +382,10 @@ public class ArmoryUpgradeCell : MonoBehaviour
 			}
 			else if (GameManager.Instance.gameSessionHandler.intel <= (float)ammoPackCost)
 			{
-				int num = ammoPackCost - (int)GameManager.Instance.gameSessionHandler.intel;
-				string text = LocalizationManager.Instance.GetText("moreIntel").ToUpper();
-				text = text.Replace("#", num.ToString());
-				GameManager.Instance.uiManager.AlertControllerInstance.ShowCommonAlert(LocalizationManager.Instance.GetText("alert").ToUpper(), text, string.Empty, string.Empty, AlertType.NormalOkAlert, null);
+				int intelNeeded = ammoPackCost - (int)GameManager.Instance.gameSessionHandler.intel;
+				string message = LocalizationManager.Instance.GetText("moreIntel").ToUpper();
+				message = message.Replace("#", intelNeeded.ToString());
+				GameManager.Instance.uiManager.AlertControllerInstance.ShowCommonAlert(LocalizationManager.Instance.GetText("alert").ToUpper(), message, string.Empty, string.Empty, AlertType.NormalOkAlert, null);
 			}
 			else if (ammoCount >= levelData.ammoMaxStorage)
 			{
@@ -451,14 +450,14 @@ public class ArmoryUpgradeCell : MonoBehaviour
 				// setData reloads levelData for the new level before the UI is redrawn.
 				setData();
 				setLevelUI();
-				Dictionary<string, object> dictionary = new Dictionary<string, object>();
-				dictionary.Add("currentPlayerLevel", string.Empty + GameManager.Instance.gameSessionHandler.level);
-				dictionary.Add("securitylevelnumber", string.Empty + GameManager.Instance.gameSessionHandler.FetchLevel());
-				dictionary.Add("totalIntel", string.Empty + GameManager.Instance.gameSessionHandler.intel);
-				dictionary.Add("totalBadges", string.Empty + GameManager.Instance.gameSessionHandler.badges);
-				dictionary.Add("Honorpoints", string.Empty + GameManager.Instance.gameSessionHandler.honorPoints);
-				dictionary.Add("weaponName", weaponData.objectCode + "_" + weaponData.objectLevel);
-				AnalyticsManager.FireAnalyticsEvent("Weapons_Upgrade", dictionary);
+				Dictionary<string, object> eventParameters = new Dictionary<string, object>();
+				eventParameters.Add("currentPlayerLevel", string.Empty + GameManager.Instance.gameSessionHandler.level);
+				eventParameters.Add("securitylevelnumber", string.Empty + GameManager.Instance.gameSessionHandler.FetchLevel());
+				eventParameters.Add("totalIntel", string.Empty + GameManager.Instance.gameSessionHandler.intel);
+				eventParameters.Add("totalBadges", string.Empty + GameManager.Instance.gameSessionHandler.badges);
+				eventParameters.Add("Honorpoints", string.Empty + GameManager.Instance.gameSessionHandler.honorPoints);
+				eventParameters.Add("weaponName", weaponData.objectCode + "_" + weaponData.objectLevel);
+				AnalyticsManager.FireAnalyticsEvent("Weapons_Upgrade", eventParameters);
 				// Upgrading this weapon code advances the knife-upgrade quest.
 				if (weaponData.objectCode == "o59")
 				{
@@ -467,18 +466,18 @@ public class ArmoryUpgradeCell : MonoBehaviour
 			}
 			else if (bluePrintCount < levelData.bluePrints)
 			{
-				int num = levelData.bluePrints - bluePrintCount;
-				string text = LocalizationManager.Instance.GetText("moreBadgesType").ToUpper();
-				text = text.Replace("#", num.ToString());
-				text = text.Replace("$", weaponData.bluePrintType.ToString());
-				GameManager.Instance.uiManager.AlertControllerInstance.ShowCommonAlert(LocalizationManager.Instance.GetText("alert").ToUpper(), text, string.Empty, string.Empty, AlertType.NormalOkAlert, null);
+				int bluePrintsNeeded = levelData.bluePrints - bluePrintCount;
+				string message = LocalizationManager.Instance.GetText("moreBadgesType").ToUpper();
+				message = message.Replace("#", bluePrintsNeeded.ToString());
+				message = message.Replace("$", weaponData.bluePrintType.ToString());
+				GameManager.Instance.uiManager.AlertControllerInstance.ShowCommonAlert(LocalizationManager.Instance.GetText("alert").ToUpper(), message, string.Empty, string.Empty, AlertType.NormalOkAlert, null);
 			}
 			else if (GameManager.Instance.gameSessionHandler.intel < (float)levelData.upgradeCost)
 			{
-				int num2 = levelData.upgradeCost - (int)GameManager.Instance.gameSessionHandler.intel;
-				string text2 = LocalizationManager.Instance.GetText("moreIntel").ToUpper();
-				text2 = text2.Replace("#", num2.ToString());
-				GameManager.Instance.uiManager.AlertControllerInstance.ShowCommonAlert(LocalizationManager.Instance.GetText("alert").ToUpper(), text2, string.Empty, string.Empty, AlertType.NormalOkAlert, null);
+				int intelNeeded = levelData.upgradeCost - (int)GameManager.Instance.gameSessionHandler.intel;
+				string message = LocalizationManager.Instance.GetText("moreIntel").ToUpper();
+				message = message.Replace("#", intelNeeded.ToString());
+				GameManager.Instance.uiManager.AlertControllerInstance.ShowCommonAlert(LocalizationManager.Instance.GetText("alert").ToUpper(), message, string.Empty, string.Empty, AlertType.NormalOkAlert, null);
 			}
 			else if (weaponData.armoryLevelData.Length <= levelNo)
 			{
@@ -504,21 +503,21 @@ public class ArmoryUpgradeCell : MonoBehaviour
 			lockPanel.SetActive(false);
 			unLockPanel.SetActive(true);
 			upgradePanel.SetActive(true);
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
-			dictionary.Add("weaponName", weaponData.objectName);
-			dictionary.Add("campaignLevel", string.Empty + GameManager.Instance.recentCompletedLevel);
-			dictionary.Add("playerLevel", string.Empty + GameManager.Instance.gameSessionHandler.level);
-			dictionary.Add("intelSpent", string.Empty + weaponData.weaponCost);
-			dictionary.Add("drivenType", "armory");
-			dictionary.Add("playingCampaignLevel", string.Empty + GameManager.Instance.gameSessionHandler.CurrentCampaignLevel);
-			AnalyticsManager.FireAnalyticsEvent("weapon_purchase", dictionary);
+			Dictionary<string, object> eventParameters = new Dictionary<string, object>();
+			eventParameters.Add("weaponName", weaponData.objectName);
+			eventParameters.Add("campaignLevel", string.Empty + GameManager.Instance.recentCompletedLevel);
+			eventParameters.Add("playerLevel", string.Empty + GameManager.Instance.gameSessionHandler.level);
+			eventParameters.Add("intelSpent", string.Empty + weaponData.weaponCost);
+			eventParameters.Add("drivenType", "armory");
+			eventParameters.Add("playingCampaignLevel", string.Empty + GameManager.Instance.gameSessionHandler.CurrentCampaignLevel);
+			AnalyticsManager.FireAnalyticsEvent("weapon_purchase", eventParameters);
 		}
 		else
 		{
-			int num = weaponData.weaponCost - (int)GameManager.Instance.gameSessionHandler.intel;
-			string text = LocalizationManager.Instance.GetText("moreIntel").ToUpper();
-			text = text.Replace("#", num.ToString());
-			GameManager.Instance.uiManager.AlertControllerInstance.ShowCommonAlert(LocalizationManager.Instance.GetText("alert").ToUpper(), text, LocalizationManager.Instance.GetText("cancel").ToUpper(), LocalizationManager.Instance.GetText("get").ToUpper(), AlertType.NormalOkCancelAlert, null);
+			int intelNeeded = weaponData.weaponCost - (int)GameManager.Instance.gameSessionHandler.intel;
+			string message = LocalizationManager.Instance.GetText("moreIntel").ToUpper();
+			message = message.Replace("#", intelNeeded.ToString());
+			GameManager.Instance.uiManager.AlertControllerInstance.ShowCommonAlert(LocalizationManager.Instance.GetText("alert").ToUpper(), message, LocalizationManager.Instance.GetText("cancel").ToUpper(), LocalizationManager.Instance.GetText("get").ToUpper(), AlertType.NormalOkCancelAlert, null);
 			AlertController alertControllerInstance = GameManager.Instance.uiManager.AlertControllerInstance;
 			// The dismiss handler removes itself on first call so repeated failed purchases do not
 			// stack duplicate handlers.
@@ -537,8 +536,8 @@ public class ArmoryUpgradeCell : MonoBehaviour
 			// nothing.
 			if (GameManager.Instance.sceneSwitcher.CurrentLoadedLevel() == "LevelMapScene")
 			{
-				GameObject gameObject = GameManager.Instance.uiManager.CreateScreen("OffersPanel", true, string.Empty, false);
-				gameObject.GetComponent<CurrencyStoreScreen>().OfferContentSelected("Intel");
+				GameObject offersPanel = GameManager.Instance.uiManager.CreateScreen("OffersPanel", true, string.Empty, false);
+				offersPanel.GetComponent<CurrencyStoreScreen>().OfferContentSelected("Intel");
 			}
 			else if (GameManager.Instance.sceneSwitcher.CurrentLoadedLevel() == "BaseBuilder")
 			{
