@@ -90,9 +90,9 @@ public partial class EnemyPatrol : MonoBehaviour
 	{
 		if (base.GetComponentInChildren<EnemyModeIndicator>() != null)
 		{
-			GameObject gameObject = base.GetComponentInChildren<EnemyModeIndicator>().gameObject;
-			gameObject.GetComponent<EnemyModeIndicator>().ResetAllModes();
-			UnityEngine.Object.Destroy(gameObject);
+			GameObject indicator = base.GetComponentInChildren<EnemyModeIndicator>().gameObject;
+			indicator.GetComponent<EnemyModeIndicator>().ResetAllModes();
+			UnityEngine.Object.Destroy(indicator);
 		}
 		this.progressBar = null;
 		// Delayed by 0.2 s so the Destroy above has taken effect, otherwise GetComponentInChildren
@@ -104,14 +104,14 @@ public partial class EnemyPatrol : MonoBehaviour
 	{
 		if (base.GetComponentInChildren<EnemyModeIndicator>() != null)
 		{
-			GameObject gameObject = base.GetComponentInChildren<EnemyModeIndicator>().gameObject;
+			GameObject indicator = base.GetComponentInChildren<EnemyModeIndicator>().gameObject;
 			if (base.transform.localScale.x > 0f)
 			{
-				gameObject.transform.eulerAngles = new Vector3(gameObject.transform.rotation.x, 0f, gameObject.transform.rotation.z);
+				indicator.transform.eulerAngles = new Vector3(indicator.transform.rotation.x, 0f, indicator.transform.rotation.z);
 			}
 			else
 			{
-				gameObject.transform.eulerAngles = new Vector3(gameObject.transform.rotation.x, 180f, gameObject.transform.rotation.z);
+				indicator.transform.eulerAngles = new Vector3(indicator.transform.rotation.x, 180f, indicator.transform.rotation.z);
 			}
 		}
 	}
@@ -265,7 +265,7 @@ public partial class EnemyPatrol : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 center = new Vector3(this.boxCollider.bounds.center.x, this.boxCollider.bounds.center.y + this.boxCollider.size.y / 2f, base.transform.position.z);
+		Vector3 enemyTop = new Vector3(this.boxCollider.bounds.center.x, this.boxCollider.bounds.center.y + this.boxCollider.size.y / 2f, base.transform.position.z);
 		// canSeePlayer is reused as the obstruction flag; in the cling case below it is replaced
 		// by a Ground raycast result, which also drives the hiding of ranged buttons at the end.
 		bool enemyObstructingLineOfSight = !this.canSeePlayer;
@@ -355,10 +355,10 @@ public partial class EnemyPatrol : MonoBehaviour
 				this.DisableStatusForButtons(null);
 			}
 		}
-		Vector3 center2 = new Vector3(this.player.PlayerBoxCollider.bounds.center.x, this.player.PlayerBoxCollider.bounds.max.y, this.player.transform.position.z);
+		Vector3 playerTop = new Vector3(this.player.PlayerBoxCollider.bounds.center.x, this.player.PlayerBoxCollider.bounds.max.y, this.player.transform.position.z);
 		if (this.player.InClingEffect && !this.canSeePlayerFromGlass && !this.playerDetected)
 		{
-			enemyObstructingLineOfSight = this.CheckForGroundOrBalconyLayer(center, center2, LayerMask.NameToLayer("Ground"));
+			enemyObstructingLineOfSight = this.CheckForGroundOrBalconyLayer(enemyTop, playerTop, LayerMask.NameToLayer("Ground"));
 			// Clinging player: close attacks are offered within 32 units if no ground lies between
 			// the guard's head and the top of the player.
 			if (!this.isEnemyDied && !enemyObstructingLineOfSight && base.GetComponentInChildren<EnemyModeIndicator>() == null && Vector3.Distance(this.player.transform.position, base.transform.position) < 32f && !this.enemyFallDown)
@@ -371,16 +371,16 @@ public partial class EnemyPatrol : MonoBehaviour
 						// A guard above the player is reachable only near the patrol end the
 						// player faces, within 6 units. At leftPatrolEndPosition.x=20 that means
 						// enemy x up to 26.
-						int num = (int)this.leftPatrolEndPosition.x;
-						if (enemyXPos <= num + 6)
+						int leftEndXPos = (int)this.leftPatrolEndPosition.x;
+						if (enemyXPos <= leftEndXPos + 6)
 						{
 							this.ShowNearAttackWeapons(true);
 						}
 					}
 					else
 					{
-						int num2 = (int)this.rightPatrolEndPosition.x;
-						if (enemyXPos >= num2 - 6)
+						int rightEndXPos = (int)this.rightPatrolEndPosition.x;
+						if (enemyXPos >= rightEndXPos - 6)
 						{
 							this.ShowNearAttackWeapons(true);
 						}
@@ -388,12 +388,12 @@ public partial class EnemyPatrol : MonoBehaviour
 				}
 				else
 				{
-					int num3 = (int)this.player.transform.position.x;
+					int playerXPos = (int)this.player.transform.position.x;
 					// A guard below or level with the player must be within 5 units in x. For a
 					// player at x=40 that is 35 to 45 after truncation to int.
-					int num4 = num3 - 5;
-					int num5 = num3 + 5;
-					if (enemyXPos >= num4 && enemyXPos <= num5)
+					int minEnemyXPos = playerXPos - 5;
+					int maxEnemyXPos = playerXPos + 5;
+					if (enemyXPos >= minEnemyXPos && enemyXPos <= maxEnemyXPos)
 					{
 						this.ShowNearAttackWeapons(true);
 					}
@@ -410,8 +410,8 @@ public partial class EnemyPatrol : MonoBehaviour
 			{
 				if (this.player.IsFacingRight)
 				{
-					int num6 = (int)this.leftPatrolEndPosition.x;
-					if (enemyXPos2 > num6 + 6)
+					int leftEndXPos = (int)this.leftPatrolEndPosition.x;
+					if (enemyXPos2 > leftEndXPos + 6)
 					{
 						this.SetVisibilityStatusForShoeKnifeButton(false);
 						this.SetVisibilityStatusForKnifeButton(false);
@@ -419,8 +419,8 @@ public partial class EnemyPatrol : MonoBehaviour
 				}
 				else
 				{
-					int num7 = (int)this.rightPatrolEndPosition.x;
-					if (enemyXPos2 < num7 - 6)
+					int rightEndXPos = (int)this.rightPatrolEndPosition.x;
+					if (enemyXPos2 < rightEndXPos - 6)
 					{
 						this.SetVisibilityStatusForShoeKnifeButton(false);
 						this.SetVisibilityStatusForKnifeButton(false);
@@ -429,10 +429,10 @@ public partial class EnemyPatrol : MonoBehaviour
 			}
 			else
 			{
-				int num8 = (int)this.player.transform.position.x;
-				int num9 = num8 - 5;
-				int num10 = num8 + 5;
-				if (enemyXPos2 < num9 || enemyXPos2 > num10)
+				int playerXPos = (int)this.player.transform.position.x;
+				int minEnemyXPos = playerXPos - 5;
+				int maxEnemyXPos = playerXPos + 5;
+				if (enemyXPos2 < minEnemyXPos || enemyXPos2 > maxEnemyXPos)
 				{
 					this.SetVisibilityStatusForShoeKnifeButton(false);
 					this.SetVisibilityStatusForKnifeButton(false);
@@ -594,7 +594,7 @@ public partial class EnemyPatrol : MonoBehaviour
 		this.FallDown(0);
 		// Knocked 5 units away from the side the guard faces over 0.5 s; the tween destroys itself
 		// once it finishes.
-		GoTween tween = Go.to(base.transform, 0.5f, new GoTweenConfig().position(new Vector3(base.transform.position.x + (float)((!this.IsFacingRight) ? 5 : -5), base.transform.position.y, base.transform.position.z), false));
+		GoTween tween = Go.to(base.transform, 0.5f, new GoTweenConfig().position(new Vector3(base.transform.position.x + ((!this.IsFacingRight) ? 5 : -5), base.transform.position.y, base.transform.position.z), false));
 		tween.setOnCompleteHandler(delegate(AbstractGoTween e)
 		{
 			tween.destroy();
@@ -749,17 +749,17 @@ public partial class EnemyPatrol : MonoBehaviour
 
 	private bool IsEnemyAndPlayerAreInSameRoom()
 	{
-		int layer = LayerMask.NameToLayer("Room");
-		int layer2 = LayerMask.NameToLayer("Ground");
-		LayerMask mask = 1 << layer | 1 << layer2;
+		int roomLayer = LayerMask.NameToLayer("Room");
+		int groundLayer = LayerMask.NameToLayer("Ground");
+		LayerMask mask = 1 << roomLayer | 1 << groundLayer;
 		Vector3 origin = new Vector3(base.transform.position.x, base.transform.position.y + 0.4f, base.transform.position.z);
 		// The first Room or Ground collider to the left of a point 0.4 above the guard's feet
 		// decides the room; a Ground hit first means no match.
-		RaycastHit2D raycastHit2D = Physics2D.Raycast(origin, Vector3.left, float.PositiveInfinity, mask);
-		if (raycastHit2D != false && raycastHit2D.collider != null)
+		RaycastHit2D hit = Physics2D.Raycast(origin, Vector3.left, float.PositiveInfinity, mask);
+		if (hit != false && hit.collider != null)
 		{
-			GameObject gameObject = raycastHit2D.collider.gameObject;
-			if (gameObject.layer == layer && gameObject == this.roomSizeCollider.gameObject)
+			GameObject hitObject = hit.collider.gameObject;
+			if (hitObject.layer == roomLayer && hitObject == this.roomSizeCollider.gameObject)
 			{
 				return true;
 			}
@@ -769,14 +769,14 @@ public partial class EnemyPatrol : MonoBehaviour
 
 	public void CheckEnemyIsInPlayerRoom(bool playerTargeted = false)
 	{
-		int layer = LayerMask.NameToLayer("Room");
-		int layer2 = LayerMask.NameToLayer("Ground");
-		LayerMask mask = 1 << layer | 1 << layer2;
+		int roomLayer = LayerMask.NameToLayer("Room");
+		int groundLayer = LayerMask.NameToLayer("Ground");
+		LayerMask mask = 1 << roomLayer | 1 << groundLayer;
 		Vector3 origin = new Vector3(base.transform.position.x, base.transform.position.y + 0.4f, base.transform.position.z);
-		RaycastHit2D raycastHit2D = Physics2D.Raycast(origin, Vector3.left, float.PositiveInfinity, mask);
-		if (raycastHit2D != false && raycastHit2D.collider != null)
+		RaycastHit2D hit = Physics2D.Raycast(origin, Vector3.left, float.PositiveInfinity, mask);
+		if (hit != false && hit.collider != null)
 		{
-			GameObject gameObject = raycastHit2D.collider.gameObject;
+			GameObject hitObject = hit.collider.gameObject;
 			// When targeted, the room is taken from whatever collider was hit, even Ground, and
 			// GetComponent may then return null.
 			if (playerTargeted)
@@ -784,9 +784,9 @@ public partial class EnemyPatrol : MonoBehaviour
 				this.CalculateBounds();
 				this.isEnemySpawned = false;
 				this.spawnEnemyWalking = false;
-				this.roomSizeCollider = gameObject.GetComponent<BoxCollider2D>();
+				this.roomSizeCollider = hitObject.GetComponent<BoxCollider2D>();
 			}
-			else if (gameObject.layer == layer && gameObject == this.roomSizeCollider.gameObject)
+			else if (hitObject.layer == roomLayer && hitObject == this.roomSizeCollider.gameObject)
 			{
 				this.CalculateBounds();
 				this.isEnemySpawned = false;
