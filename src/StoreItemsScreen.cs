@@ -108,32 +108,32 @@ public class StoreItemsScreen : MonoBehaviour
 		{
 			List<SKRoomModal> roomsInfo = GameManager.Instance.skDataHolder.roomsInfo;
 			List<SKSpecialRoomModal> specialRoomsInfo = GameManager.Instance.skDataHolder.specialRoomsInfo;
-			List<SKBaseModal> list = new List<SKBaseModal>();
-			foreach (SKRoomModal item in roomsInfo)
+			List<SKBaseModal> rooms = new List<SKBaseModal>();
+			foreach (SKRoomModal room in roomsInfo)
 			{
-				list.Add(item);
+				rooms.Add(room);
 			}
-			foreach (SKSpecialRoomModal item2 in specialRoomsInfo)
+			foreach (SKSpecialRoomModal specialRoom in specialRoomsInfo)
 			{
-				list.Add(item2);
+				rooms.Add(specialRoom);
 			}
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < rooms.Count; i++)
 			{
-				if (list[i].storeVisibility == 1)
+				if (rooms[i].storeVisibility == 1)
 				{
 					// The prefab is loaded from Resources again for every visible item.
-					GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StoreRoom")) as GameObject;
-					gameObject.transform.SetParent(itemCell.transform.parent.transform);
+					GameObject cell = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StoreRoom")) as GameObject;
+					cell.transform.SetParent(itemCell.transform.parent.transform);
 					// Keeps x and y but sets z to 0, so a cell made under a scaled or moved canvas
 					// stays in the UI plane.
-					gameObject.GetComponent<RectTransform>().localPosition = new Vector3(gameObject.GetComponent<RectTransform>().localPosition.x, gameObject.GetComponent<RectTransform>().localPosition.y, 0f);
+					cell.GetComponent<RectTransform>().localPosition = new Vector3(cell.GetComponent<RectTransform>().localPosition.x, cell.GetComponent<RectTransform>().localPosition.y, 0f);
 					// SetParent keeps the world scale, so the local scale is set back to one here.
-					gameObject.GetComponent<RectTransform>().localScale = Vector3.one;
-					gameObject.GetComponent<StoreItem>().Init(list[i]);
-					if (gameObject.GetComponent<StoreItem>().useButton != null)
+					cell.GetComponent<RectTransform>().localScale = Vector3.one;
+					cell.GetComponent<StoreItem>().Init(rooms[i]);
+					if (cell.GetComponent<StoreItem>().useButton != null)
 					{
 						// Room cells hide their use button.
-						gameObject.GetComponent<StoreItem>().useButton.gameObject.SetActive(false);
+						cell.GetComponent<StoreItem>().useButton.gameObject.SetActive(false);
 					}
 				}
 			}
@@ -152,23 +152,23 @@ public class StoreItemsScreen : MonoBehaviour
 		}
 		case StoreCurrentScreenType.kResources:
 		{
-			List<SKResourceObjModal> list2 = null;
+			List<SKResourceObjModal> resourceObjects = null;
 			// During a tutorial the list keeps its unsorted order so the cell positions the
 			// tutorial expects stay the same. Otherwise it is sorted.
-			list2 = ((!MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.isTutorialShowing) ? GameManager.Instance.skDataHolder.sortedResourceObjects() : GameManager.Instance.skDataHolder.resourceObjects);
-			for (int j = 0; j < list2.Count; j++)
+			resourceObjects = ((!MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.isTutorialShowing) ? GameManager.Instance.skDataHolder.sortedResourceObjects() : GameManager.Instance.skDataHolder.resourceObjects);
+			for (int i = 0; i < resourceObjects.Count; i++)
 			{
-				// This reads list2[j], so the cells follow the order of the chosen list.
-				if (list2[j].storeVisibility == 1)
+				// This reads resourceObjects[i], so the cells follow the order of the chosen list.
+				if (resourceObjects[i].storeVisibility == 1)
 				{
-					GameObject gameObject2 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StoreDefence")) as GameObject;
-					gameObject2.transform.SetParent(itemCell.transform.parent.transform);
-					gameObject2.GetComponent<RectTransform>().localPosition = new Vector3(gameObject2.GetComponent<RectTransform>().localPosition.x, gameObject2.GetComponent<RectTransform>().localPosition.y, 0f);
-					gameObject2.GetComponent<RectTransform>().localScale = Vector3.one;
-					gameObject2.GetComponent<StoreItem>().Init(list2[j]);
+					GameObject cell = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StoreDefence")) as GameObject;
+					cell.transform.SetParent(itemCell.transform.parent.transform);
+					cell.GetComponent<RectTransform>().localPosition = new Vector3(cell.GetComponent<RectTransform>().localPosition.x, cell.GetComponent<RectTransform>().localPosition.y, 0f);
+					cell.GetComponent<RectTransform>().localScale = Vector3.one;
+					cell.GetComponent<StoreItem>().Init(resourceObjects[i]);
 				}
 			}
-			if (list2.Count > 0)
+			if (resourceObjects.Count > 0)
 			{
 				noItemFoundText.SetActive(false);
 			}
@@ -181,19 +181,19 @@ public class StoreItemsScreen : MonoBehaviour
 		}
 		case StoreCurrentScreenType.kPortals:
 		{
-			List<SKPortalModel> list3 = GameManager.Instance.skDataHolder.portalsInfo;
-			for (int k = 0; k < list3.Count; k++)
+			List<SKPortalModel> portals = GameManager.Instance.skDataHolder.portalsInfo;
+			for (int i = 0; i < portals.Count; i++)
 			{
-				if (GameManager.Instance.skDataHolder.portalsInfo[k].storeVisibility == 1)
+				if (GameManager.Instance.skDataHolder.portalsInfo[i].storeVisibility == 1)
 				{
-					GameObject gameObject3 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StorePortal")) as GameObject;
-					gameObject3.transform.SetParent(itemCell.transform.parent.transform);
-					gameObject3.GetComponent<RectTransform>().localPosition = new Vector3(gameObject3.GetComponent<RectTransform>().localPosition.x, gameObject3.GetComponent<RectTransform>().localPosition.y, 0f);
-					gameObject3.GetComponent<RectTransform>().localScale = Vector3.one;
-					gameObject3.GetComponent<StoreItem>().Init(GameManager.Instance.skDataHolder.portalsInfo[k]);
+					GameObject cell = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StorePortal")) as GameObject;
+					cell.transform.SetParent(itemCell.transform.parent.transform);
+					cell.GetComponent<RectTransform>().localPosition = new Vector3(cell.GetComponent<RectTransform>().localPosition.x, cell.GetComponent<RectTransform>().localPosition.y, 0f);
+					cell.GetComponent<RectTransform>().localScale = Vector3.one;
+					cell.GetComponent<StoreItem>().Init(GameManager.Instance.skDataHolder.portalsInfo[i]);
 				}
 			}
-			if (list3.Count > 0)
+			if (portals.Count > 0)
 			{
 				noItemFoundText.SetActive(false);
 			}
@@ -208,19 +208,19 @@ public class StoreItemsScreen : MonoBehaviour
 		{
 			// The guard loop below fills the list, but the "no items" check uses the count of
 			// defenceItems.
-			List<SKDefenseObjModal> list5 = GameManager.Instance.skDataHolder.defenceItems;
-			for (int m = 0; m < GameManager.Instance.skDataHolder.guardsInfo.Count; m++)
+			List<SKDefenseObjModal> defenceItems = GameManager.Instance.skDataHolder.defenceItems;
+			for (int i = 0; i < GameManager.Instance.skDataHolder.guardsInfo.Count; i++)
 			{
-				if (GameManager.Instance.skDataHolder.guardsInfo[m].storeVisibility == 1)
+				if (GameManager.Instance.skDataHolder.guardsInfo[i].storeVisibility == 1)
 				{
-					GameObject gameObject5 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StoreDefence")) as GameObject;
-					gameObject5.transform.SetParent(itemCell.transform.parent.transform);
-					gameObject5.GetComponent<RectTransform>().localPosition = new Vector3(gameObject5.GetComponent<RectTransform>().localPosition.x, gameObject5.GetComponent<RectTransform>().localPosition.y, 0f);
-					gameObject5.GetComponent<RectTransform>().localScale = Vector3.one;
-					gameObject5.GetComponent<StoreItem>().Init(GameManager.Instance.skDataHolder.guardsInfo[m]);
+					GameObject cell = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StoreDefence")) as GameObject;
+					cell.transform.SetParent(itemCell.transform.parent.transform);
+					cell.GetComponent<RectTransform>().localPosition = new Vector3(cell.GetComponent<RectTransform>().localPosition.x, cell.GetComponent<RectTransform>().localPosition.y, 0f);
+					cell.GetComponent<RectTransform>().localScale = Vector3.one;
+					cell.GetComponent<StoreItem>().Init(GameManager.Instance.skDataHolder.guardsInfo[i]);
 				}
 			}
-			if (list5.Count > 0)
+			if (defenceItems.Count > 0)
 			{
 				noItemFoundText.SetActive(false);
 			}
@@ -233,20 +233,20 @@ public class StoreItemsScreen : MonoBehaviour
 		}
 		case StoreCurrentScreenType.kDecors:
 		{
-			List<SKStaticObjModal> list4 = GameManager.Instance.skDataHolder.staticObjects;
-			for (int l = 0; l < list4.Count; l++)
+			List<SKStaticObjModal> staticObjects = GameManager.Instance.skDataHolder.staticObjects;
+			for (int i = 0; i < staticObjects.Count; i++)
 			{
-				if (GameManager.Instance.skDataHolder.staticObjects[l].storeVisibility == 1)
+				if (GameManager.Instance.skDataHolder.staticObjects[i].storeVisibility == 1)
 				{
 					// Decor cells use the portal prefab.
-					GameObject gameObject4 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StorePortal")) as GameObject;
-					gameObject4.transform.SetParent(itemCell.transform.parent.transform);
-					gameObject4.GetComponent<RectTransform>().localPosition = new Vector3(gameObject4.GetComponent<RectTransform>().localPosition.x, gameObject4.GetComponent<RectTransform>().localPosition.y, 0f);
-					gameObject4.GetComponent<RectTransform>().localScale = Vector3.one;
-					gameObject4.GetComponent<StoreItem>().Init(GameManager.Instance.skDataHolder.staticObjects[l]);
+					GameObject cell = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StorePortal")) as GameObject;
+					cell.transform.SetParent(itemCell.transform.parent.transform);
+					cell.GetComponent<RectTransform>().localPosition = new Vector3(cell.GetComponent<RectTransform>().localPosition.x, cell.GetComponent<RectTransform>().localPosition.y, 0f);
+					cell.GetComponent<RectTransform>().localScale = Vector3.one;
+					cell.GetComponent<StoreItem>().Init(GameManager.Instance.skDataHolder.staticObjects[i]);
 				}
 			}
-			if (list4.Count > 0)
+			if (staticObjects.Count > 0)
 			{
 				noItemFoundText.SetActive(false);
 			}
@@ -271,26 +271,26 @@ public class StoreItemsScreen : MonoBehaviour
 			}
 			// The defence tab lists guards first and then defence items, so a tutorial index
 			// counts cells in that order.
-			for (int n = 0; n < GameManager.Instance.skDataHolder.guardsInfo.Count; n++)
+			for (int i = 0; i < GameManager.Instance.skDataHolder.guardsInfo.Count; i++)
 			{
-				if (GameManager.Instance.skDataHolder.guardsInfo[n].storeVisibility == 1)
+				if (GameManager.Instance.skDataHolder.guardsInfo[i].storeVisibility == 1)
 				{
-					GameObject gameObject6 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StoreDefence")) as GameObject;
-					gameObject6.transform.SetParent(itemCell.transform.parent.transform);
-					gameObject6.GetComponent<RectTransform>().localPosition = new Vector3(gameObject6.GetComponent<RectTransform>().localPosition.x, gameObject6.GetComponent<RectTransform>().localPosition.y, 0f);
-					gameObject6.GetComponent<RectTransform>().localScale = Vector3.one;
-					gameObject6.GetComponent<StoreItem>().Init(GameManager.Instance.skDataHolder.guardsInfo[n]);
+					GameObject cell = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StoreDefence")) as GameObject;
+					cell.transform.SetParent(itemCell.transform.parent.transform);
+					cell.GetComponent<RectTransform>().localPosition = new Vector3(cell.GetComponent<RectTransform>().localPosition.x, cell.GetComponent<RectTransform>().localPosition.y, 0f);
+					cell.GetComponent<RectTransform>().localScale = Vector3.one;
+					cell.GetComponent<StoreItem>().Init(GameManager.Instance.skDataHolder.guardsInfo[i]);
 				}
 			}
-			for (int num = 0; num < GameManager.Instance.skDataHolder.defenceItems.Count; num++)
+			for (int i = 0; i < GameManager.Instance.skDataHolder.defenceItems.Count; i++)
 			{
-				if (GameManager.Instance.skDataHolder.defenceItems[num].storeVisibility == 1)
+				if (GameManager.Instance.skDataHolder.defenceItems[i].storeVisibility == 1)
 				{
-					GameObject gameObject7 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StoreDefence")) as GameObject;
-					gameObject7.transform.SetParent(itemCell.transform.parent.transform);
-					gameObject7.GetComponent<RectTransform>().localPosition = new Vector3(gameObject7.GetComponent<RectTransform>().localPosition.x, gameObject7.GetComponent<RectTransform>().localPosition.y, 0f);
-					gameObject7.GetComponent<RectTransform>().localScale = Vector3.one;
-					gameObject7.GetComponent<StoreItem>().Init(GameManager.Instance.skDataHolder.defenceItems[num]);
+					GameObject cell = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ingame_Prefabs/StoreDefence")) as GameObject;
+					cell.transform.SetParent(itemCell.transform.parent.transform);
+					cell.GetComponent<RectTransform>().localPosition = new Vector3(cell.GetComponent<RectTransform>().localPosition.x, cell.GetComponent<RectTransform>().localPosition.y, 0f);
+					cell.GetComponent<RectTransform>().localScale = Vector3.one;
+					cell.GetComponent<StoreItem>().Init(GameManager.Instance.skDataHolder.defenceItems[i]);
 				}
 			}
 			// The text is hidden when either list has entries, even if none of them are visible in
@@ -329,7 +329,7 @@ public class StoreItemsScreen : MonoBehaviour
 		{
 			GetComponentInParent<StoreMenu>().arrow.SetActive(false);
 		}
-		storeContent.anchoredPosition = new Vector2((float)(-index) * itemCell.GetComponent<LayoutElement>().preferredWidth, storeContent.anchoredPosition.y);
+		storeContent.anchoredPosition = new Vector2(-index * itemCell.GetComponent<LayoutElement>().preferredWidth, storeContent.anchoredPosition.y);
 	}
 
 	public void MoveToOffers(int index)
