@@ -251,8 +251,8 @@ public class StoreMenu : MonoBehaviour
                     {
                         return;
                     }
-                    string location2 = MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.currentTutorialStep.location;
-                    if (!location2.Equals("StoreTurrent-Open") && !location2.Equals("StoreComputer-Open"))
+                    string location = MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.currentTutorialStep.location;
+                    if (!location.Equals("StoreTurrent-Open") && !location.Equals("StoreComputer-Open"))
                     {
                         return;
                     }
@@ -266,8 +266,8 @@ public class StoreMenu : MonoBehaviour
             {
                 if (MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.isTutorialShowing)
                 {
-                    string location3 = MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.currentTutorialStep.location;
-                    if (!location3.Equals("StoreComputer-Click"))
+                    string location = MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController.currentTutorialStep.location;
+                    if (!location.Equals("StoreComputer-Click"))
                     {
                         selectedStore = string.Empty;
                         return;
@@ -320,18 +320,18 @@ public class StoreMenu : MonoBehaviour
         }
         // Every tab change that was not blocked sends a "build_tab" event with the player's
         // progress. The values are stored as strings.
-        Dictionary<string, object> dictionary = new Dictionary<string, object>();
-        dictionary.Add("campaignLevel", string.Empty + GameManager.Instance.gameSessionHandler.CurrentCampaignLevel);
-        dictionary.Add("playerLevel", string.Empty + GameManager.Instance.gameSessionHandler.level);
-        dictionary.Add("securityRoomLevel", string.Empty + GameManager.Instance.gameSessionHandler.FetchLevel());
-        dictionary.Add("honorPoints", string.Empty + GameManager.Instance.gameSessionHandler.honorPoints);
-        dictionary.Add("tabName", name);
-        AnalyticsManager.FireAnalyticsEvent("build_tab", dictionary);
+        Dictionary<string, object> eventParameters = new Dictionary<string, object>();
+        eventParameters.Add("campaignLevel", string.Empty + GameManager.Instance.gameSessionHandler.CurrentCampaignLevel);
+        eventParameters.Add("playerLevel", string.Empty + GameManager.Instance.gameSessionHandler.level);
+        eventParameters.Add("securityRoomLevel", string.Empty + GameManager.Instance.gameSessionHandler.FetchLevel());
+        eventParameters.Add("honorPoints", string.Empty + GameManager.Instance.gameSessionHandler.honorPoints);
+        eventParameters.Add("tabName", name);
+        AnalyticsManager.FireAnalyticsEvent("build_tab", eventParameters);
     }
 
     /// <summary>
-    /// Highlights the target button and reloads the list. Both branches do the same thing, so num
-    /// does not change the result.
+    /// Highlights the target button and reloads the list. Both branches do the same thing, so
+    /// distanceInButtons does not change the result.
     /// </summary>
     private void MoveGlowBar(GameObject targetBtn)
     {
@@ -347,12 +347,12 @@ public class StoreMenu : MonoBehaviour
         Vector2 anchoredPosition = targetBtn.transform.parent.GetComponent<RectTransform>().anchoredPosition;
         // The distance from the glow bar counted in button widths. If the width is 0, the result
         // is infinity or NaN, and the branches still match.
-        float num = (anchoredPosition.x - glowBar.GetComponent<RectTransform>().anchoredPosition.x) / targetBtn.transform.parent.GetComponent<RectTransform>().rect.width;
-        if (num < 0f)
+        float distanceInButtons = (anchoredPosition.x - glowBar.GetComponent<RectTransform>().anchoredPosition.x) / targetBtn.transform.parent.GetComponent<RectTransform>().rect.width;
+        if (distanceInButtons < 0f)
         {
-            num = 0f - num;
+            distanceInButtons = 0f - distanceInButtons;
         }
-        if (num == 0f)
+        if (distanceInButtons == 0f)
         {
             targetBtn.GetComponent<Image>().sprite = selectedSprite;
             storeView.ReloadStoreForType(storeType);
