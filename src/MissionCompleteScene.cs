@@ -136,12 +136,12 @@ public class MissionCompleteScene : UIBase
 				if (levelObjectives != null && levelObjectives.Length >= 1)
 				{
 					obj1Text.text = levelObjectives[0].description.ToUpper();
-					Objective obj = levelObjectives[0];
+					Objective objective = levelObjectives[0];
 					obj1Status.gameObject.SetActive(true);
-					int totalCnt = obj.totalCount;
+					int totalCnt = objective.totalCount;
 
 					//Killallenemies Fix
-					if ((int)obj.objectiveType == (int)ObjectiveType.KillEnemy && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
+					if (objective.objectiveType == ObjectiveType.KillEnemy && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
 					{
 						// When a kill objective is not yet complete, the target becomes the live
 						// enemy list count instead of the objective's own total. Example:
@@ -150,7 +150,7 @@ public class MissionCompleteScene : UIBase
 						totalCnt = LevelManager.Instance.enemyController.enemiesList.Count;
 					}
 
-					if (obj.completedCount >= totalCnt)
+					if (objective.completedCount >= totalCnt)
 					{
 						obj1Status.sprite = objStatusReward.sprite;
 					}
@@ -166,18 +166,18 @@ public class MissionCompleteScene : UIBase
 				if (levelObjectives.Length >= 2)
 				{
 					obj2Text.text = levelObjectives[1].description.ToUpper();
-					Objective obj2 = levelObjectives[1];
+					Objective objective = levelObjectives[1];
 					obj2Status.gameObject.SetActive(true);
 
-					int totalCnt = obj2.totalCount;
+					int totalCnt = objective.totalCount;
 
 					//Killallenemies Fix
-					if ((int)obj2.objectiveType == (int)ObjectiveType.KillEnemy && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
+					if (objective.objectiveType == ObjectiveType.KillEnemy && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
 					{
 						totalCnt = LevelManager.Instance.enemyController.enemiesList.Count;
 					}
 
-					if (obj2.completedCount >= totalCnt)
+					if (objective.completedCount >= totalCnt)
 					{
 						obj2Status.sprite = objStatusReward.sprite;
 					}
@@ -194,18 +194,18 @@ public class MissionCompleteScene : UIBase
 				if (levelObjectives.Length >= 3)
 				{
 					obj3Text.text = levelObjectives[2].description.ToUpper();
-					Objective obj3 = levelObjectives[2];
+					Objective objective = levelObjectives[2];
 					obj3Status.gameObject.SetActive(true);
 
-					int totalCnt = obj3.totalCount;
+					int totalCnt = objective.totalCount;
 
 					//Killallenemies Fix
-					if ((int)obj3.objectiveType == (int)ObjectiveType.KillEnemy && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
+					if (objective.objectiveType == ObjectiveType.KillEnemy && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
 					{
 						totalCnt = LevelManager.Instance.enemyController.enemiesList.Count;
 					}
 
-					if (obj3.completedCount >= totalCnt)
+					if (objective.completedCount >= totalCnt)
 					{
 						obj3Status.sprite = objStatusReward.sprite;
 					}
@@ -223,27 +223,27 @@ public class MissionCompleteScene : UIBase
 				// stars match the ticks.
 				if (levelObjectives.Length > 0) {
 					int totCount = levelObjectives.Length;
-					int count = 0;
+					int metCount = 0;
 
 
-					foreach (Objective obj in levelObjectives) {
-						int totalCnt = obj.totalCount;
+					foreach (Objective objective in levelObjectives) {
+						int totalCnt = objective.totalCount;
 
 						//Killallenemies Fix
-						if ((int)obj.objectiveType == (int)ObjectiveType.KillEnemy && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
+						if (objective.objectiveType == ObjectiveType.KillEnemy && !LevelManager.Instance.objectiveController.IsKillEnemyObjectiveCompleted())
 						{
 							totalCnt = LevelManager.Instance.enemyController.enemiesList.Count;
 						}
 
-						if (obj.completedCount >= totalCnt) {
-							count++;
+						if (objective.completedCount >= totalCnt) {
+							metCount++;
 						}
 
 					}
 					// All objectives met gives three stars and 300 XP whatever the objective
 					// count, so a one-objective level earns three stars. Example: 1 of 1 met gives
 					// 3 stars, 300 XP.
-					if (count >= totCount) {
+					if (metCount >= totCount) {
 						star1.GetComponent<Image>().sprite = starReward.sprite;
 						star2.GetComponent<Image>().sprite = starReward.sprite;
 						star3.GetComponent<Image>().sprite = starReward.sprite;
@@ -251,7 +251,7 @@ public class MissionCompleteScene : UIBase
 						// needs at least three entries.
 						StartCoroutine("PlayStarEffect", 2);
 						baseXp = 300;
-					} else if (totCount == 2 && count == 1) {
+					} else if (totCount == 2 && metCount == 1) {
 						star1.GetComponent<Image>().sprite = starReward.sprite;
 						star2.GetComponent<Image>().sprite = starReward.sprite;
 						StartCoroutine("PlayStarEffect", 1);
@@ -261,11 +261,11 @@ public class MissionCompleteScene : UIBase
 					// and 200 XP; 3 met was already handled above. Zero met leaves every star
 					// unset and baseXp at 25.
 					if (totCount == 3) {
-						if (count == 1) {
+						if (metCount == 1) {
 							star1.GetComponent<Image>().sprite = starReward.sprite;
 							StartCoroutine("PlayStarEffect", 0);
 							baseXp = 100;
-						} else if (count == 2) {
+						} else if (metCount == 2) {
 							star1.GetComponent<Image>().sprite = starReward.sprite;
 							star2.GetComponent<Image>().sprite = starReward.sprite;
 							StartCoroutine("PlayStarEffect", 1);
@@ -274,7 +274,7 @@ public class MissionCompleteScene : UIBase
 					}
 					// starsCount is set before the reward calls, because updatebriefCase and the
 					// analytics events read it.
-					starsCount = (count >= totCount) ? 3 : count;
+					starsCount = (metCount >= totCount) ? 3 : metCount;
 
 					// isMissionfailed only becomes true inside UpdateScreenForFailure, so this
 					// branch runs only if that method ran before this one.
@@ -358,19 +358,19 @@ public class MissionCompleteScene : UIBase
 				string intelDef = starReward.intelReward;
 				string badgesDef = starReward.badgesReward;
 				string[] intelValues = intelDef.Split ('-');
-				int mingenWeapon = int.Parse (intelValues [0]);
-				int maxgenWeapon = int.Parse (intelValues [1]);
+				int minIntel = int.Parse (intelValues [0]);
+				int maxIntel = int.Parse (intelValues [1]);
 				// UnityEngine.Random.Range with int arguments excludes the maximum. Example: a
 				// "10-20" definition gives a value from 10 to 19.
-				int gen_weapon_count = UnityEngine.Random.Range (mingenWeapon, maxgenWeapon);
-			if (gen_weapon_count > 0) {
+				int intelAmount = UnityEngine.Random.Range (minIntel, maxIntel);
+			if (intelAmount > 0) {
 						// Intel is divided by the total of rooms and safes with integer division.
 						// Example: 19 intel over 4 rooms and 2 safes gives 3. With no rooms and no
 						// safes the value is not divided.
 						if (roomCount + safeCount > 0)
-							gen_weapon_count = gen_weapon_count/(roomCount+safeCount);
+							intelAmount = intelAmount/(roomCount+safeCount);
 						intelReward.transform.parent.gameObject.SetActive(true);
-						intelReward.text = "+" + gen_weapon_count.ToString().ToUpper();
+						intelReward.text = "+" + intelAmount.ToString().ToUpper();
 					}
 	 
 				// The failure XP is fixed at 5 and its label is hidden, but it is still sent to
@@ -382,7 +382,7 @@ public class MissionCompleteScene : UIBase
 
 					// The intel amount passed here is the divided value when positive, or the raw
 					// range value otherwise.
-					GameManager.Instance.gameSessionHandler.UpdateScore(5, gen_weapon_count,0,0, false);
+					GameManager.Instance.gameSessionHandler.UpdateScore(5, intelAmount,0,0, false);
 					failureRewardsAwarded = true;
 			}
 
@@ -400,27 +400,26 @@ public class MissionCompleteScene : UIBase
     /// </summary>
     public Sprite GetBriefCaseForType(int type)
     {
-        string briefCaseName = string.Empty;
+        string spritePath = string.Empty;
         switch (type)
         {
             case 1:
-                briefCaseName = "Sprites/Store_Icons/wooden_box";
+                spritePath = "Sprites/Store_Icons/wooden_box";
                 break;
             case 2:
-                briefCaseName = "Sprites/Store_Icons/silver_box";
+                spritePath = "Sprites/Store_Icons/silver_box";
                 break;
             case 3:
-                briefCaseName = "Sprites/Store_Icons/leather_box";
+                spritePath = "Sprites/Store_Icons/leather_box";
                 break;
             case 4:
-                briefCaseName = "Sprites/Store_Icons/gold_box";
+                spritePath = "Sprites/Store_Icons/gold_box";
                 break;
             case 5:
-                briefCaseName = "Sprites/Store_Icons/epic_box";
+                spritePath = "Sprites/Store_Icons/epic_box";
                 break;
         }
-        Sprite s = Resources.Load<Sprite>(briefCaseName);
-        return s;
+        return Resources.Load<Sprite>(spritePath);
     }
 	
 	/// <summary>
@@ -437,13 +436,13 @@ public class MissionCompleteScene : UIBase
         List<EpisodeModel> episodes = GameManager.Instance.skDataHolder.episodes;
         // The current level is looked up through its episode and matched by object code, apart
         // from the GetLevel result above.
-        EpisodeModel eModel = episodes.Find((e) => e.objectCode == GameManager.Instance.gameSessionHandler.currentEpisode);
-        if (eModel != null)
+        EpisodeModel episode = episodes.Find((e) => e.objectCode == GameManager.Instance.gameSessionHandler.currentEpisode);
+        if (episode != null)
         {
-            LevelModel lvlModel = eModel.AllLevels.Find((e) => e.objectCode == GameManager.Instance.gameSessionHandler.currentLevel);
-            if (lvlModel != null)
+            LevelModel episodeLevel = episode.AllLevels.Find((e) => e.objectCode == GameManager.Instance.gameSessionHandler.currentLevel);
+            if (episodeLevel != null)
             {
-                currentLevel = lvlModel;
+                currentLevel = episodeLevel;
             }
         }
 
@@ -571,37 +570,35 @@ public class MissionCompleteScene : UIBase
         // max, so "2-5" gives 2 to 4.
         if (badgesValues.Length > 1)
         {
-            int mingenWeapon = int.Parse(badgesValues[0]);
-            int maxgenWeapon = int.Parse(badgesValues[1]);
-            int badges_count = UnityEngine.Random.Range(mingenWeapon, maxgenWeapon);
+            int minBadges = int.Parse(badgesValues[0]);
+            int maxBadges = int.Parse(badgesValues[1]);
+            int badgesCount = UnityEngine.Random.Range(minBadges, maxBadges);
 
-            GameManager.Instance.gameSessionHandler.UpdateScore(0, 0, badges_count, 0, false);
-            badgesRewardTxt.text = "+" + badges_count.ToString();
+            GameManager.Instance.gameSessionHandler.UpdateScore(0, 0, badgesCount, 0, false);
+            badgesRewardTxt.text = "+" + badgesCount.ToString();
             badgesRewardTxt.transform.parent.gameObject.SetActive(true);
         }
 
-        string bluePrints_def = model.bluePrintsRange;
+        string bluePrintsRange = model.bluePrintsRange;
         string bluePrints = model.bluePrints;
-        string[] bluePrintValues = bluePrints_def.Split('-');
+        string[] bluePrintValues = bluePrintsRange.Split('-');
         int minBluePrints = int.Parse(bluePrintValues[0]);
         int maxBluePrints = int.Parse(bluePrintValues[1]);
-        // bluePrints_count is worked out here but not used below.
-        int bluePrints_count = UnityEngine.Random.Range(minBluePrints, maxBluePrints);
+        // bluePrintsCount is worked out here but not used below.
+        int bluePrintsCount = UnityEngine.Random.Range(minBluePrints, maxBluePrints);
 
         string[] bluePrintTypes = bluePrints.Split(',');
         BluePrintModel.BluePrintType[] prints = new BluePrintModel.BluePrintType[bluePrintTypes.Length];
         for (int i = 0; i < bluePrintTypes.Length; i++)
         {
-            string s = bluePrintTypes[i];
-            BluePrintModel.BluePrintType type = GetBluePrintModalForStr(s);
-            prints[i] = type;
+            prints[i] = GetBluePrintModalForStr(bluePrintTypes[i]);
         }
         // The index comes from Random.Range(0, Length), which is always below Length, so this
         // branch always runs; the else branch is unreachable.
-        int random = UnityEngine.Random.Range(0, bluePrintTypes.Length);
-        if (random < bluePrintTypes.Length)
+        int randomIndex = UnityEngine.Random.Range(0, bluePrintTypes.Length);
+        if (randomIndex < bluePrintTypes.Length)
         {
-            BluePrintModel.BluePrintType type = prints[random];
+            BluePrintModel.BluePrintType type = prints[randomIndex];
             // Random.Range(1, 5) gives 1 to 4. The amount is only shown on the label here and is
             // not added to the score in this method.
             int bluePrintAmt = UnityEngine.Random.Range(1, 5);
@@ -658,59 +655,59 @@ public class MissionCompleteScene : UIBase
     /// Maps short blueprint codes to the enum, for example "O" to Orange and "SK" to shoeKnife.
     /// Unknown codes give None.
     /// </summary>
-    BluePrintModel.BluePrintType GetBluePrintModalForStr(string str)
+    BluePrintModel.BluePrintType GetBluePrintModalForStr(string code)
     {
         BluePrintModel.BluePrintType type = BluePrintModel.BluePrintType.None;
 
-        if (str == "O")
+        if (code == "O")
         {
             type = BluePrintModel.BluePrintType.Orange;
         }
-        else if (str == "B")
+        else if (code == "B")
         {
             type = BluePrintModel.BluePrintType.Blue;
         }
-        else if (str == "R")
+        else if (code == "R")
         {
             type = BluePrintModel.BluePrintType.Red;
         }
-        else if (str == "Y")
+        else if (code == "Y")
         {
             type = BluePrintModel.BluePrintType.Yellow;
         }
-        else if (str == "AR")
+        else if (code == "AR")
         {
             type = BluePrintModel.BluePrintType.AR;
         }
-        else if (str == "K")
+        else if (code == "K")
         {
             type = BluePrintModel.BluePrintType.knife;
         }
-        else if (str == "P")
+        else if (code == "P")
         {
             type = BluePrintModel.BluePrintType.pistol;
         }
-        else if (str == "SK")
+        else if (code == "SK")
         {
             type = BluePrintModel.BluePrintType.shoeKnife;
         }
-        else if (str == "UG")
+        else if (code == "UG")
         {
             type = BluePrintModel.BluePrintType.umbrellaGun;
         }
-        else if (str == "AG")
+        else if (code == "AG")
         {
             type = BluePrintModel.BluePrintType.automaticGun;
         }
-        else if (str == "SD")
+        else if (code == "SD")
         {
             type = BluePrintModel.BluePrintType.sleepDart;
         }
-        else if (str == "CM")
+        else if (code == "CM")
         {
             type = BluePrintModel.BluePrintType.cufflinkMine;
         }
-        else if (str == "G")
+        else if (code == "G")
         {
             type = BluePrintModel.BluePrintType.grenade;
         }
@@ -916,9 +913,9 @@ public class MissionCompleteScene : UIBase
 			model  = GameManager.Instance.skDataHolder.GetLevel (GameManager.Instance.currentLevelCode);
 
 			GameManager.Instance.gamePlayType = GamePlayType.Campaign;
-				GameObject startTimer = GameManager.Instance.uiManager.CreateScreen("Map/LevelSelectionScreenV2",true);
+				GameObject levelSelectionScreen = GameManager.Instance.uiManager.CreateScreen("Map/LevelSelectionScreenV2",true);
 				GameManager.Instance.gameSessionHandler.FillDefaultSelectedWeaponList();
-				startTimer.GetComponent<LevelScreen>().Init(model);
+				levelSelectionScreen.GetComponent<LevelScreen>().Init(model);
 			}
         }
         else
@@ -942,19 +939,19 @@ public class MissionCompleteScene : UIBase
 			
 			}
 
-        Dictionary<string, object> mapCoordinates = new Dictionary<string, object>();
-        mapCoordinates.Add("campaignLevel", GameManager.Instance.gameSessionHandler.currentLevel);
-        mapCoordinates.Add("playerLevel", "" + GameManager.Instance.gameSessionHandler.level);
-        mapCoordinates.Add("intelCount", "" + GameManager.Instance.gameSessionHandler.intel);
-        mapCoordinates.Add("badgeCount", "" + GameManager.Instance.gameSessionHandler.badges);
-        mapCoordinates.Add("honorPoints", "" + GameManager.Instance.gameSessionHandler.honorPoints);
-        mapCoordinates.Add("energyUsed", "" + totalEnergy);
+        Dictionary<string, object> eventParameters = new Dictionary<string, object>();
+        eventParameters.Add("campaignLevel", GameManager.Instance.gameSessionHandler.currentLevel);
+        eventParameters.Add("playerLevel", "" + GameManager.Instance.gameSessionHandler.level);
+        eventParameters.Add("intelCount", "" + GameManager.Instance.gameSessionHandler.intel);
+        eventParameters.Add("badgeCount", "" + GameManager.Instance.gameSessionHandler.badges);
+        eventParameters.Add("honorPoints", "" + GameManager.Instance.gameSessionHandler.honorPoints);
+        eventParameters.Add("energyUsed", "" + totalEnergy);
 
         // Zero stars is reported as a retry, and any stars as a replay.
         if(starsCount == 0){
-        	AnalyticsManager.FireAnalyticsEvent("Campaign_Retry", mapCoordinates);
+        	AnalyticsManager.FireAnalyticsEvent("Campaign_Retry", eventParameters);
         }else{
-        	AnalyticsManager.FireAnalyticsEvent("Campaign_Replay", mapCoordinates);
+        	AnalyticsManager.FireAnalyticsEvent("Campaign_Replay", eventParameters);
         }
 
 			//SPeed UP intel Reset
@@ -1022,37 +1019,37 @@ public class MissionCompleteScene : UIBase
 		yield return new WaitForSeconds (.5f);
 		this.GetComponent<Animator> ().enabled = false;
 
-		int count = 0;
+		int childIndex = 0;
 		if (starsCount == 0) {
-			count = 1;
+			childIndex = 1;
 		} else {
-			count = 0;
+			childIndex = 0;
 		}
 
 		if (starsCount >= 1) {
 			star1.GetComponent<Animator> ().enabled = true;
 		} else {
-			star1.transform.GetChild (count).gameObject.SetActive (true);
+			star1.transform.GetChild (childIndex).gameObject.SetActive (true);
 		}
 		yield return new WaitForSeconds (1f);
 		star1.GetComponent<Animator> ().enabled = false;
-		star1.transform.GetChild (count).gameObject.SetActive (false);
+		star1.transform.GetChild (childIndex).gameObject.SetActive (false);
 		if (starsCount >= 2) {
 			star2.GetComponent<Animator> ().enabled = true;
 		} else {
-			star2.transform.GetChild (count).gameObject.SetActive (true);
+			star2.transform.GetChild (childIndex).gameObject.SetActive (true);
 		}
 		yield return new WaitForSeconds (1f);
 		star2.GetComponent<Animator> ().enabled = false;
-		star2.transform.GetChild (count).gameObject.SetActive (false);
+		star2.transform.GetChild (childIndex).gameObject.SetActive (false);
 		if (starsCount >= 3) {
 			star3.GetComponent<Animator> ().enabled = true;
 		} else {
-			star3.transform.GetChild (count).gameObject.SetActive (true);
+			star3.transform.GetChild (childIndex).gameObject.SetActive (true);
 		}
 		yield return new WaitForSeconds (1f);
 		star3.GetComponent<Animator> ().enabled = false;
-		star3.transform.GetChild (count).gameObject.SetActive (false);
+		star3.transform.GetChild (childIndex).gameObject.SetActive (false);
 		StartCoroutine (PlayStarAnimations ());
 		}
 		//Delay
@@ -1072,9 +1069,7 @@ public class MissionCompleteScene : UIBase
 			// only after the button delay.
 			if (hasReward) {
 			briefCaseImage.transform.parent.gameObject.SetActive (true);
-						int type = (int)GameManager.Instance.briefCaseController.GetRewardBriefCase ().type;
-				
-						briefCaseImage.sprite = GetBriefCaseForType (type);
+						briefCaseImage.sprite = GetBriefCaseForType ((int)GameManager.Instance.briefCaseController.GetRewardBriefCase ().type);
 				}
 
 		}
