@@ -350,16 +350,16 @@ public class SKApiHandler : MonoBehaviour {
         yield return www;
         if (www != null)
         {
-            Dictionary<string, object> root   = Json.Deserialize(www.text) as Dictionary<string, object>;
-            Dictionary<string, object> userDetails = root["userDet"] as Dictionary<string, object>;
-            info.profileName = userDetails["name"] as string;
-            info.skUDID = userDetails["username"] as string;
-            PlayerPrefs.SetString("Username", info.skUDID);
-
-            root = null;
-
             if (string.IsNullOrEmpty(www.error) && IsSuccess(www.text))
             {
+                Dictionary<string, object> root   = Json.Deserialize(www.text) as Dictionary<string, object>;
+                Dictionary<string, object> userDetails = root["userDet"] as Dictionary<string, object>;
+                info.profileName = userDetails["name"] as string;
+                info.skUDID = userDetails["username"] as string;
+                PlayerPrefs.SetString("Username", info.skUDID);
+
+                root = null;
+
                 StopCoroutine(timeOutCoroutine);
                 if (www != null)
                     www.Dispose();
@@ -532,7 +532,7 @@ public class SKApiHandler : MonoBehaviour {
             {
                 DownloadUserSession();
             }
-            else if (new FileInfo(sessionDb).Length <= 6 || new FileInfo(baseSession1).Length <= 6)
+            else if (new FileInfo(sessionDb).Length <= 6 || !File.Exists(baseSession1) || new FileInfo(baseSession1).Length <= 6)
             {
                 DownloadUserSession();
             }
@@ -642,7 +642,7 @@ public class SKApiHandler : MonoBehaviour {
 
                     if (callBack != null)
                     {
-                        callBack(true);
+                        callBack(false);
                     }
                     else
                     {
@@ -659,7 +659,7 @@ public class SKApiHandler : MonoBehaviour {
 
                 if(callBack != null)
                 {
-                    callBack(true);
+                    callBack(false);
                 }
                 else
                 {
@@ -1143,7 +1143,7 @@ public class SKApiHandler : MonoBehaviour {
         }
         else
         {
-            currentlyFailedRequest = APIStatus.DOWNLOAD_SESSION_FAILED;
+            currentlyFailedRequest = APIStatus.SEND_SUPPORT_MAIL_FAILED;
             SKStatusCallback(APIStatus.NO_INTERNET);
         }
     }
@@ -1673,7 +1673,7 @@ public class SKApiHandler : MonoBehaviour {
 
         WWW www = new WWW(url);
 
-        timeOutCoroutine = StartCoroutine(SetTimeOutForRequest(www, APIStatus.DOWNLOAD_SESSION_FAILED));
+        timeOutCoroutine = StartCoroutine(SetTimeOutForRequest(www, APIStatus.DOWNLOAD_LEADERBOARD_SESSION_FAILED));
 
         yield return www;
 
@@ -1910,7 +1910,7 @@ public class SKApiHandler : MonoBehaviour {
 
                     if (callBack != null)
                     {
-                        callBack(true);
+                        callBack(false);
                     }
                     else
                     {
@@ -1928,7 +1928,7 @@ public class SKApiHandler : MonoBehaviour {
 
                 if (callBack != null)
                 {
-                    callBack(true);
+                    callBack(false);
                 }
                 else
                 {

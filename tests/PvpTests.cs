@@ -191,6 +191,12 @@ public class PvpTests
 		Assert.True(TestGame.Until(() => game.pvpController.offlineBattleLogs.ContainsKey("list")));
 		var log = (Dictionary<string, object>)((List<object>)game.pvpController.offlineBattleLogs["list"])[0];
 		Assert.Equal(battle, log["challengeId"]);
+		// A battle whose replay the server lacks gives the button back and plays nothing.
+		BattleLog lost = TestGame.Filled<BattleLog>(new GameObject("BattleLog"));
+		lost.updateUI(new Dictionary<string, object>(log) { ["challengeId"] = "gone" });
+		lost.ReplayButtonAction();
+		Assert.True(TestGame.Until(() => lost.replayButton.interactable));
+		Assert.False(game.replayManager.playReplay);
 		BattleLog row = TestGame.Filled<BattleLog>(new GameObject("BattleLog"));
 		row.updateUI(log);
 		row.ReplayButtonAction();
