@@ -100,11 +100,11 @@ public class SoundManager
 
             audioSource.loop = isLoop;
             audioSource.volume = volume;
-            // When muted, volume is also forced to 0, so a later unmute restores only the mute
-            // flag, not the volume.
+            // When muted, a one-shot sound's volume is also forced to 0; a looped one keeps its
+            // volume, since a later unmute restores only its mute flag.
             audioSource.mute = SoundMute;
 
-            if(SoundMute)
+            if(SoundMute && !isLoop)
             {
                 audioSource.volume = 0f;
             }

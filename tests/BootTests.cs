@@ -292,6 +292,18 @@ public class BootTests
 		Assert.Equal(badges, player.badges);
 	}
 
+	// Job 7: a device whose base file is gone while its save remains takes the save from the server at launch.
+	[Fact]
+	public void LaunchWithoutTheBaseFileTakesTheSaveFromTheServer()
+	{
+		string user = TestGame.Launch().skApiHandler.Username;
+		Assert.True(TestGame.Until(() => File.Exists(Path.Combine(server.DataDir, "sessions", user + ".zip"))));
+		string baseFile = Path.Combine(Utility.DataPathWithDirectory("ServerDB"), "BaseSession1.json");
+		File.Delete(baseFile);
+		TestGame.Launch(newDevice: false);
+		Assert.True(File.Exists(baseFile));
+	}
+
 	// Job 9: back from the background the game reloads only when the server holds a newer save: it downloads it and opens the first scene again.
 	[Fact]
 	public void ResumeReloadsOnlyWhenTheServerHoldsANewerSave()
@@ -544,13 +556,18 @@ public class BootTests
 		AudioSource tap = AudioSources.Instance.audioSources[1];
 		Assert.True(tap.mute);
 		Assert.Equal(0f, tap.volume);
+		// A loop started while muted keeps its volume for the unmute.
+		AudioSource loop = AudioSources.Instance.audioSources[3];
+		SoundManager.Instance.PlaySound(loop, "sfx_ladder_loop", false, true);
+		Assert.True(loop.mute);
 		game.gameSessionHandler.SaveAndUploadSession();
 		UserInfo saved = UserInfo.LoadFromFile();
 		Assert.False(saved.musicOn || saved.soundOn);
 
 		settings.MusicBtnCkick();
 		settings.SoundButtonClick();
-		Assert.False(music.mute || alarm.mute);
+		Assert.False(music.mute || alarm.mute || loop.mute);
+		Assert.Equal(1f, loop.volume);
 		Assert.True(game.gameSessionHandler.userInfo.musicOn && game.gameSessionHandler.userInfo.soundOn);
 	}
 
