@@ -659,8 +659,8 @@ public class TimeBasedRewardItem : MonoBehaviour
         }
         else
         {
-            // The blueprint is matched by the enum's name. Types with no match here, such as
-            // Armor, map to BluePrintType.None.
+            // The blueprint is matched by the enum's name. Types with no match here map to
+            // BluePrintType.None.
             BluePrintModel.BluePrintType modal = GetBluePrintModalForStr(rewardType.ToString());
             GameManager.Instance.gameSessionHandler.gameSession.armoryData.UpdateBluePrintCount(modal, rewardValue);
         }
@@ -749,6 +749,10 @@ public class TimeBasedRewardItem : MonoBehaviour
         else if (str == "Grenade")
         {
             type = BluePrintModel.BluePrintType.grenade;
+        }
+        else if (str == "Armor")
+        {
+            type = BluePrintModel.BluePrintType.armor;
         }
         else
         {

@@ -378,6 +378,14 @@ public class EconomyTests
 		Assert.Equal(10 + 1, session.badges);
 		Assert.Equal(2, session.gameSession.currentDayCollectedIndex);
 		Assert.False(Slot(rewards, 3).interactable);
+
+		// A slot of armour gives armour blueprints.
+		TimeRewardSlotModal armour = game.skDataHolder.timeBasedRewards[0].rewardsInfo[0].reward3;
+		armour.rewardType = TimeBaseRewardModal.TimelyRewardType.Armor;
+		session.gameSession.currentDayActiveTime = 100000;
+		TestGame.Frames(25);
+		rewards.CollectButtonAction(2);
+		Assert.Equal(armour.rewardValue, session.gameSession.armoryData.allBluePrints.Find(p => p.type == BluePrintModel.BluePrintType.armor)?.count);
 	}
 
 	// Job 77: the free spin starts a new reward day and grants the reward the wheel lands on; the 2x bonus spin
