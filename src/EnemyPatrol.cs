@@ -468,11 +468,12 @@ public partial class EnemyPatrol : MonoBehaviour
 			GetRoomBounds ();
 		}
 		// For dogs the tertiary scope comes from roomSizeCollider, which is still null here when
-		// no room collider was set and the room raycast found none.
+		// no room collider was set and the room raycast found none; the scope is then left as is.
 		if (propertiesComponent.currentEnemyType == EnemyType.kDogs || propertiesComponent.currentEnemyType == EnemyType.kRobotDogs) {
 			propertiesComponent.primaryScopeRange = 25.0f;
 			propertiesComponent.secondaryScopeRange = 50.0f;
-			propertiesComponent.tertiaryScope = roomSizeCollider.size.x;
+			if (roomSizeCollider != null)
+				propertiesComponent.tertiaryScope = roomSizeCollider.size.x;
 		}
 		// Door lookup waits one second, so leftDoor and rightDoor stay unset until then.
 		Invoke("GetDoorComponents", 1.0f);

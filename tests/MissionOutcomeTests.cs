@@ -784,6 +784,15 @@ public class MissionOutcomeTests
 		Assert.Equal(dead ? xp : xp + 5, GameManager.Instance.gameSessionHandler.xp);
 	}
 
+	// Job 53 rules: a dog the room ray finds no room for still takes a dog's scopes when its bounds are worked out.
+	[Fact]
+	public void DogWithoutARoomStillTakesItsScopes()
+	{
+		EnemyPatrol dog = null;
+		Mission("L2", 4, () => dog = Guard(new Vector3(20f, 0f, 0f), null, g => g.currentEnemyType = EnemyType.kDogs));
+		Assert.Equal((25f, 50f), (dog.propertiesComponent.primaryScopeRange, dog.propertiesComponent.secondaryScopeRange));
+	}
+
 	// Jobs 52, 53: walking into a glass pane leaves it whole; a dash through it shatters it and opens the way, and the guards of the room the camera shows hear it:
 	// after their two seconds of suspicion they turn to the hero and search for him, while a guard in another room keeps his post.
 	[Fact]
