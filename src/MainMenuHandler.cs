@@ -359,6 +359,10 @@ public class MainMenuHandler : MonoBehaviour, IBeginDragHandler, IDragHandler
 				}
 			}
 		}
+		else
+		{
+			movementFinished = true;
+		}
 		if (movementFinished)
 		{
 			return;
@@ -714,7 +718,7 @@ public class MainMenuHandler : MonoBehaviour, IBeginDragHandler, IDragHandler
 
 	/// <summary>
 	/// Gate order for PvP: the tutorial step, then energy (skipped in campaign test play), then the
-	/// shield prompt, then tutorial completion.
+	/// shield prompt.
 	/// </summary>
 	public void LoadPvPSession()
 	{
@@ -748,12 +752,9 @@ public class MainMenuHandler : MonoBehaviour, IBeginDragHandler, IDragHandler
 			GameManager.Instance.uiManager.AlertControllerInstance.ShowCommonAlert (LocalizationManager.Instance.GetText ("activeShield").ToUpper(), LocalizationManager.Instance.GetText ("canDisableShield").ToUpper(), LocalizationManager.Instance.GetText ("yes").ToUpper(), LocalizationManager.Instance.GetText ("no").ToUpper(), alertType: AlertType.NormalOkCancelAlert);
 			GameManager.Instance.uiManager.AlertControllerInstance.AlertDismissAction += PvpAlertCallBack;
 		} else {
-			// Without SKIP_TUTORIAL, PvP starts only once the PvP tutorial is finished. Otherwise
-			// nothing happens.
+			// An unfinished PvP tutorial is played from the level screen that this opens.
 			if (!GameConstants.SKIP_TUTORIAL) {
-				if (GameManager.Instance.gameSessionHandler.PVPTutorialFinished) {
-					LoadRandomPvPSession ();
-				}
+				LoadRandomPvPSession ();
 			} else {
                 if (GameConstants.SKIP_TUTORIAL) {
 					LoadRandomPvPSession ();

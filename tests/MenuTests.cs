@@ -183,6 +183,11 @@ public class MenuTests
 		Assert.Equal(LocalizationManager.Instance.GetText("inventory"), menu.menuItemName.text);
 
 		TestGame.Frames(4);
+		// An upright swipe turns nothing and leaves the ring free for the next.
+		menu.OnBeginDrag(new PointerEventData(null) { position = new Vector2(500, 300) });
+		menu.OnDrag(new PointerEventData(null) { position = new Vector2(500, 360) });
+		TestGame.Frames(4);
+		Assert.Equal(6, menu.currentIndex);
 		menu.OnBeginDrag(new PointerEventData(null) { position = new Vector2(500, 300) });
 		menu.OnDrag(new PointerEventData(null) { position = new Vector2(560, 300) });
 		Assert.True(TestGame.Until(() => menu.currentIndex == 5 && !menu.dummyMenuItem.activeSelf, 100));

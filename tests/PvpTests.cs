@@ -485,6 +485,25 @@ public class PvpTests
 		EngageAndRetreat(game, Raid());
 	}
 
+	// Job 61: in the base tutorial's PvP step the base menu's PvP button opens the raid loadout, whose play button raids the first tutorial bot.
+	[Fact]
+	public void TutorialPvpStepRaidsTheFirstTutorialBotFromTheBaseMenu()
+	{
+		GameManager game = Player(0);
+		MainMenuHandler menu = BaseBar().gameObject.AddComponent<MainMenuHandler>();
+		MainCanvas.MainCanvasInstance.hudView = new GameObject("HudView");
+		MissionTests.Loadout();
+		BaseBuilderTutorialController tutorial = MainCanvas.MainCanvasInstance.baseBuilderUiHandler.tutorialController;
+		tutorial.tutorialData = TutorialData.LoadData("BaseBuilderStepsv1");
+		tutorial.currentTutorialStep = Array.Find(tutorial.tutorialData.tutorialSteps, step => step.location == "PVP-Open");
+		tutorial.isTutorialShowing = true;
+		menu.LoadPvPSession();
+		UnityEngine.Object.FindObjectOfType<LevelScreen>().OnPlayButtonClick();
+		Assert.Equal(LOADED_LEVEL_TYPE.PVP, game.levelStates.LevelType);
+		Assert.Equal("DeathStar", game.pvpController.currentGuestName);
+		Assert.Equal(GameSession.LoadFromPvPTutorialFile("bot1").intel, game.gameSessionHandler.pvpGameSession.intel);
+	}
+
 	// Job 74: an engaged raid spends its loadout's energy, once however it ends; a unit comes back per interval (600 s), the energy panel
 	// counts down to the next one, and its first button fills the bar for badges.
 	[Fact]
