@@ -710,6 +710,7 @@ public class LevelManager : MonoBehaviour
 			theLevel.levelUnlocked = true;
 
 			newEpisode.AllLevels.Add(theLevel);
+			allEpisodes.Add(newEpisode);
 
             if (GameManager.Instance.hardLevelSelected)
             {
@@ -779,6 +780,7 @@ public class LevelManager : MonoBehaviour
 			theLevel.objectCode = nextLevel;
 			theLevel.levelUnlocked = true;
 			newEpisode.AllLevels.Add(theLevel);
+			allEpisodes.Add(newEpisode);
 		}
 
 	}

@@ -599,9 +599,9 @@ public class MissionCompleteScene : UIBase
         if (randomIndex < bluePrintTypes.Length)
         {
             BluePrintModel.BluePrintType type = prints[randomIndex];
-            // Random.Range(1, 5) gives 1 to 4. The amount is only shown on the label here and is
-            // not added to the score in this method.
+            // Random.Range(1, 5) gives 1 to 4; the amount is granted and shown on the label.
             int bluePrintAmt = UnityEngine.Random.Range(1, 5);
+            GameManager.Instance.gameSessionHandler.gameSession.armoryData.UpdateBluePrintCount(type, bluePrintAmt);
             bluePrintRewardTxt.text = "+" + bluePrintAmt.ToString();
             bluePrintRewardTxt.transform.parent.gameObject.SetActive(true);
             if (type == BluePrintModel.BluePrintType.Orange)

@@ -1189,8 +1189,8 @@ public class SKDataRefiner : MonoBehaviour
 						if(!string.IsNullOrEmpty(statsData))
 						{
 							// Stats is a comma list, for example "10,5". The first entry sets
-							// attack and the second sets defence. Missing or empty entries are
-							// skipped.
+							// attack, the second defence and a third stealth. Missing or empty
+							// entries are skipped.
 							string[] mValues = Convert.ToString(statsData).Split(',');
 							if(mValues!=null)
 							{
@@ -1204,7 +1204,7 @@ public class SKDataRefiner : MonoBehaviour
 								}
 								if(mValues.Length>2 && !string.IsNullOrEmpty(mValues[2]))
 								{
-									armory.armoryLevelData[j].defence = int.Parse(mValues[2].ToString());
+									armory.armoryLevelData[j].stealth = int.Parse(mValues[2].ToString());
 								}
 							}
 						}
