@@ -152,6 +152,33 @@ public class BootTests
 		Assert.False(online.gameSessionHandler.userInfo.isOfflineModeInPreviousLaunch);
 	}
 
+	// Jobs 4, 23: a support mail sent offline stops at the no-internet alert; its retry, once back online, leaves the save as it is.
+	[Fact]
+	public void SupportMailSentOfflineLeavesTheSaveAloneOnRetry()
+	{
+		GameManager game = TestGame.Launch();
+		game.gameSessionHandler.badges += 5;
+		int badges = game.gameSessionHandler.badges;
+		GameObject panel = new GameObject("SupportPanel");
+		panel.SetActive(false);
+		SettingsHandler settings = TestGame.Filled<SettingsHandler>(panel);
+		settings.OnEmailFieldEdited("player@mail.example");
+		settings.OnSubjectFieldEdited("Help");
+		try
+		{
+			ServerDown();
+			InternetValidator.Instance.IsInternetAvailable = false;
+			settings.SupportSendButtonAction();
+			Assert.Equal(LocalizationManager.Instance.GetText("internetUnavailable"), TestGame.AlertText("Message"));
+		}
+		finally
+		{
+			ServerUp();
+		}
+		TestGame.Press("RightButton");
+		Assert.False(TestGame.Until(() => game.gameSessionHandler.badges != badges));
+	}
+
 	// Job 4: a first launch cannot go offline; it asks to retry and completes once the server is back.
 	[Fact]
 	public void FirstLaunchWithoutServerAsksToRetryAndCompletesWhenItReturns()
