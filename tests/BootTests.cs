@@ -317,6 +317,13 @@ public class BootTests
 		Assert.DoesNotContain("badges", File.ReadAllText(local));
 		player.ResumeUserSession();
 		Assert.Equal(badges, player.badges);
+
+		// With no save on the server the download reports a failure.
+		File.Delete(Path.Combine(server.DataDir, "sessions", user + ".zip"));
+		downloaded = null;
+		game.StartCoroutine(game.skApiHandler.DownloadingSession(ok => downloaded = ok));
+		Assert.True(TestGame.Until(() => downloaded != null));
+		Assert.False(downloaded);
 	}
 
 	// Job 7: a device whose base file is gone while its save remains takes the save from the server at launch.
